@@ -1,0 +1,49 @@
+using UnityEngine;
+
+/// <summary>
+/// Companion that walks the show path and plays happy when all orders are done, and the normal path
+/// otherwise.
+/// </summary>
+public class EntityCircusNPC : EntityCustomer
+{
+    protected EntityCircus Owner;
+    protected EntityCircusNPCSettings settings;
+
+    public override void Start()
+    {
+        base.Start();
+        Owner = Player.Entities.GetEntity<EntityCircus>();
+        if (Owner != null)
+            Owner.OnComplete += RefreshPath;
+    }
+
+    public override void Destroy(bool _isClearing = false, bool _removeViewObject = true)
+    {
+        if (Owner != null)
+            Owner.OnComplete -= RefreshPath;
+        Owner = null;
+        base.Destroy(_isClearing, _removeViewObject);
+    }
+
+    private void RefreshPath(EntityCircus _entityCircus, bool _b)
+    {
+        // Needs settings from the view; it is null while the view is disabled.
+        walkPath = (_b ? settings.ShowPath : settings.NormalPath).Path;
+        if(_b)
+            PlayHappy();
+    }
+
+    protected override void OnViewEnable()
+    {
+        settings = this.GetViewComponent<EntityCircusNPCSettings>();
+        // Owner is passed even when null; the flag is then false.
+        RefreshPath(Owner, Owner != null && Owner.IsAllComplete);
+        base.OnViewEnable();
+    }
+
+    protected override void OnViewDisable()
+    {
+        base.OnViewDisable();
+        settings = null;
+    }
+}
