@@ -167,14 +167,6 @@ public class AnimatorResetter : MonoBehaviour
             // reads.
             Init();
         }
-        if (cache != null)
-        {
-            // Transforms are restored before Rebind, so the animator rebinds against the original
-            // pose rather than the animated one.
-            cache.Apply(transform);
-            if (Animator != null)
-                Animator.Rebind();
-        }
         if (Animator != null)
         {
             foreach (KeyValuePair<int, AnimatorParameterValue> parameter in m_Parameters)
@@ -194,12 +186,19 @@ public class AnimatorResetter : MonoBehaviour
             }
             for (int i = 0; i < m_LayerStates.Length; i++)
             {
-                // Captured after Rebind, so the saved layer states and parameter values are the
-                // ones left once the animator is rebound.
+                // Captured before Rebind, which resets the animator's parameters and states.
                 AnimatorStateInfo stateInfo = Animator.GetCurrentAnimatorStateInfo(i);
                 m_LayerStates[i].m_ShortNameHash = stateInfo.shortNameHash;
                 m_LayerStates[i].m_NormalizedTime = stateInfo.normalizedTime;
             }
+        }
+        if (cache != null)
+        {
+            // Transforms are restored before Rebind, so the animator rebinds against the original
+            // pose rather than the animated one.
+            cache.Apply(transform);
+            if (Animator != null)
+                Animator.Rebind();
         }
     }
 }

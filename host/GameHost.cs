@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+/// <summary>
+/// Plays Unity's part: creates the first scene's GameLoader, creates each loaded scene's root objects
+/// from their views, runs frames and hands typed commands to the engine stand-in as a player's input.
+/// </summary>
+public class GameHost {
+    /// <summary>The views under Resources that make each scene's root objects, in the order they are created.</summary>
+    public static readonly Dictionary<string, string[]> SceneRoots = new Dictionary<string, string[]> {
+        { "DevelopUI", new string[0] },
+        { "main decor", new string[0] },
+    };
+
+    readonly TextWriter output;
+
+    public GameHost(TextWriter output) { this.output = output; }
+
+    /// <summary>A fresh start: the first scene holds GameLoader; one frame lets the scenes it asks for load.</summary>
+    public void Start() {
+        Engine.Reset();
+        PlayerPrefs.Reload();
+        SceneManager.sceneLoaded += OnSceneLoaded;
+        new GameObject("GameLoader").AddComponent<GameLoader>();
+        Engine.Step();
+    }
+
+    void OnSceneLoaded(Scene scene, LoadSceneMode mode) {
+        if (!SceneRoots.TryGetValue(scene.name, out var views)) return;
+        foreach (var view in views) {
+            var prefab = Resources.Load<GameObject>(view);
+            if (prefab == null) { Debug.LogError("No view " + view); continue; }
+            UnityEngine.Object.Instantiate(prefab).name = prefab.name;
+        }
+    }
+
+    /// <summary>Runs one typed command; false once the game should end.</summary>
+    public bool Execute(string line) {
+        var parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0) return true;
+        var arg = parts.Length > 1 ? parts[1].Trim() : "";
+        switch (parts[0]) {
+            case "tap":
+                if (!Pointer.Tap(Find(arg))) output.WriteLine("can't tap " + arg);
+                Engine.Step();
+                break;
+            case "drag":
+                var paths = arg.Split(' ');
+                if (paths.Length != 2 || !Pointer.Drag(Find(paths[0]), Find(paths[1]))) output.WriteLine("can't drag " + arg);
+                Engine.Step();
+                break;
+            case "wait":
+                if (float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds)) Engine.Wait(seconds);
+                else output.WriteLine("wait SECONDS");
+                break;
+            case "screen":
+                PrintScreen();
+                break;
+            case "quit":
+                return false;
+            default:
+                output.WriteLine("commands: tap PATH, drag PATH PATH, wait SECONDS, screen, quit");
+                break;
+        }
+        return !Application.hasQuit;
+    }
+
+    static GameObject Find(string path) { return path.Length == 0 ? null : GameObject.Find(path); }
+
+    public static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+
+    /// <summary>What a player would see: each active object that shows a text or takes a tap, by path.</summary>
+    public void PrintScreen() {
+        output.WriteLine("== screen at " + Time.time.ToString("0.0", CultureInfo.InvariantCulture) + "s");
+        for (int i = 0; i < SceneManager.sceneCount; i++) {
+            var scene = SceneManager.GetSceneAt(i);
+            output.WriteLine("scene " + scene.name + (scene.isLoaded ? "" : " (loading)"));
+            foreach (var root in scene.GetRootGameObjects().Where(g => g.activeInHierarchy))
+                foreach (var line in Describe(root.transform)) output.WriteLine("  " + line);
+        }
+    }
+
+    static IEnumerable<string> Describe(Transform t) {
+        if (!t.gameObject.activeInHierarchy) yield break;
+        var shown = new List<string>();
+        var text = t.GetComponent<Text>();
+        if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) shown.Add("\"" + text.text.Replace("\n", " ") + "\"");
+        var button = t.GetComponent<Button>();
+        if (button != null && button.enabled) shown.Add(button.interactable ? "[button]" : "[button, off]");
+        var toggle = t.GetComponent<Toggle>();
+        if (toggle != null) shown.Add(toggle.isOn ? "[on]" : "[off]");
+        var collider = t.GetComponent<Collider>();
+        if (collider != null && collider.enabled) shown.Add("[on the map at " + t.position + "]");
+        if (t.parent == null || shown.Count > 0) yield return PathOf(t) + (shown.Count > 0 ? " " + string.Join(" ", shown) : "");
+        foreach (Transform child in t)
+            foreach (var line in Describe(child)) yield return line;
+    }
+}

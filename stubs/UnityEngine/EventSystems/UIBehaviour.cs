@@ -1,0 +1,23 @@
+// Stand-in for Unity's UnityEngine.EventSystems.UIBehaviour: the base of the UI components, with Unity's overridable lifecycle methods.
+namespace UnityEngine.EventSystems {
+    public abstract class UIBehaviour : MonoBehaviour {
+        protected UIBehaviour() { }
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+        protected virtual void OnValidate() { }
+        protected virtual void Reset() { }
+        protected virtual void OnRectTransformDimensionsChange() { }
+        protected virtual void OnBeforeTransformParentChanged() { }
+        protected virtual void OnTransformParentChanged() { }
+        protected virtual void OnDidApplyAnimationProperties() { }
+        protected virtual void OnCanvasGroupChanged() { }
+        protected virtual void OnCanvasHierarchyChanged() { }
+
+        /// <summary>Active in the hierarchy and enabled.</summary>
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+        public bool IsDestroyed() { return this == null; }
+    }
+}

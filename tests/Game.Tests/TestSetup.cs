@@ -1,0 +1,23 @@
+using System.IO;
+using UnityEngine.StandIn;
+using Xunit;
+
+// The engine stand-in is one static world: the tests take turns in it.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts from a fresh engine, as a fresh start of the game.</summary>
+public abstract class EngineTest {
+    protected EngineTest() {
+        Engine.Reset();
+        UnityEngine.PlayerPrefs.DeleteAll();
+    }
+
+    /// <summary>Starts the game as the host does, writing what it prints into Output.</summary>
+    protected GameHost StartGame() {
+        var host = new GameHost(Output);
+        host.Start();
+        return host;
+    }
+
+    protected readonly StringWriter Output = new StringWriter();
+}
