@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using Mimenia.SDK;
 using UnityEngine;
 
 /// <summary>
@@ -9,6 +11,222 @@ using UnityEngine;
 public static partial class Extensions {
     public static T Get<T>(this IList<T> _list, int _index, T _default = default(T)) {
         return _list != null && _index >= 0 && _index < _list.Count ? _list[_index] : _default;
+    }
+
+    /// <summary>
+    /// The element at the index clamped into the list; default for an empty list.
+    /// </summary>
+    public static T GetClamped<T>(this IList<T> _list, int _index) {
+        return _list.Count == 0 ? default(T) : _list[Mathf.Clamp(_index, 0, _list.Count - 1)];
+    }
+
+    public static bool IsInRange<T>(this IList<T> _list, int _index) {
+        return _list != null && _index >= 0 && _index < _list.Count;
+    }
+
+    public static T First<T>(this IList<T> _list, T _default = default(T)) {
+        return _list != null && _list.Count > 0 ? _list[0] : _default;
+    }
+
+    public static T GetRandom<T>(this IList<T> _list, T _default = default(T)) {
+        return _list != null && _list.Count > 0 ? _list[UnityEngine.Random.Range(0, _list.Count)] : _default;
+    }
+
+    /// <summary>
+    /// Count of a collection that may be null.
+    /// </summary>
+    public static int CountSafe<T>(this ICollection<T> _collection) {
+        return _collection != null ? _collection.Count : 0;
+    }
+
+    /// <summary>
+    /// Shuffles the list in place and returns it.
+    /// </summary>
+    public static IList<T> Shuffle<T>(this IList<T> _list) {
+        for (int i = _list.Count - 1; i > 0; i--) {
+            int j = UnityEngine.Random.Range(0, i + 1);
+            T tmp = _list[i];
+            _list[i] = _list[j];
+            _list[j] = tmp;
+        }
+        return _list;
+    }
+
+    public static int IndexOf<T>(this IList<T> _list, Predicate<T> _match) {
+        for (int i = 0; i < _list.Count; i++)
+            if (_match(_list[i]))
+                return i;
+        return -1;
+    }
+
+    public static bool Contains<T>(this IEnumerable<T> _items, Predicate<T> _match) {
+        foreach (var item in _items)
+            if (_match(item))
+                return true;
+        return false;
+    }
+
+    /// <summary>
+    /// Adds the value unless the list already holds it; true when added.
+    /// </summary>
+    public static bool AddOnce<T>(this ICollection<T> _list, T _value) {
+        if (_list.Contains(_value))
+            return false;
+        _list.Add(_value);
+        return true;
+    }
+
+    /// <summary>
+    /// Replaces each occurrence of the old value with the new one.
+    /// </summary>
+    public static void Replace<T>(this IList<T> _list, T _old, T _new) {
+        var comparer = EqualityComparer<T>.Default;
+        for (int i = 0; i < _list.Count; i++)
+            if (comparer.Equals(_list[i], _old))
+                _list[i] = _new;
+    }
+
+    /// <summary>
+    /// Sets the value whether or not the key exists.
+    /// </summary>
+    public static void Replace<TKey, TValue>(this IDictionary<TKey, TValue> _dictionary, TKey _key, TValue _value) {
+        _dictionary[_key] = _value;
+    }
+
+    public static TValue GetOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> _dictionary, TKey _key, TValue _default = default(TValue)) {
+        TValue value;
+        return _key != null && _dictionary.TryGetValue(_key, out value) ? value : _default;
+    }
+
+    /// <summary>
+    /// The value for the key, added as a new instance when missing.
+    /// </summary>
+    public static TValue GetOrNew<TKey, TValue>(this IDictionary<TKey, TValue> _dictionary, TKey _key) where TValue : new() {
+        TValue value;
+        if (!_dictionary.TryGetValue(_key, out value))
+            _dictionary[_key] = value = new TValue();
+        return value;
+    }
+
+    /// <summary>
+    /// True when the value has any of the flag's bits.
+    /// </summary>
+    public static bool CheckFlag<T>(this T _value, T _flag) where T : struct, Enum {
+        return (Convert.ToInt64(_value) & Convert.ToInt64(_flag)) != 0;
+    }
+
+    public static void Execute(this Action _action) {
+        if (_action != null)
+            _action();
+    }
+
+    public static void Execute<T>(this Action<T> _action, T _arg) {
+        if (_action != null)
+            _action(_arg);
+    }
+
+    public static void Execute<T1, T2>(this Action<T1, T2> _action, T1 _arg1, T2 _arg2) {
+        if (_action != null)
+            _action(_arg1, _arg2);
+    }
+
+    public static Vector3 SetY(this Vector3 _vector, float _y) {
+        _vector.y = _y;
+        return _vector;
+    }
+
+    /// <summary>
+    /// A random offset on the ground plane: x and z scaled by random factors in the range, y zero.
+    /// </summary>
+    public static Vector3 RandomXZ(this Vector3 _size, float _min, float _max) {
+        return new Vector3(_size.x * UnityEngine.Random.Range(_min, _max), 0f, _size.z * UnityEngine.Random.Range(_min, _max));
+    }
+
+    public static Vector2 xz(this Vector3 _vector) {
+        return new Vector2(_vector.x, _vector.z);
+    }
+
+    /// <summary>
+    /// The first descendant with the name, searched depth first; null when none.
+    /// </summary>
+    public static GameObject FindChildGameObject(this GameObject _root, string _name) {
+        foreach (Transform child in _root.transform) {
+            if (child.name == _name)
+                return child.gameObject;
+            var found = FindChildGameObject(child.gameObject, _name);
+            if (found != null)
+                return found;
+        }
+        return null;
+    }
+
+    public static string Localize(this string _key) {
+        return Language.Get(_key);
+    }
+
+    /// <summary>
+    /// The localized text with its first letter in upper case.
+    /// </summary>
+    public static string CapitalLocalize(this string _key) {
+        var text = Language.Get(_key);
+        return string.IsNullOrEmpty(text) ? text : char.ToUpper(text[0]) + text.Substring(1);
+    }
+
+    /// <summary>
+    /// Converts a value read from JSON (long, double, string, bool) to the type of the default;
+    /// the default when null or not convertible.
+    /// </summary>
+    public static T Cast<T>(this object _value, T _default = default(T)) {
+        if (_value is T)
+            return (T)_value;
+        if (_value == null)
+            return _default;
+        try {
+            var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            if (type.IsEnum)
+                return (T)(_value is string ? Enum.Parse(type, (string)_value, true) : Enum.ToObject(type, Convert.ToInt64(_value)));
+            return (T)Convert.ChangeType(_value, type, CultureInfo.InvariantCulture);
+        } catch (Exception) {
+            return _default;
+        }
+    }
+
+    /// <summary>
+    /// As Cast, but a new instance instead of null.
+    /// </summary>
+    public static T CastNew<T>(this object _value) where T : new() {
+        var result = _value.Cast<T>();
+        return result != null ? result : new T();
+    }
+
+    public static JsonArray Serialize<T>(this IEnumerable<T> _items) where T : ISerializable<JsonObject> {
+        var array = new JsonArray();
+        foreach (var item in _items)
+            array.Add(item != null ? item.Serialize() : null);
+        return array;
+    }
+
+    /// <summary>
+    /// Each object of the array loaded into a new T; non-objects give null entries.
+    /// </summary>
+    public static T[] Deserialize<T>(this JsonArray _array) where T : ISerializable<JsonObject>, new() {
+        var result = new T[_array.Count];
+        for (int i = 0; i < _array.Count; i++) {
+            var data = _array[i] as JsonObject;
+            if (data == null)
+                continue;
+            result[i] = new T();
+            result[i].Deserialize(data);
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// The array under the key deserialized; empty when the key is missing.
+    /// </summary>
+    public static T[] Deserialize<T>(this JsonObject _data, string _key) where T : ISerializable<JsonObject>, new() {
+        var array = _data.Get<JsonArray>(_key);
+        return array != null ? array.Deserialize<T>() : new T[0];
     }
 
     public static T Last<T>(this IList<T> _list) {
@@ -39,5 +257,25 @@ public static partial class Extensions {
         if (_routine != null && _behaviour != null)
             _behaviour.StopCoroutine(_routine);
         _routine = null;
+    }
+
+    /// <summary>
+    /// Stops the coroutine held in the field, starts the new one and keeps it in the field.
+    /// </summary>
+    public static Coroutine StartCoroutine(this MonoBehaviour _behaviour, IEnumerator _routine, ref Coroutine _field) {
+        _behaviour.StopCoroutine(ref _field);
+        return _field = _behaviour.StartCoroutine(_routine);
+    }
+
+    /// <summary>
+    /// Calls the action after the time in seconds.
+    /// </summary>
+    public static Coroutine CallTimeout(this MonoBehaviour _behaviour, Action _action, float _time) {
+        return _behaviour.StartCoroutine(Timeout(_action, _time));
+    }
+
+    private static IEnumerator Timeout(Action _action, float _time) {
+        yield return new WaitForSeconds(_time);
+        _action();
     }
 }

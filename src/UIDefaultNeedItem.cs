@@ -19,9 +19,9 @@ public class UIDefaultNeedItem : UINeedItem {
         myObj = pObj;
         // Opened first so OnOpen's listeners come before the ones added below.
         Open();
-        title.text = titleTag.Lang();
-        text.text = textTag.Lang();
-        buttonText.text = buttonTextTag.Lang();
+        title.text = titleTag.Localize();
+        text.text = textTag.Localize();
+        buttonText.text = buttonTextTag.Localize();
         okButton.onClick.AddListener(() =>
         {
             Close();

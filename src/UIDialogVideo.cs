@@ -33,7 +33,7 @@ public class UIDialogVideo : MonoBehaviour
                     _onWatched.Execute();
                 } else {
                     // A skipped or failed video grants nothing and only shows a floating message.
-                    SoaringText.instance.Init("ads_skipped".Lang());
+                    SoaringText.instance.Init("ads_skipped".Localize());
                 }
                 _owner.Close();
             });

@@ -34,12 +34,12 @@ public class UINeedBuyItemWithPicture : UINeedBuyItem
         // Text fields are optional, so a missing one is skipped.
         if (titleText != null)
         {
-            titleText.text = LocaleKeyTitle().Lang();
+            titleText.text = LocaleKeyTitle().Localize();
         }
 
         if (descriptionText != null)
         {
-            descriptionText.text = LocaleKeyDescription().Lang();
+            descriptionText.text = LocaleKeyDescription().Localize();
         }
     }
 }

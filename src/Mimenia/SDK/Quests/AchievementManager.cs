@@ -471,9 +471,9 @@ namespace Mimenia.SDK.Quests
 			Player.OnLevelUp -= Notification;
 		}
 
-		public override Mimenia.SDK.JsonObject Serialize() {
+		public override JsonObject Serialize() {
 			
-			Mimenia.SDK.JsonObject data = new Mimenia.SDK.JsonObject();
+			JsonObject data = new JsonObject();
 			
 			for (int i = 0; i < Achivements.Count; i++) {
 				// Keys are positional, so reordering the Achivements list mixes up saved progress
@@ -500,9 +500,9 @@ namespace Mimenia.SDK.Quests
                 return;
             
 			for (int i = 0; i < Achivements.Count; i++) {
-				Achivements[i].progress = Tools.JSONHelper.Get<int>(_data, i + "_p", 0);
-				Achivements[i].level = Tools.JSONHelper.Get<int>(_data, i + "_l", 0);
-				Achivements[i].RewardDone = Tools.JSONHelper.Get<bool>(_data, i + "_r", false);
+				Achivements[i].progress = JSONHelper.Get<int>(_data, i + "_p", 0);
+				Achivements[i].level = JSONHelper.Get<int>(_data, i + "_l", 0);
+				Achivements[i].RewardDone = JSONHelper.Get<bool>(_data, i + "_r", false);
 			}
 
 			// Notification runs only after SetupAchievements, so loading before Start shows

@@ -38,7 +38,7 @@ namespace Mimenia.SDK.Tutorial
 
         protected override string Autoname()
         {
-            return _StringLocale.IsAssigned(Text) ? "Dialog: " + Text.Tag : base.Autoname();
+            return StringLocale.IsAssigned(Text) ? "Dialog: " + Text.Tag : base.Autoname();
         }
 
         /// <summary>
