@@ -279,3 +279,7 @@ public static partial class Extensions {
         _action();
     }
 }
+
+// Named by AreaSavedata's usings; the extension methods themselves are in the global Extensions.
+namespace Mimenia.SDK.Extension {
+}

@@ -36,7 +36,7 @@ namespace Mimenia.SDK.BannerRouter
             {
                 if (string.IsNullOrEmpty(_serverAddress))
                 {
-                    _serverAddress = BannerRouterConfig.serverURL + Config.CurrentBundle.platform.ToString() + "/" + Config.CurrentBundle.identifier + "/index4.php";
+                    _serverAddress = BannerRouterConfig.serverURL + Config.BundleManager.platform.ToString() + "/" + Config.CurrentBundle.identifier + "/index4.php";
                 }
                 return _serverAddress;
             }

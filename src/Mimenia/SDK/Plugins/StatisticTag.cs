@@ -1,0 +1,56 @@
+namespace Mimenia.SDK.Plugins
+{
+    /// <summary>
+    /// Why items were gained or spent; the analytics events are named after it.
+    /// </summary>
+    public enum StatisticTag
+    {
+        NONE,
+        ACHIEVE,
+        ADD_FROM_BOAT_POST,
+        ARRIVE,
+        BOAT,
+        BOOST_OFFERWALL,
+        BUILD,
+        BUILD_HURRY,
+        BUY_ENTITY_REPAIR,
+        BUY_FESTIVAL,
+        CHRISTMAS_TREE_DECOREATED,
+        CHRISTMAS_TREE_SEND,
+        CitizenTask,
+        COMPLETE,
+        COPK,
+        DIRECT_FOLLOW,
+        EXPERIENCE,
+        Feedings,
+        FRIEND_REWARD,
+        GetFromBanners,
+        ITEM_BREAK,
+        JOB_SPEED_UP,
+        LEVEL,
+        LEVELUP,
+        PIRATE,
+        PROFILE,
+        QUEST,
+        QUEST_REWARD,
+        RECIPE,
+        RECIPE_SPEEDUP,
+        REPAIR,
+        SELL_FESTIVAL,
+        SELL_FESTIVAL_REWARD,
+        SLOTBUY,
+        SPEEDUP,
+        SPEED_BOOST,
+        SpeedUpShip,
+        STORAGE_BUY,
+        SuperFriendlyWindow,
+        TASK_STOCK,
+        TERRITORY_UNLOCK,
+        TOURIST,
+        TOWN_NAMED,
+        TRADER_RESTOCK,
+        UISalesItem,
+        VOTE_FOLLOW,
+        VOTE_REQUEST
+    }
+}
