@@ -10,6 +10,7 @@ public abstract class EngineTest {
     protected EngineTest() {
         Engine.Reset();
         UnityEngine.PlayerPrefs.DeleteAll();
+        UnityEngine.PlayerPrefs.Save();
     }
 
     /// <summary>Starts the game as the host does, writing what it prints into Output.</summary>

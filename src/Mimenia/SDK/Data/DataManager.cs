@@ -1,0 +1,31 @@
+using Mimenia.SDK;
+using UnityEngine;
+
+/// <summary>
+/// The scene object that holds the game's data: the databases and the level table.
+/// </summary>
+public class DataManager : MonoBehaviour
+{
+	private static DataManager instance;
+
+	[SerializeField]
+	private ItemDatabase itemDatabase;
+
+	[SerializeField]
+	private PlayerExperience playerExperience;
+
+	public static ItemDatabase items
+	{
+		get { return instance != null ? instance.itemDatabase : null; }
+	}
+
+	public static PlayerExperience levelData
+	{
+		get { return instance != null ? instance.playerExperience : null; }
+	}
+
+	private void Awake()
+	{
+		instance = this;
+	}
+}

@@ -1,0 +1,333 @@
+using System;
+using System.Collections;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Tools;
+using UnityEngine;
+
+namespace Mimenia.SDK
+{
+	public delegate void PlayerLevelHandler();
+
+	public delegate void CanSaveHandler(ref bool _canSave);
+
+	/// <summary>
+	/// A player's farm: the object holding the saved parts (PlayerStored components). The first
+	/// player is the home player, kept in PlayerPrefs; other players are friends' farms.
+	/// </summary>
+	public class Player : MonoBehaviour
+	{
+		public const string SaveKey = "data_0";
+
+		public const string NameShort = "plr";
+
+		private static Player current;
+		private static Player active;
+
+		/// <summary>
+		/// (player, is remote): before a load replaces the player's data.
+		/// </summary>
+		public static event Action<Player, bool> OnBeforeLoad;
+
+		/// <summary>
+		/// (player, is the first load of the session): once every part has loaded.
+		/// </summary>
+		public static event Action<Player, bool> OnLoaded;
+
+		/// <summary>
+		/// (player, is the first load of the session): after OnLoaded's handlers have run.
+		/// </summary>
+		public static event Action<Player, bool> OnAfterLoaded;
+
+		public static event Action<Player> OnLevelUp;
+
+		public static event Action<Player> OnActiveChanged;
+
+		/// <summary>
+		/// Any handler may veto a save by clearing the flag.
+		/// </summary>
+		public static event CanSaveHandler CanSave;
+
+		private int currentLevel = 1;
+		private DateTime loadTime;
+		private DateTime previousSave;
+		private PlayerItems items;
+
+		/// <summary>
+		/// The home player, the one saved on this device.
+		/// </summary>
+		public static Player Current
+		{
+			get { return current; }
+		}
+
+		/// <summary>
+		/// The player whose farm is shown, or being loaded.
+		/// </summary>
+		public static Player Active
+		{
+			get { return active; }
+			private set
+			{
+				if (active == value)
+					return;
+				active = value;
+				if (OnActiveChanged != null)
+					OnActiveChanged(value);
+			}
+		}
+
+		public static bool HaveSaves
+		{
+			get { return PlayerPrefs.HasKey(SaveKey); }
+		}
+
+		public bool Loaded { get; private set; }
+
+		public string UserId { get; private set; }
+
+		/// <summary>
+		/// No save was found at the last load, so the profile was started anew.
+		/// </summary>
+		public bool IsNewProfile { get; private set; }
+
+		public DateTime LastSave { get; private set; }
+
+		public PlayerItems Items
+		{
+			get
+			{
+				if (items == null)
+					items = GetComponent<PlayerItems>();
+				return items;
+			}
+		}
+
+		/// <summary>
+		/// Each step up raises OnLevelUp, and for the home player PlayerExperience.LevelUpEvent.
+		/// </summary>
+		public int level
+		{
+			get { return currentLevel; }
+			set
+			{
+				while (currentLevel < value)
+				{
+					currentLevel++;
+					if (OnLevelUp != null)
+						OnLevelUp(this);
+					if (IsCurrent() && PlayerExperience.LevelUpEvent != null)
+						PlayerExperience.LevelUpEvent();
+				}
+				currentLevel = value;
+			}
+		}
+
+		/// <summary>
+		/// The calendar day changed between the loaded save and the load.
+		/// </summary>
+		public bool IsDateChanged
+		{
+			get { return Loaded && previousSave.Date != loadTime.Date; }
+		}
+
+		/// <summary>
+		/// The calendar day changed since the last save.
+		/// </summary>
+		public bool IsDateChangedNow
+		{
+			get { return LastSave.Date != Now.Date; }
+		}
+
+		public bool IsCurrent()
+		{
+			return this == current;
+		}
+
+		/// <summary>
+		/// Whether the clock passed _hour o'clock between the last save and now.
+		/// </summary>
+		public bool IsTimeReachedNow(int _hour)
+		{
+			return IsHourPassed(LastSave, Now, _hour);
+		}
+
+		/// <summary>
+		/// Whether the clock passed _hour o'clock while the game was off, between the loaded save
+		/// and the load.
+		/// </summary>
+		public bool IsTimeReachedOffline(int _hour)
+		{
+			return Loaded && IsHourPassed(previousSave, loadTime, _hour);
+		}
+
+		/// <summary>
+		/// The game clock's time as a local date.
+		/// </summary>
+		private static DateTime Now
+		{
+			get { return ToDate(Clocks.time); }
+		}
+
+		private static DateTime ToDate(long _time)
+		{
+			return DateTimeOffset.FromUnixTimeSeconds(_time).LocalDateTime;
+		}
+
+		private static bool IsHourPassed(DateTime _from, DateTime _to, int _hour)
+		{
+			DateTime next = _from.Date.AddHours(_hour);
+			if (next <= _from)
+				next = next.AddDays(1);
+			return next <= _to;
+		}
+
+		/// <summary>
+		/// A new player for a friend's farm, with the home player's parts; Load fills it.
+		/// </summary>
+		public static Player Create()
+		{
+			return Instantiate(current.gameObject).GetComponent<Player>();
+		}
+
+		/// <summary>
+		/// Turns the player's parts on or off, as its farm is shown or hidden.
+		/// </summary>
+		public void SetEnabled(bool _enabled)
+		{
+			foreach (PlayerStored part in GetComponents<PlayerStored>())
+				part.enabled = _enabled;
+		}
+
+		private void Awake()
+		{
+			if (current == null)
+			{
+				current = this;
+				Active = this;
+			}
+		}
+
+		private void Start()
+		{
+			if (IsCurrent())
+				Load(null, true);
+		}
+
+		private void OnApplicationPause(bool _paused)
+		{
+			if (_paused && IsCurrent())
+				Save(true, false);
+		}
+
+		private void OnApplicationQuit()
+		{
+			if (IsCurrent())
+				Save(true, false);
+		}
+
+		private void OnDestroy()
+		{
+			if (current == this)
+				current = null;
+			if (active == this)
+				active = null;
+		}
+
+		/// <summary>
+		/// Loads the home save (a null id) or a remote profile; a missing home save starts a new
+		/// profile. Loaded tells whether it succeeded.
+		/// </summary>
+		public Coroutine Load(string _id = null, bool _isFirstLoad = false)
+		{
+			return StartCoroutine(LoadRoutine(_id, _isFirstLoad));
+		}
+
+		private IEnumerator LoadRoutine(string _id, bool _isFirstLoad)
+		{
+			bool remote = _id != null;
+			Loaded = false;
+			if (OnBeforeLoad != null)
+				OnBeforeLoad(this, remote);
+			Active = this;
+
+			// The remote profiles come from the game's servers; none answers here.
+			yield return null;
+			JsonObject data = remote ? null : JsonObject.FromJson(PlayerPrefs.GetString(SaveKey, null) ?? "null");
+			if (remote && data == null)
+			{
+				UserId = _id;
+				Debug.LogWarning("No profile for " + _id);
+				yield break;
+			}
+
+			Deserialize(data);
+			Loaded = true;
+			if (OnLoaded != null)
+				OnLoaded(this, _isFirstLoad);
+			if (OnAfterLoaded != null)
+				OnAfterLoaded(this, _isFirstLoad);
+
+			if (IsNewProfile && IsCurrent())
+				Save(true, false);
+		}
+
+		private void Deserialize(JsonObject _data)
+		{
+			JsonObject own = JSONHelper.Get(_data, NameShort, (JsonObject) null);
+			IsNewProfile = own == null;
+			loadTime = Now;
+			currentLevel = JSONHelper.Get(own, "lv", 1);
+			UserId = JSONHelper.Get(own, "id", UserId ?? Guid.NewGuid().ToString("N"));
+			LastSave = previousSave = IsNewProfile ? loadTime : ToDate(JSONHelper.Get(own, "t", 0L));
+
+			PlayerStored[] parts = GetComponents<PlayerStored>();
+			foreach (PlayerStored part in parts)
+				part.BeforeDeserialize();
+			foreach (PlayerStored part in parts)
+				part.Deserialize(JSONHelper.Get(_data, part.GetNameShort(), (JsonObject) null));
+
+			// A new profile starts with the reward of level 1.
+			if (IsNewProfile && PlayerExperience.instance != null && PlayerExperience.instance.levels.Length > 0)
+				Items.AddItems(PlayerExperience.instance.levels[0].reward, null, Plugins.StatisticTag.PROFILE, ProcessMethod.DirectCount, DisplayType.Hidden);
+		}
+
+		/// <summary>
+		/// Writes the home player's save: every part that can save, under its short name. Only a
+		/// loaded home player saves, and only when no CanSave handler objects. _immediately writes
+		/// PlayerPrefs to disk at once.
+		/// </summary>
+		public void Save(bool _immediately = false, bool _upload = true)
+		{
+			if (!IsCurrent() || !Loaded)
+				return;
+
+			bool canSave = true;
+			if (CanSave != null)
+				CanSave(ref canSave);
+			if (!canSave)
+				return;
+
+			var data = new JsonObject();
+			foreach (PlayerStored part in GetComponents<PlayerStored>())
+			{
+				if (!part.CanSave())
+					continue;
+				JsonObject partData = part.Serialize();
+				if (partData != null)
+					data[part.GetNameShort()] = partData;
+			}
+
+			// The time is taken after the parts, which compare it with now while they save.
+			LastSave = Now;
+			var own = new JsonObject();
+			own["lv"] = currentLevel;
+			own["id"] = UserId;
+			own["t"] = Clocks.time;
+			data[NameShort] = own;
+
+			PlayerPrefs.SetString(SaveKey, data.ToJson());
+			if (_immediately)
+				PlayerPrefs.Save();
+		}
+	}
+}
