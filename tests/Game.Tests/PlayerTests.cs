@@ -45,4 +45,102 @@ public class PlayerTests : EngineTest {
         Assert.Equal(5, (int)player.Items.Gems.Count);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void StorageCapacityRejectsOrDropsAndEachChangeRaisesTheEvents() {
+        var items = Start().Items;
+        var changes = new List<int>();
+        items.ItemsUpdatedEvent += (id, count, tag) => changes.Add(count);
+        int global = 0;
+        System.Action<Player, int, int, StatisticTag> onGlobal = (p, id, count, tag) => global++;
+        PlayerItems.ItemsUpdatedEventGlobal += onGlobal;
+
+        Assert.Equal(50, items.GetStorage(Wheat).Size);
+        Assert.False(items.CanAddItem(Wheat, 45));
+        Assert.False(items.AddItem(Wheat, 45, null, StatisticTag.NONE, ProcessMethod.Reject));
+        Assert.Equal(10, items.ItemCount(Wheat));
+        Assert.False(items.AddItem(Wheat, 45, null, StatisticTag.NONE, ProcessMethod.Drop));
+        Assert.Equal(50, items.ItemCount(Wheat));
+        Assert.Same(items.GetStorage(Fish), items.GetStorageTight(Fish, 1, ProcessMethod.Full));
+        Assert.True(items.AddItem(Fish, 5, null, StatisticTag.NONE, ProcessMethod.NoCheck));
+        Assert.True(items.RemoveItems(new[] { new Item(Wheat, 5), new Item(Fish, 5) }, null, StatisticTag.NONE));
+        PlayerItems.ItemsUpdatedEventGlobal -= onGlobal;
+
+        Assert.Equal(new[] { 40, 5, -5, -5 }, changes);
+        Assert.Equal(4, global);
+        Assert.Equal(45, items.GetStorage(Wheat).CurrentAmount);
+    }
+
+    [Fact]
+    public void RemovingMoreThanIsHeldFailsAndChangesNothing() {
+        var items = Start().Items;
+        int changes = 0;
+        items.ItemsUpdatedEvent += (id, count, tag) => changes++;
+
+        Assert.False(items.CanRemoveItems(new[] { new Item(Wheat, 6), new Item(Wheat, 5) }));
+        Assert.False(items.RemoveItems(new[] { new Item(1, 10), new Item(Nails, 1) }, null, StatisticTag.NONE));
+        Assert.False(items.RemoveItem(Wheat, 11, null, StatisticTag.NONE));
+        Assert.Equal(100, (int)items.Coins.Count);
+        Assert.Equal(10, items.ItemCount(Wheat));
+        Assert.Equal(0, changes);
+    }
+
+    [Fact]
+    public void AStorageUpgradesOnlyWhenThePriceIsHeld() {
+        var items = Start().Items;
+        var barn = items.GetStorage("barn");
+        Assert.False(barn.TryUpgrade());
+        Assert.Equal(50, barn.Size);
+        Assert.Equal(3, items.ItemCount(Planks));
+
+        items.AddItem(Nails, 1, null, StatisticTag.NONE);
+        Assert.True(barn.TryUpgrade());
+        Assert.Equal(75, barn.Size);
+        Assert.Equal(1, items.ItemCount(Planks));
+        Assert.Equal(new[] { 2, 4 }, barn.UpgradePrice().ConvertAll(i => (int)i.Count));
+        Assert.Equal(75, Restart().Items.GetStorage("barn").Size);
+    }
+
+    [Fact]
+    public void EnoughExperienceRaisesSeveralLevelsAndGrantsEachReward() {
+        var player = Start();
+        var levels = new List<int>();
+        System.Action<Player> onLevelUp = p => levels.Add(p.level);
+        Player.OnLevelUp += onLevelUp;
+        player.Items.EffectDelayBegin();
+        player.Items.AddItem(ItemDatabase.instance.expId, 105, null, StatisticTag.EXPERIENCE);
+        var effects = player.Items.EffectDelayEnd();
+        Player.OnLevelUp -= onLevelUp;
+
+        Assert.Equal(new[] { 2, 3, 4 }, levels);
+        Assert.Equal(5, (int)player.Items.Experience.Count);
+        Assert.Equal(100 + 50 + 80 + 120, (int)player.Items.Coins.Count);
+        Assert.Equal(5 + 1 + 2 + 3, (int)player.Items.Gems.Count);
+        Assert.Equal(2, player.Items.ItemCount(Nails));
+        Assert.Equal(95, player.ExpNeedToLevel());
+        Assert.Contains(effects.Stack, e => e.ID == ItemDatabase.instance.expId && e.Count == 105);
+        Assert.Equal(4, Restart().level);
+    }
+
+    [Fact]
+    public void CustomDataSurvivesASaveAndALoad() {
+        int loaded = -1;
+        Assert.True(PlayerData.SerializationSubscribe<int>("test_hook", p => p.level * 10, (p, v) => loaded = v));
+        Assert.False(PlayerData.SerializationSubscribe<int>("test_hook", p => 0, null));
+        var player = Start();
+        Assert.Equal(0, loaded);
+        PlayerData.Set("note", "hello");
+        PlayerData.Set("gone", 5);
+        PlayerData.ClearData("gone");
+        player.level = 2;
+        player.Save();
+
+        Restart();
+        PlayerData.SerializationUnsubscribe("test_hook");
+        Assert.Equal(20, loaded);
+        Assert.Equal("hello", PlayerData.Get<string>("note"));
+        Assert.Equal(0, PlayerData.Get<int>("gone"));
+        PlayerData.ClearData();
+        Assert.Null(PlayerData.Get<string>("note"));
+    }
 }

@@ -29,19 +29,19 @@ namespace Mimenia.SDK.Items
 	public enum ProcessMethod
 	{
 		/// <summary>
-		/// Adds only what fits and drops the rest.
-		/// </summary>
-		Drop = 0,
-
-		/// <summary>
-		/// Refuses the whole add when any part does not fit.
+		/// Refuses the whole add when any part does not fit; the default.
 		/// </summary>
 		Reject = 1 << 0,
 
 		/// <summary>
+		/// Adds only what fits and drops the rest.
+		/// </summary>
+		Drop = 1 << 1,
+
+		/// <summary>
 		/// Adds everything whatever the capacity.
 		/// </summary>
-		NoCheck = 1 << 1,
+		NoCheck = 1 << 2,
 
 		/// <summary>
 		/// As NoCheck.
@@ -51,22 +51,22 @@ namespace Mimenia.SDK.Items
 		/// <summary>
 		/// Sets the counts quietly: no capacity check, no events, no level check, no save.
 		/// </summary>
-		DirectCount = 1 << 2 | NoCheck,
+		DirectCount = 1 << 3 | NoCheck,
 
 		/// <summary>
 		/// Leaves the save to the caller.
 		/// </summary>
-		NoSave = 1 << 3,
+		NoSave = 1 << 4,
 
 		/// <summary>
 		/// Shows the added items as soaring text over the source.
 		/// </summary>
-		SoaringText = 1 << 4,
+		SoaringText = 1 << 5,
 
 		/// <summary>
-		/// Asks for room for the full amount, not just for one more.
+		/// Asks for room for the full amount.
 		/// </summary>
-		Full = 1 << 5 | Reject
+		Full = 1 << 6 | Reject
 	}
 
 	/// <summary>

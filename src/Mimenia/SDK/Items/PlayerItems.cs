@@ -151,7 +151,10 @@ namespace Mimenia.SDK.Items
 
 		private Dictionary<int, Item> items = new Dictionary<int, Item>();
 
-		private EffectStack delayedEffects;
+		/// <summary>
+		/// The stacks of the delays begun and not ended, the innermost last.
+		/// </summary>
+		private readonly List<EffectStack> delayedEffects = new List<EffectStack>();
 
 		/// <summary>
 		/// Raised on each change of a count, after it is made.
@@ -382,8 +385,8 @@ namespace Mimenia.SDK.Items
 			if (_display != DisplayType.Hidden)
 			{
 				var effect = new OnItemUpdateStack(_id, _count, _source, _display, first && _count > 0);
-				if (delayedEffects != null)
-					delayedEffects.Stack.Add(effect);
+				if (delayedEffects.Count > 0)
+					delayedEffects[delayedEffects.Count - 1].Stack.Add(effect);
 				else
 					ShowEffect(effect);
 			}
@@ -401,20 +404,23 @@ namespace Mimenia.SDK.Items
 		#region Effects
 
 		/// <summary>
-		/// From now on the shown effects of changes are held back, until EffectDelayEnd.
+		/// From now on the shown effects of changes are held back, until EffectDelayEnd. A delay
+		/// begun inside another holds its own effects apart.
 		/// </summary>
 		public void EffectDelayBegin()
 		{
-			delayedEffects = new EffectStack();
+			delayedEffects.Add(new EffectStack());
 		}
 
 		/// <summary>
-		/// The effects held back since EffectDelayBegin; later changes show at once again.
+		/// The effects held back since the last EffectDelayBegin.
 		/// </summary>
 		public EffectStack EffectDelayEnd()
 		{
-			EffectStack stack = delayedEffects ?? new EffectStack();
-			delayedEffects = null;
+			if (delayedEffects.Count == 0)
+				return new EffectStack();
+			EffectStack stack = delayedEffects[delayedEffects.Count - 1];
+			delayedEffects.RemoveAt(delayedEffects.Count - 1);
 			return stack;
 		}
 
