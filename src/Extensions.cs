@@ -142,6 +142,32 @@ public static partial class Extensions {
         return new Vector3(_size.x * UnityEngine.Random.Range(_min, _max), 0f, _size.z * UnityEngine.Random.Range(_min, _max));
     }
 
+    /// <summary>
+    /// Each axis scaled by its own random factor in the range.
+    /// </summary>
+    public static Vector3 RandomXYZ(this Vector3 _size, float _min, float _max) {
+        return new Vector3(_size.x * UnityEngine.Random.Range(_min, _max), _size.y * UnityEngine.Random.Range(_min, _max), _size.z * UnityEngine.Random.Range(_min, _max));
+    }
+
+    /// <summary>
+    /// The common part of two bounds, touching faces included (it may be flat); null when apart.
+    /// </summary>
+    public static Bounds? GetIntersect(this Bounds _a, Bounds _b) {
+        Vector3 min = Vector3.Max(_a.min, _b.min), max = Vector3.Min(_a.max, _b.max);
+        if (min.x > max.x || min.y > max.y || min.z > max.z)
+            return null;
+        var result = new Bounds();
+        result.SetMinMax(min, max);
+        return result;
+    }
+
+    public static bool HasParameter(this Animator _animator, int _nameHash) {
+        foreach (var parameter in _animator.parameters)
+            if (parameter.nameHash == _nameHash)
+                return true;
+        return false;
+    }
+
     public static Vector2 xz(this Vector3 _vector) {
         return new Vector2(_vector.x, _vector.z);
     }

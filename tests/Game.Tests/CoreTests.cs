@@ -19,7 +19,7 @@ public class CoreTests : EngineTest {
     [Fact]
     public void LocalizedKeysFillTheirArgumentsAndSavedJsonReadsBack() {
         Assert.Equal("Level 7!", Language.Get("new_level", "7"));
-        Assert.Equal("Storage", "store".CapitalLocalize());
+        Assert.Equal("Repair", "repair".CapitalLocalize());
         Assert.Equal("unknown_key", "unknown_key".Localize());
 
         var data = JsonObject.FromJson(new JsonObject { { "n", 3 }, { "s", "a \"b\"" }, { "l", new JsonArray { 1.5, null } } }.ToJson());
