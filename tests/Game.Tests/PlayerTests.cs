@@ -143,4 +143,17 @@ public class PlayerTests : EngineTest {
         PlayerData.ClearData();
         Assert.Null(PlayerData.Get<string>("note"));
     }
+
+    [Fact]
+    public void APluginMissingThePlatformBitIsDestroyedAtAwake() {
+        GameObject Make(string platforms) {
+            var view = AssetReader.Read("plugin", "{ \"name\": \"p\", \"components\": [ { \"type\": \"Plugin\", \"platforms\": \"" + platforms + "\" } ] }");
+            return (GameObject)Object.Instantiate(view);
+        }
+        var other = Make("IOS, AMAZON");
+        var own = Make("ANDROID, XIAOMI");
+        Engine.Step();
+        Assert.True(other == null);
+        Assert.False(own == null);
+    }
 }
