@@ -64,12 +64,21 @@ public class GameHost {
                 PrintScreen();
                 break;
             case "quit":
+                Quit();
                 return false;
             default:
                 output.WriteLine("commands: tap PATH, drag PATH PATH, wait SECONDS, screen, quit");
                 break;
         }
+        if (Application.hasQuit) Quit();
         return !Application.hasQuit;
+    }
+
+    /// <summary>As Unity quits: every script hears OnApplicationQuit.</summary>
+    static void Quit() {
+        for (int i = 0; i < SceneManager.sceneCount; i++)
+            foreach (var root in SceneManager.GetSceneAt(i).GetRootGameObjects())
+                root.BroadcastMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
     }
 
     static GameObject Find(string path) { return path.Length == 0 ? null : GameObject.Find(path); }

@@ -24,20 +24,22 @@ public class PlayerTests : EngineTest {
     }
 
     [Fact]
-    public void FirstStartMakesANewProfileThatTheNextStartLoads() {
+    public void FirstStartMakesANewProfileThatQuittingSavesForTheNextStart() {
         Assert.False(Player.HaveSaves);
-        var player = Start();
+        var host = StartGame();
+        Engine.RunFrames(3);
+        var player = Player.Current;
         Assert.True(player.IsNewProfile);
         Assert.Equal(1, player.level);
         Assert.Equal(100, (int)player.Items.Coins.Count);
         Assert.Equal(10, player.Items.ItemCount(Wheat));
 
-        player.Items.AddItem(Fish, 4, null, StatisticTag.NONE);
+        player.Items.AddItem(Fish, 4, null, StatisticTag.NONE, ProcessMethod.NoSave);
         player.level = 3;
-        player.Save();
         var id = player.UserId;
+        Assert.False(host.Execute("quit"));
 
-        player = Restart();
+        player = Start();
         Assert.False(player.IsNewProfile);
         Assert.Equal(3, player.level);
         Assert.Equal(id, player.UserId);
