@@ -12,7 +12,6 @@ public class PlayerTests : EngineTest {
 
     Player Start() {
         StartGame();
-        Engine.RunFrames(3);
         Assert.True(Player.Current.Loaded);
         return Player.Current;
     }
@@ -27,7 +26,6 @@ public class PlayerTests : EngineTest {
     public void FirstStartMakesANewProfileThatQuittingSavesForTheNextStart() {
         Assert.False(Player.HaveSaves);
         var host = StartGame();
-        Engine.RunFrames(3);
         var player = Player.Current;
         Assert.True(player.IsNewProfile);
         Assert.Equal(1, player.level);
@@ -149,7 +147,7 @@ public class PlayerTests : EngineTest {
     [Fact]
     public void APluginMissingThePlatformBitIsDestroyedAtAwake() {
         GameObject Make(string platforms) {
-            var view = AssetReader.Read("plugin", "{ \"name\": \"p\", \"components\": [ { \"type\": \"Plugin\", \"platforms\": \"" + platforms + "\" } ] }");
+            var view = AssetReader.Read("plugin", "{ \"name\": \"p\", \"components\": [ { \"type\": \"" + typeof(Plugin).Name + "\", \"platforms\": \"" + platforms + "\" } ] }");
             return (GameObject)Object.Instantiate(view);
         }
         var other = Make("IOS, AMAZON");

@@ -250,16 +250,17 @@ namespace Mimenia.SDK
 				OnBeforeLoad(this, remote);
 			Active = this;
 
-			// The remote profiles come from the game's servers; none answers here.
-			yield return null;
-			JsonObject data = remote ? null : JsonObject.FromJson(PlayerPrefs.GetString(SaveKey, null) ?? "null");
-			if (remote && data == null)
+			// A remote profile comes from the game's servers, and none answers here: the load fails
+			// a frame later, as a missing profile does.
+			if (remote)
 			{
+				yield return null;
 				UserId = _id;
 				Debug.LogWarning("No profile for " + _id);
 				yield break;
 			}
 
+			JsonObject data = JsonObject.FromJson(PlayerPrefs.GetString(SaveKey, "null"));
 			Deserialize(data);
 			Loaded = true;
 			if (OnLoaded != null)
