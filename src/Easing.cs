@@ -31,4 +31,13 @@ public static class Easing {
         value -= 2;
         return start + (end - start) / 2 * (UnityEngine.Mathf.Sqrt(1 - value * value) + 1);
     }
+
+    public static float easeOutBounce(float start, float end, float value) {
+        end -= start;
+        if (value < 1 / 2.75f) return end * (7.5625f * value * value) + start;
+        if (value < 2 / 2.75f) { value -= 1.5f / 2.75f; return end * (7.5625f * value * value + .75f) + start; }
+        if (value < 2.5 / 2.75) { value -= 2.25f / 2.75f; return end * (7.5625f * value * value + .9375f) + start; }
+        value -= 2.625f / 2.75f;
+        return end * (7.5625f * value * value + .984375f) + start;
+    }
 }
