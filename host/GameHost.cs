@@ -15,7 +15,7 @@ using UnityEngine.UI;
 public class GameHost {
     /// <summary>The views under Resources that make each scene's root objects, in the order they are created.</summary>
     public static readonly Dictionary<string, string[]> SceneRoots = new Dictionary<string, string[]> {
-        { "DevelopUI", new string[0] },
+        { "DevelopUI", new[] { "UI/GUIManager" } },
         { "main decor", new string[0] },
     };
 
