@@ -1,4 +1,5 @@
 using Mimenia.SDK.GUI;
+using Mimenia.SDK.Plugins;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -22,6 +23,30 @@ public class GuiTests : EngineTest {
         host.Execute("wait 1");
         Assert.False(window.gameObject.activeSelf);
         Assert.Equal(1, calls);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
+
+public class BankTests : EngineTest {
+    [Fact]
+    public void BankOpensOnAPageAndListsThatPagesBundles() {
+        var host = StartGame();
+        UIBank.ShowPage(2, StatisticTag.DIRECT_FOLLOW);
+        host.Execute("wait 1");
+        host.Execute("screen");
+        var gems = Output.ToString();
+        Assert.Contains("UI/UIBank/Items/Item(Clone)/Count \"300\"", gems);
+        Assert.DoesNotContain("\"600\"", gems);
+
+        host.Execute("tap UI/UIBank/Tabs/Coins");
+        host.Execute("wait 1");
+        host.Execute("screen");
+        var coins = Output.ToString().Substring(gems.Length);
+        Assert.Contains("UI/UIBank/Items/Item(Clone)/Count \"600\"", coins);
+        Assert.DoesNotContain("\"300\"", coins);
+
+        host.Execute("tap UI/UIBank/Close");
+        Assert.False(GUIManager.IsWindowOpened<UIBank>());
         Assert.Empty(Engine.Exceptions);
     }
 }
