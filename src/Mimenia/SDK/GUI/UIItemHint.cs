@@ -1,0 +1,30 @@
+using Mimenia.SDK.Items;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Mimenia.SDK.GUI
+{
+	/// <summary>
+	/// A small hint over the other windows while an item is held: its icon, its name and how many
+	/// the player has.
+	/// </summary>
+	public class UIItemHint : WindowBase
+	{
+		[SerializeField] Image icon;
+		[SerializeField] Text nameText;
+		[SerializeField] Text countText;
+
+		public void Init(Item _item)
+		{
+			Init(_item.Data);
+		}
+
+		public void Init(ItemData _data)
+		{
+			if (_data == null || !Open()) return;
+			icon.sprite = _data.icon;
+			nameText.text = Language.Get(_data.name);
+			countText.text = Player.Current.Items.ItemCount(_data.id).ToString();
+		}
+	}
+}
