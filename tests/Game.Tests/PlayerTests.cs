@@ -156,4 +156,23 @@ public class PlayerTests : EngineTest {
         Assert.True(other == null);
         Assert.False(own == null);
     }
+
+    [Fact]
+    public void ASaveFromTheDayBeforeCountsAsADateChange() {
+        var player = Start();
+        Assert.False(player.IsDateChanged);
+        Assert.False(player.IsTimeReachedOffline(System.DateTime.Now.Hour));
+        var save = JsonObject.FromJson(PlayerPrefs.GetString(Player.SaveKey));
+        var own = (JsonObject)save[Player.NameShort];
+        own["t"] = (long)own["t"] - 24 * 3600;
+        PlayerPrefs.SetString(Player.SaveKey, save.ToJson());
+
+        player = Restart();
+        Assert.True(player.IsDateChanged);
+        Assert.True(player.IsTimeReachedOffline(System.DateTime.Now.Hour));
+        Assert.True(player.IsDateChangedNow);
+        player.Save();
+        Assert.False(player.IsDateChangedNow);
+        Assert.True(player.IsDateChanged);
+    }
 }

@@ -127,7 +127,7 @@ namespace Mimenia.SDK
 		/// </summary>
 		public bool IsDateChanged
 		{
-			get { return Loaded && previousSave.Date != loadTime.Date; }
+			get { return previousSave.Date != loadTime.Date; }
 		}
 
 		/// <summary>
@@ -157,7 +157,7 @@ namespace Mimenia.SDK
 		/// </summary>
 		public bool IsTimeReachedOffline(int _hour)
 		{
-			return Loaded && IsHourPassed(previousSave, loadTime, _hour);
+			return IsHourPassed(previousSave, loadTime, _hour);
 		}
 
 		/// <summary>
