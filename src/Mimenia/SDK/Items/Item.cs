@@ -77,10 +77,5 @@ namespace Mimenia.SDK.Items
 			id = JSONHelper.Get(_data, "i", 0);
 			Count = JSONHelper.Get(_data, "c", 0);
 		}
-
-		public override string ToString()
-		{
-			return name + " x" + Count;
-		}
 	}
 }

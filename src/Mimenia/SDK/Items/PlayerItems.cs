@@ -275,7 +275,8 @@ namespace Mimenia.SDK.Items
 		}
 
 		/// <summary>
-		/// canInterrut stops at the first storage found tight.
+		/// canInterrut: the caller lets a full storage interrupt the player with the offer to extend
+		/// it (the storage window's part, UIExtendStorageInterface).
 		/// </summary>
 		public bool CanAddItems(IEnumerable<Item> _items, ProcessMethod _method = ProcessMethod.Reject, bool canInterrut = false)
 		{
