@@ -175,4 +175,18 @@ public class PlayerTests : EngineTest {
         Assert.False(player.IsDateChangedNow);
         Assert.True(player.IsDateChanged);
     }
+
+    [Fact]
+    public void AHiddenFarmSavesItsItemsAndKeepsItsOtherPartsAsLastSaved() {
+        var player = Start();
+        PlayerData.Set("note", "home");
+        player.Save();
+        player.SetEnabled(false);
+        PlayerData.Set("note", "friend's");
+        player.Items.AddItem(1, 20, null, StatisticTag.FRIEND_REWARD);
+
+        player = Restart();
+        Assert.Equal("home", PlayerData.Get<string>("note"));
+        Assert.Equal(120, (int)player.Items.Coins.Count);
+    }
 }

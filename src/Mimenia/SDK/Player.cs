@@ -293,7 +293,8 @@ namespace Mimenia.SDK
 		}
 
 		/// <summary>
-		/// Writes the home player's save: every part that can save, under its short name. Only a
+		/// Writes the home player's save: every part under its short name, as it is now or, for a
+		/// part that cannot save now, as it was last saved. Only a
 		/// loaded home player saves, and only when no CanSave handler objects. _immediately writes
 		/// PlayerPrefs to disk at once.
 		/// </summary>
@@ -309,13 +310,22 @@ namespace Mimenia.SDK
 				return;
 
 			var data = new JsonObject();
+			JsonObject last = null;
 			foreach (PlayerStored part in GetComponents<PlayerStored>())
 			{
-				if (!part.CanSave())
+				string key = part.GetNameShort();
+				if (part.CanSave())
+				{
+					JsonObject partData = part.Serialize();
+					if (partData != null)
+						data[key] = partData;
 					continue;
-				JsonObject partData = part.Serialize();
-				if (partData != null)
-					data[part.GetNameShort()] = partData;
+				}
+
+				if (last == null)
+					last = JsonObject.FromJson(PlayerPrefs.GetString(SaveKey, "null")) ?? new JsonObject();
+				if (last.ContainsKey(key))
+					data[key] = last[key];
 			}
 
 			// The time is taken after the parts, which compare it with now while they save.

@@ -32,12 +32,12 @@ namespace Mimenia.SDK
 		}
 
 		/// <summary>
-		/// Whether the part is written: by default only once its player has loaded, so a failed
-		/// load never overwrites the save.
+		/// Whether the part is written now: not while its farm is hidden (SetEnabled), as the scene
+		/// then shows another farm; the save keeps what the part wrote last.
 		/// </summary>
 		public virtual bool CanSave()
 		{
-			return Player != null && Player.Loaded;
+			return enabled;
 		}
 
 		/// <summary>

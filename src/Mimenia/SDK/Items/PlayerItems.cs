@@ -474,6 +474,15 @@ namespace Mimenia.SDK.Items
 
 		#region Save
 
+		/// <summary>
+		/// The items are the player's own, not the scene's, so they save even while the farm is
+		/// hidden (the home player gains coins on a friend's farm).
+		/// </summary>
+		public override bool CanSave()
+		{
+			return true;
+		}
+
 		public override void BeforeDeserialize()
 		{
 			items = new Dictionary<int, Item>();
