@@ -35,6 +35,7 @@ public class BankTests : EngineTest {
         host.Execute("wait 1");
         host.Execute("screen");
         var gems = Output.ToString();
+        Assert.Contains("UI/UIBank/Title \"Buy gems\"", gems);
         Assert.Contains("UI/UIBank/Items/Item(Clone)/Count \"300\"", gems);
         Assert.DoesNotContain("\"600\"", gems);
 
