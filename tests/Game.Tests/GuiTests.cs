@@ -25,9 +25,29 @@ public class GuiTests : EngineTest {
         Assert.Equal(1, calls);
         Assert.Empty(Engine.Exceptions);
     }
-}
 
-public class BankTests : EngineTest {
+    [Fact]
+    public void AWindowThatClosesOnlyByHandStaysOnABackgroundTapAndHoldsTheQueue() {
+        var host = StartGame();
+        var window = GUIManager.Instance.GetWindow<SampleWindow>();
+        window.Settings = WindowBase.WindowSettings.ManualCloseOnly;
+        window.Open();
+        var bank = GUIManager.Instance.GetWindow<UIBank>();
+        Assert.False(bank.CanBeOpened(false, true));
+        var opened = false;
+        GUIManager.Instance.CallInQueue(() => opened = true);
+
+        host.Execute("tap UI/WindowBackground");
+        host.Execute("wait 1");
+        Assert.True(window.IsOpened);
+        Assert.False(opened);
+
+        host.Execute("tap UI/SampleWindow/Close");
+        host.Execute("wait 1");
+        Assert.True(opened);
+        Assert.False(window.gameObject.activeSelf);
+    }
+
     [Fact]
     public void BankOpensOnAPageAndListsThatPagesBundles() {
         var host = StartGame();
