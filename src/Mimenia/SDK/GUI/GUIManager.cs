@@ -14,7 +14,7 @@ namespace Mimenia.SDK.GUI
 	{
 		public enum SpriteMode { Normal, Additive, Grayscale }
 
-		public const string ViewPath = "UI/";
+		const string ViewPath = "UI/";
 
 		public static GUIManager Instance { get; private set; }
 		public static Canvas Canvas { get; private set; }
