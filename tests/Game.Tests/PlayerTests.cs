@@ -12,7 +12,6 @@ public class PlayerTests : EngineTest {
 
     Player Start() {
         StartGame();
-        Engine.RunFrames(3);
         Assert.True(Player.Current.Loaded);
         return Player.Current;
     }
@@ -27,7 +26,6 @@ public class PlayerTests : EngineTest {
     public void FirstStartMakesANewProfileThatQuittingSavesForTheNextStart() {
         Assert.False(Player.HaveSaves);
         var host = StartGame();
-        Engine.RunFrames(3);
         var player = Player.Current;
         Assert.True(player.IsNewProfile);
         Assert.Equal(1, player.level);
@@ -149,7 +147,7 @@ public class PlayerTests : EngineTest {
     [Fact]
     public void APluginMissingThePlatformBitIsDestroyedAtAwake() {
         GameObject Make(string platforms) {
-            var view = AssetReader.Read("plugin", "{ \"name\": \"p\", \"components\": [ { \"type\": \"Plugin\", \"platforms\": \"" + platforms + "\" } ] }");
+            var view = AssetReader.Read("plugin", "{ \"name\": \"p\", \"components\": [ { \"type\": \"" + typeof(Plugin).Name + "\", \"platforms\": \"" + platforms + "\" } ] }");
             return (GameObject)Object.Instantiate(view);
         }
         var other = Make("IOS, AMAZON");
@@ -157,5 +155,24 @@ public class PlayerTests : EngineTest {
         Engine.Step();
         Assert.True(other == null);
         Assert.False(own == null);
+    }
+
+    [Fact]
+    public void ASaveFromTheDayBeforeCountsAsADateChange() {
+        var player = Start();
+        Assert.False(player.IsDateChanged);
+        Assert.False(player.IsTimeReachedOffline(System.DateTime.Now.Hour));
+        var save = JsonObject.FromJson(PlayerPrefs.GetString(Player.SaveKey));
+        var own = (JsonObject)save[Player.NameShort];
+        own["t"] = (long)own["t"] - 24 * 3600;
+        PlayerPrefs.SetString(Player.SaveKey, save.ToJson());
+
+        player = Restart();
+        Assert.True(player.IsDateChanged);
+        Assert.True(player.IsTimeReachedOffline(System.DateTime.Now.Hour));
+        Assert.True(player.IsDateChangedNow);
+        player.Save();
+        Assert.False(player.IsDateChangedNow);
+        Assert.True(player.IsDateChanged);
     }
 }

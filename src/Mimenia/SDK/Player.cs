@@ -127,7 +127,7 @@ namespace Mimenia.SDK
 		/// </summary>
 		public bool IsDateChanged
 		{
-			get { return Loaded && previousSave.Date != loadTime.Date; }
+			get { return previousSave.Date != loadTime.Date; }
 		}
 
 		/// <summary>
@@ -157,7 +157,7 @@ namespace Mimenia.SDK
 		/// </summary>
 		public bool IsTimeReachedOffline(int _hour)
 		{
-			return Loaded && IsHourPassed(previousSave, loadTime, _hour);
+			return IsHourPassed(previousSave, loadTime, _hour);
 		}
 
 		/// <summary>
@@ -250,16 +250,17 @@ namespace Mimenia.SDK
 				OnBeforeLoad(this, remote);
 			Active = this;
 
-			// The remote profiles come from the game's servers; none answers here.
-			yield return null;
-			JsonObject data = remote ? null : JsonObject.FromJson(PlayerPrefs.GetString(SaveKey, null) ?? "null");
-			if (remote && data == null)
+			// A remote profile comes from the game's servers, and none answers here: the load fails
+			// a frame later, as a missing profile does.
+			if (remote)
 			{
+				yield return null;
 				UserId = _id;
 				Debug.LogWarning("No profile for " + _id);
 				yield break;
 			}
 
+			JsonObject data = JsonObject.FromJson(PlayerPrefs.GetString(SaveKey, "null"));
 			Deserialize(data);
 			Loaded = true;
 			if (OnLoaded != null)
