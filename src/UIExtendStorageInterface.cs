@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
-using Mimenia.SDK.Items.PlayerItems;
+using static Mimenia.SDK.Items.PlayerItems;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Plugins;
 

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK;
-using Mimenia.SDK.Items.PlayerItems;
+using static Mimenia.SDK.Items.PlayerItems;
 
 /// <summary>
 /// Gift window for one reward item; deferred item effects are played when it opens and again when

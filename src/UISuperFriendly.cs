@@ -7,7 +7,7 @@ using Mimenia.SDK;
 using Mimenia.SDK.BannerRouter;
 using Mimenia.SDK.Config;
 using Mimenia.SDK.Items;
-using Mimenia.SDK.Items.PlayerItems;
+using static Mimenia.SDK.Items.PlayerItems;
 using Mimenia.SDK.Plugins;
 using Mimenia.SDK.SocialPlatforms;
 using UnityEngine;
