@@ -146,7 +146,7 @@ public class EntityMine : EntityBusiness, EntityDatabase.IUnlockable
                         RepairInfo.Item,
                         ViewGameObject,
                         StatisticTag.REPAIR,
-                        ProcessMethod.REMOVE);
+                        ProcessMethod.Drop);
 
                 IsRepaired = true;
                 anim.SetBool("repaired", IsRepaired);

@@ -254,7 +254,7 @@ public class FestivalManager : MonoBehaviour
         }
         // Forced buys skip the list and space checks too, so the add relies on the earlier payment
         // flow having checked them.
-        Player.Current.Items.AddItem(_item, festival.MapObject, StatisticTag.BUY_FESTIVAL, ProcessMethod.POST, DisplayType.Normal);
+        Player.Current.Items.AddItem(_item, festival.MapObject, StatisticTag.BUY_FESTIVAL, ProcessMethod.NoCheck, DisplayType.Normal);
         Player.Current.Items.RemoveItem(price, festival.MapObject, StatisticTag.BUY_FESTIVAL, DisplayType.Normal);
         // IsBought is set even in the forced path; nothing here blocks buying the same entry
         // twice.
@@ -311,7 +311,7 @@ public class FestivalManager : MonoBehaviour
 
     public bool GetReward(Item _item)
     {
-        if (!Player.Current.Items.AddItem(_item, festival.MapObject, StatisticTag.SELL_FESTIVAL_REWARD, ProcessMethod.PRE,  DisplayType.Normal))
+        if (!Player.Current.Items.AddItem(_item, festival.MapObject, StatisticTag.SELL_FESTIVAL_REWARD, ProcessMethod.Reject,  DisplayType.Normal))
             return false;
         return true;
     }
@@ -322,7 +322,7 @@ public class FestivalManager : MonoBehaviour
     public bool GetReward()
     {
         Item reward = new Item(Player.Current.Items.Coins.id, RewardCount);
-        if (!Player.Current.Items.AddItem(reward, festival.MapObject, StatisticTag.SELL_FESTIVAL_REWARD, ProcessMethod.PRE,  DisplayType.Normal))
+        if (!Player.Current.Items.AddItem(reward, festival.MapObject, StatisticTag.SELL_FESTIVAL_REWARD, ProcessMethod.Reject,  DisplayType.Normal))
             return false;
         // Cleared only after the coins were added; a failed add keeps the reward pending.
         RewardCount = 0;

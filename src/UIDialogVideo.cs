@@ -29,7 +29,7 @@ public class UIDialogVideo : MonoBehaviour
             {
                 if(_isOk)
                 {
-                    Player.Current.Items.AddItem(_recievedItem, null, StatisticTag.BUILD_HURRY, ProcessMethod.GROWING_UP, DisplayType.Popup);                    
+                    Player.Current.Items.AddItem(_recievedItem, null, StatisticTag.BUILD_HURRY, ProcessMethod.NoCheck, DisplayType.Popup);                    
                     _onWatched.Execute();
                 } else {
                     // A skipped or failed video grants nothing and only shows a floating message.

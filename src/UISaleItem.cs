@@ -151,7 +151,7 @@ public class UISaleItem : WindowBase
         {
             Player.Current.Items.RemoveItem (selectedItem, gameObject, StatisticTag.UISalesItem);
             Player.Current.Items.AddItem (Player.Current.Items.Coins.id, (int) selectedItem.Count * selectedItem.Data.BasicPrice, gameObject,
-                                          StatisticTag.UISalesItem, ProcessMethod.safe);
+                                          StatisticTag.UISalesItem, ProcessMethod.Reject);
         }
         else if (selectedEntity != null)
         {
@@ -162,7 +162,7 @@ public class UISaleItem : WindowBase
             }
 
             Player.Current.Items.AddItem (Player.Current.Items.Coins.id, entityCount * (int) priceItem.Count, gameObject,
-                                          StatisticTag.UISalesItem, ProcessMethod.safe);
+                                          StatisticTag.UISalesItem, ProcessMethod.Reject);
         }
 
         Close ();

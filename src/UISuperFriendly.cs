@@ -110,7 +110,7 @@ public class UISuperFriendly : BannerRouterWindow
             return;
 
         Player.Current.Items.EffectDelayBegin ();
-        Player.Current.Items.AddItem (reward, null, StatisticTag.SuperFriendlyWindow, ProcessMethod.force);
+        Player.Current.Items.AddItem (reward, null, StatisticTag.SuperFriendlyWindow, ProcessMethod.Force);
         EffectStack stack = Player.Current.Items.EffectDelayEnd ();
 
         var winGift = GUIManager.Instance.GetWindow<UIGemsGift> ();

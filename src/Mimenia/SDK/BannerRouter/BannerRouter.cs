@@ -325,7 +325,7 @@ namespace Mimenia.SDK.BannerRouter
                                                                                                    instance.InstallRewardRubies * instalCount,
                                                                                                     ent != null ? ent.ViewGameObject : null,
                                                                                                    StatisticTag.GetFromBanners,
-                                                                                                   Items.ProcessMethod.Get);
+                                                                                                   Items.ProcessMethod.NoCheck);
                                                                 GUIManager.Instance.OpenWindow<UISuperFriendly>();
                                                             },
                                                             UIDialog.ButtonType.Default,
