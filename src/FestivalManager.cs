@@ -361,7 +361,7 @@ public class FestivalManager : MonoBehaviour
         else
         {
             // добавляем рецепт
-            ItemData it = (ItemData)ItemDatabase.instance.getByCategory(ItemCategory.Recept).FindAll(item => ((ItemData) item).Level <= Player.Current.level).GetRandom();
+            ItemData it = (ItemData)ItemDatabase.instance.GetByCategory(ItemCategory.Recept).FindAll(item => ((ItemData) item).Level <= Player.Current.level).GetRandom();
             if (it != null)
                 AddItem(new ItemFlagged(it, 1));
         }

@@ -59,7 +59,7 @@ public class ItemDatabase : Database
 		get { return this[expId]; }
 	}
 
-	public List<DatabaseEntry> getByCategory(ItemCategory _category)
+	public List<DatabaseEntry> GetByCategory(ItemCategory _category)
 	{
 		return GetByCategory((byte) _category);
 	}
