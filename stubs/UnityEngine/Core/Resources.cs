@@ -81,6 +81,10 @@ namespace UnityEngine.StandIn {
 
         public static Type FindType(string name) {
             if (types.TryGetValue(name, out var t)) return t;
+            // The scripts' assembly may not be loaded yet when a view names its types: load what the program references.
+            foreach (var a in AppDomain.CurrentDomain.GetAssemblies().ToArray())
+                foreach (var r in a.GetReferencedAssemblies())
+                    try { Assembly.Load(r); } catch (System.IO.IOException) { }
             var all = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); } });
             t = all.FirstOrDefault(x => x.FullName == name) ?? all.FirstOrDefault(x => x.Name == name && typeof(Object).IsAssignableFrom(x));
             if (t == null) throw new InvalidOperationException("No type " + name);
