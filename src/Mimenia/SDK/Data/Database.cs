@@ -21,6 +21,8 @@ public abstract class DatabaseEntry : ScriptableObject
 	[NonSerialized]
 	public Database Owner;
 
+	public Sprite icon;
+
 	public abstract EntryTypes Type { get; }
 
 	public virtual string GetCategoryKey()

@@ -55,6 +55,14 @@ namespace Mimenia.SDK.Items
 		}
 
 		/// <summary>
+		/// The item's data, as Data.
+		/// </summary>
+		public static explicit operator ItemData(Item _item)
+		{
+			return _item.Data;
+		}
+
+		/// <summary>
 		/// The sum of two counts of the same item.
 		/// </summary>
 		public static Item operator +(Item _a, Item _b)

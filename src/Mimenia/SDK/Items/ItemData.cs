@@ -10,8 +10,6 @@ public class ItemData : DatabaseEntry
 {
 	public ItemCategory Category;
 
-	public Sprite icon;
-
 	/// <summary>
 	/// The player level from which the item is available.
 	/// </summary>
