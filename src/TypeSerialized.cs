@@ -40,7 +40,7 @@ public class TypeSerialized : ISerializationCallbackReceiver {
 	}
 
 	public static Type GetType(TypeSerialized _type) {
-		return _type != null ? _type.type : null;
+		return !ReferenceEquals(_type, null) ? _type.type : null;
 	}
 
 	public static bool operator ==(TypeSerialized f1, TypeSerialized f2) {

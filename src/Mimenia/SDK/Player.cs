@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Tools;
 using UnityEngine;
@@ -51,6 +52,8 @@ namespace Mimenia.SDK
 		private DateTime loadTime;
 		private DateTime previousSave;
 		private PlayerItems items;
+		private EntitiesController entities;
+		private Population population;
 
 		/// <summary>
 		/// The home player, the one saved on this device.
@@ -99,6 +102,26 @@ namespace Mimenia.SDK
 				if (items == null)
 					items = GetComponent<PlayerItems>();
 				return items;
+			}
+		}
+
+		public EntitiesController Entities
+		{
+			get
+			{
+				if (entities == null)
+					entities = GetComponent<EntitiesController>();
+				return entities;
+			}
+		}
+
+		public Population Population
+		{
+			get
+			{
+				if (population == null)
+					population = GetComponent<Population>();
+				return population;
 			}
 		}
 

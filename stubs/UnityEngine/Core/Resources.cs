@@ -140,6 +140,7 @@ namespace UnityEngine.StandIn {
                 if (property != null && property.CanWrite) { property.SetValue(target, Convert(prop.Value, property.PropertyType, root)); continue; }
                 throw new InvalidOperationException(type.Name + " has no field " + prop.Name);
             }
+            (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
 
         static FieldInfo FindField(Type type, string name) {

@@ -12,11 +12,19 @@ public class DataManager : MonoBehaviour
 	private ItemDatabase itemDatabase;
 
 	[SerializeField]
+	private EntityDatabase entityDatabase;
+
+	[SerializeField]
 	private PlayerExperience playerExperience;
 
 	public static ItemDatabase items
 	{
 		get { return instance != null ? instance.itemDatabase : null; }
+	}
+
+	public static EntityDatabase entities
+	{
+		get { return instance != null ? instance.entityDatabase : null; }
 	}
 
 	public static PlayerExperience levelData

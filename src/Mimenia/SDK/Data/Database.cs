@@ -23,7 +23,43 @@ public abstract class DatabaseEntry : ScriptableObject
 
 	public Sprite icon;
 
+	/// <summary>
+	/// The settings of the entry's components made for this entry alone.
+	/// </summary>
+	[SerializeField]
+	private List<ScriptableObject> settings = new List<ScriptableObject>();
+
 	public abstract EntryTypes Type { get; }
+
+	/// <summary>
+	/// The database components that entries of this kind carry; none unless a kind names them.
+	/// </summary>
+	public virtual List<ScriptableObject> ComponentList()
+	{
+		return new List<ScriptableObject>();
+	}
+
+	/// <summary>
+	/// Drops the entry's own component settings, which belong to the components of its category,
+	/// before the category changes.
+	/// </summary>
+	protected void SettingsFree()
+	{
+		foreach (var s in settings)
+			if (s != null)
+				DestroyImmediate(s, true);
+		settings.Clear();
+	}
+
+	/// <summary>
+	/// Marks the entry changed, so that the editor saves its asset.
+	/// </summary>
+	protected void SetChanged()
+	{
+#if UNITY_EDITOR
+		UnityEditor.EditorUtility.SetDirty(this);
+#endif
+	}
 
 	public virtual string GetCategoryKey()
 	{

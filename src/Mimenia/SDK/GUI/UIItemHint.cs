@@ -19,6 +19,17 @@ namespace Mimenia.SDK.GUI
 			Init(_item.Data);
 		}
 
+		/// <summary>
+		/// For an entity: how many of it the player has.
+		/// </summary>
+		public void Init(EntityData _data)
+		{
+			if (_data == null || !Open()) return;
+			icon.sprite = _data.icon;
+			nameText.text = Language.Get(_data.name);
+			countText.text = Player.Current.Entities.GetEntities(_data).Count.ToString();
+		}
+
 		public void Init(ItemData _data)
 		{
 			if (_data == null || !Open()) return;
