@@ -437,8 +437,27 @@ namespace Mimenia.SDK.Items
 			_stack.Stack.Clear();
 		}
 
+		/// <summary>
+		/// The home player's changes fly on the HUD between the source and the item's indicator:
+		/// gains to it, spendings from it; without a source, from or to the HUD's middle.
+		/// </summary>
 		private void ShowEffect(OnItemUpdateStack _effect)
 		{
+			if (HUD.instance == null || !Player.IsCurrent() || _effect.Count == 0)
+				return;
+
+			GameObject source = _effect.Object;
+			if (_effect.Count > 0)
+			{
+				if (source != null)
+					HUD.instance.SetupResourceParticlesToWorldPoint(_effect.ID, source.transform.position, _effect.Count, ItemCount(_effect.ID));
+				else
+					HUD.instance.SetupResourceParticles(_effect.ID, HUD.rect.position, _effect.Count, ItemCount(_effect.ID));
+			}
+			else if (source != null)
+				HUD.instance.SetupResourceParticlesToWorldPoint(_effect.ID, source.transform.position, -_effect.Count);
+			else
+				HUD.instance.SetupResourceParticles(_effect.ID, HUD.rect.position, -_effect.Count, null);
 		}
 
 		#endregion

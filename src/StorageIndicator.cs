@@ -1,0 +1,39 @@
+using Mimenia.SDK;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The HUD's indicator of one storage: the items of that storage fly to it, and it shows how full
+/// the storage is.
+/// </summary>
+public class StorageIndicator : ResourceIndicator
+{
+    [SerializeField] private StorageProgressBar bar;
+    [SerializeField] private Image icon;
+
+    private Mimenia.SDK.Items.PlayerItems.Storage storage;
+
+    public void Init(string _storageName)
+    {
+        storage = Player.Current.Items.GetStorage(_storageName);
+        icon.sprite = storage.StorageIcon;
+    }
+
+    protected override int CurrentValue()
+    {
+        return storage.CurrentAmount;
+    }
+
+    protected override void Show(int _value)
+    {
+        bar.calcProgress(_value, storage.Size);
+    }
+
+    /// <summary>
+    /// The value given is the count of the one item that arrives; the storage shows its fill.
+    /// </summary>
+    public override void SetTargetValue(int _value, int _steps = 1)
+    {
+        base.SetTargetValue(CurrentValue(), _steps);
+    }
+}
