@@ -15,8 +15,8 @@ using UnityEngine.UI;
 public class GameHost {
     /// <summary>The views under Resources that make each scene's root objects, in the order they are created.</summary>
     public static readonly Dictionary<string, string[]> SceneRoots = new Dictionary<string, string[]> {
-        { "DevelopUI", new[] { "Scenes/DataManager", "Scenes/Player", "UI/GUIManager", "UI/HUD" } },
-        { "main decor", new string[0] },
+        { "DevelopUI", new[] { "Scenes/DataManager", "Scenes/Player", "UI/GUIManager", "UI/HUD", "UI/SoaringText" } },
+        { "main decor", new[] { "Scenes/GameCamera" } },
     };
 
     readonly TextWriter output;
