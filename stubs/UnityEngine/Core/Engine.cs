@@ -41,6 +41,8 @@ namespace UnityEngine.StandIn {
             SceneManager.Clear();
             Resources.ClearCache();
             Application.ResetState();
+            InputSimulator.Reset();
+            Pointer.Reset();
         }
 
         internal static void Register(GameObject go) { objects.Add(go); SceneManager.Assign(go); }

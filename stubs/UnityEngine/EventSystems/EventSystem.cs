@@ -52,11 +52,11 @@ namespace UnityEngine.EventSystems {
 
         /// <summary>True while a Pointer tap or drag of the stand-in is over a UI object.</summary>
         public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }
-        public bool IsPointerOverGameObject(int pointerId) { return StandIn.Pointer.overUI != null; }
+        public bool IsPointerOverGameObject(int pointerId) { return StandIn.Pointer.OverUI != null; }
 
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) {
             raycastResults.Clear();
-            var over = StandIn.Pointer.overUI;
+            var over = StandIn.Pointer.OverUI;
             if (over != null) raycastResults.Add(new RaycastResult { gameObject = over, screenPosition = eventData.position });
         }
 
@@ -98,7 +98,7 @@ namespace UnityEngine.EventSystems {
         public const int kMouseRightId = -2;
         public const int kMouseMiddleId = -3;
         public const int kFakeTouchesId = -4;
-        public override bool IsPointerOverGameObject(int pointerId) { return StandIn.Pointer.overUI != null; }
+        public override bool IsPointerOverGameObject(int pointerId) { return StandIn.Pointer.OverUI != null; }
     }
 
     /// <summary>Keeps its settings; the stand-in's player input comes through UnityEngine.StandIn.Pointer.</summary>

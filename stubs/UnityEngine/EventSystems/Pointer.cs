@@ -7,6 +7,10 @@ namespace UnityEngine.StandIn {
     public static class Pointer {
         /// <summary>The UI object under the finger while a tap or drag is delivered (EventSystem.IsPointerOverGameObject).</summary>
         internal static GameObject overUI;
+        /// <summary>The last frame that sees the finger over overUI: the frame after the tap, when its press and release show in Input.</summary>
+        static int overUIFrame = -1;
+        internal static GameObject OverUI { get { return Time.frameCount <= overUIFrame ? overUI : null; } }
+        internal static void Reset() { overUI = null; overUIFrame = -1; }
         /// <summary>Frames run between the moves of a drag, so scripts that poll Input while the finger is held see it move.</summary>
         public static int FramesPerDragStep = 1;
         /// <summary>The moves a drag makes from one object to the other.</summary>
@@ -28,6 +32,7 @@ namespace UnityEngine.StandIn {
             InputSimulator.MoveMouse(position);
             InputSimulator.PressMouse(0);
             overUI = IsUI(target) ? target : null;
+            overUIFrame = int.MaxValue;
             try {
                 Press(data, target);
                 bool handled = data.pointerPress != null;
@@ -38,7 +43,7 @@ namespace UnityEngine.StandIn {
                     target.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
                 }
             } finally {
-                overUI = null;
+                overUIFrame = Time.frameCount + 1;
                 InputSimulator.ReleaseMouse(0);
             }
             return true;
@@ -61,6 +66,7 @@ namespace UnityEngine.StandIn {
             InputSimulator.MoveMouse(start);
             InputSimulator.PressMouse(0);
             overUI = IsUI(from) ? from : null;
+            overUIFrame = int.MaxValue;
             bool handled = true;
             try {
                 Press(data, from);
@@ -95,7 +101,7 @@ namespace UnityEngine.StandIn {
                     if (from == to) from.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
                 }
             } finally {
-                overUI = null;
+                overUIFrame = Time.frameCount + 1;
                 InputSimulator.ReleaseMouse(0);
             }
             return true;
@@ -244,7 +250,7 @@ namespace UnityEngine.StandIn {
 
         /// <summary>An object in a UI: a RectTransform under a Canvas.</summary>
         public static bool IsUI(GameObject go) {
-            return go != null && go.transform is RectTransform && go.GetComponentInParent<Canvas>() != null;
+            return go != null && go.GetComponentInParent<Canvas>() != null;
         }
 
         // ---- where things are on screen (a plain estimate) ----
