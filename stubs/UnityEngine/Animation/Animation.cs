@@ -1,14 +1,10 @@
 // Stand-in for Unity's UnityEngine.Animation and AnimationState (legacy animation): the clips by name and which of them play, with their time running on the simulated clock; no curves are sampled.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-    public enum AnimationBlendMode { Blend = 0, Additive = 1 }
-    public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
 
     /// <summary>One clip's playing state. Its time runs while it is enabled and its Animation active; a clip that does not loop stops and rewinds at its end.</summary>
     public sealed class AnimationState {
@@ -23,14 +19,9 @@ namespace UnityEngine {
         public AnimationClip clip { get; }
         public string name { get; set; }
         public int layer { get; set; }
-        public float weight { get; set; } = 1f;
         public WrapMode wrapMode { get; set; }
-        public AnimationBlendMode blendMode { get; set; }
         public float length { get { return clip != null ? clip.length : 0f; } }
-        public float speed { get { Run(); return speedValue; } set { Run(); speedValue = value; } }
         public bool enabled { get { Run(); return enabledValue; } set { Run(); enabledValue = value; } }
-        public float time { get { Run(); return timeValue; } set { Run(); timeValue = value; } }
-        public float normalizedTime { get { var l = length; return l > 0 ? time / l : 0f; } set { time = value * length; } }
 
         bool Loops {
             get {
@@ -47,17 +38,15 @@ namespace UnityEngine {
             }
             clock = now;
         }
-        internal void Start(bool rewind) { Run(); if (rewind || !enabledValue) timeValue = speedValue >= 0 ? 0f : length; enabledValue = true; weight = 1f; }
+        internal void Start(bool rewind) { Run(); if (rewind || !enabledValue) timeValue = speedValue >= 0 ? 0f : length; enabledValue = true; }
         internal void Halt() { Run(); enabledValue = false; timeValue = 0f; }
     }
 
-    public sealed class Animation : Behaviour, IEnumerable {
+    public sealed class Animation : Behaviour {
         AnimationClip m_Animation;
         AnimationClip[] m_Animations = new AnimationClip[0];
         WrapMode m_WrapMode;
         bool m_PlayAutomatically = true;
-        bool m_AnimatePhysics;
-        AnimationCullingType m_CullingType;
         [NonSerialized] List<AnimationState> states;
 
         List<AnimationState> States {
@@ -71,17 +60,10 @@ namespace UnityEngine {
             }
         }
 
-        /// <summary>The default clip.</summary>
-        public AnimationClip clip { get { return m_Animation; } set { m_Animation = value; } }
         /// <summary>Kept as a setting; the stand-in does not start the default clip by itself.</summary>
         public bool playAutomatically { get { return m_PlayAutomatically; } set { m_PlayAutomatically = value; } }
         public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
-        public bool animatePhysics { get { return m_AnimatePhysics; } set { m_AnimatePhysics = value; } }
-        public AnimationCullingType cullingType { get { return m_CullingType; } set { m_CullingType = value; } }
         public AnimationState this[string name] { get { return States.FirstOrDefault(s => s.name == name); } }
-        public IEnumerator GetEnumerator() { return States.ToArray().GetEnumerator(); }
-        public int GetClipCount() { return States.Count; }
-        public AnimationClip GetClip(string name) { return this[name]?.clip; }
 
         public void AddClip(AnimationClip clip, string newName) {
             if (clip == null) { Debug.LogError("AddClip: clip is null"); return; }
@@ -89,12 +71,8 @@ namespace UnityEngine {
             if (old != null) States.Remove(old);
             States.Add(new AnimationState(this, clip, newName));
         }
-        public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame, bool addLoopFrame = false) { AddClip(clip, newName); }
-        public void RemoveClip(AnimationClip clip) { States.RemoveAll(s => s.clip == clip); }
-        public void RemoveClip(string clipName) { States.RemoveAll(s => s.name == clipName); }
 
         public bool isPlaying { get { return States.Any(s => s.enabled); } }
-        public bool IsPlaying(string name) { var s = this[name]; return s != null && s.enabled; }
 
         /// <summary>Plays the named clip (a name with no clip gets an empty one, so what was played is kept); one already playing goes on without rewinding, as in Unity.</summary>
         public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer) {
@@ -107,20 +85,6 @@ namespace UnityEngine {
         }
         public bool Play(PlayMode mode = PlayMode.StopSameLayer) { return m_Animation != null && Play(m_Animation.name, mode); }
         public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); }
-        public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f) {
-            var state = this[animation];
-            if (state != null) { state.Start(false); state.weight = targetWeight; }
-        }
-        public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) {
-            Play(animation, mode);
-            return this[animation];
-        }
-        public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) { return PlayQueued(animation, queue, mode); }
         public void Stop() { foreach (var s in States) s.Halt(); }
-        public void Stop(string name) { this[name]?.Halt(); }
-        public void Rewind() { foreach (var s in States) s.time = 0f; }
-        public void Rewind(string name) { var s = this[name]; if (s != null) s.time = 0f; }
-        public void Sample() { }
     }
-
 }

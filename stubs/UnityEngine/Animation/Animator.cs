@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace UnityEngine {
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
-    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
-    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
 
     public class AnimatorControllerParameter {
         string m_Name = "";
@@ -26,23 +24,18 @@ namespace UnityEngine {
     }
 
     public struct AnimatorStateInfo {
-        internal int m_FullPath, m_ShortName, m_Tag;
-        internal float m_NormalizedTime, m_Length, m_Speed, m_SpeedMultiplier;
+        internal int m_FullPath, m_ShortName;
+        internal float m_NormalizedTime, m_Length, m_Speed;
         internal bool m_Loop;
 
         /// <summary>Whether the name (a state's short name, or "Layer.State") is this state's.</summary>
         public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_FullPath || h == m_ShortName; }
-        public bool IsTag(string tag) { return Animator.StringToHash(tag) == m_Tag; }
-        public int fullPathHash { get { return m_FullPath; } }
-        [Obsolete] public int nameHash { get { return m_FullPath; } }
         public int shortNameHash { get { return m_ShortName; } }
         /// <summary>Loops so far in the integer part, progress in the current loop in the fraction.</summary>
         public float normalizedTime { get { return m_NormalizedTime; } }
         /// <summary>Seconds of one loop.</summary>
         public float length { get { return m_Length; } }
         public float speed { get { return m_Speed; } }
-        public float speedMultiplier { get { return m_SpeedMultiplier; } }
-        public int tagHash { get { return m_Tag; } }
         public bool loop { get { return m_Loop; } }
     }
 
@@ -66,10 +59,6 @@ namespace UnityEngine {
         RuntimeAnimatorController m_Controller;
         AnimatorControllerParameter[] m_Parameters = new AnimatorControllerParameter[0];
         StateDeclaration[] m_States = new StateDeclaration[0];
-        bool m_KeepAnimatorControllerStateOnDisable;
-        bool m_ApplyRootMotion;
-        AnimatorUpdateMode m_UpdateMode;
-        AnimatorCullingMode m_CullingMode;
 
         [NonSerialized] Dictionary<int, Parameter> values;
         [NonSerialized] List<int> valueOrder = new List<int>();
@@ -95,19 +84,10 @@ namespace UnityEngine {
         static string NameOf(int hash) { lock (hashNames) return hashNames.TryGetValue(hash, out var n) ? n : null; }
 
         // ---- settings ----
-        public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; Rebind(); } }
-        public bool hasBoundPlayables { get { return m_Controller != null; } }
         public bool isInitialized { get { return isActiveAndEnabled; } }
-        public bool keepAnimatorControllerStateOnDisable { get { return m_KeepAnimatorControllerStateOnDisable; } set { m_KeepAnimatorControllerStateOnDisable = value; } }
-        public bool applyRootMotion { get { return m_ApplyRootMotion; } set { m_ApplyRootMotion = value; } }
-        public AnimatorUpdateMode updateMode { get { return m_UpdateMode; } set { m_UpdateMode = value; } }
-        public AnimatorCullingMode cullingMode { get { return m_CullingMode; } set { m_CullingMode = value; } }
         public float speed { get { return speedValue; } set { foreach (var l in layers.Values) Sync(l); speedValue = value; } }
         public int layerCount { get { return 1; } }
         public string GetLayerName(int layerIndex) { return layerIndex == 0 ? "Base Layer" : "Layer " + layerIndex; }
-        public int GetLayerIndex(string layerName) { return layerName == "Base Layer" ? 0 : -1; }
-        public float GetLayerWeight(int layerIndex) { return layerIndex == 0 ? 1f : 0f; }
-        public void SetLayerWeight(int layerIndex, float weight) { }
 
         // ---- parameters ----
         Dictionary<int, Parameter> Values {
@@ -168,8 +148,6 @@ namespace UnityEngine {
                 }).ToArray();
             }
         }
-        public int parameterCount { get { return Values.Count; } }
-        public AnimatorControllerParameter GetParameter(int index) { return parameters[index]; }
 
         // ---- states ----
         StateDeclaration Declared(int hash) {
@@ -227,15 +205,12 @@ namespace UnityEngine {
         public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(stateName, layer, normalizedTime); }
         public void CrossFade(int stateNameHash, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(stateNameHash, layer, normalizedTime); }
         public void CrossFadeInFixedTime(string stateName, float transitionDuration, int layer = -1, float fixedTime = 0f) { PlayInFixedTime(stateName, layer, fixedTime); }
-        public void CrossFadeInFixedTime(int stateNameHash, float transitionDuration, int layer = -1, float fixedTime = 0f) { PlayInFixedTime(stateNameHash, layer, fixedTime); }
-        public bool IsInTransition(int layerIndex) { return false; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) {
             var l = GetLayer(layerIndex);
             Sync(l);
             return Info(l.hash, l.time, layerIndex);
         }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return default(AnimatorStateInfo); }
         AnimatorStateInfo Info(int hash, float time, int layerIndex) {
             var d = Declared(hash);
             var name = d != null ? d.name : NameOf(hash);
@@ -243,9 +218,8 @@ namespace UnityEngine {
             return new AnimatorStateInfo {
                 m_ShortName = d != null ? StringToHash(d.name) : hash,
                 m_FullPath = name != null ? StringToHash(GetLayerName(Math.Max(0, layerIndex)) + "." + name) : hash,
-                m_Tag = StringToHash(d?.tag ?? ""),
                 m_Length = length, m_NormalizedTime = length > 0 ? time / length : 0f,
-                m_Speed = d?.speed ?? 1f, m_SpeedMultiplier = 1f, m_Loop = d != null && d.loop,
+                m_Speed = d?.speed ?? 1f, m_Loop = d != null && d.loop,
             };
         }
 
@@ -262,6 +236,5 @@ namespace UnityEngine {
                 foreach (var pair in values) Reset(pair.Value, m_Parameters.FirstOrDefault(d => d.nameHash == pair.Key));
             layers.Clear();
         }
-        public void StopPlayback() { }
     }
 }

@@ -25,12 +25,6 @@ namespace UnityEngine
             this.time = time; this.value = value;
             this.inTangent = inTangent; this.outTangent = outTangent; inWeight = 0f; outWeight = 0f;
         }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent, float inWeight, float outWeight)
-        {
-            this.time = time; this.value = value;
-            this.inTangent = inTangent; this.outTangent = outTangent; this.inWeight = inWeight; this.outWeight = outWeight;
-        }
     }
 
     // Evaluates with cubic Hermite segments from the keys' tangents and holds the end values outside the keys.
@@ -57,48 +51,7 @@ namespace UnityEngine
             }
         }
 
-        public Keyframe this[int index] => m_Keys[index];
-        public int length => m_Keys.Count;
-
         void Sort() => m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-
-        public int AddKey(Keyframe key)
-        {
-            for (int i = 0; i < m_Keys.Count; i++)
-                if (m_Keys[i].time == key.time) return -1;
-            int index = 0;
-            while (index < m_Keys.Count && m_Keys[index].time < key.time) index++;
-            m_Keys.Insert(index, key);
-            return index;
-        }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            m_Keys.RemoveAt(index);
-            int result = AddKey(key);
-            return result < 0 ? index : result;
-        }
-
-        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
-
-        public void SmoothTangents(int index, float weight)
-        {
-            if (index < 0 || index >= m_Keys.Count) return;
-            Keyframe k = m_Keys[index];
-            float slope = 0f;
-            if (index > 0 && index < m_Keys.Count - 1)
-            {
-                Keyframe p = m_Keys[index - 1], n = m_Keys[index + 1];
-                float s0 = (k.value - p.value) / Math.Max(k.time - p.time, 1e-6f);
-                float s1 = (n.value - k.value) / Math.Max(n.time - k.time, 1e-6f);
-                slope = (s0 + s1) * 0.5f;
-            }
-            k.inTangent = slope;
-            k.outTangent = slope;
-            m_Keys[index] = k;
-        }
 
         public float Evaluate(float time)
         {
@@ -122,22 +75,6 @@ namespace UnityEngine
             float c = t3 - t2;
             float d = -2f * t3 + 3f * t2;
             return a * k0.value + b * m0 + c * m1 + d * k1.value;
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-            => Linear(timeStart, value, timeEnd, value);
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
 
         public override bool Equals(object o) => o is AnimationCurve c && Equals(c);

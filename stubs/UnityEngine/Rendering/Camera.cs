@@ -1,23 +1,14 @@
 // Stand-in for Unity's UnityEngine.Camera: its projection settings, Camera.main, and the conversions between world, viewport and screen points by a plain projection from its transform and the Screen size.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.StandIn;
 
 namespace UnityEngine {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public sealed class Camera : Behaviour {
         float m_FieldOfView = 60f;
         bool m_Orthographic;
         float m_OrthographicSize = 5f;
-        float m_NearClipPlane = 0.3f, m_FarClipPlane = 1000f;
-        float m_Depth;
-        int m_CullingMask = -1;
-        Color m_BackgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-        CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
+        float m_NearClipPlane = 0.3f;
         Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
-        [NonSerialized] float aspectOverride = -1f;
 
         /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
         public static Camera main {
@@ -29,40 +20,18 @@ namespace UnityEngine {
                 return null;
             }
         }
-        public static Camera current { get { return null; } }
-        /// <summary>The enabled cameras on active objects.</summary>
-        public static Camera[] allCameras { get { return Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Camera>()).Where(c => c.enabled).ToArray(); } }
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
         public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-        public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-        public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
-        public float depth { get { return m_Depth; } set { m_Depth = value; } }
-        public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
-        public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
-        public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
         /// <summary>The viewport rect, in 0..1 of the screen.</summary>
         public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
         public Rect pixelRect {
             get { return new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height); }
             set { m_Rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
         }
-        public int pixelWidth { get { return (int)pixelRect.width; } }
-        public int pixelHeight { get { return (int)pixelRect.height; } }
-        /// <summary>Width over height of its pixel rect, unless set.</summary>
-        public float aspect {
-            get { if (aspectOverride > 0f) return aspectOverride; var r = pixelRect; return r.height > 0 ? r.width / r.height : 1f; }
-            set { aspectOverride = value; }
-        }
-        public void ResetAspect() { aspectOverride = -1f; }
-        public Vector3 velocity { get { return Vector3.zero; } }
-        public bool useOcclusionCulling { get; set; } = true;
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; } = true;
-        public Matrix4x4 worldToCameraMatrix { get { return Matrix4x4.Scale(new Vector3(1, 1, -1)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse; } }
-        public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
+        /// <summary>Width over height of its pixel rect.</summary>
+        public float aspect { get { var r = pixelRect; return r.height > 0 ? r.width / r.height : 1f; } }
 
         // ---- projection: camera space is x right, y up, z forward (the distance in front) ----
         float HalfHeightAt(float z) { return m_Orthographic ? m_OrthographicSize : z * (float)Math.Tan(m_FieldOfView * 0.5f * Math.PI / 180.0); }
@@ -99,7 +68,5 @@ namespace UnityEngine {
             return new Ray(origin, far - origin);
         }
         public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
-
-        public void Render() { }
     }
 }

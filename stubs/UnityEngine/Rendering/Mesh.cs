@@ -8,11 +8,7 @@ namespace UnityEngine {
         public Mesh mesh { get; set; }
         public int subMeshIndex { get; set; }
         public Matrix4x4 transform { get; set; }
-        public Vector4 lightmapScaleOffset { get; set; }
-        public Vector4 realtimeLightmapScaleOffset { get; set; }
     }
-
-    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
 
     public sealed class Mesh : Object {
         Vector3[] m_Vertices = new Vector3[0];
@@ -37,7 +33,6 @@ namespace UnityEngine {
         }
 
         public int vertexCount { get { return m_Vertices.Length; } }
-        public bool isReadable { get { return true; } }
 
         /// <summary>A channel holds data only when it has one entry per vertex; otherwise it reads as empty, as in Unity.</summary>
         T[] Channel<T>(T[] data) { return data.Length == m_Vertices.Length ? (T[])data.Clone() : new T[0]; }
@@ -54,13 +49,7 @@ namespace UnityEngine {
             get { return (Vector3[])m_Vertices.Clone(); }
             set { m_Vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; }
         }
-        public Vector3[] normals { get { return Channel(m_Normals); } set { m_Normals = Assign(value, "normals") ?? m_Normals; } }
-        public Vector4[] tangents { get { return Channel(m_Tangents); } set { m_Tangents = Assign(value, "tangents") ?? m_Tangents; } }
         public Color[] colors { get { return Channel(m_Colors); } set { m_Colors = Assign(value, "colors") ?? m_Colors; } }
-        public Color32[] colors32 {
-            get { return Channel(m_Colors).Select(c => (Color32)c).ToArray(); }
-            set { m_Colors = Assign(value?.Select(c => (Color)c).ToArray(), "colors32") ?? m_Colors; }
-        }
         public Vector2[] uv { get { return Channel(m_UV); } set { m_UV = Assign(value, "uv") ?? m_UV; } }
         public Vector2[] uv2 { get { return Channel(m_UV2); } set { m_UV2 = Assign(value, "uv2") ?? m_UV2; } }
         public Vector2[] uv3 { get { return Channel(m_UV3); } set { m_UV3 = Assign(value, "uv3") ?? m_UV3; } }
@@ -102,10 +91,6 @@ namespace UnityEngine {
             if (submesh < 0 || submesh >= m_SubMeshes.Count) { Debug.LogError("Failed getting triangles. Submesh index is out of bounds."); return new int[0]; }
             return (int[])m_SubMeshes[submesh].Clone();
         }
-        public void GetTriangles(List<int> triangles, int submesh) { triangles.Clear(); triangles.AddRange(GetTriangles(submesh)); }
-        public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
-        public MeshTopology GetTopology(int submesh) { return MeshTopology.Triangles; }
-        public uint GetIndexCount(int submesh) { return submesh >= 0 && submesh < m_SubMeshes.Count ? (uint)m_SubMeshes[submesh].Length : 0u; }
         public void SetTriangles(int[] triangles, int submesh) { SetTriangles(triangles, submesh, true); }
         public void SetTriangles(int[] triangles, int submesh, bool calculateBounds) {
             if (!CheckSubmesh(submesh) || !CheckIndices(triangles)) return;
@@ -113,18 +98,8 @@ namespace UnityEngine {
             m_SubMeshes[submesh] = triangles != null ? (int[])triangles.Clone() : new int[0];
             if (calculateBounds) RecalculateBounds();
         }
-        public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles?.ToArray(), submesh, true); }
-        public void SetTriangles(List<int> triangles, int submesh, bool calculateBounds) { SetTriangles(triangles?.ToArray(), submesh, calculateBounds); }
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh, bool calculateBounds = true) { SetTriangles(indices, submesh, calculateBounds); }
 
         public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-        public void GetVertices(List<Vector3> vertices) { vertices.Clear(); vertices.AddRange(m_Vertices); }
-        public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
-        public void GetNormals(List<Vector3> normals) { normals.Clear(); normals.AddRange(Channel(m_Normals)); }
-        public void SetTangents(List<Vector4> inTangents) { tangents = inTangents.ToArray(); }
-        public void GetTangents(List<Vector4> tangents) { tangents.Clear(); tangents.AddRange(Channel(m_Tangents)); }
-        public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
-        public void GetColors(List<Color> colors) { colors.Clear(); colors.AddRange(Channel(m_Colors)); }
         public void SetUVs(int channel, List<Vector2> uvs) {
             var a = uvs.ToArray();
             switch (channel) {
@@ -135,20 +110,6 @@ namespace UnityEngine {
                 default: Debug.LogError("The uv index is invalid. Must be in the range 0 to 3."); break;
             }
         }
-        public void GetUVs(int channel, List<Vector2> uvs) {
-            uvs.Clear();
-            uvs.AddRange(channel == 0 ? uv : channel == 1 ? uv2 : channel == 2 ? uv3 : channel == 3 ? uv4 : new Vector2[0]);
-        }
-
-        public void Clear() { Clear(true); }
-        public void Clear(bool keepVertexLayout) {
-            m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Tangents = new Vector4[0]; m_Colors = new Color[0];
-            m_UV = new Vector2[0]; m_UV2 = new Vector2[0]; m_UV3 = new Vector2[0]; m_UV4 = new Vector2[0];
-            m_SubMeshes = new List<int[]> { new int[0] };
-            m_Bounds = default(Bounds);
-        }
-        public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
 
         public void RecalculateBounds() {
             if (m_Vertices.Length == 0) { m_Bounds = default(Bounds); return; }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Renderer, MeshRenderer and MeshFilter: enabled, shared and per-renderer materials, sorting, visibility, world bounds, and the shared or per-filter mesh; nothing is drawn.
+// Stand-in for Unity's UnityEngine.Renderer, MeshRenderer and MeshFilter: enabled, shared and per-renderer materials, sorting, and the shared or per-filter mesh; nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -12,14 +12,8 @@ namespace UnityEngine {
         [NonSerialized] List<Material> ownInstances = new List<Material>();
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        /// <summary>Enabled on an active object (the stand-in has no view frustum: what is shown counts as visible).</summary>
-        public bool isVisible { get { return m_Enabled && gameObject != null && gameObject.activeInHierarchy; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
         public int sortingLayerID { get { return m_SortingLayerID; } set { m_SortingLayerID = value; } }
-        public string sortingLayerName { get { return SortingLayer.IDToName(m_SortingLayerID); } set { m_SortingLayerID = SortingLayer.NameToID(value); } }
-        public bool receiveShadows { get; set; } = true;
-        public Matrix4x4 localToWorldMatrix { get { return transform.localToWorldMatrix; } }
-        public Matrix4x4 worldToLocalMatrix { get { return transform.worldToLocalMatrix; } }
 
         public Material sharedMaterial {
             get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
@@ -49,9 +43,6 @@ namespace UnityEngine {
             return copy;
         }
 
-        /// <summary>The world-space box around what it shows.</summary>
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-
         internal static Bounds WorldBounds(Bounds local, Matrix4x4 m) {
             Vector3 c = local.center, e = local.extents;
             var first = m.MultiplyPoint3x4(c - e);
@@ -62,17 +53,7 @@ namespace UnityEngine {
         }
     }
 
-    public class MeshRenderer : Renderer {
-        public Mesh additionalVertexStreams { get; set; }
-        /// <summary>The bounds of the MeshFilter's mesh, in world space.</summary>
-        public override Bounds bounds {
-            get {
-                var filter = GetComponent<MeshFilter>();
-                if (filter == null || filter.sharedMesh == null) return base.bounds;
-                return WorldBounds(filter.sharedMesh.bounds, transform.localToWorldMatrix);
-            }
-        }
-    }
+    public class MeshRenderer : Renderer { }
 
     public sealed class MeshFilter : Component {
         Mesh m_Mesh;

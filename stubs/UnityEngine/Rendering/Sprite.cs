@@ -3,9 +3,6 @@ using System;
 
 namespace UnityEngine {
     public enum SpritePackingMode { Tight = 0, Rectangle = 1 }
-    public enum SpritePackingRotation { None = 0, Any = 15 }
-    public enum SpriteMeshType { FullRect = 0, Tight = 1 }
-    public enum SpriteAlignment { Center, TopLeft, TopCenter, TopRight, LeftCenter, RightCenter, BottomLeft, BottomCenter, BottomRight, Custom }
 
     public sealed class Sprite : Object {
         Texture2D m_Texture;
@@ -19,7 +16,7 @@ namespace UnityEngine {
         /// <summary>A blank 100×100 placeholder, for art that no file holds.</summary>
         Sprite() { }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight, Vector4 border = default(Vector4)) {
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, Vector4 border = default(Vector4)) {
             if (texture == null) { Debug.LogError("Sprite.Create: texture is null"); return null; }
             if (rect.xMin < 0 || rect.yMin < 0 || rect.xMax > texture.width || rect.yMax > texture.height) {
                 Debug.LogError("Could not create sprite (" + rect.x + ", " + rect.y + ", " + rect.width + ", " + rect.height + ") from a " + texture.width + "x" + texture.height + " texture.");
@@ -38,7 +35,6 @@ namespace UnityEngine {
                 return m_Texture;
             }
         }
-        public Texture2D associatedAlphaSplitTexture { get { return null; } }
         public Rect rect { get { return m_Rect; } }
         public Rect textureRect { get { return m_Rect; } }
         public Vector2 textureRectOffset { get { return Vector2.zero; } }
@@ -48,7 +44,6 @@ namespace UnityEngine {
         public Vector4 border { get { return m_Border; } }
         public bool packed { get { return m_Packed; } }
         public SpritePackingMode packingMode { get { return m_PackingMode; } }
-        public SpritePackingRotation packingRotation { get { return SpritePackingRotation.None; } }
         /// <summary>Local bounds in world units, centred by the pivot.</summary>
         public Bounds bounds {
             get {
@@ -68,14 +63,5 @@ namespace UnityEngine {
                 };
             }
         }
-        /// <summary>The corners in local units, matching uv.</summary>
-        public Vector2[] vertices {
-            get {
-                float x0 = -m_Pivot.x / m_PixelsPerUnit, y0 = -m_Pivot.y / m_PixelsPerUnit;
-                float x1 = x0 + m_Rect.width / m_PixelsPerUnit, y1 = y0 + m_Rect.height / m_PixelsPerUnit;
-                return new[] { new Vector2(x0, y1), new Vector2(x1, y1), new Vector2(x0, y0), new Vector2(x1, y0) };
-            }
-        }
-        public ushort[] triangles { get { return new ushort[] { 0, 1, 3, 3, 2, 0 }; } }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.WWW and WWWForm: Unity's URL escaping, and requests that reach no network (a test may answer them through StandIn.WebRequests).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text;
 
 namespace UnityEngine {
@@ -11,8 +10,6 @@ namespace UnityEngine {
         public void AddField(string fieldName, string value) { AddField(fieldName, value, Encoding.UTF8); }
         public void AddField(string fieldName, string value, Encoding e) { fields.Add(new KeyValuePair<string, byte[]>(fieldName, e.GetBytes(value ?? ""))); }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) { fields.Add(new KeyValuePair<string, byte[]>(fieldName, contents ?? new byte[0])); }
-        public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
         /// <summary>The fields as "name=value&amp;…", escaped as Unity escapes a form.</summary>
         public byte[] data {
             get {
@@ -34,10 +31,7 @@ namespace UnityEngine {
         readonly byte[] response;
         readonly string errorValue;
 
-        public WWW(string url) : this(url, (byte[])null, (WWWForm)null) { }
         public WWW(string url, WWWForm form) : this(url, form?.data, form) { }
-        public WWW(string url, byte[] postData) : this(url, postData, (WWWForm)null) { }
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, (WWWForm)null) { }
         WWW(string url, byte[] postData, WWWForm form) {
             urlValue = url;
             PostData = postData;
@@ -52,14 +46,8 @@ namespace UnityEngine {
         public byte[] PostData { get; }
         public string url { get { return urlValue; } }
         public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
-        public float uploadProgress { get { return 1f; } }
         public string error { get { return errorValue; } }
         public string text { get { return Encoding.UTF8.GetString(response); } }
-        public byte[] bytes { get { return (byte[])response.Clone(); } }
-        public int bytesDownloaded { get { return response.Length; } }
-        public Dictionary<string, string> responseHeaders { get { return new Dictionary<string, string>(); } }
-        public Texture2D texture { get { return new Texture2D(2, 2); } }
         public override bool keepWaiting { get { return !isDone; } }
         public void Dispose() { }
 
@@ -80,20 +68,6 @@ namespace UnityEngine {
             if (s == "") return "";
             return Escape(e.GetBytes(s));
         }
-        public static string UnEscapeURL(string s) { return UnEscapeURL(s, Encoding.UTF8); }
-        public static string UnEscapeURL(string s, Encoding e) {
-            if (s == null) return null;
-            using (var bytes = new MemoryStream()) {
-                for (int i = 0; i < s.Length; i++) {
-                    char c = s[i];
-                    if (c == '+') bytes.WriteByte(32);
-                    else if (c == '%' && i + 2 < s.Length && IsHex(s[i + 1]) && IsHex(s[i + 2])) { bytes.WriteByte(Convert.ToByte(s.Substring(i + 1, 2), 16)); i += 2; }
-                    else foreach (var b in e.GetBytes(c.ToString())) bytes.WriteByte(b);
-                }
-                return e.GetString(bytes.ToArray());
-            }
-        }
-        static bool IsHex(char c) { return (c >= '0' && c <= '9') || (c >= 'a' && c <= 'f') || (c >= 'A' && c <= 'F'); }
     }
 }
 
