@@ -300,7 +300,7 @@ public class UINewStorage : WindowBase
                     // Items with zero count or hidden by the limiter leave their slot unset, so
                     // indexes still follow the source list.
                     var prefab = (ItemPrefab) items.getElement(i, true);
-                    prefab.Init(entry, useSelfCount: false, forceClickMode: true);
+                    prefab.Init(entry, _showWithOwnedCount: false, _isActive: true);
 
                     // Removed first so a reused prefab never has the handler twice; in Browsing
                     // mode a tap has no load action.

@@ -54,8 +54,8 @@ public class UISaleItem : WindowBase
         downButton.onClick.RemoveAllListeners ();
         closeButton.onClick.RemoveAllListeners ();
 
-        // Closing this window always reopens the storage window.
-        GUIManager.Instance.GetWindow<UINewStorage> ().Open ();
+        // Closing this window always reopens the storage window, on the storage of the goods sold.
+        UINewStorage.Show (selectedItem != null ? Player.Current.Items.GetStorage (selectedItem.id) : null);
     }
 
     public void Init (Item item)

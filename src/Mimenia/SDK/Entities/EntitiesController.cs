@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace Mimenia.SDK.Entities
@@ -13,6 +14,19 @@ namespace Mimenia.SDK.Entities
 		private readonly List<EntityBase> entities = new List<EntityBase>();
 
 		/// <summary>
+		/// The entities the player keeps packed in the storage, off the map.
+		/// </summary>
+		private readonly List<EntityData> storage = new List<EntityData>();
+
+		/// <summary>
+		/// The first of the player's entities with that name.
+		/// </summary>
+		public EntityBase GetEntity(string _name)
+		{
+			return entities.Find(_e => _e.name == _name);
+		}
+
+		/// <summary>
 		/// The player's entities made from _data.
 		/// </summary>
 		public List<EntityBase> GetEntities(EntityData _data)
@@ -20,9 +34,34 @@ namespace Mimenia.SDK.Entities
 			return entities.FindAll(_e => _e.EntityData == _data);
 		}
 
+		/// <summary>
+		/// The entities in the storage made from the data with that id, one entry each.
+		/// </summary>
+		public List<EntityData> GetEntitiesInStorage(int _id)
+		{
+			return storage.FindAll(_e => _e.id == _id);
+		}
+
+		public List<EntityData> GetEntitiesInStorage(Func<EntityData, bool> _filter)
+		{
+			return storage.FindAll(_e => _filter(_e));
+		}
+
+		/// <summary>
+		/// Takes one entity made from _data out of the storage; false when there is none.
+		/// </summary>
+		public bool RemoveEntityFromStorage(EntityData _data)
+		{
+			if (!storage.Remove(_data))
+				return false;
+			Player.Save();
+			return true;
+		}
+
 		public override void BeforeDeserialize()
 		{
 			entities.Clear();
+			storage.Clear();
 		}
 
 		public override JsonObject Serialize()
@@ -35,13 +74,27 @@ namespace Mimenia.SDK.Entities
 					list.Add(entityData);
 			}
 
+			var stored = new JsonArray();
+			foreach (EntityData entityData in storage)
+				stored.Add(entityData.id);
+
 			var data = new JsonObject();
 			data["e"] = list;
+			data["s"] = stored;
 			return data;
 		}
 
 		public override void Deserialize(JsonObject _data)
 		{
+			JsonArray stored = JSONHelper.Get(_data, "s", (JsonArray) null);
+			if (stored != null)
+				foreach (object id in stored)
+				{
+					EntityData data = EntityDatabase.instance[id.Cast(0)];
+					if (data != null)
+						storage.Add(data);
+				}
+
 			JsonArray list = JSONHelper.Get(_data, "e", (JsonArray) null);
 			if (list == null)
 				return;
@@ -54,6 +107,7 @@ namespace Mimenia.SDK.Entities
 					continue;
 
 				EntityBase entity = EntityBase.Create(data);
+				entity.Player = Player;
 				entity.Deserialize(entityData);
 				entities.Add(entity);
 			}

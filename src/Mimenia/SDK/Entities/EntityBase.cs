@@ -10,6 +10,24 @@ namespace Mimenia.SDK.Entities
 		public EntityData EntityData { get; private set; }
 
 		/// <summary>
+		/// The player whose town holds the entity.
+		/// </summary>
+		public Player Player { get; internal set; }
+
+		/// <summary>
+		/// The name of its data; a storage's building bears the tag of the storage's name.
+		/// </summary>
+		public string name
+		{
+			get { return EntityData.name; }
+		}
+
+		/// <summary>
+		/// The object of the entity's view on the map; null while the map does not show it.
+		/// </summary>
+		public UnityEngine.GameObject ViewGameObject { get; protected set; }
+
+		/// <summary>
 		/// A new entity of the behaviour that _data names.
 		/// </summary>
 		public static EntityBase Create(EntityData _data)

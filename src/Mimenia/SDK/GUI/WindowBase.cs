@@ -56,6 +56,7 @@ namespace Mimenia.SDK.GUI
 		protected bool isLoading;
 
 		Coroutine closeRoutine;
+		bool inOnClose;
 
 		/// <summary>
 		/// Layer 1 to 4, as AnyWindowsOpened and CallInQueue take them.
@@ -147,6 +148,15 @@ namespace Mimenia.SDK.GUI
 			return IsOpened;
 		}
 
+		/// <summary>
+		/// Shows the window for an entity of the town (its building tapped); windows that show an
+		/// entity take it first.
+		/// </summary>
+		public virtual bool Open(Entities.EntityBase _entity)
+		{
+			return Open();
+		}
+
 		public void Close()
 		{
 			Close(false);
@@ -154,7 +164,9 @@ namespace Mimenia.SDK.GUI
 
 		public void Close(bool _force)
 		{
-			if (!IsOpened) return;
+			// A close asked for while the window's OnClose runs (it opens another window, which
+			// closes the others) is the one already under way.
+			if (!IsOpened || inOnClose) return;
 			if (!_force && !TryClose()) return;
 
 			if (isLoading)
@@ -162,7 +174,9 @@ namespace Mimenia.SDK.GUI
 				StopAllCoroutines();
 				isLoading = false;
 			}
-			OnClose();
+			inOnClose = true;
+			try { OnClose(); }
+			finally { inOnClose = false; }
 			MarkClosed();
 			if (GUIManager.Instance != null) GUIManager.Instance.AfterClose(this);
 

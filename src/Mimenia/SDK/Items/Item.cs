@@ -37,11 +37,12 @@ namespace Mimenia.SDK.Items
 		}
 
 		/// <summary>
-		/// Null for an id the database has not.
+		/// Null for an id the database has not; setting it makes this a count of that item.
 		/// </summary>
 		public ItemData Data
 		{
 			get { return ItemDatabase.instance[id]; }
+			set { id = value != null ? value.id : 0; }
 		}
 
 		public ItemCategory Category
