@@ -54,8 +54,6 @@ public abstract class UITweener : MonoBehaviour
 	float direction = 1f;
 	float delayLeft;
 
-	public float tweenFactor { get { return factor; } }
-
 	public void SetOnFinished(EventDelegate _delegate)
 	{
 		onFinished = new List<EventDelegate> { _delegate };

@@ -49,11 +49,6 @@ public class ItemData : DatabaseEntry
 	{
 		return Category.ToString();
 	}
-
-	public override void SetCategory(byte _categoryID)
-	{
-		Category = (ItemCategory) _categoryID;
-	}
 }
 
 /// <summary>

@@ -71,9 +71,4 @@ public class ItemDatabase : Database
 	{
 		return (ItemData) entries.Find(e => e != null && e.name == _name);
 	}
-
-	public override string GetCategory(byte _index)
-	{
-		return ((ItemCategory) _index).ToString();
-	}
 }
