@@ -168,6 +168,13 @@ public static partial class Extensions {
         return false;
     }
 
+    /// <summary>
+    /// The centre of the box in world space.
+    /// </summary>
+    public static Vector3 GetPoint(this BoxCollider _collider) {
+        return _collider.transform.TransformPoint(_collider.center);
+    }
+
     public static Vector2 xz(this Vector3 _vector) {
         return new Vector2(_vector.x, _vector.z);
     }
