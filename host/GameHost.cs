@@ -16,7 +16,7 @@ public class GameHost {
     /// <summary>The views under Resources that make each scene's root objects, in the order they are created.</summary>
     public static readonly Dictionary<string, string[]> SceneRoots = new Dictionary<string, string[]> {
         { "DevelopUI", new[] { "Scenes/DataManager", "Scenes/Player", "UI/GUIManager", "UI/HUD", "UI/SoaringText" } },
-        { "main decor", new[] { "Scenes/GameCamera" } },
+        { "main decor", new[] { "Scenes/GameCamera", "Scenes/Map" } },
     };
 
     readonly TextWriter output;

@@ -161,6 +161,23 @@ public static partial class Extensions {
         return result;
     }
 
+    /// <summary>
+    /// Whether the point lies in the box on the ground plane (x and z; the height is not looked at).
+    /// </summary>
+    public static bool IsInside(this Vector3 _point, Bounds _bounds) {
+        return _point.x >= _bounds.min.x && _point.x <= _bounds.max.x && _point.z >= _bounds.min.z && _point.z <= _bounds.max.z;
+    }
+
+    /// <summary>
+    /// A random point in the box; with _flat at the height of its centre.
+    /// </summary>
+    public static Vector3 GetRandomPoint(this Bounds _bounds, bool _flat = false) {
+        Vector3 min = _bounds.min, max = _bounds.max;
+        return new Vector3(UnityEngine.Random.Range(min.x, max.x),
+            _flat ? _bounds.center.y : UnityEngine.Random.Range(min.y, max.y),
+            UnityEngine.Random.Range(min.z, max.z));
+    }
+
     public static bool HasParameter(this Animator _animator, int _nameHash) {
         foreach (var parameter in _animator.parameters)
             if (parameter.nameHash == _nameHash)

@@ -1,9 +1,11 @@
+using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
 /// <summary>
 /// The map camera. Each click it takes (a press and release that stays within the drag threshold
-/// and is not over the UI) first raises preClick.
+/// and is not over the UI) first raises preClick, then goes to the object whose collider it hits
+/// (OnClick, and OnTap of the IClickable on it or above it) or, when it hits none, to OnEmptyClick.
 /// </summary>
 public class GameCamera : MonoBehaviour
 {
@@ -13,11 +15,18 @@ public class GameCamera : MonoBehaviour
 
     public event EventHandler preClick;
 
+    /// <summary>A click hit the object with this transform.</summary>
+    public static event Action<Transform> OnClick;
+    /// <summary>A click hit no object.</summary>
+    public static event Action OnEmptyClick;
+
     private Vector3 pressPosition;
+    private Camera view;
 
     private void Awake()
     {
         instance = this;
+        view = GetComponent<Camera>();
     }
 
     private void Update()
@@ -29,11 +38,35 @@ public class GameCamera : MonoBehaviour
         if (Input.GetMouseButtonUp(0) && !IsOverUI())
         {
             float threshold = EventSystem.current != null ? EventSystem.current.pixelDragThreshold : 10;
-            if ((Input.mousePosition - pressPosition).magnitude < threshold && preClick != null)
+            if ((Input.mousePosition - pressPosition).magnitude < threshold)
             {
-                preClick();
+                if (preClick != null)
+                    preClick();
+                Click();
             }
         }
+    }
+
+    private void Click()
+    {
+        RaycastHit hit;
+        if (!Physics.Raycast(view.ScreenPointToRay(Input.mousePosition), out hit))
+        {
+            OnEmptyClick.Execute();
+            return;
+        }
+        OnClick.Execute(hit.collider.transform);
+        IClickable clickable = hit.collider.GetComponentInParent<IClickable>();
+        if (clickable != null)
+            clickable.OnTap();
+    }
+
+    /// <summary>The point of the ground (y = 0) under the pointer.</summary>
+    public Vector3 ScreenPointToNavCoord()
+    {
+        Ray ray = view.ScreenPointToRay(Input.mousePosition);
+        float distance;
+        return new Plane(Vector3.up, Vector3.zero).Raycast(ray, out distance) ? ray.GetPoint(distance) : ray.origin.SetY(0);
     }
 
     private static bool IsOverUI()

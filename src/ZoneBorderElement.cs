@@ -10,7 +10,10 @@ public abstract class ZoneBorderElement : MonoBehaviour
         BackLeft,
 		BackRight,
 		FrontRight,
-		FrontLeft
+		FrontLeft,
+		// A line along x or along z (as AreaManager names them): even sides run along x.
+		X = BackLeft,
+		Y = BackRight
 	}
 
 	public enum Arrange

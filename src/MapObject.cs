@@ -1,0 +1,186 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// An object placed on the map (a building's view): it takes the nav cells under its footprint,
+/// is tapped through its collider, selected and deselected through Map, and can be dragged to a
+/// new place.
+/// </summary>
+public class MapObject : MonoBehaviour, IMapObject, IClickable
+{
+    /// <summary>Every map object alive.</summary>
+    public static readonly List<MapObject> objectList = new List<MapObject>();
+
+    /// <summary>A map object is going away.</summary>
+    public static event Action<MapObject> OnRemove;
+    /// <summary>Every map object created so far has started and turned its collider on.</summary>
+    public static event Action OnAllCollidersActivated;
+
+    private static int collidersWaiting;
+
+    /// <summary>The footprint in cells on x and z and the height, unflipped.</summary>
+    [SerializeField] private Vector3 size = Vector3.one;
+    [SerializeField] private bool isFlipped;
+
+    private bool clickable = true;
+    private bool started;
+    private Vector3 baseScale;
+    private Coroutine selectRoutine;
+
+    /// <summary>The box taps hit; made from the footprint when the view has none.</summary>
+    public BoxCollider Collider { get; private set; }
+
+    /// <summary>The footprint on x and z (swapped while flipped) and the height.</summary>
+    public Vector3 MapSize
+    {
+        get { return isFlipped ? new Vector3(size.z, size.y, size.x) : size; }
+    }
+
+    public Vector3 Size { get { return MapSize; } }
+
+    public bool IsClickable
+    {
+        get { return clickable && isActiveAndEnabled; }
+        set { clickable = value; }
+    }
+
+    /// <summary>Being dragged: it is not filed in the map's cells meanwhile.</summary>
+    public bool IsDynamic { get { return Map.instance != null && Map.instance.CurrenltyDragged == this; } }
+
+    /// <summary>Mirrored; its footprint turns with it.</summary>
+    public bool IsFlipped
+    {
+        get { return isFlipped; }
+        set
+        {
+            isFlipped = value;
+            Vector3 scale = transform.localScale;
+            scale.x = Mathf.Abs(scale.x) * (value ? -1 : 1);
+            transform.localScale = scale;
+        }
+    }
+
+    /// <summary>The footprint around the object's position.</summary>
+    public Bounds BoundingBox { get { return new Bounds(transform.position, MapSize); } }
+
+    /// <summary>The footprint rounded up to whole cells.</summary>
+    public Bounds BoundingBoxCeiled
+    {
+        get
+        {
+            Vector3 s = MapSize;
+            return new Bounds(transform.position, new Vector3(Mathf.Ceil(s.x), s.y, Mathf.Ceil(s.z)));
+        }
+    }
+
+    private void Awake()
+    {
+        objectList.Add(this);
+        collidersWaiting++;
+        Collider = GetComponent<BoxCollider>();
+        if (Collider != null)
+            Collider.enabled = false;
+    }
+
+    /// <summary>Takes its cells and turns its collider on; the last to start raises OnAllCollidersActivated.</summary>
+    private void Start()
+    {
+        if (Collider == null)
+        {
+            Collider = gameObject.AddComponent<BoxCollider>();
+            Collider.size = MapSize;
+            Collider.center = new Vector3(0, MapSize.y * 0.5f, 0);
+        }
+        Collider.enabled = true;
+        baseScale = transform.localScale;
+        if (!IsDynamic)
+            Map.ApplyNavArea(BoundingBox, this, true, false);
+
+        started = true;
+        if (--collidersWaiting == 0)
+            OnAllCollidersActivated.Execute();
+    }
+
+    private void OnDestroy()
+    {
+        objectList.Remove(this);
+        if (!started)
+            collidersWaiting--;
+        if (Map.instance != null)
+        {
+            if (Map.instance.CurrenltyDragged == this)
+                Map.instance.DragCancel(true);
+            Map.instance.Deselect(this);
+        }
+        Map.ApplyNavArea(BoundingBox, this, false);
+        OnRemove.Execute(this);
+    }
+
+    /// <summary>A tap selects the object; a tap while another object is dragged does nothing.</summary>
+    public void OnTap()
+    {
+        if (!IsClickable || (Map.instance != null && Map.instance.CurrenltyDragged != null))
+            return;
+        Select();
+    }
+
+    /// <summary>Makes it the selected object, with a short bounce of its view.</summary>
+    public void Select()
+    {
+        if (Map.instance != null)
+            Map.instance.Select(this);
+        SelectSkipToEnd();
+        selectRoutine = StartCoroutine(Bounce());
+    }
+
+    /// <summary>Ends the selection's bounce at once.</summary>
+    public void SelectSkipToEnd()
+    {
+        if (selectRoutine == null)
+            return;
+        StopCoroutine(selectRoutine);
+        selectRoutine = null;
+        transform.localScale = baseScale;
+    }
+
+    public void Deselect()
+    {
+        SelectSkipToEnd();
+        if (Map.instance != null)
+            Map.instance.Deselect(this);
+    }
+
+    /// <summary>Starts moving it with the finger; see Map.StartDrag.</summary>
+    public void StartDrag(Action _onAccept, Action _onCancel)
+    {
+        Map.instance.StartDrag(this, _onAccept, _onCancel);
+    }
+
+    private void OnMouseDrag()
+    {
+        if (IsDynamic)
+            Map.instance.DragTo(GameCamera.instance.ScreenPointToNavCoord());
+    }
+
+    private void OnMouseUp()
+    {
+        if (IsDynamic)
+            Map.instance.DragEnd();
+    }
+
+    /// <summary>Grows and squashes the view for 0.3 s.</summary>
+    private IEnumerator Bounce()
+    {
+        baseScale = transform.localScale;
+        for (float t = 0; t < 0.3f; t += Time.deltaTime)
+        {
+            float k = Mathf.Sin(t / 0.3f * Mathf.PI) * 0.1f;
+            transform.localScale = Vector3.Scale(baseScale, new Vector3(1 + k, 1 - k, 1 + k));
+            yield return null;
+        }
+        transform.localScale = baseScale;
+        selectRoutine = null;
+    }
+}
