@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Mimenia.SDK.Entities;
 using UnityEngine;
 
 public enum EntryTypes
@@ -51,6 +52,12 @@ public abstract class DatabaseEntry : ScriptableObject
 		settings.Clear();
 	}
 
+	internal void HoldSettings(Database _db)
+	{
+		foreach (var s in settings)
+			EditorTools.AddObjectToAsset(s, _db);
+	}
+
 	/// <summary>
 	/// Marks the entry changed, so that the editor saves its asset.
 	/// </summary>
@@ -59,6 +66,36 @@ public abstract class DatabaseEntry : ScriptableObject
 #if UNITY_EDITOR
 		UnityEditor.EditorUtility.SetDirty(this);
 #endif
+	}
+
+	/// <summary>
+	/// The entry's settings for _component: its own when it keeps unique ones, otherwise those of
+	/// its category.
+	/// </summary>
+	public iComponentSettings GetSettings(iComponent _component)
+	{
+		foreach (var s in settings)
+		{
+			var own = s as iComponentSettings;
+			if (own != null && own.Owner == _component && own.GotUniqueSettings)
+				return own;
+		}
+		return _component.GetDefaults(GetCategoryKey());
+	}
+
+	/// <summary>
+	/// The entry's settings of type T, from the component of its database that keeps them; null
+	/// when none does.
+	/// </summary>
+	public T GetSettings<T>() where T : class, iComponentSettings
+	{
+		foreach (iComponent component in Owner.Components.GetComponents())
+		{
+			var found = GetSettings(component) as T;
+			if (found != null)
+				return found;
+		}
+		return null;
 	}
 
 	public virtual string GetCategoryKey()
@@ -95,11 +132,72 @@ public abstract class Database : ScriptableObject
 {
 	public List<DatabaseEntry> entries = new List<DatabaseEntry>();
 
+	/// <summary>
+	/// The components the entries' entities carry, with their settings.
+	/// </summary>
+	[SerializeField]
+	private DBComponentManager components;
+
+	/// <summary>
+	/// The components that serve entities, each started once.
+	/// </summary>
+	[NonSerialized]
+	private List<iComponent> running = new List<iComponent>();
+
+	[NonSerialized]
+	private int updatedFrame = -1;
+
+	public DBComponentManager Components
+	{
+		get
+		{
+			if (components == null)
+				components = DBComponentManager.Create(this);
+			return components;
+		}
+	}
+
 	protected virtual void OnEnable()
 	{
 		foreach (var entry in entries)
 			if (entry != null)
 				entry.Owner = this;
+
+		// The components and the entries' settings are held by this database.
+		if (components == null)
+			return;
+		EditorTools.AddObjectToAsset(components, this);
+		foreach (iComponent component in components.GetComponents())
+			EditorTools.AddObjectToAsset((ScriptableObject) component, components);
+		foreach (var entry in entries)
+			if (entry != null)
+				entry.HoldSettings(this);
+	}
+
+	/// <summary>
+	/// The component of type _type (made when the database has none), started to serve entities.
+	/// </summary>
+	public iComponent RequestComponent(Type _type)
+	{
+		iComponent component = Components.RequestComponent(_type);
+		if (!running.Contains(component))
+		{
+			running.Add(component);
+			component.Init();
+		}
+		return component;
+	}
+
+	/// <summary>
+	/// Runs the components' updates, once a frame however many towns ask.
+	/// </summary>
+	public void UpdateComponents()
+	{
+		if (updatedFrame == Time.frameCount)
+			return;
+		updatedFrame = Time.frameCount;
+		for (int i = 0; i < running.Count; i++)
+			running[i].Update();
 	}
 
 	/// <summary>

@@ -281,7 +281,7 @@ namespace Mimenia.SDK.Entities
             if( _data != null )
             {
                 var defaults = GetDefaults( _categoryKey );
-                GUI.changed = true;
+                UnityEngine.GUI.changed = true;
                 defaults.OnGUIChanged();
             }
 

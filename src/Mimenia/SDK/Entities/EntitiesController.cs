@@ -19,6 +19,46 @@ namespace Mimenia.SDK.Entities
 		private readonly List<EntityData> storage = new List<EntityData>();
 
 		/// <summary>
+		/// Whether the town has started: its entities loaded, joined and started.
+		/// </summary>
+		internal bool Started { get; private set; }
+
+		private ushort maxID;
+
+		/// <summary>
+		/// Null for an id no entity has.
+		/// </summary>
+		public EntityBase GetEntityByID(ushort _id)
+		{
+			return entities.Find(_e => _e.ID == _id);
+		}
+
+		/// <summary>
+		/// Takes _entity into the town, under _id or the next free id.
+		/// </summary>
+		internal void Add(EntityBase _entity, ushort? _id)
+		{
+			_entity.Controller = this;
+			_entity.Player = Player;
+			_entity.ID = _id ?? (ushort) (maxID + 1);
+			maxID = Math.Max(maxID, _entity.ID);
+			entities.Add(_entity);
+		}
+
+		public void Remove(EntityBase _entity)
+		{
+			if (entities.Remove(_entity))
+				Player.Save();
+		}
+
+		private void Update()
+		{
+			// The database's components run their entities' data.
+			if (EntityDatabase.instance != null)
+				EntityDatabase.instance.UpdateComponents();
+		}
+
+		/// <summary>
 		/// The first of the player's entities with that name.
 		/// </summary>
 		public EntityBase GetEntity(string _name)
@@ -60,8 +100,12 @@ namespace Mimenia.SDK.Entities
 
 		public override void BeforeDeserialize()
 		{
+			foreach (EntityBase entity in entities)
+				entity.Destroy(true);
 			entities.Clear();
 			storage.Clear();
+			maxID = 0;
+			Started = false;
 		}
 
 		public override JsonObject Serialize()
@@ -95,10 +139,8 @@ namespace Mimenia.SDK.Entities
 						storage.Add(data);
 				}
 
-			JsonArray list = JSONHelper.Get(_data, "e", (JsonArray) null);
-			if (list == null)
-				return;
-
+			var list = JSONHelper.Get(_data, "e", new JsonArray());
+			var loaded = new List<JsonObject>();
 			foreach (JsonObject entityData in list)
 			{
 				// An entity whose data is gone from the database is dropped.
@@ -107,10 +149,18 @@ namespace Mimenia.SDK.Entities
 					continue;
 
 				EntityBase entity = EntityBase.Create(data);
-				entity.Player = Player;
-				entity.Deserialize(entityData);
-				entities.Add(entity);
+				ushort id = JSONHelper.Get(entityData, "id", (ushort) 0);
+				Add(entity, id > 0 ? id : (ushort?) null);
+				entity.Load(entityData);
+				loaded.Add(entityData);
 			}
+
+			// Joined once all are loaded, then started; entities made while starting start at once.
+			for (int i = 0; i < loaded.Count; i++)
+				entities[i].AfterDeserialize(loaded[i]);
+			Started = true;
+			foreach (EntityBase entity in entities.ToArray())
+				entity.Start();
 		}
 	}
 }

@@ -1,18 +1,48 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
 namespace Mimenia.SDK.Entities
 {
 	/// <summary>
 	/// An object of a player's town (a building, a field, a decoration), made from its EntityData
 	/// and kept by the player's EntitiesController. Its behaviour is the subclass that the data
 	/// names (EntityData.GetBehaviour); subclasses save their own state beside the base's.
+	/// Each database component that the behaviour requires ([RequireComponent] on the class) keeps
+	/// a data object for the entity, with the settings the entity's data has for that component.
 	/// </summary>
 	public class EntityBase
 	{
-		public EntityData EntityData { get; private set; }
+		private EntityData entityData;
+
+		private readonly List<iComponentData> components = new List<iComponentData>();
+
+		/// <summary>
+		/// The position of the view: on the map, or in the child node of the parent's view.
+		/// </summary>
+		private Vector3 position;
+
+		public virtual EntityData EntityData
+		{
+			get { return entityData; }
+		}
 
 		/// <summary>
 		/// The player whose town holds the entity.
 		/// </summary>
 		public Player Player { get; internal set; }
+
+		public EntitiesController Controller { get; internal set; }
+
+		/// <summary>
+		/// The entity's number in its player's town, kept in the save.
+		/// </summary>
+		public ushort ID { get; internal set; }
+
+		/// <summary>
+		/// The entity whose view holds this entity's view (an animal's yard); null on the map.
+		/// </summary>
+		public EntityBase Parent { get; set; }
 
 		/// <summary>
 		/// The name of its data; a storage's building bears the tag of the storage's name.
@@ -23,18 +53,161 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
-		/// The object of the entity's view on the map; null while the map does not show it.
+		/// The entity's view on the map; null while the map does not show it.
 		/// </summary>
-		public UnityEngine.GameObject ViewGameObject { get; protected set; }
+		public EntityView ViewObject { get; private set; }
 
 		/// <summary>
-		/// A new entity of the behaviour that _data names.
+		/// The object of the entity's view on the map; null while the map does not show it.
+		/// </summary>
+		public GameObject ViewGameObject
+		{
+			get { return ViewObject != null ? ViewObject.gameObject : null; }
+		}
+
+		public Transform ViewObjectTransform
+		{
+			get { return ViewObject != null ? ViewObject.Transform : null; }
+		}
+
+		public Transform BubbleNode
+		{
+			get { return ViewObject != null ? ViewObject.BubbleNode : null; }
+		}
+
+		public Vector3 ViewObjectPosition
+		{
+			get { return position; }
+			set
+			{
+				position = value;
+				if (ViewObject != null)
+					ViewObject.Transform.localPosition = value;
+			}
+		}
+
+		public Vector3 ViewObjectWorldPosition
+		{
+			get
+			{
+				if (ViewObject != null)
+					return ViewObject.Transform.position;
+				Transform node = ParentNode;
+				return node != null ? node.TransformPoint(position) : position;
+			}
+			set
+			{
+				Transform node = ParentNode;
+				ViewObjectPosition = node != null ? node.InverseTransformPoint(value) : value;
+			}
+		}
+
+		/// <summary>
+		/// Where the entity's view goes: the child node of its parent's view, or the map.
+		/// </summary>
+		private Transform ParentNode
+		{
+			get { return Parent != null && Parent.ViewObject != null ? Parent.ViewObject.ChildNode : null; }
+		}
+
+		/// <summary>
+		/// A new entity of the behaviour that _data names, with a data object for each component the
+		/// behaviour requires.
 		/// </summary>
 		public static EntityBase Create(EntityData _data)
 		{
-			var entity = (EntityBase) System.Activator.CreateInstance(_data.GetBehaviour());
-			entity.EntityData = _data;
+			var entity = (EntityBase) Activator.CreateInstance(_data.GetBehaviour());
+			entity.entityData = _data;
+			foreach (Type type in RequiredComponents(entity.GetType()))
+				entity.components.Add(_data.Owner.RequestComponent(type).MakeData(entity));
 			return entity;
+		}
+
+		/// <summary>
+		/// A new entity in the town of _controller (the current player's by default), under _id or
+		/// the next free id, made ready and, in a town already started, started.
+		/// </summary>
+		public static EntityBase Create(EntityData _data, Vector3 _position, ushort? _id = null, EntitiesController _controller = null)
+		{
+			if (_controller == null)
+				_controller = Player.Current.Entities;
+
+			EntityBase entity = Create(_data);
+			entity.position = _position;
+			_controller.Add(entity, _id);
+			entity.Init();
+			if (_controller.Started)
+				entity.Start();
+			return entity;
+		}
+
+		private static List<Type> RequiredComponents(Type _behaviour)
+		{
+			var types = new List<Type>();
+			foreach (RequireComponent require in _behaviour.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type type in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+					if (type != null && !types.Contains(type))
+						types.Add(type);
+			return types;
+		}
+
+		/// <summary>
+		/// The entity's data object of type T; null when no required component has it.
+		/// </summary>
+		public T GetData<T>() where T : class, iComponentData
+		{
+			foreach (iComponentData data in components)
+			{
+				var found = data as T;
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		public T GetSettings<T>() where T : class, iComponentSettings
+		{
+			return EntityData.GetSettings<T>();
+		}
+
+		/// <summary>
+		/// Called once the entity is made (and loaded): the place to take its data objects.
+		/// </summary>
+		protected virtual void Init()
+		{
+		}
+
+		/// <summary>
+		/// Called when the town starts, after every entity is loaded, or on a new entity of a
+		/// started town.
+		/// </summary>
+		public virtual void Start()
+		{
+		}
+
+		/// <summary>
+		/// Called after every entity of the town is loaded, with the entity's saved data: the place
+		/// to join the entities it names.
+		/// </summary>
+		public virtual void AfterDeserialize(JsonObject _data)
+		{
+		}
+
+		/// <summary>
+		/// Loads a saved entity: its components' data, then its own.
+		/// </summary>
+		internal void Load(JsonObject _data)
+		{
+			JsonObject saved = JSONHelper.Get(_data, "c", (JsonObject) null);
+			foreach (iComponentData data in components)
+			{
+				JsonObject part = JSONHelper.Get(saved, data.NameShort(), (JsonObject) null);
+				if (part != null)
+					data.Deserialize(part);
+			}
+			position = new Vector3(JSONHelper.Get(_data, "x", 0f), 0f, JSONHelper.Get(_data, "z", 0f));
+			Deserialize(_data);
+			Init();
 		}
 
 		/// <summary>
@@ -44,11 +217,110 @@ namespace Mimenia.SDK.Entities
 		{
 			var data = new JsonObject();
 			data["eid"] = EntityData.id;
+			data["id"] = ID;
+			data["x"] = position.x;
+			data["z"] = position.z;
+
+			var saved = new JsonObject();
+			foreach (iComponentData component in components)
+			{
+				JsonObject part = component.Serialize();
+				if (part != null)
+					saved[component.NameShort()] = part;
+			}
+			if (saved.Count > 0)
+				data["c"] = saved;
 			return data;
 		}
 
 		public virtual void Deserialize(JsonObject _data)
 		{
+		}
+
+		/// <summary>
+		/// The object of the view: an instance of the prefab of _entity (normally the entity's data).
+		/// </summary>
+		protected virtual GameObject ViewObjectInstantiate(EntityData _entity)
+		{
+			return _entity.prefab != null ? UnityEngine.Object.Instantiate(_entity.prefab) : new GameObject(_entity.name);
+		}
+
+		public EntityView ViewObjectCreate()
+		{
+			return ViewObjectCreate(position);
+		}
+
+		/// <summary>
+		/// Shows the entity at _position: makes its view, in place of the one it had; the view's
+		/// scripts and the entity's components take it up. Null when the entity has no view to show.
+		/// </summary>
+		public EntityView ViewObjectCreate(Vector3 _position)
+		{
+			ViewObjectDestroy();
+
+			GameObject view = ViewObjectInstantiate(EntityData);
+			if (view == null)
+				return null;
+
+			view.name = EntityData.name;
+			if (ParentNode != null)
+				view.transform.SetParent(ParentNode, false);
+
+			ViewObject = view.GetComponent<EntityView>();
+			if (ViewObject == null)
+				ViewObject = view.AddComponent<EntityView>();
+			ViewObject.Init(this);
+			ViewObjectPosition = _position;
+
+			foreach (IEntityView part in view.GetComponentsInChildren<IEntityView>(true))
+				part.Init(this, EntityData);
+			foreach (iComponentData data in components)
+				data.OnViewEnable(ViewObject);
+			OnViewEnable();
+			return ViewObject;
+		}
+
+		/// <summary>
+		/// Takes the entity's view off the map.
+		/// </summary>
+		public void ViewObjectDestroy()
+		{
+			EntityView view = ViewObject;
+			if (ReferenceEquals(view, null))
+				return;
+
+			ViewObject = null;
+			foreach (iComponentData data in components)
+				data.OnViewDisable();
+			OnViewDisable();
+			if (view != null)
+				UnityEngine.Object.Destroy(view.gameObject);
+		}
+
+		/// <summary>
+		/// Called when the entity's view is made, after its components took it up.
+		/// </summary>
+		protected virtual void OnViewEnable()
+		{
+		}
+
+		protected virtual void OnViewDisable()
+		{
+		}
+
+		/// <summary>
+		/// Removes the entity from its town; _isClearing when the whole town is cleared, which
+		/// keeps the town's list as it is.
+		/// </summary>
+		public virtual void Destroy(bool _isClearing = false, bool _removeViewObject = true)
+		{
+			if (_removeViewObject)
+				ViewObjectDestroy();
+			foreach (iComponentData data in components)
+				data.Destroy();
+			components.Clear();
+			if (!_isClearing && Controller != null)
+				Controller.Remove(this);
 		}
 	}
 }
