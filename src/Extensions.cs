@@ -143,6 +143,13 @@ public static partial class Extensions {
     }
 
     /// <summary>
+    /// A random offset on the ground plane within a size given as x and z.
+    /// </summary>
+    public static Vector3 RandomXZ(this Vector2 _size, float _min, float _max) {
+        return RandomXZ(new Vector3(_size.x, 0f, _size.y), _min, _max);
+    }
+
+    /// <summary>
     /// Each axis scaled by its own random factor in the range.
     /// </summary>
     public static Vector3 RandomXYZ(this Vector3 _size, float _min, float _max) {

@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using Mimenia.SDK.Items;
+using UnityEngine;
+
+namespace Mimenia.SDK.Entities
+{
+	/// <summary>
+	/// Production: each entity keeps a queue of jobs, each making a recipe's item in the recipe's
+	/// time, one after another; what they make waits as drops until collected.
+	/// </summary>
+	[ComponentUpdate(UpdateEvent.Second)]
+	public class ComponentJobQueue : ComponentBase<ComponentJobQueueSettings, ComponentJobQueueData>
+	{
+		public override string NameShort()
+		{
+			return "JOBS";
+		}
+
+		public override string NameFull()
+		{
+			return "Job queue";
+		}
+	}
+
+	public class ComponentJobQueueSettings : ComponentSettingsBase
+	{
+		/// <summary>
+		/// What the entities make.
+		/// </summary>
+		public List<ItemCraftData> RecipeList = new List<ItemCraftData>();
+
+		/// <summary>
+		/// The picture of what collects the drops (a basket).
+		/// </summary>
+		public Sprite CollectorImage;
+
+		/// <summary>
+		/// The recipe making the item with that id; null when none does.
+		/// </summary>
+		public ItemCraftData GetRecipe(int _itemId)
+		{
+			return RecipeList.Find(_r => _r.Item != null && _r.Item.id == _itemId);
+		}
+	}
+
+	/// <summary>
+	/// One making of a recipe.
+	/// </summary>
+	public class EntityJob
+	{
+		public readonly ItemCraftData Recipe;
+
+		/// <summary>
+		/// Seconds left, from the job's start.
+		/// </summary>
+		public float Timer;
+
+		public EntityJob(ItemCraftData _recipe)
+		{
+			Recipe = _recipe;
+			Timer = _recipe.Time;
+		}
+
+		/// <summary>
+		/// The id of the item made.
+		/// </summary>
+		public int ID
+		{
+			get { return Recipe.Item.id; }
+		}
+	}
+}
