@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Mimenia.SDK.Entities;
 using UnityEngine;
 
 /// <summary>
@@ -32,17 +33,32 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
     /// <summary>The box taps hit; made from the footprint when the view has none.</summary>
     public BoxCollider Collider { get; private set; }
 
-    /// <summary>The footprint on x and z (swapped while flipped) and the height.</summary>
+    /// <summary>The entity's data while the object shows an entity.</summary>
+    [NonSerialized] public ComponentMapObjectData data;
+
+    /// <summary>The footprint on x and z (swapped while flipped) and the height: the entity's, else the view's own.</summary>
     public Vector3 MapSize
     {
+        get { return data != null ? data.MapSize : ViewSize; }
+    }
+
+    /// <summary>The footprint the view itself gives, swapped while flipped.</summary>
+    public Vector3 ViewSize
+    {
         get { return isFlipped ? new Vector3(size.z, size.y, size.x) : size; }
+    }
+
+    /// <summary>The entity's view the object belongs to; null for an object of no entity.</summary>
+    public EntityView View
+    {
+        get { return GetComponentInParent<EntityView>(); }
     }
 
     public Vector3 Size { get { return MapSize; } }
 
     public bool IsClickable
     {
-        get { return clickable && isActiveAndEnabled; }
+        get { return clickable && isActiveAndEnabled && (data == null || data.IsClickable); }
         set { clickable = value; }
     }
 
@@ -59,6 +75,8 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
             Vector3 scale = transform.localScale;
             scale.x = Mathf.Abs(scale.x) * (value ? -1 : 1);
             transform.localScale = scale;
+            if (data != null)
+                data.IsFlipped = value;
         }
     }
 
@@ -123,7 +141,10 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
     {
         if (!IsClickable || (Map.instance != null && Map.instance.CurrenltyDragged != null))
             return;
-        Select();
+        if (data != null)
+            data.OnObjectSelect();
+        else
+            Select();
     }
 
     /// <summary>Makes it the selected object, with a short bounce of its view.</summary>
@@ -152,9 +173,11 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
             Map.instance.Deselect(this);
     }
 
-    /// <summary>Starts moving it with the finger; see Map.StartDrag.</summary>
+    /// <summary>Starts moving it with the finger (unless its entity may not move); see Map.StartDrag.</summary>
     public void StartDrag(Action _onAccept, Action _onCancel)
     {
+        if (data != null && !data.IsDraggable)
+            return;
         Map.instance.StartDrag(this, _onAccept, _onCancel);
     }
 

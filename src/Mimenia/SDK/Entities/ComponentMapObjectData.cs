@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Mimenia.SDK.Entities
+{
+	/// <summary>
+	/// An entity on the map: its view's MapObject, its footprint and mirroring (saved), whether it
+	/// may be tapped (the strongest vote of its sources) and moved, and what a tap on it does.
+	/// </summary>
+	[Serializable]
+	[RequireComponent(typeof(MapObject))]
+	public class ComponentMapObjectData : ComponentDataBase<ComponentMapObject, ComponentMapObjectSettings>
+	{
+		/// <summary>
+		/// Asked in turn when the object is tapped, with true when it was not the selected one; the
+		/// first that answers true has handled the tap, and the object is not selected.
+		/// </summary>
+		public event Func<bool, bool> OnSelectFirst;
+
+		/// <summary>
+		/// The view's MapObject while the entity is shown; null otherwise.
+		/// </summary>
+		public MapObject mapObject;
+
+		public bool IsDraggable = true;
+
+		private bool isFlipped;
+
+		private readonly Dictionary<object, KeyValuePair<int, bool>> clickableVotes = new Dictionary<object, KeyValuePair<int, bool>>();
+
+		/// <summary>
+		/// The footprint on x and z (swapped while mirrored) and the height.
+		/// </summary>
+		public Vector3 MapSize
+		{
+			get
+			{
+				Vector3 size = Settings != null ? Settings.Size : Vector3.zero;
+				if (size == Vector3.zero && mapObject != null)
+					return mapObject.ViewSize;
+				return isFlipped ? new Vector3(size.z, size.y, size.x) : size;
+			}
+		}
+
+		public bool IsFlipped
+		{
+			get { return isFlipped; }
+			set
+			{
+				isFlipped = value;
+				if (mapObject != null && mapObject.IsFlipped != value)
+					mapObject.IsFlipped = value;
+			}
+		}
+
+		/// <summary>
+		/// The value of the strongest vote (the latest among equals); true with none.
+		/// </summary>
+		public bool IsClickable
+		{
+			get
+			{
+				int best = int.MinValue;
+				bool value = true;
+				foreach (KeyValuePair<int, bool> vote in clickableVotes.Values)
+				{
+					if (vote.Key >= best)
+					{
+						best = vote.Key;
+						value = vote.Value;
+					}
+				}
+				return value;
+			}
+		}
+
+		/// <summary>
+		/// _source votes _value with _priority, in place of its earlier vote.
+		/// </summary>
+		public void IsClickableSet(object _source, bool _value, int _priority = 0)
+		{
+			clickableVotes.Remove(_source);
+			clickableVotes[_source] = new KeyValuePair<int, bool>(_priority, _value);
+		}
+
+		public void IsClickableReset(object _source)
+		{
+			clickableVotes.Remove(_source);
+		}
+
+		/// <summary>
+		/// A tap on the object: OnSelectFirst may handle it; otherwise the object is selected.
+		/// </summary>
+		public void OnObjectSelect()
+		{
+			if (mapObject == null)
+				return;
+			bool first = Map.instance == null || Map.instance.Selected != mapObject;
+			if (OnSelectFirst != null)
+			{
+				foreach (Func<bool, bool> handler in OnSelectFirst.GetInvocationList())
+				{
+					if (handler(first))
+						return;
+				}
+			}
+			mapObject.Select();
+		}
+
+		public override void OnViewEnable(EntityView _viewObject)
+		{
+			base.OnViewEnable(_viewObject);
+			mapObject = _viewObject.GetComponentInChildren<MapObject>(true);
+			mapObject.data = this;
+			mapObject.IsFlipped = isFlipped;
+		}
+
+		public override void OnViewDisable()
+		{
+			if (mapObject != null)
+				mapObject.data = null;
+			mapObject = null;
+			base.OnViewDisable();
+		}
+
+		public override JsonObject Serialize()
+		{
+			if (!isFlipped)
+				return null;
+			var data = new JsonObject();
+			data["f"] = true;
+			return data;
+		}
+
+		public override void Deserialize(JsonObject _data)
+		{
+			IsFlipped = JSONHelper.Get(_data, "f", false);
+		}
+	}
+}
