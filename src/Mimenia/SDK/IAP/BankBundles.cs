@@ -21,5 +21,26 @@ namespace Mimenia.SDK.IAP
 				return loaded.bundles;
 			}
 		}
+
+		/// <summary>
+		/// The bundle of that tag (without the build's identifier); null when none has it.
+		/// </summary>
+		public static VirtualGood getByTag(string _tag)
+		{
+			return list.Find(_g => _g._tag == _tag);
+		}
+
+		/// <summary>
+		/// What the player has paid for bundles so far, in whole units of the store's currency.
+		/// </summary>
+		public static int BuySum
+		{
+			get { return PlayerPrefs.GetInt("BuySum"); }
+			set
+			{
+				PlayerPrefs.SetInt("BuySum", value);
+				PlayerPrefs.Save();
+			}
+		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Mimenia.SDK.IAP;
 using Mimenia.SDK.Plugins;
 using UnityEngine;
 
@@ -170,6 +171,11 @@ namespace Mimenia.SDK.Items
 		/// (player, id, change, why), for every player.
 		/// </summary>
 		public static event Action<Player, int, int, StatisticTag> ItemsUpdatedEventGlobal;
+
+		/// <summary>
+		/// A bank bundle bought, after its goods are given.
+		/// </summary>
+		public static event Action<VirtualGood> OnGlobalPurchased;
 
 		public Item Coins
 		{
@@ -398,6 +404,24 @@ namespace Mimenia.SDK.Items
 				OnGlobalItemsUpdate(_id, _count, _source, _tag);
 			if (ItemsUpdatedEventGlobal != null)
 				ItemsUpdatedEventGlobal(Player, _id, _count, _tag);
+		}
+
+		/// <summary>
+		/// The store reports the bundle of that SKU paid: the home player gets its goods, and its
+		/// price counts in what the player has paid.
+		/// </summary>
+		public static void Purchase(string _sku)
+		{
+			VirtualGood good = BankBundles.list.Find(_g => _g.tag == _sku);
+			if (good == null)
+			{
+				Debug.LogError("Unknown bundle [" + _sku + "]");
+				return;
+			}
+
+			Player.Current.Items.AddItem(good.id, good.amount, null, UIBank.statisticTag, ProcessMethod.NoCheck);
+			BankBundles.BuySum += Mathf.RoundToInt(good._price);
+			OnGlobalPurchased.Execute(good);
 		}
 
 		#endregion
