@@ -69,6 +69,15 @@ public class GameCamera : MonoBehaviour
         return new Plane(Vector3.up, Vector3.zero).Raycast(ray, out distance) ? ray.GetPoint(distance) : ray.origin.SetY(0);
     }
 
+    /// <summary>Moves the camera over the ground so that it looks at _position.</summary>
+    public void Show(Vector3 _position)
+    {
+        Ray ray = new Ray(transform.position, transform.forward);
+        float distance;
+        Vector3 looked = new Plane(Vector3.up, Vector3.zero).Raycast(ray, out distance) ? ray.GetPoint(distance) : transform.position.SetY(0);
+        transform.position += (_position - looked).SetY(0);
+    }
+
     private static bool IsOverUI()
     {
         return EventSystem.current != null && EventSystem.current.IsPointerOverGameObject();

@@ -62,8 +62,11 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
         set { clickable = value; }
     }
 
-    /// <summary>Being dragged: it is not filed in the map's cells meanwhile.</summary>
-    public bool IsDynamic { get { return Map.instance != null && Map.instance.CurrenltyDragged == this; } }
+    /// <summary>Moving on its own or being dragged: not filed in the map's cells meanwhile.</summary>
+    public bool IsDynamic
+    {
+        get { return (data != null && data.IsDynamic) || (Map.instance != null && Map.instance.CurrenltyDragged == this); }
+    }
 
     /// <summary>Mirrored; its footprint turns with it.</summary>
     public bool IsFlipped

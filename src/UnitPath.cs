@@ -24,6 +24,14 @@ public class UnitPath
     }
 
     /// <summary>
+    /// Whether the path has no stop.
+    /// </summary>
+    public bool IsEmtpy()
+    {
+        return Positions.Count == 0;
+    }
+
+    /// <summary>
     /// The stop under the world point _point; null when none.
     /// </summary>
     public UnitPathPosition GetOverlapping(Vector3 _point)

@@ -26,6 +26,13 @@ namespace Pathfinding.RVO
             DesiredVelocity = _velocity;
         }
 
+        /// <summary>Puts the object at _position at once, at rest.</summary>
+        public void Teleport(Vector3 _position)
+        {
+            transform.position = _position;
+            DesiredVelocity = velocity = Vector3.zero;
+        }
+
         void Update()
         {
             velocity = locked ? Vector3.zero : DesiredVelocity.magnitude > maxSpeed ? DesiredVelocity.normalized * maxSpeed : DesiredVelocity;

@@ -25,6 +25,11 @@ namespace Mimenia.SDK.Entities
 
 		public bool IsDraggable = true;
 
+		/// <summary>
+		/// Moves about on its own (a walking unit): the map files it in no cell.
+		/// </summary>
+		public bool IsDynamic;
+
 		private bool isFlipped;
 
 		private readonly Dictionary<object, KeyValuePair<int, bool>> clickableVotes = new Dictionary<object, KeyValuePair<int, bool>>();

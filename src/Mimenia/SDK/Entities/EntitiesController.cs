@@ -113,6 +113,8 @@ namespace Mimenia.SDK.Entities
 			var list = new JsonArray();
 			foreach (EntityBase entity in entities)
 			{
+				if (entity.IsTemporary)
+					continue;
 				JsonObject entityData = entity.Serialize();
 				if (entityData != null)
 					list.Add(entityData);

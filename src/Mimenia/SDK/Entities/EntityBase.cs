@@ -45,6 +45,11 @@ namespace Mimenia.SDK.Entities
 		public EntityBase Parent { get; set; }
 
 		/// <summary>
+		/// An entity for a while only (a mower on an area being cleared): its town does not save it.
+		/// </summary>
+		public bool IsTemporary { get; protected set; }
+
+		/// <summary>
 		/// The name of its data; a storage's building bears the tag of the storage's name.
 		/// </summary>
 		public string name
