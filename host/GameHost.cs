@@ -19,6 +19,11 @@ public class GameHost {
         { "main decor", new[] { "Scenes/GameCamera", "Scenes/Map" } },
     };
 
+    /// <summary>The project's Script Execution Order: the map's cells are laid out before the player's save applies the areas.</summary>
+    public static readonly Dictionary<string, int> ScriptOrder = new Dictionary<string, int> {
+        { "MapSimple", -100 },
+    };
+
     readonly TextWriter output;
 
     public GameHost(TextWriter output) { this.output = output; }
@@ -26,6 +31,7 @@ public class GameHost {
     /// <summary>A fresh start: the first scene holds GameLoader; one frame lets the scenes it asks for load.</summary>
     public void Start() {
         Engine.Reset();
+        foreach (var order in ScriptOrder) Engine.ScriptOrder[order.Key] = order.Value;
         PlayerPrefs.Reload();
         SceneManager.sceneLoaded += OnSceneLoaded;
         new GameObject("GameLoader").AddComponent<GameLoader>();

@@ -27,6 +27,11 @@ namespace UnityEngine.StandIn {
         public static readonly List<Exception> Exceptions = new List<Exception>();
         /// <summary>False plays the editor: only [ExecuteInEditMode] scripts run, Reset is called on AddComponent.</summary>
         public static bool EditMode { get; set; }
+        /// <summary>
+        /// Unity's Script Execution Order settings, by script name: among the scripts that start in
+        /// one frame, a lower number starts first; the rest count as 0 and keep their order.
+        /// </summary>
+        public static readonly Dictionary<string, int> ScriptOrder = new Dictionary<string, int>();
         /// <summary>Raised at the end of each frame, after Destroy.</summary>
         public static event Action FrameEnded;
 
@@ -249,7 +254,7 @@ namespace UnityEngine.StandIn {
         public static void Step() {
             Time.Advance(FrameStep);
             SceneManager.CompletePendingLoads();
-            foreach (var b in behaviours.ToArray())
+            foreach (var b in behaviours.OrderBy(x => ScriptOrder.TryGetValue(x.GetType().Name, out var order) ? order : 0).ToArray())
                 if (!b.destroyed && b.isActiveAndEnabled && RunsNow(b) && started.Add(b)) Call(b, "Start");
             foreach (var b in behaviours.ToArray())
                 if (!b.destroyed && b.isActiveAndEnabled && started.Contains(b)) Call(b, "Update");
