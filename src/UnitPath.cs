@@ -32,6 +32,14 @@ public class UnitPath
     }
 
     /// <summary>
+    /// A stop taken at random; null when the path has none.
+    /// </summary>
+    public UnitPathPosition GetRandom()
+    {
+        return Positions.GetRandom();
+    }
+
+    /// <summary>
     /// The stop whose centre is closest to the world point _point.
     /// </summary>
     public UnitPathPosition GetNearest(Vector3 _point)

@@ -136,7 +136,7 @@ public abstract class Database : ScriptableObject
 	/// The components the entries' entities carry, with their settings.
 	/// </summary>
 	[SerializeField]
-	private DBComponentManager components;
+	private DBComponentManager componentManager;
 
 	/// <summary>
 	/// The components that serve entities, each started once.
@@ -151,9 +151,9 @@ public abstract class Database : ScriptableObject
 	{
 		get
 		{
-			if (components == null)
-				components = DBComponentManager.Create(this);
-			return components;
+			if (componentManager == null)
+				componentManager = DBComponentManager.Create(this);
+			return componentManager;
 		}
 	}
 
@@ -164,11 +164,11 @@ public abstract class Database : ScriptableObject
 				entry.Owner = this;
 
 		// The components and the entries' settings are held by this database.
-		if (components == null)
+		if (componentManager == null)
 			return;
-		EditorTools.AddObjectToAsset(components, this);
-		foreach (iComponent component in components.GetComponents())
-			EditorTools.AddObjectToAsset((ScriptableObject) component, components);
+		EditorTools.AddObjectToAsset(componentManager, this);
+		foreach (iComponent component in componentManager.GetComponents())
+			EditorTools.AddObjectToAsset((ScriptableObject) component, componentManager);
 		foreach (var entry in entries)
 			if (entry != null)
 				entry.HoldSettings(this);
