@@ -1,0 +1,14 @@
+using Mimenia.SDK.Entities;
+
+/// <summary>
+/// An animal of a yard (EntityYard): fed through its job queue, it makes its yard's product. The
+/// yard keeps it, and its view walks in the yard's view.
+/// </summary>
+[UnityEngine.RequireComponent(typeof(ComponentJobQueue))]
+public class EntityAnimal : EntityBase
+{
+	/// <summary>
+	/// The yard that keeps the animal; set by EntityYard.UnitAdd.
+	/// </summary>
+	public EntityYard Yard;
+}
