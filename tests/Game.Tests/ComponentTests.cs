@@ -15,6 +15,10 @@ public class ComponentTests : EngineTest {
         EntityAnimal sheep = yard.Units[0];
         Assert.Same(EntityDatabase.instance[4], sheep.EntityData);
         Assert.Same(yard, sheep.Yard);
+        // Shown, the yard shows its sheep in its view.
+        EntityView view = yard.ViewObjectCreate();
+        Assert.Same(view.ChildNode, sheep.ViewObject.Transform.parent);
+        Assert.NotNull(view.GetComponent<MapObject>());
 
         EntityAnimal fed = null, produced = null;
         yard.OnFed += _a => fed = _a;
