@@ -142,7 +142,7 @@ namespace Mimenia.SDK.Entities
 				}
 
 			var list = JSONHelper.Get(_data, "e", new JsonArray());
-			var loaded = new List<JsonObject>();
+			var loaded = new List<KeyValuePair<EntityBase, JsonObject>>();
 			foreach (JsonObject entityData in list)
 			{
 				// An entity whose data is gone from the database is dropped.
@@ -154,12 +154,12 @@ namespace Mimenia.SDK.Entities
 				ushort id = JSONHelper.Get(entityData, "id", (ushort) 0);
 				Add(entity, id > 0 ? id : (ushort?) null);
 				entity.Load(entityData);
-				loaded.Add(entityData);
+				loaded.Add(new KeyValuePair<EntityBase, JsonObject>(entity, entityData));
 			}
 
 			// Joined once all are loaded, then started; entities made while starting start at once.
-			for (int i = 0; i < loaded.Count; i++)
-				entities[i].AfterDeserialize(loaded[i]);
+			foreach (KeyValuePair<EntityBase, JsonObject> pair in loaded)
+				pair.Key.AfterDeserialize(pair.Value);
 			Started = true;
 			foreach (EntityBase entity in entities.ToArray())
 				entity.Start();
