@@ -55,10 +55,16 @@ namespace Mimenia.SDK.Entities
 		/// </summary>
 		public float Timer;
 
+		/// <summary>
+		/// How many of the item the job makes (zero: a job that makes nothing, as a repair).
+		/// </summary>
+		public int Count;
+
 		public EntityJob(ItemCraftData _recipe)
 		{
 			Recipe = _recipe;
 			Timer = _recipe.Time;
+			Count = _recipe.Item.Count;
 		}
 
 		/// <summary>

@@ -44,18 +44,19 @@ namespace Mimenia.SDK.Entities
 		/// <summary>
 		/// Queues the recipe of the settings that makes _item.
 		/// </summary>
-		public void AddJob(ItemData _item)
+		public EntityJob AddJob(ItemData _item)
 		{
-			AddJob(Settings.GetRecipe(_item.id));
+			return AddJob(Settings.GetRecipe(_item.id));
 		}
 
-		public void AddJob(ItemCraftData _recipe)
+		public EntityJob AddJob(ItemCraftData _recipe)
 		{
 			var job = new EntityJob(_recipe);
 			jobs.Enqueue(job);
 			OnProduceEnqueue.Execute(this, job);
 			if (jobs.Count == 1)
 				Begin(job);
+			return job;
 		}
 
 		private void Begin(EntityJob _job)
@@ -69,7 +70,8 @@ namespace Mimenia.SDK.Entities
 		private void Finish()
 		{
 			EntityJob job = jobs.Dequeue();
-			drops.Add(new Item(job.Recipe.Item));
+			if (job.Count > 0)
+				drops.Add(new Item(job.ID, job.Count));
 			OnProduceFinish.Execute(this, job);
 			if (jobs.Count > 0)
 				Begin(jobs.Peek());

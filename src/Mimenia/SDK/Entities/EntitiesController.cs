@@ -163,6 +163,34 @@ namespace Mimenia.SDK.Entities
 			Started = true;
 			foreach (EntityBase entity in entities.ToArray())
 				entity.Start();
+			if (enabled)
+				Show();
+		}
+
+		/// <summary>
+		/// Shows the town on the map: the view of each entity on it (the others show in their
+		/// parents' views).
+		/// </summary>
+		private void Show()
+		{
+			foreach (EntityBase entity in entities.ToArray())
+				if (entity.Parent == null && entity.ViewObject == null)
+					entity.ViewObjectCreate();
+		}
+
+		private void OnEnable()
+		{
+			if (Started)
+				Show();
+		}
+
+		/// <summary>
+		/// A hidden town leaves the map to the town shown instead.
+		/// </summary>
+		private void OnDisable()
+		{
+			foreach (EntityBase entity in entities)
+				entity.ViewObjectDestroy();
 		}
 	}
 }
