@@ -28,12 +28,29 @@ public class ResourceIndicator : MonoBehaviour
     void Start()
     {
         Player.OnLoaded += OnLoaded;
+        PlayerItems.ItemsUpdatedEventGlobal += OnItemsUpdated;
         Refresh();
     }
 
     void OnDestroy()
     {
         Player.OnLoaded -= OnLoaded;
+        PlayerItems.ItemsUpdatedEventGlobal -= OnItemsUpdated;
+    }
+
+    /// <summary>
+    /// Only the coins spent fly out of their indicator and count down there; the other spendings
+    /// show at once.
+    /// </summary>
+    void OnItemsUpdated(Player _player, int _id, int _count, Mimenia.SDK.Plugins.StatisticTag _tag)
+    {
+        if (_count < 0 && _id != ItemDatabase.instance.basicCurrencyId && _player.IsCurrent() && Shows(_id))
+            Refresh();
+    }
+
+    protected virtual bool Shows(int _id)
+    {
+        return _id == itemId;
     }
 
     void OnLoaded(Player _player, bool _isFirstLoad)

@@ -1,4 +1,5 @@
 using Mimenia.SDK;
+using Mimenia.SDK.Items;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,6 +18,11 @@ public class StorageIndicator : ResourceIndicator
     {
         storage = Player.Current.Items.GetStorage(_storageName);
         icon.sprite = storage.StorageIcon;
+    }
+
+    protected override bool Shows(int _id)
+    {
+        return storage.Holds(ItemDatabase.instance[_id]);
     }
 
     protected override int CurrentValue()

@@ -1,4 +1,7 @@
+using Mimenia.SDK;
 using Mimenia.SDK.GUI;
+using Mimenia.SDK.IAP;
+using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -69,5 +72,25 @@ public class GuiTests : EngineTest {
         host.Execute("tap UI/UIBank/Close");
         Assert.False(GUIManager.IsWindowOpened<UIBank>());
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ABundleTappedStaysUnpaidUntilTheStoreReportsItPaid() {
+        var host = StartGame();
+        UIBank.ShowPage(2, StatisticTag.DIRECT_FOLLOW);
+        host.Execute("wait 1");
+        host.Execute("tap UI/UIBank/Items/Item(Clone)");
+        Assert.Equal(5, Player.Current.Items.ItemCount(2));
+
+        VirtualGood bought = null;
+        System.Action<VirtualGood> listener = _good => bought = _good;
+        PlayerItems.OnGlobalPurchased += listener;
+        var good = BankBundles.getByTag("gems_small");
+        PlayerItems.Purchase(good.tag);
+        PlayerItems.OnGlobalPurchased -= listener;
+        Assert.Same(good, bought);
+        Assert.Equal(55, Player.Current.Items.ItemCount(2));
+        Assert.Equal(1, BankBundles.BuySum);
+        Assert.Null(BankBundles.getByTag("gems"));
     }
 }

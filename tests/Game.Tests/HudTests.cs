@@ -1,4 +1,5 @@
 using Mimenia.SDK;
+using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -29,8 +30,12 @@ public class HudTests : EngineTest {
         shop.transform.position = new Vector3(200, 100, 0);
         Assert.False(items.RemoveItem(1, 1000, shop, StatisticTag.NONE));
         Assert.True(items.RemoveItem(1, 30, shop, StatisticTag.NONE));
+        Assert.True(items.RemoveItems(new[] { new Item(2, 2), new Item(10, 4) }, shop, StatisticTag.NONE));
         host.Execute("wait 3");
-        Assert.Contains("HUD/Coins/Count \"120\"", Screen(host));
+        screen = Screen(host);
+        Assert.Contains("HUD/Coins/Count \"120\"", screen);
+        Assert.Contains("HUD/Gems/Count \"3\"", screen);
+        Assert.Contains("HUD/Storages/StorageIndicator(Clone)/Count \"6/50\"", screen);
         Assert.Empty(Engine.Exceptions);
     }
 }
