@@ -78,6 +78,8 @@ public class PayingTests : EngineTest {
         Assert.Contains("UI/UINeedResourcesInterface/Ok/Price \"1\"", Screen(host));
         host.Execute("tap UI/UINeedResourcesInterface/Close");
         Assert.Equal((0, 2), (accepted, declined));
+        Pay();
+        Assert.Equal((1, 2), (accepted, declined));
         Assert.Equal((0, 0, 5), (items.ItemCount(1), items.ItemCount(20), items.ItemCount(2)));
         Assert.Empty(Engine.Exceptions);
     }
