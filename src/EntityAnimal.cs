@@ -11,4 +11,19 @@ public class EntityAnimal : EntityBase
 	/// The yard that keeps the animal; set by EntityYard.UnitAdd.
 	/// </summary>
 	public EntityYard Yard;
+
+	/// <summary>
+	/// The walker of the animal's view; null while it is not shown.
+	/// </summary>
+	public YardUnit unit;
+
+	protected override void OnViewEnable()
+	{
+		unit = ViewObject.GetComponentInChildren<YardUnit>();
+	}
+
+	protected override void OnViewDisable()
+	{
+		unit = null;
+	}
 }

@@ -1,3 +1,4 @@
+using Mimenia.SDK.GUI;
 using Pathfinding;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -58,5 +59,61 @@ public class MapTests : EngineTest {
         Assert.True(NodeAt(new Vector3(3.5f, 0, 0.5f)).Walkable);
         Assert.Same(barn, NodeAt(barn.transform.position).mapObject);
         Assert.Null(Map.instance.CurrenltyDragged);
+    }
+
+    [Fact]
+    public void ALockedAreaBesideTheOpenOneIsBoughtByATapAndStaysOpen() {
+        var host = StartGame();
+        host.Execute("wait 1");
+        new GameObject("Field").transform.position = new Vector3(6, 0, 6);
+        host.Execute("tap Field");
+        host.Execute("screen");
+        Assert.Contains("UIExtendBigAreaInterface/Items/Item(Clone)/Count \"100/72\"", Output.ToString());
+
+        host.Execute("tap UI/UIExtendBigAreaInterface/Ok");
+        Assert.True(AreaManager.instance[1].Unlocked);
+        Assert.False(GUIManager.IsWindowOpened<UIExtendBigAreaInterface>());
+        host.Execute("quit");
+
+        StartGame().Execute("wait 1");
+        Assert.True(AreaManager.instance[1].Unlocked);
+        Assert.False(AreaManager.instance[2].Unlocked);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AnAreaAboveThePlayersLevelShowsTheLevelAndNoPrice() {
+        var host = StartGame();
+        host.Execute("wait 1");
+        new GameObject("Meadow").transform.position = new Vector3(6, 0, -6);
+        host.Execute("tap Meadow");
+        host.Execute("screen");
+        Assert.Contains("\"Level 3 needed\"", Output.ToString());
+        Assert.False(GUIManager.IsWindowOpened<UIExtendBigAreaInterface>());
+    }
+
+    [Fact]
+    public void AUnitWalksAroundAWallOfMapObjectsToItsPoint() {
+        var host = StartGame();
+        host.Execute("wait 1");
+        for (int z = -6; z < 6; z++)
+            Place("Wall" + z, new Vector3(-3.5f, 0, z + 0.5f));
+        var walker = new GameObject("Walker");
+        walker.transform.position = new Vector3(-8.5f, 0, 0.5f);
+        var unit = walker.AddComponent<TownUnit>();
+        unit.MoveAroundWithNavigator = true;
+        host.Execute("wait 0.1");
+        bool stopped = false;
+        unit.OnStop += _u => stopped = true;
+
+        Assert.True(unit.Move(new Vector3(1.5f, 0, 0.5f)));
+        float farthest = 0;
+        for (int i = 0; i < 1000 && !stopped; i++) {
+            Engine.Step();
+            farthest = Mathf.Max(farthest, Mathf.Abs(walker.transform.position.z));
+        }
+        Assert.True(stopped);
+        Assert.True(farthest > 6);
+        Assert.True((walker.transform.position - new Vector3(1.5f, 0, 0.5f)).magnitude < 0.2f);
     }
 }

@@ -135,6 +135,14 @@ namespace Mimenia.SDK.GUI
 			}
 		}
 
+		/// <summary>
+		/// A locked area was picked on the map: the window to open it shows its price.
+		/// </summary>
+		public void OnAreaSelect(Area _area)
+		{
+			UIExtendBigAreaInterface.Show(_area);
+		}
+
 		public static bool IsWindowOpened<T>() where T : WindowBase
 		{
 			return WindowBase.Opened.Exists(w => w is T);
