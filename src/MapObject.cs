@@ -150,11 +150,13 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
             Select();
     }
 
-    /// <summary>Makes it the selected object, with a short bounce of its view.</summary>
+    /// <summary>Makes it the selected object, framed on the ground (the frame follows it while dragged), with a short bounce of its view.</summary>
     public void Select()
     {
         if (Map.instance != null)
             Map.instance.Select(this);
+        if (SelectionHighlight.instance != null)
+            SelectionHighlight.instance.ShowHighlight(this, IsDynamic);
         SelectSkipToEnd();
         selectRoutine = StartCoroutine(Bounce());
     }
@@ -172,8 +174,11 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
     public void Deselect()
     {
         SelectSkipToEnd();
-        if (Map.instance != null)
-            Map.instance.Deselect(this);
+        if (Map.instance == null || Map.instance.Selected != this)
+            return;
+        Map.instance.Deselect(this);
+        if (SelectionHighlight.instance != null)
+            SelectionHighlight.instance.Hide();
     }
 
     /// <summary>Starts moving it with the finger (unless its entity may not move); see Map.StartDrag.</summary>

@@ -28,10 +28,13 @@ public class MapTests : EngineTest {
         host.Execute("tap House");
         host.Execute("wait 0.1");
         Assert.Same(house, Map.instance.Selected);
+        var frame = GameObject.Find("Map/Selection/Frame");
+        Assert.True(frame.activeSelf);
 
         host.Execute("tap Grass");
-        host.Execute("wait 0.1");
+        host.Execute("wait 0.5");
         Assert.Null(Map.instance.Selected);
+        Assert.False(frame.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 
