@@ -26,6 +26,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
     [SerializeField] private bool isFlipped;
 
     private bool clickable = true;
+    private bool madeCollider;
     private bool started;
     private Vector3 baseScale;
     private Coroutine selectRoutine;
@@ -101,16 +102,19 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
         objectList.Add(this);
         collidersWaiting++;
         Collider = GetComponent<BoxCollider>();
-        if (Collider != null)
-            Collider.enabled = false;
+        if (Collider == null)
+        {
+            Collider = gameObject.AddComponent<BoxCollider>();
+            madeCollider = true;
+        }
+        Collider.enabled = false;
     }
 
     /// <summary>Takes its cells and turns its collider on; the last to start raises OnAllCollidersActivated.</summary>
     private void Start()
     {
-        if (Collider == null)
+        if (madeCollider)
         {
-            Collider = gameObject.AddComponent<BoxCollider>();
             Collider.size = MapSize;
             Collider.center = new Vector3(0, MapSize.y * 0.5f, 0);
         }

@@ -1,3 +1,5 @@
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using Pathfinding;
 using UnityEngine;
@@ -118,5 +120,35 @@ public class MapTests : EngineTest {
         Assert.True(stopped);
         Assert.True(farthest > 6);
         Assert.True((walker.transform.position - new Vector3(1.5f, 0, 0.5f)).magnitude < 0.2f);
+    }
+
+    [Fact]
+    public void AnEntitysTapFollowsItsStrongestClickableVoteAndItsFirstHandlerAndItsMirroringIsSaved() {
+        var host = StartGame();
+        host.Execute("wait 1");
+        var yard = EntityBase.Create(EntityDatabase.instance[3], new Vector3(-6, 0, 4));
+        yard.ViewObjectCreate();
+        var map = yard.GetData<ComponentMapObjectData>();
+        host.Execute("wait 0.1");
+
+        map.IsClickableSet(this, false, 1);
+        host.Execute("tap sheepfold");
+        Assert.Null(Map.instance.Selected);
+        map.IsClickableSet(map, true, 5);
+        bool asked = false;
+        map.OnSelectFirst += _first => { asked = _first; return false; };
+        host.Execute("tap sheepfold");
+        Assert.True(asked);
+        Assert.Same(map.mapObject, Map.instance.Selected);
+
+        map.OnSelectFirst += _first => true;
+        Map.instance.Selected.Deselect();
+        host.Execute("tap sheepfold");
+        Assert.Null(Map.instance.Selected);
+
+        map.mapObject.IsFlipped = true;
+        Player.Current.Save(true);
+        StartGame();
+        Assert.True(Player.Current.Entities.GetEntity("sheepfold").GetData<ComponentMapObjectData>().IsFlipped);
     }
 }
