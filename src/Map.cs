@@ -165,8 +165,8 @@ public class Map : MonoBehaviour
         if (CurrenltyDragged != null)
             DragCancel(true);
 
-        ApplyNavArea(_object.BoundingBox, _object, false);
         CurrenltyDragged = _object;
+        ApplyNavArea(_object.BoundingBox, _object, false);
         dragStartPosition = _object.transform.position;
         dragStartFlipped = _object.IsFlipped;
         dragAccepted = _onAccept;

@@ -137,7 +137,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
         {
             if (Map.instance.CurrenltyDragged == this)
                 Map.instance.DragCancel(true);
-            Map.instance.Deselect(this);
+            Deselect();
         }
         Map.ApplyNavArea(BoundingBox, this, false);
         OnRemove.Execute(this);
@@ -195,13 +195,13 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
 
     private void OnMouseDrag()
     {
-        if (IsDynamic)
+        if (Map.instance != null && Map.instance.CurrenltyDragged == this)
             Map.instance.DragTo(GameCamera.instance.ScreenPointToNavCoord());
     }
 
     private void OnMouseUp()
     {
-        if (IsDynamic)
+        if (Map.instance != null && Map.instance.CurrenltyDragged == this)
             Map.instance.DragEnd();
     }
 

@@ -56,9 +56,10 @@ public class MapTests : EngineTest {
         Assert.Equal(new Vector3(3.5f, 0, 0.5f), barn.transform.position);
         Assert.Same(shed, NodeAt(shed.transform.position).mapObject);
 
+        // Dragged by the finger and let go over a free place, it is put down there.
+        new GameObject("Spot").transform.position = new Vector3(6.2f, 0, 0.9f);
         barn.StartDrag(() => accepted++, () => cancelled++);
-        Map.instance.DragTo(new Vector3(6.2f, 0, 0.9f));
-        Assert.True(Map.instance.DragAccept());
+        host.Execute("drag Barn Spot");
         Assert.Equal((1, 1), (accepted, cancelled));
         Assert.Equal(new Vector3(6.5f, 0, 0.5f), barn.transform.position);
         Assert.True(NodeAt(new Vector3(3.5f, 0, 0.5f)).Walkable);
