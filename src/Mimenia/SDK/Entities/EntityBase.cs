@@ -10,7 +10,9 @@ namespace Mimenia.SDK.Entities
 	/// names (EntityData.GetBehaviour); subclasses save their own state beside the base's.
 	/// Each database component that the behaviour requires ([RequireComponent] on the class) keeps
 	/// a data object for the entity, with the settings the entity's data has for that component.
+	/// Every entity stands on the map (ComponentMapObject).
 	/// </summary>
+	[RequireComponent(typeof(ComponentMapObject))]
 	public class EntityBase
 	{
 		private EntityData entityData;
