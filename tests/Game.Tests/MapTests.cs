@@ -68,17 +68,29 @@ public class MapTests : EngineTest {
     }
 
     [Fact]
-    public void ALockedAreaBesideTheOpenOneIsBoughtByATapAndStaysOpen() {
+    public void ALockedAreaBesideTheOpenOneIsBoughtByATapClearedByAMowerAndStaysOpen() {
         var host = StartGame();
         host.Execute("wait 1");
-        new GameObject("Field").transform.position = new Vector3(6, 0, 6);
+        new GameObject("Field").transform.position = new Vector3(9, 0, 9);
         host.Execute("tap Field");
         host.Execute("screen");
         Assert.Contains("UIExtendBigAreaInterface/Items/Item(Clone)/Count \"100/72\"", Output.ToString());
 
+        // Paid, the area is cleared for a quarter of a second a cell by a mower walking in it.
         host.Execute("tap UI/UIExtendBigAreaInterface/Ok");
-        Assert.True(AreaManager.instance[1].Unlocked);
-        Assert.False(GUIManager.IsWindowOpened<UIExtendBigAreaInterface>());
+        var area = AreaManager.instance[1];
+        Assert.Equal(28, (int)Player.Current.Items.Coins.Count);
+        Assert.False(area.Unlocked);
+        host.Execute("wait 10");
+        var mower = GameObject.Find("mower");
+        Assert.True(area.IsInside(mower.transform.position));
+        Assert.True(mower.GetComponent<TownUnit>().IsMoving);
+
+        host.Execute("wait 27");
+        host.Execute("tap Field");
+        Assert.True(area.Unlocked);
+        host.Execute("wait 1");
+        Assert.Null(GameObject.Find("mower"));
         host.Execute("quit");
 
         StartGame().Execute("wait 1");
