@@ -41,4 +41,27 @@ public class ComponentTests : EngineTest {
         Assert.True(loaded.Units[0].GetData<ComponentJobQueueData>().GotDrop());
         Assert.False(loaded.Units[1].GetData<ComponentJobQueueData>().GotDrop());
     }
+
+    [Fact]
+    public void AFullYardTakesNoMoreAnimalsAndAnAnimalMovedLeavesItsYard() {
+        StartGame();
+        var first = (EntityYard)EntityBase.Create(EntityDatabase.instance[3], Vector3.zero);
+        var second = (EntityYard)EntityBase.Create(EntityDatabase.instance[3], new Vector3(5, 0, 0));
+        var extra = (EntityAnimal)EntityBase.Create(EntityDatabase.instance[4], Vector3.zero);
+        first.UnitAdd(extra);
+        // Three at most: a fourth is turned away.
+        first.UnitAdd((EntityAnimal)EntityBase.Create(EntityDatabase.instance[4], Vector3.zero));
+        Assert.Equal(3, first.Units.Count);
+
+        // Moved, the animal leaves its yard and is fed for its new one only.
+        second.UnitAdd(extra);
+        Assert.Equal(2, first.Units.Count);
+        Assert.Same(second, extra.Yard);
+        EntityYard fedIn = null;
+        first.OnFed += _a => fedIn = first;
+        second.OnFed += _a => fedIn = second;
+        var jobs = extra.GetData<ComponentJobQueueData>();
+        jobs.AddJob(jobs.Settings.RecipeList[0]);
+        Assert.Same(second, fedIn);
+    }
 }
