@@ -18,6 +18,11 @@ namespace Mimenia.SDK.Entities
 		private readonly List<iComponentData> components = new List<iComponentData>();
 
 		/// <summary>
+		/// The entity's view was made (true) or taken off the map (false).
+		/// </summary>
+		public event Action<EntityView, bool> OnThisEntityVisibility;
+
+		/// <summary>
 		/// The position of the view: on the map, or in the child node of the parent's view.
 		/// </summary>
 		private Vector3 position;
@@ -252,18 +257,31 @@ namespace Mimenia.SDK.Entities
 
 		public EntityView ViewObjectCreate()
 		{
-			return ViewObjectCreate(position);
+			return ViewObjectCreate(EntityData, position);
+		}
+
+		public EntityView ViewObjectCreate(Vector3 _position)
+		{
+			return ViewObjectCreate(EntityData, _position);
+		}
+
+		/// <summary>
+		/// Shows the entity in the look of _entity (a builder in its building's).
+		/// </summary>
+		public EntityView ViewObjectCreate(EntityData _entity)
+		{
+			return ViewObjectCreate(_entity, position);
 		}
 
 		/// <summary>
 		/// Shows the entity at _position: makes its view, in place of the one it had; the view's
 		/// scripts and the entity's components take it up. Null when the entity has no view to show.
 		/// </summary>
-		public EntityView ViewObjectCreate(Vector3 _position)
+		private EntityView ViewObjectCreate(EntityData _entity, Vector3 _position)
 		{
 			ViewObjectDestroy();
 
-			GameObject view = ViewObjectInstantiate(EntityData);
+			GameObject view = ViewObjectInstantiate(_entity);
 			if (view == null)
 				return null;
 
@@ -282,6 +300,7 @@ namespace Mimenia.SDK.Entities
 			foreach (iComponentData data in components)
 				data.OnViewEnable(ViewObject);
 			OnViewEnable();
+			OnThisEntityVisibility.Execute(ViewObject, true);
 			return ViewObject;
 		}
 
@@ -298,6 +317,7 @@ namespace Mimenia.SDK.Entities
 			foreach (iComponentData data in components)
 				data.OnViewDisable();
 			OnViewDisable();
+			OnThisEntityVisibility.Execute(view, false);
 			if (view != null)
 				UnityEngine.Object.Destroy(view.gameObject);
 		}
