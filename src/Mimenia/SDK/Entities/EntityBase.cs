@@ -44,10 +44,24 @@ namespace Mimenia.SDK.Entities
 		/// </summary>
 		public ushort ID { get; internal set; }
 
+		private EntityBase parent;
+
 		/// <summary>
-		/// The entity whose view holds this entity's view (an animal's yard); null on the map.
+		/// The entity whose view holds this entity's view (an animal's yard); null on the map. A view
+		/// shown moves there, keeping its place in the world.
 		/// </summary>
-		public EntityBase Parent { get; set; }
+		public EntityBase Parent
+		{
+			get { return parent; }
+			set
+			{
+				parent = value;
+				if (ViewObject == null)
+					return;
+				ViewObject.Transform.SetParent(ParentNode, true);
+				position = ViewObject.Transform.localPosition;
+			}
+		}
 
 		/// <summary>
 		/// An entity for a while only (a mower on an area being cleared): its town does not save it.
@@ -107,8 +121,14 @@ namespace Mimenia.SDK.Entities
 			}
 			set
 			{
+				if (ViewObject != null)
+				{
+					ViewObject.Transform.position = value;
+					position = ViewObject.Transform.localPosition;
+					return;
+				}
 				Transform node = ParentNode;
-				ViewObjectPosition = node != null ? node.InverseTransformPoint(value) : value;
+				position = node != null ? node.InverseTransformPoint(value) : value;
 			}
 		}
 
