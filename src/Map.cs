@@ -107,7 +107,7 @@ public class Map : MonoBehaviour
             OnApplyNavArea(_mapObject);
     }
 
-    /// <summary>Whether _object may stand where it is: every cell under it is on the grid and free or its own.</summary>
+    /// <summary>Whether _object may stand where it is: every cell under it is on the grid, in an open area and free or its own.</summary>
     private static bool IsPlaceFree(MapObject _object)
     {
         GridGraph graph = AstarPath.active != null ? AstarPath.active.astarData.gridGraph : null;
@@ -120,6 +120,8 @@ public class Map : MonoBehaviour
         foreach (GraphNode node in nodes)
         {
             if (node.mapObject != null ? node.mapObject != _object : !node.Walkable)
+                return false;
+            if (AreaManager.instance != null && !AreaManager.GetAvailable(node.area))
                 return false;
         }
         return true;

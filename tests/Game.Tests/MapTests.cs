@@ -41,28 +41,30 @@ public class MapTests : EngineTest {
     }
 
     [Fact]
-    public void ADropOnATakenPlaceIsPutBackAndADropOnAFreeOneMovesTheCells() {
+    public void ADropOnATakenPlaceOrOnLockedLandIsPutBackAndADropOnAFreeOneMovesTheCells() {
         var host = StartGame();
         host.Execute("wait 1");
-        var shed = Place("Shed", new Vector3(0.5f, 0, 0.5f));
-        var barn = Place("Barn", new Vector3(3.5f, 0, 0.5f));
+        var shed = Place("Shed", new Vector3(-5.5f, 0, 0.5f));
+        var barn = Place("Barn", new Vector3(-8.5f, 0, 0.5f));
         host.Execute("wait 0.1");
         int accepted = 0, cancelled = 0;
 
-        barn.StartDrag(() => accepted++, () => cancelled++);
-        Map.instance.DragTo(new Vector3(0.7f, 0, 0.2f));
-        Assert.False(Map.instance.DragAccept());
-        Assert.Equal((0, 1), (accepted, cancelled));
-        Assert.Equal(new Vector3(3.5f, 0, 0.5f), barn.transform.position);
+        foreach (var taken in new[] { new Vector3(-5.3f, 0, 0.2f), new Vector3(6.2f, 0, 0.9f) }) {
+            barn.StartDrag(() => accepted++, () => cancelled++);
+            Map.instance.DragTo(taken);
+            Assert.False(Map.instance.DragAccept());
+            Assert.Equal(new Vector3(-8.5f, 0, 0.5f), barn.transform.position);
+        }
+        Assert.Equal((0, 2), (accepted, cancelled));
         Assert.Same(shed, NodeAt(shed.transform.position).mapObject);
 
         // Dragged by the finger and let go over a free place, it is put down there.
-        new GameObject("Spot").transform.position = new Vector3(6.2f, 0, 0.9f);
+        new GameObject("Spot").transform.position = new Vector3(-2.2f, 0, 0.9f);
         barn.StartDrag(() => accepted++, () => cancelled++);
         host.Execute("drag Barn Spot");
-        Assert.Equal((1, 1), (accepted, cancelled));
-        Assert.Equal(new Vector3(6.5f, 0, 0.5f), barn.transform.position);
-        Assert.True(NodeAt(new Vector3(3.5f, 0, 0.5f)).Walkable);
+        Assert.Equal((1, 2), (accepted, cancelled));
+        Assert.Equal(new Vector3(-2.5f, 0, 0.5f), barn.transform.position);
+        Assert.True(NodeAt(new Vector3(-8.5f, 0, 0.5f)).Walkable);
         Assert.Same(barn, NodeAt(barn.transform.position).mapObject);
         Assert.Null(Map.instance.CurrenltyDragged);
     }
@@ -81,10 +83,15 @@ public class MapTests : EngineTest {
         var area = AreaManager.instance[1];
         Assert.Equal(28, (int)Player.Current.Items.Coins.Count);
         Assert.False(area.Unlocked);
-        host.Execute("wait 10");
-        var mower = GameObject.Find("mower");
-        Assert.True(area.IsInside(mower.transform.position));
-        Assert.True(mower.GetComponent<TownUnit>().IsMoving);
+        host.Execute("wait 0.1");
+        var mower = GameObject.Find("mower").transform;
+        float walked = 0;
+        for (var last = mower.position; Time.time < 11; last = mower.position) {
+            Engine.Step();
+            walked += (mower.position - last).magnitude;
+            Assert.True(area.IsInside(mower.position));
+        }
+        Assert.True(walked > 5);
 
         host.Execute("wait 27");
         host.Execute("tap Field");
