@@ -17,6 +17,14 @@ public class EntityAnimal : EntityBase
 	/// </summary>
 	public YardUnit unit;
 
+	/// <summary>
+	/// It walks about its yard: the map files it in no cell.
+	/// </summary>
+	protected override void Init()
+	{
+		GetData<ComponentMapObjectData>().IsDynamic = true;
+	}
+
 	protected override void OnViewEnable()
 	{
 		unit = ViewObject.GetComponentInChildren<YardUnit>();
