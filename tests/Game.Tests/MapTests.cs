@@ -22,7 +22,6 @@ public class MapTests : EngineTest {
         var host = StartGame();
         host.Execute("wait 1");
         var house = Place("House", new Vector3(2.5f, 0, 3.5f));
-        new GameObject("Grass").transform.position = new Vector3(-6.5f, 0, -6.5f);
         host.Execute("wait 0.1");
         Assert.Same(house, NodeAt(house.transform.position).mapObject);
         Assert.False(NodeAt(house.transform.position).Walkable);
@@ -33,7 +32,7 @@ public class MapTests : EngineTest {
         var frame = GameObject.Find("Map/Selection/Frame");
         Assert.True(frame.activeSelf);
 
-        host.Execute("tap Grass");
+        host.Execute("tap Map/Areas/Area0");
         host.Execute("wait 0.5");
         Assert.Null(Map.instance.Selected);
         Assert.False(frame.activeSelf);
@@ -73,8 +72,7 @@ public class MapTests : EngineTest {
     public void ALockedAreaBesideTheOpenOneIsBoughtByATapClearedByAMowerAndStaysOpen() {
         var host = StartGame();
         host.Execute("wait 1");
-        new GameObject("Field").transform.position = new Vector3(9, 0, 9);
-        host.Execute("tap Field");
+        host.Execute("tap Map/Areas/Area1");
         host.Execute("screen");
         Assert.Contains("UIExtendBigAreaInterface/Items/Item(Clone)/Count \"100/72\"", Output.ToString());
 
@@ -94,7 +92,7 @@ public class MapTests : EngineTest {
         Assert.True(walked > 5);
 
         host.Execute("wait 27");
-        host.Execute("tap Field");
+        host.Execute("tap Map/Areas/Area1");
         Assert.True(area.Unlocked);
         host.Execute("wait 1");
         Assert.Null(GameObject.Find("mower"));
@@ -110,8 +108,7 @@ public class MapTests : EngineTest {
     public void AnAreaAboveThePlayersLevelShowsTheLevelAndNoPrice() {
         var host = StartGame();
         host.Execute("wait 1");
-        new GameObject("Meadow").transform.position = new Vector3(6, 0, -6);
-        host.Execute("tap Meadow");
+        host.Execute("tap Map/Areas/Area2");
         host.Execute("screen");
         Assert.Contains("\"Level 3 needed\"", Output.ToString());
         Assert.False(GUIManager.IsWindowOpened<UIExtendBigAreaInterface>());
