@@ -34,6 +34,14 @@ public class EntityDatabase : Database
 
 	public List<CategorySettings> categorySettings = new List<CategorySettings>();
 
+	/// <summary>
+	/// The entries of any of the _categories.
+	/// </summary>
+	public List<DatabaseEntry> GetByCategory(EntityCategory[] _categories)
+	{
+		return entries.FindAll(e => e != null && Array.IndexOf(_categories, ((EntityData) e).Category) >= 0);
+	}
+
 	public new EntityData this[int _id]
 	{
 		get { return (EntityData) base[_id]; }

@@ -1,19 +1,98 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
 /// <summary>
 /// The map camera. Each click it takes (a press and release that stays within the drag threshold
-/// and is not over the UI) first raises preClick.
+/// and is not over the UI) first raises preClick; a press that moves past the threshold starts a
+/// drag of the map object under it (OnDragStart, null over bare ground). A window or a tutorial step
+/// may restrict the player's input (Allow) until it lets go (Disallow).
 /// </summary>
 public class GameCamera : MonoBehaviour
 {
     public delegate void EventHandler();
 
+    [Flags]
+    public enum Restrictions
+    {
+        None = 0,
+        Clicks = 1,
+        Move = 2,
+        SwipeUp = 4,
+        NoBase = 8
+    }
+
+    private const Restrictions All = Restrictions.Clicks | Restrictions.Move | Restrictions.SwipeUp | Restrictions.NoBase;
+
+    private class Restriction
+    {
+        public Restrictions restricted;
+        public List<GameObject> allowed;
+    }
+
+    /// <summary>
+    /// Each owner's restriction, kept until the owner calls Disallow.
+    /// </summary>
+    private static readonly Dictionary<object, Restriction> restrictions = new Dictionary<object, Restriction>();
+
     public static GameCamera instance;
 
     public event EventHandler preClick;
 
+    public event Action<Transform> OnDragStart;
+
     private Vector3 pressPosition;
+    private bool dragging;
+
+    /// <summary>
+    /// What every owner's restriction together forbids.
+    /// </summary>
+    public static Restrictions GetRestrictions()
+    {
+        var result = Restrictions.None;
+        foreach (Restriction restriction in restrictions.Values)
+            result |= restriction.restricted;
+        return result;
+    }
+
+    /// <summary>
+    /// For _owner, allows only the actions in _allowed, and input only on _mapObject and the
+    /// _uiObjects (and their children).
+    /// </summary>
+    public static void Allow(object _owner, Restrictions _allowed, GameObject _mapObject, IEnumerable<GameObject> _uiObjects)
+    {
+        var allowed = new List<GameObject>(_uiObjects);
+        if (_mapObject != null)
+            allowed.Add(_mapObject);
+        restrictions[_owner] = new Restriction { restricted = All & ~_allowed, allowed = allowed };
+    }
+
+    public static void Allow(object _owner, Restrictions _allowed, GameObject _mapObject, GameObject _uiObject)
+    {
+        Allow(_owner, _allowed, _mapObject, new[] { _uiObject });
+    }
+
+    public static void Disallow(object _owner)
+    {
+        restrictions.Remove(_owner);
+    }
+
+    /// <summary>
+    /// True when a restriction lets input through only elsewhere: _object is none of its allowed
+    /// objects nor their child.
+    /// </summary>
+    public static bool CheckUINoChild(GameObject _object)
+    {
+        foreach (Restriction restriction in restrictions.Values)
+        {
+            if (restriction.restricted == Restrictions.None)
+                continue;
+            if (!restriction.allowed.Exists(_a => _a != null && _object.transform.IsChildOf(_a.transform)))
+                return true;
+        }
+        return false;
+    }
 
     private void Awake()
     {
@@ -22,13 +101,24 @@ public class GameCamera : MonoBehaviour
 
     private void Update()
     {
+        float threshold = EventSystem.current != null ? EventSystem.current.pixelDragThreshold : 10;
         if (Input.GetMouseButtonDown(0))
         {
             pressPosition = Input.mousePosition;
+            dragging = false;
         }
-        if (Input.GetMouseButtonUp(0) && !IsOverUI())
+        if (Input.GetMouseButton(0) && !dragging && !IsOverUI() && (Input.mousePosition - pressPosition).magnitude >= threshold
+            && (GetRestrictions() & Restrictions.Move) == 0)
         {
-            float threshold = EventSystem.current != null ? EventSystem.current.pixelDragThreshold : 10;
+            dragging = true;
+            RaycastHit hit;
+            Camera view = GetComponent<Camera>();
+            Transform target = view != null && Physics.Raycast(view.ScreenPointToRay(pressPosition), out hit) ? hit.collider.transform : null;
+            if (OnDragStart != null)
+                OnDragStart(target);
+        }
+        if (Input.GetMouseButtonUp(0) && !IsOverUI() && (GetRestrictions() & Restrictions.Clicks) == 0)
+        {
             if ((Input.mousePosition - pressPosition).magnitude < threshold && preClick != null)
             {
                 preClick();

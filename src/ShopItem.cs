@@ -301,7 +301,7 @@ public class ShopItem : GUIItem, IDragHandler, IEndDragHandler, IPointerClickHan
             return;
         }
 
-        if ((GameCamera.GetRestrictions() & GameCamera.CameraRestriction.NoBase) > 0)
+        if ((GameCamera.GetRestrictions() & GameCamera.Restrictions.NoBase) > 0)
         {
             lastBought = null;
             return;
@@ -321,7 +321,7 @@ public class ShopItem : GUIItem, IDragHandler, IEndDragHandler, IPointerClickHan
 
         // Locked items, or a drag started on this item while the base is restricted, only scroll
         // the list.
-        if (!Active || (GameCamera.GetRestrictions() & GameCamera.CameraRestriction.NoBase) > 0 &&
+        if (!Active || (GameCamera.GetRestrictions() & GameCamera.Restrictions.NoBase) > 0 &&
             GameCamera.CheckUINoChild(gameObject))
         {
             Scroller.OnDrag(eventData);

@@ -23,7 +23,7 @@ public class SoaringText : MonoBehaviour
     /// Ignored while a message is showing. The animation starts after delay or on the next camera
     /// click, whichever comes first.
     /// </summary>
-    public void Init(int level, float duration)
+    public void Init(int level, float duration = 1.0f)
     {
         if (!text.gameObject.activeSelf)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Tools;
@@ -44,6 +45,11 @@ namespace Mimenia.SDK
 		public static event Action<Player> OnActiveChanged;
 
 		/// <summary>
+		/// The home player's list of buildings new in the shop changed.
+		/// </summary>
+		public static event Action NewBuildingListUpdate;
+
+		/// <summary>
 		/// Any handler may veto a save by clearing the flag.
 		/// </summary>
 		public static event CanSaveHandler CanSave;
@@ -54,6 +60,12 @@ namespace Mimenia.SDK
 		private PlayerItems items;
 		private EntitiesController entities;
 		private Population population;
+
+		/// <summary>
+		/// Ids of the entities that the last level-ups opened in the shop and the player has not
+		/// looked at yet.
+		/// </summary>
+		private readonly List<int> newBuildings = new List<int>();
 
 		/// <summary>
 		/// The home player, the one saved on this device.
@@ -136,6 +148,7 @@ namespace Mimenia.SDK
 				while (currentLevel < value)
 				{
 					currentLevel++;
+					AddNews(currentLevel);
 					if (OnLevelUp != null)
 						OnLevelUp(this);
 					if (IsCurrent() && PlayerExperience.LevelUpEvent != null)
@@ -164,6 +177,40 @@ namespace Mimenia.SDK
 		public bool IsCurrent()
 		{
 			return this == current;
+		}
+
+		public bool IsNewBuilding(int _id)
+		{
+			return newBuildings.Contains(_id);
+		}
+
+		/// <summary>
+		/// How many of the entity ids are new in the shop.
+		/// </summary>
+		public int NewsInList(List<int> _ids)
+		{
+			return _ids.FindAll(IsNewBuilding).Count;
+		}
+
+		public void RemoveFromNews(List<int> _ids)
+		{
+			if (newBuildings.RemoveAll(_ids.Contains) == 0)
+				return;
+			if (NewBuildingListUpdate != null)
+				NewBuildingListUpdate();
+			Save();
+		}
+
+		/// <summary>
+		/// The entities with a shop pack of _level are new at that level.
+		/// </summary>
+		private void AddNews(int _level)
+		{
+			foreach (EntityData entity in EntityDatabase.instance.entries)
+				if (Array.Exists(entity.shopPacks, _p => _p.level == _level) && !newBuildings.Contains(entity.id))
+					newBuildings.Add(entity.id);
+			if (IsCurrent() && NewBuildingListUpdate != null)
+				NewBuildingListUpdate();
 		}
 
 		/// <summary>
@@ -303,6 +350,9 @@ namespace Mimenia.SDK
 			currentLevel = JSONHelper.Get(own, "lv", 1);
 			UserId = JSONHelper.Get(own, "id", UserId ?? Guid.NewGuid().ToString("N"));
 			LastSave = previousSave = IsNewProfile ? loadTime : ToDate(JSONHelper.Get(own, "t", 0L));
+			newBuildings.Clear();
+			foreach (object id in JSONHelper.Get(own, "nb", new JsonArray()))
+				newBuildings.Add(id.Cast(0));
 
 			PlayerStored[] parts = GetComponents<PlayerStored>();
 			foreach (PlayerStored part in parts)
@@ -357,6 +407,7 @@ namespace Mimenia.SDK
 			own["lv"] = currentLevel;
 			own["id"] = UserId;
 			own["t"] = Clocks.time;
+			own["nb"] = new JsonArray(newBuildings.ConvertAll(_id => (object) _id));
 			data[NameShort] = own;
 
 			PlayerPrefs.SetString(SaveKey, data.ToJson());

@@ -27,11 +27,27 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// The first of the player's entities of that behaviour.
+		/// </summary>
+		public T GetEntity<T>() where T : EntityBase
+		{
+			return (T) entities.Find(_e => _e is T);
+		}
+
+		/// <summary>
 		/// The player's entities made from _data.
 		/// </summary>
 		public List<EntityBase> GetEntities(EntityData _data)
 		{
 			return entities.FindAll(_e => _e.EntityData == _data);
+		}
+
+		/// <summary>
+		/// The player's entities made from the data with that id.
+		/// </summary>
+		public List<EntityBase> GetEntities(int _id)
+		{
+			return entities.FindAll(_e => _e.EntityData.id == _id);
 		}
 
 		/// <summary>
