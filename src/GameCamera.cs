@@ -79,6 +79,16 @@ public class GameCamera : MonoBehaviour
     }
 
     /// <summary>
+    /// The running tutorials restrict input to their stage's targets anew, after a step changed
+    /// them.
+    /// </summary>
+    public static void UpdateRestrictions()
+    {
+        foreach (Mimenia.SDK.Tutorial.Tutorial tutorial in Mimenia.SDK.Tutorial.Tutorial.Existing)
+            tutorial.UpdateRestrictions();
+    }
+
+    /// <summary>
     /// True when a restriction lets input through only elsewhere: _object is none of its allowed
     /// objects nor their child.
     /// </summary>

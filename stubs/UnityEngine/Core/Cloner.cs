@@ -105,6 +105,8 @@ namespace UnityEngine.StandIn {
             if (!Serialization.IsSerializableType(t)) return value;
             var obj = Serialization.NewInstance(t);
             CopyFields(value, obj, map, depth + 1);
+            // As Unity's copy deserializes it, a copied serializable object hears OnAfterDeserialize.
+            (obj as ISerializationCallbackReceiver)?.OnAfterDeserialize();
             return obj;
         }
     }

@@ -38,12 +38,6 @@ namespace Mimenia.SDK.Tutorial
             Player.OnLoaded += OnPlayerLoaded;
         }
 
-        private void Start()
-        {
-            if (Player.Current != null && Player.Current.Loaded)
-                OnPlayerLoaded(Player.Current, true);
-        }
-
         private void OnDestroy()
         {
             Existing.Remove(this);
@@ -73,6 +67,12 @@ namespace Mimenia.SDK.Tutorial
             current = _stage;
             Tutorials.StageSet(this, _stage);
             stages[_stage].Begin(this);
+        }
+
+        internal void UpdateRestrictions()
+        {
+            if (current >= 0)
+                stages[current].UpdateRestrictions();
         }
 
         internal void OnStageComplete(TutorialStage _stage)

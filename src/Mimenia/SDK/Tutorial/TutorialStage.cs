@@ -52,6 +52,22 @@ namespace Mimenia.SDK.Tutorial
                 step.Stop();
             Targets.Clear();
             UITargets.Clear();
+            GameCamera.Disallow(this);
+        }
+
+        /// <summary>
+        /// While the stage points at targets, the player's input goes only to them (the first
+        /// target entity shown on the map, and the UI targets).
+        /// </summary>
+        internal void UpdateRestrictions()
+        {
+            if (Targets.Count == 0 && UITargets.Count == 0)
+            {
+                GameCamera.Disallow(this);
+                return;
+            }
+            EntityBase target = Targets.Find(_t => _t.ViewGameObject != null);
+            GameCamera.Allow(this, GameCamera.Restrictions.None, target != null ? target.ViewGameObject : null, UITargets);
         }
 
         internal void OnStepComplete(TutorialAction _step)
