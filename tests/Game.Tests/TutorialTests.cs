@@ -1,0 +1,60 @@
+using Mimenia.SDK;
+using Mimenia.SDK.GUI;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>The start tutorial (view Scenes/Tutorial): its stages one after another, saved with the player.</summary>
+public class TutorialTests : EngineTest {
+    GameHost Restart() {
+        PlayerPrefs.Save();
+        return StartGame();
+    }
+
+    [Fact]
+    public void StagesRunOneAfterAnotherAndTheReachedStageSurvivesARestart() {
+        var host = StartGame();
+        host.Execute("wait 2");
+        Assert.False(GUIManager.IsWindowOpened<UIBank>());
+        host.Execute("wait 2");
+        host.Execute("screen");
+        Assert.Contains("UI/UIBank/Close [button]", Output.ToString());
+
+        host = Restart();
+        host.Execute("wait 1");
+        Assert.True(GUIManager.IsWindowOpened<UIBank>());
+        host.Execute("wait 10");
+        Assert.True(GUIManager.IsWindowOpened<UISettingsInterface>());
+
+        host = Restart();
+        host.Execute("wait 15");
+        Assert.False(GUIManager.Instance.AnyWindowsOpened());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AReloadMidStageRestartsItsTimerInsteadOfSkippingAStage() {
+        var host = StartGame();
+        host.Execute("wait 2");
+        Player.Current.Load();
+        host.Execute("wait 2");
+        Assert.False(GUIManager.IsWindowOpened<UIBank>());
+        host.Execute("wait 2");
+        Assert.True(GUIManager.IsWindowOpened<UIBank>());
+        host.Execute("wait 8");
+        Assert.False(GUIManager.IsWindowOpened<UISettingsInterface>());
+    }
+
+    [Fact]
+    public void AStagesTargetsRestrictInputOnlyUntilTheStageEnds() {
+        var host = StartGame();
+        var stage = GameObject.Find("Tutorial/Look around").GetComponent<Mimenia.SDK.Tutorial.TutorialStage>();
+        stage.UITargets.Add(GameObject.Find("HUD"));
+        GameCamera.UpdateRestrictions();
+        Assert.Equal(GameCamera.Restrictions.Clicks, GameCamera.GetRestrictions() & GameCamera.Restrictions.Clicks);
+        Assert.False(GameCamera.CheckUINoChild(GameObject.Find("HUD/Coins")));
+        Assert.True(GameCamera.CheckUINoChild(GameObject.Find("SoaringText")));
+        host.Execute("wait 4");
+        Assert.Equal(GameCamera.Restrictions.None, GameCamera.GetRestrictions());
+    }
+}
