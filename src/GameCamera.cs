@@ -5,9 +5,11 @@ using UnityEngine.EventSystems;
 
 /// <summary>
 /// The map camera. Each click it takes (a press and release that stays within the drag threshold
-/// and is not over the UI) first raises preClick; a press that moves past the threshold starts a
-/// drag of the map object under it (OnDragStart, null over bare ground). A window or a tutorial step
-/// may restrict the player's input (Allow) until it lets go (Disallow).
+/// and is not over the UI) first raises preClick, then goes to the object whose collider it hits
+/// (OnClick, and OnTap of the IClickable on it or above it) or, when it hits none, to OnEmptyClick;
+/// a press that moves past the threshold starts a drag of the map object under it (OnDragStart,
+/// null over bare ground). A window or a tutorial step may restrict the player's input (Allow)
+/// until it lets go (Disallow).
 /// </summary>
 public class GameCamera : MonoBehaviour
 {
@@ -42,8 +44,14 @@ public class GameCamera : MonoBehaviour
 
     public event Action<Transform> OnDragStart;
 
+    /// <summary>A click hit the object with this transform.</summary>
+    public static event Action<Transform> OnClick;
+    /// <summary>A click hit no object.</summary>
+    public static event Action OnEmptyClick;
+
     private Vector3 pressPosition;
     private bool dragging;
+    private Camera view;
 
     /// <summary>
     /// What every owner's restriction together forbids.
@@ -107,6 +115,7 @@ public class GameCamera : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        view = GetComponent<Camera>();
     }
 
     private void Update()
@@ -122,18 +131,41 @@ public class GameCamera : MonoBehaviour
         {
             dragging = true;
             RaycastHit hit;
-            Camera view = GetComponent<Camera>();
             Transform target = view != null && Physics.Raycast(view.ScreenPointToRay(pressPosition), out hit) ? hit.collider.transform : null;
             if (OnDragStart != null)
                 OnDragStart(target);
         }
         if (Input.GetMouseButtonUp(0) && !IsOverUI() && (GetRestrictions() & Restrictions.Clicks) == 0)
         {
-            if ((Input.mousePosition - pressPosition).magnitude < threshold && preClick != null)
+            if ((Input.mousePosition - pressPosition).magnitude < threshold)
             {
-                preClick();
+                if (preClick != null)
+                    preClick();
+                Click();
             }
         }
+    }
+
+    private void Click()
+    {
+        RaycastHit hit;
+        if (!Physics.Raycast(view.ScreenPointToRay(Input.mousePosition), out hit))
+        {
+            OnEmptyClick.Execute();
+            return;
+        }
+        OnClick.Execute(hit.collider.transform);
+        IClickable clickable = hit.collider.GetComponentInParent<IClickable>();
+        if (clickable != null)
+            clickable.OnTap();
+    }
+
+    /// <summary>The point of the ground (y = 0) under the pointer.</summary>
+    public Vector3 ScreenPointToNavCoord()
+    {
+        Ray ray = view.ScreenPointToRay(Input.mousePosition);
+        float distance;
+        return new Plane(Vector3.up, Vector3.zero).Raycast(ray, out distance) ? ray.GetPoint(distance) : ray.origin.SetY(0);
     }
 
     private static bool IsOverUI()
