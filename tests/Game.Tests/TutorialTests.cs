@@ -48,7 +48,7 @@ public class TutorialTests : EngineTest {
     [Fact]
     public void AStagesTargetsRestrictInputOnlyUntilTheStageEnds() {
         var host = StartGame();
-        var stage = GameObject.Find("Tutorial/Look around").GetComponent<Mimenia.SDK.Tutorial.TutorialStage>();
+        var stage = GameObject.Find("Tutorial/Arrival").GetComponent<Mimenia.SDK.Tutorial.TutorialStage>();
         stage.UITargets.Add(GameObject.Find("HUD"));
         GameCamera.UpdateRestrictions();
         Assert.Equal(GameCamera.Restrictions.Clicks, GameCamera.GetRestrictions() & GameCamera.Restrictions.Clicks);
