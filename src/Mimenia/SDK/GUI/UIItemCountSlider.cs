@@ -6,7 +6,7 @@ namespace Mimenia.SDK.GUI
 {
 	/// <summary>
 	/// The player's experience against what the current level needs: the fill, the count and the
-	/// level, kept up as the player's items change.
+	/// level, kept up as the player's items change and as the player levels up.
 	/// </summary>
 	public class UIItemCountSlider : MonoBehaviour
 	{
@@ -18,7 +18,19 @@ namespace Mimenia.SDK.GUI
 		{
 			Player.Current.Items.ItemsUpdatedEvent -= OnItemsUpdated;
 			Player.Current.Items.ItemsUpdatedEvent += OnItemsUpdated;
+			Player.OnLevelUp -= OnLevelUp;
+			Player.OnLevelUp += OnLevelUp;
 			Refresh();
+		}
+
+		void OnDestroy()
+		{
+			Player.OnLevelUp -= OnLevelUp;
+		}
+
+		void OnLevelUp(Player _player)
+		{
+			if (_player.IsCurrent()) Refresh();
 		}
 
 		void OnItemsUpdated(int _id, int _count, StatisticTag _tag)
