@@ -115,6 +115,7 @@ public class EntityDaily : EntityBase
 
 	public override void Deserialize(JsonObject _data)
 	{
+		base.Deserialize(_data);
 		position = JSONHelper.Get(_data, "p", 0);
 		collectTime = JSONHelper.Get(_data, "t", 0L);
 	}
