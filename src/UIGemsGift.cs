@@ -28,7 +28,7 @@ public class UIGemsGift : WindowBase {
 
     public void Init(Item _reward, string _tag = "", EffectStack _effectStack = null, Action _onClose = null) {
         Rewards.Clear();
-        Rewards.getElement(0, true).GetComponent<ItemPrefab>().Init(_reward, isArmorDuplicate: true);
+        Rewards.getElement(0, true).GetComponent<ItemPrefab>().Init(_reward);
 
         // Runs before the new stack is stored, so it plays any stack left from an earlier Init and
         // leaves the new one for close.

@@ -6,6 +6,7 @@ using Facebook.Unity;
 using Mimenia.SDK;
 using Mimenia.SDK.BannerRouter;
 using Mimenia.SDK.Config;
+using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using static Mimenia.SDK.Items.PlayerItems;
 using Mimenia.SDK.Plugins;

@@ -14,7 +14,7 @@ public class UISuperFriendlyButton : MonoBehaviour
     [SerializeField]
     private Image buttonBackground;
     [SerializeField] 
-    private ModeSwitcher mode;
+    private EntityModeSwitcher mode;
 
 
     public void Init(System.Action onClick, string text, int rewardCount, bool complete)

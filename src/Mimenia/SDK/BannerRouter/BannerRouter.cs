@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Mimenia.SDK.Networking;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
+using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Tools;
 
 namespace Mimenia.SDK.BannerRouter

@@ -216,7 +216,7 @@ namespace Mimenia.SDK.Plugins
 			// Crediting ends the polling started when the banner or offer wall was shown.
 			bannerShowed = false;
 
-			GUI.GUIManager.Instance.GetWindow<UI.UIGemsGift>().Init(i, string.Empty, stack);
+			GUI.GUIManager.Instance.GetWindow<UIGemsGift>().Init(i, string.Empty, stack);
 		}
 
 		#endregion

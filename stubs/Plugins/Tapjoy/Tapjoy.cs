@@ -1,0 +1,92 @@
+// Stands in for the Tapjoy SDK for Unity (TapjoyUnity): no network; it connects only when a test calls Tapjoy.Connect, keeps a currency balance that only a test's Tapjoy.AwardCurrency raises, and its placements never have content.
+using System;
+
+namespace TapjoyUnity
+{
+    public static class Tapjoy
+    {
+        public static event Action OnConnectSuccess;
+        public static event Action OnConnectFailure;
+        public static event Action<string, int> OnGetCurrencyBalanceResponse;
+        public static event Action<string> OnGetCurrencyBalanceResponseFailure;
+        public static event Action<string, int> OnEarnedCurrency;
+
+        const string Currency = "Gems";
+        static int balance;
+
+        public static bool IsConnected { get; private set; }
+
+        /// <summary>The level last reported.</summary>
+        public static int UserLevel { get; private set; }
+
+        public static void Connect()
+        {
+            IsConnected = true;
+            if (OnConnectSuccess != null)
+                OnConnectSuccess();
+        }
+
+        public static void SetUserLevel(int _level)
+        {
+            UserLevel = _level;
+        }
+
+        /// <summary>As the offer wall pays: raises the balance and tells of the earning.</summary>
+        public static void AwardCurrency(int _amount)
+        {
+            balance += _amount;
+            if (IsConnected && OnEarnedCurrency != null)
+                OnEarnedCurrency(Currency, _amount);
+        }
+
+        public static void GetCurrencyBalance()
+        {
+            if (!IsConnected)
+            {
+                if (OnGetCurrencyBalanceResponseFailure != null)
+                    OnGetCurrencyBalanceResponseFailure("Not connected");
+            }
+            else if (OnGetCurrencyBalanceResponse != null)
+                OnGetCurrencyBalanceResponse(Currency, balance);
+        }
+
+        public static void SpendCurrency(int _amount)
+        {
+            if (IsConnected)
+                balance = Math.Max(0, balance - _amount);
+        }
+
+        /// <summary>Back to a fresh install: not connected, nothing earned, no listeners.</summary>
+        public static void Reset()
+        {
+            OnConnectSuccess = OnConnectFailure = null;
+            OnGetCurrencyBalanceResponse = OnEarnedCurrency = null;
+            OnGetCurrencyBalanceResponseFailure = null;
+            IsConnected = false;
+            balance = 0;
+            UserLevel = 0;
+        }
+    }
+
+    /// <summary>A named placement (banner, offer wall); it never gets content, so it shows nothing.</summary>
+    public class TJPlacement
+    {
+        public static TJPlacement CreatePlacement(string _name)
+        {
+            return new TJPlacement();
+        }
+
+        public bool IsContentReady()
+        {
+            return false;
+        }
+
+        public void RequestContent()
+        {
+        }
+
+        public void ShowContent()
+        {
+        }
+    }
+}
