@@ -42,5 +42,13 @@ namespace Mimenia.SDK.IAP
 				PlayerPrefs.Save();
 			}
 		}
+
+		/// <summary>
+		/// What the player has paid for bundles, as text; empty while nothing is bought.
+		/// </summary>
+		public static string Buyed()
+		{
+			return BuySum > 0 ? BuySum.ToString() : string.Empty;
+		}
 	}
 }
