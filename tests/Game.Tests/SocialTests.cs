@@ -1,10 +1,12 @@
+using Facebook.Unity;
 using Mimenia.SDK;
+using Mimenia.SDK.GUI;
 using TapjoyUnity;
 using UnityEngine.StandIn;
 using Xunit;
 
 public class SocialTests : EngineTest {
-    public SocialTests() { Tapjoy.Reset(); }
+    public SocialTests() { Tapjoy.Reset(); FB.LogOut(); FB.TestUserId = null; }
 
     string Screen(GameHost host) {
         Output.GetStringBuilder().Clear();
@@ -31,6 +33,31 @@ public class SocialTests : EngineTest {
         Assert.DoesNotContain("UIGemsGift", Screen(host));
         Tapjoy.GetCurrencyBalance();
         Assert.Equal(12, (int) Player.Current.Items.Gems.Count);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void SuperFriendlyQuestPaysOnceSignedIn() {
+        var host = StartGame();
+        GUIManager.Instance.OpenWindow<UISuperFriendly>();
+        host.Execute("wait 1");
+        Assert.Contains("UISuperFriendly/Quests/Quest1/Button/Text \"Sign in with Facebook\"", Screen(host));
+
+        host.Execute("tap UI/UISuperFriendly/Quests/Quest1/Button");
+        Assert.Equal(0, UISuperFriendly.QuestStage);
+        FB.TestUserId = "u1";
+        host.Execute("tap UI/UISuperFriendly/Quests/Quest1/Button");
+        Assert.Contains("Quest1/Button/Text \"Take the reward\"", Screen(host));
+
+        host.Execute("tap UI/UISuperFriendly/Quests/Quest1/Button");
+        host.Execute("wait 1");
+        Assert.Equal(1, UISuperFriendly.QuestStage);
+        Assert.Equal(15, (int) Player.Current.Items.Gems.Count);
+        host.Execute("tap UI/UIGemsGift/Take");
+        host.Execute("wait 1");
+        var screen = Screen(host);
+        Assert.DoesNotContain("UIGemsGift", screen);
+        Assert.Contains("Quest2/Button/Text \"Visit our forum\"", screen);
         Assert.Empty(Engine.Exceptions);
     }
 }

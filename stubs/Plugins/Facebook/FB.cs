@@ -72,6 +72,11 @@ namespace Facebook.Unity
                 callback(result);
         }
 
+        public static void LogOut()
+        {
+            AccessToken.CurrentAccessToken = null;
+        }
+
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
             string raw;

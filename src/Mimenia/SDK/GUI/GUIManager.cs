@@ -33,6 +33,9 @@ namespace Mimenia.SDK.GUI
 			public bool[] Layers;
 		}
 
+		[Tooltip("Windows the scene holds from the start: they wake before the player loads")]
+		[SerializeField] string[] sceneWindows = new string[0];
+
 		readonly Dictionary<Type, WindowBase> windows = new Dictionary<Type, WindowBase>();
 		readonly List<QueuedCall> queue = new List<QueuedCall>();
 		bool wasLandscape;
@@ -46,6 +49,8 @@ namespace Mimenia.SDK.GUI
 			WindowBase.Opened.Clear();
 			WindowBase.Create = GetWindow;
 			UIEventManager.SetUIVisible(true);
+			foreach (string window in sceneWindows)
+				GetWindow(Type.GetType(window));
 		}
 
 		void OnDestroy()
