@@ -6,7 +6,7 @@ using UnityEngine.StandIn;
 using Xunit;
 
 public class SocialTests : EngineTest {
-    public SocialTests() { Tapjoy.Reset(); FB.LogOut(); FB.TestUserId = null; }
+    public SocialTests() { Tapjoy.Reset(); FB.LogOut(); FB.TestUserId = null; FB.Sent.Clear(); }
 
     string Screen(GameHost host) {
         Output.GetStringBuilder().Clear();
@@ -58,6 +58,25 @@ public class SocialTests : EngineTest {
         var screen = Screen(host);
         Assert.DoesNotContain("UIGemsGift", screen);
         Assert.Contains("Quest2/Button/Text \"Visit our forum\"", screen);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AFriendsTownWithoutASaveShowsTheErrorAndTheGameComesHome() {
+        var host = StartGame();
+        var home = Player.Current;
+        FB.TestUserId = "u1";
+        Mimenia.SDK.SocialPlatforms.SocialManager.FacebookLogin(null);
+        Players.LoadFriend("f1", "Ann");
+        host.Execute("wait 1");
+        var screen = Screen(host);
+        Assert.Contains("\"Your friend's town could not be found.\"", screen);
+        Assert.Same(home, Player.Active);
+        Assert.True(home.Loaded);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<Player>());
+
+        host.Execute("tap UI/UIDialog/Buttons/Button0");
+        Assert.StartsWith("feed:f1:", Assert.Single(FB.Sent));
         Assert.Empty(Engine.Exceptions);
     }
 }
