@@ -107,13 +107,13 @@ public class UILevelUpInterface : WindowBase
 
         foreach (var entity in entityList)
         {
-            var prefab = newItemPanel.getElement(ind, true, true).GetComponent<ItemPrefab>();
+            var prefab = newItemPanel.getElement(ind, true).GetComponent<ItemPrefab>();
             prefab.Init(entity, "New", true);
             ++ind;
         }
         foreach (var item in nest.Unlocked)
         {
-            var prefab = newItemPanel.getElement(ind, true, true).GetComponent<ItemPrefab>();
+            var prefab = newItemPanel.getElement(ind, true).GetComponent<ItemPrefab>();
             prefab.Init(item.EntityData, "New", true);
             ++ind;
         }
@@ -123,13 +123,13 @@ public class UILevelUpInterface : WindowBase
             if (item.Category == ItemCategory.Currency || item.Category == ItemCategory.Exchange)
                 continue;
 
-            var prefab = newItemPanel.getElement(ind, true, true).GetComponent<ItemPrefab>();
+            var prefab = newItemPanel.getElement(ind, true).GetComponent<ItemPrefab>();
             prefab.Init(item, "New", true);
             ++ind;
         }
         foreach (var item in packs)
         {
-            var prefab = newItemPanel.getElement(ind, true, true).GetComponent<ItemPrefab>();
+            var prefab = newItemPanel.getElement(ind, true).GetComponent<ItemPrefab>();
             // Capacity packs show the increase as a label, for example "+3" for a count of 3.
             prefab.Init(item.Entity, "+" + item.Count, true);
             ++ind;

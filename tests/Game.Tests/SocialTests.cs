@@ -79,4 +79,26 @@ public class SocialTests : EngineTest {
         Assert.StartsWith("feed:f1:", Assert.Single(FB.Sent));
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void LevelUpWindowShowsTheNewLevelItsRewardAndNews() {
+        var host = StartGame();
+        Player.Current.LevelUp();
+        host.Execute("wait 1");
+        Assert.Equal(2, Player.Current.level);
+        GUIManager.Instance.OpenWindowQueued<UILevelUpInterface>(false, false, true, true);
+        host.Execute("wait 1");
+        var screen = Screen(host);
+        Assert.Contains("UILevelUpInterface/Level \"Level 2!\"", screen);
+        Assert.Contains("UILevelUpInterface/Rewards/Item(Clone)/Count \"50\"", screen);
+        Assert.Contains("UILevelUpInterface/News/Item1/Label \"New\"", screen);
+        Assert.Contains("HUD/Coins/Count \"100\"", screen);
+
+        host.Execute("tap UI/UILevelUpInterface/Close");
+        host.Execute("wait 3");
+        screen = Screen(host);
+        Assert.DoesNotContain("UILevelUpInterface", screen);
+        Assert.Contains("HUD/Coins/Count \"150\"", screen);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
