@@ -49,6 +49,17 @@ public class GameCamera : MonoBehaviour
     /// <summary>A click hit no object.</summary>
     public static event Action OnEmptyClick;
 
+    /// <summary>What a step of the game holds the camera from doing.</summary>
+    [Flags]
+    public enum Restrictions { None = 0, Move = 1 << 0, Clicks = 1 << 1, SwipeUp = 1 << 2 }
+
+    private static Restrictions restrictions;
+
+    /// <summary>Raised once the camera has reached the point Show moved it to; its handlers are then dropped.</summary>
+    public event EventHandler onCameraReach;
+
+    private bool reaching;
+
     private Vector3 pressPosition;
     private bool dragging;
     private Camera view;
@@ -166,6 +177,32 @@ public class GameCamera : MonoBehaviour
         Ray ray = view.ScreenPointToRay(Input.mousePosition);
         float distance;
         return new Plane(Vector3.up, Vector3.zero).Raycast(ray, out distance) ? ray.GetPoint(distance) : ray.origin.SetY(0);
+    }
+
+    /// <summary>Moves the camera over the ground so that it looks at _position.</summary>
+    public void Show(Vector3 _position)
+    {
+        Ray ray = new Ray(transform.position, transform.forward);
+        float distance;
+        Vector3 looked = new Plane(Vector3.up, Vector3.zero).Raycast(ray, out distance) ? ray.GetPoint(distance) : transform.position.SetY(0);
+        transform.position += (_position - looked).SetY(0);
+        reaching = true;
+    }
+
+    public static Restrictions GetRestrictions()
+    {
+        return restrictions;
+    }
+
+    private void LateUpdate()
+    {
+        if (!reaching)
+            return;
+        reaching = false;
+        EventHandler reached = onCameraReach;
+        onCameraReach = null;
+        if (reached != null)
+            reached();
     }
 
     private static bool IsOverUI()
