@@ -6,8 +6,8 @@ using UnityEngine.EventSystems;
 /// <summary>
 /// The map camera. Each click it takes (a press and release that stays within the drag threshold
 /// and is not over the UI) first raises preClick, then goes to the object whose collider it hits
-/// (OnClick, and OnTap of the IClickable on it or above it) or, when it hits none, to OnEmptyClick.
-/// A press that moves past the threshold starts a drag of the map object under it (OnDragStart,
+/// (OnClick, and OnTap of the IClickable on it or above it) or, when it hits none, to OnEmptyClick;
+/// a press that moves past the threshold starts a drag of the map object under it (OnDragStart,
 /// null over bare ground). A window or a tutorial step may restrict the player's input (Allow)
 /// until it lets go (Disallow).
 /// </summary>
@@ -42,12 +42,12 @@ public class GameCamera : MonoBehaviour
 
     public event EventHandler preClick;
 
+    public event Action<Transform> OnDragStart;
+
     /// <summary>A click hit the object with this transform.</summary>
     public static event Action<Transform> OnClick;
     /// <summary>A click hit no object.</summary>
     public static event Action OnEmptyClick;
-
-    public event Action<Transform> OnDragStart;
 
     private Vector3 pressPosition;
     private bool dragging;
@@ -131,7 +131,7 @@ public class GameCamera : MonoBehaviour
         {
             dragging = true;
             RaycastHit hit;
-            Transform target = Physics.Raycast(view.ScreenPointToRay(pressPosition), out hit) ? hit.collider.transform : null;
+            Transform target = view != null && Physics.Raycast(view.ScreenPointToRay(pressPosition), out hit) ? hit.collider.transform : null;
             if (OnDragStart != null)
                 OnDragStart(target);
         }
