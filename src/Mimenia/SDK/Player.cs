@@ -202,12 +202,12 @@ namespace Mimenia.SDK
 		}
 
 		/// <summary>
-		/// The entities with a shop pack of _level are new at that level.
+		/// The entities that _level opens are new in the shop.
 		/// </summary>
 		private void AddNews(int _level)
 		{
-			foreach (EntityData entity in EntityDatabase.instance.entries)
-				if (Array.Exists(entity.shopPacks, _p => _p.level == _level) && !newBuildings.Contains(entity.id))
+			foreach (EntityData entity in EntityDatabase.GetNews(_level).NewEntities)
+				if (!newBuildings.Contains(entity.id))
 					newBuildings.Add(entity.id);
 			if (IsCurrent() && NewBuildingListUpdate != null)
 				NewBuildingListUpdate();
