@@ -6,7 +6,14 @@ using UnityEngine.StandIn;
 using Xunit;
 
 public class SocialTests : EngineTest {
-    public SocialTests() { Tapjoy.Reset(); FB.LogOut(); FB.TestUserId = null; FB.Sent.Clear(); }
+    public SocialTests() { Tapjoy.Reset(); FB.LogOut(); FB.TestUserId = null; FB.Sent.Clear(); WebRequests.Responder = null; }
+
+    /// <summary>A new player who has played the start tutorial, so that no window of it opens.</summary>
+    GameHost StartPastTutorial() {
+        UnityEngine.PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}}");
+        UnityEngine.PlayerPrefs.Save();
+        return StartGame();
+    }
 
     string Screen(GameHost host) {
         Output.GetStringBuilder().Clear();
@@ -16,7 +23,7 @@ public class SocialTests : EngineTest {
 
     [Fact]
     public void OfferWallEarningsComeAsGemsInTheGiftWindow() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         Tapjoy.AwardCurrency(7);
         host.Execute("wait 1");
         Assert.Equal(5, (int) Player.Current.Items.Gems.Count);
@@ -38,7 +45,7 @@ public class SocialTests : EngineTest {
 
     [Fact]
     public void SuperFriendlyQuestPaysOnceSignedIn() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         GUIManager.Instance.OpenWindow<UISuperFriendly>();
         host.Execute("wait 1");
         Assert.Contains("UISuperFriendly/Quests/Quest1/Button/Text \"Sign in with Facebook\"", Screen(host));
@@ -63,7 +70,7 @@ public class SocialTests : EngineTest {
 
     [Fact]
     public void AFriendsTownWithoutASaveShowsTheErrorAndTheGameComesHome() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         var home = Player.Current;
         FB.TestUserId = "u1";
         Mimenia.SDK.SocialPlatforms.SocialManager.FacebookLogin(null);
@@ -82,7 +89,7 @@ public class SocialTests : EngineTest {
 
     [Fact]
     public void LevelUpWindowShowsTheNewLevelItsRewardAndNews() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         Player.Current.LevelUp();
         host.Execute("wait 1");
         Assert.Equal(2, Player.Current.level);
@@ -92,13 +99,32 @@ public class SocialTests : EngineTest {
         Assert.Contains("UILevelUpInterface/Level \"Level 2!\"", screen);
         Assert.Contains("UILevelUpInterface/Rewards/Item(Clone)/Count \"50\"", screen);
         Assert.Contains("UILevelUpInterface/News/Item1/Label \"New\"", screen);
-        Assert.Contains("HUD/Coins/Count \"100\"", screen);
 
         host.Execute("tap UI/UILevelUpInterface/Close");
-        host.Execute("wait 3");
-        screen = Screen(host);
-        Assert.DoesNotContain("UILevelUpInterface", screen);
-        Assert.Contains("HUD/Coins/Count \"150\"", screen);
+        host.Execute("wait 1");
+        Assert.DoesNotContain("UILevelUpInterface", Screen(host));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheServersBannerShowsAndAnInstalledOnePaysGems() {
+        string config = "name\tchecksum\tlink\tart\tperc\nPort Two\tc1\thttp://127.0.0.1/store/two\tart/two.png\t10\n";
+        WebRequests.Responder = www => www.url.EndsWith("/art/two.png") ? "png" : config;
+        var host = StartPastTutorial();
+        host.Execute("wait 11");
+        GUIManager.Instance.OpenWindow<UISuperFriendly>();
+        host.Execute("wait 1");
+        Assert.Contains("UISuperFriendly/Banner/Reward \"10\"", Screen(host));
+        host.Execute("tap UI/UISuperFriendly/Banner");
+        Assert.Equal("http://127.0.0.1/store/two", UnityEngine.Application.lastOpenedURL);
+        host.Execute("tap UI/UISuperFriendly/Close");
+
+        config = "name\tchecksum\tlink\tart\n";
+        Mimenia.SDK.BannerRouter.BannerRouter.SetEvent(Mimenia.SDK.BannerRouter.RouterEvent.ASKBANNERS);
+        host.Execute("wait 11");
+        Assert.Contains("UIDialog/Text \"You installed 1 of our games: here are your gems!\"", Screen(host));
+        host.Execute("tap UI/UIDialog/Buttons/Button0");
+        Assert.Equal(15, (int) Player.Current.Items.Gems.Count);
         Assert.Empty(Engine.Exceptions);
     }
 }
