@@ -6,7 +6,7 @@ using UnityEngine.StandIn;
 using Xunit;
 
 public class SocialTests : EngineTest {
-    public SocialTests() { Tapjoy.Reset(); FB.LogOut(); FB.TestUserId = null; FB.Sent.Clear(); WebRequests.Responder = null; }
+    public SocialTests() { Tapjoy.Reset(); FB.LogOut(); FB.TestUserId = null; FB.Sent.Clear(); WebRequests.Responder = null; GoogleMobileAds.Api.RewardBasedVideoAd.TestFill = false; }
 
     /// <summary>A new player who has played the start tutorial, so that no window of it opens.</summary>
     GameHost StartPastTutorial() {
@@ -125,6 +125,22 @@ public class SocialTests : EngineTest {
         Assert.Contains("UIDialog/Text \"You installed 1 of our games: here are your gems!\"", Screen(host));
         host.Execute("tap UI/UIDialog/Buttons/Button0");
         Assert.Equal(15, (int) Player.Current.Items.Gems.Count);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AWatchedRewardVideoIsOfferedFromLevel5AndOnlyWhenOneLoaded() {
+        var host = StartPastTutorial();
+        Player.Current.level = 5;
+        host.Execute("wait 6");
+        Assert.False(AdsMimenia.RewardVideoReady());
+
+        GoogleMobileAds.Api.RewardBasedVideoAd.TestFill = true;
+        host.Execute("wait 6");
+        Assert.True(AdsMimenia.RewardVideoReady());
+        bool? watched = null;
+        AdsMimenia.ShowRewardVideo(_ok => watched = _ok);
+        Assert.True(watched);
         Assert.Empty(Engine.Exceptions);
     }
 }
