@@ -99,12 +99,12 @@ namespace Mimenia.SDK.SocialPlatforms
 		/// </summary>
 		private static void OnFriends(IGraphResult _result)
 		{
-			var data = _result.ResultDictionary != null ? _result.ResultDictionary["data"] as JsonArray : null;
-			if (data == null)
+			object data;
+			if (_result.ResultDictionary == null || !_result.ResultDictionary.TryGetValue("data", out data) || !(data is JsonArray))
 				return;
 
 			var loaded = new List<SocialData>();
-			foreach (JsonObject entry in data)
+			foreach (JsonObject entry in (JsonArray) data)
 			{
 				string friendId = JSONHelper.Get(entry, "id", string.Empty);
 				SocialData friend = friends.Find(f => f.id == friendId) ?? new SocialData {id = friendId};
