@@ -6,7 +6,7 @@ using UnityEngine.StandIn;
 using Xunit;
 
 public class SocialTests : EngineTest {
-    public SocialTests() { Tapjoy.Reset(); FB.LogOut(); FB.TestUserId = null; FB.Sent.Clear(); WebRequests.Responder = null; GoogleMobileAds.Api.RewardBasedVideoAd.TestFill = false; }
+    public SocialTests() { Tapjoy.Reset(); FB.LogOut(); FB.TestUserId = null; FB.Sent.Clear(); FB.TestGraph.Clear(); WebRequests.Responder = null; GoogleMobileAds.Api.RewardBasedVideoAd.TestFill = false; }
 
     /// <summary>A new player who has played the start tutorial, so that no window of it opens.</summary>
     GameHost StartPastTutorial() {
@@ -25,7 +25,9 @@ public class SocialTests : EngineTest {
     public void OfferWallEarningsComeAsGemsInTheGiftWindow() {
         var host = StartPastTutorial();
         Tapjoy.AwardCurrency(7);
-        host.Execute("wait 1");
+        Mimenia.SDK.Plugins.TapjoyMimenia.ShowOffers();
+        host.Execute("wait 0.5");
+        Assert.Contains("SoaringText/Text \"No internet connection\"", Screen(host));
         Assert.Equal(5, (int) Player.Current.Items.Gems.Count);
 
         Tapjoy.Connect();
@@ -44,7 +46,7 @@ public class SocialTests : EngineTest {
     }
 
     [Fact]
-    public void SuperFriendlyQuestPaysOnceSignedIn() {
+    public void SuperFriendlyQuestsPayInTurn() {
         var host = StartPastTutorial();
         GUIManager.Instance.OpenWindow<UISuperFriendly>();
         host.Execute("wait 1");
@@ -65,6 +67,25 @@ public class SocialTests : EngineTest {
         var screen = Screen(host);
         Assert.DoesNotContain("UIGemsGift", screen);
         Assert.Contains("Quest2/Button/Text \"Visit our forum\"", screen);
+        Assert.Contains("Quest3/Button/Text \"Invite 3 friends\"", screen);
+
+        host.Execute("tap UI/UISuperFriendly/Quests/Quest2/Button");
+        Assert.Equal("http://127.0.0.1/forum", UnityEngine.Application.lastOpenedURL);
+        GUIManager.Instance.GetWindow<UISuperFriendly>().gameObject.SendMessage("OnApplicationFocus", true);
+        host.Execute("tap UI/UISuperFriendly/Quests/Quest2/Button");
+        host.Execute("tap UI/UIGemsGift/Take");
+        host.Execute("wait 1");
+        Assert.Equal(2, UISuperFriendly.QuestStage);
+        Assert.Equal(20, (int) Player.Current.Items.Gems.Count);
+
+        host.Execute("tap UI/UISuperFriendly/Quests/Quest3/Button");
+        Assert.Equal("request:Come and build a port town with me!", Assert.Single(FB.Sent));
+        FB.TestGraph["me/friends"] = "{\"data\": [{\"id\": \"f1\", \"name\": \"Ann\"}, {\"id\": \"f2\"}, {\"id\": \"f3\"}]}";
+        Mimenia.SDK.SocialPlatforms.SocialManager.FacebookLogin(null);
+        GUIManager.Instance.OpenWindow<UISuperFriendly>();
+        host.Execute("tap UI/UISuperFriendly/Quests/Quest3/Button");
+        Assert.Equal(3, UISuperFriendly.QuestStage);
+        Assert.Equal(40, (int) Player.Current.Items.Gems.Count);
         Assert.Empty(Engine.Exceptions);
     }
 
