@@ -143,6 +143,13 @@ public static partial class Extensions {
     }
 
     /// <summary>
+    /// A random offset on the ground plane within a size given as x and z.
+    /// </summary>
+    public static Vector3 RandomXZ(this Vector2 _size, float _min, float _max) {
+        return RandomXZ(new Vector3(_size.x, 0f, _size.y), _min, _max);
+    }
+
+    /// <summary>
     /// Each axis scaled by its own random factor in the range.
     /// </summary>
     public static Vector3 RandomXYZ(this Vector3 _size, float _min, float _max) {
@@ -159,6 +166,23 @@ public static partial class Extensions {
         var result = new Bounds();
         result.SetMinMax(min, max);
         return result;
+    }
+
+    /// <summary>
+    /// Whether the point lies in the box on the ground plane (x and z; the height is not looked at).
+    /// </summary>
+    public static bool IsInside(this Vector3 _point, Bounds _bounds) {
+        return _point.x >= _bounds.min.x && _point.x <= _bounds.max.x && _point.z >= _bounds.min.z && _point.z <= _bounds.max.z;
+    }
+
+    /// <summary>
+    /// A random point in the box; with _flat at the height of its centre.
+    /// </summary>
+    public static Vector3 GetRandomPoint(this Bounds _bounds, bool _flat = false) {
+        Vector3 min = _bounds.min, max = _bounds.max;
+        return new Vector3(UnityEngine.Random.Range(min.x, max.x),
+            _flat ? _bounds.center.y : UnityEngine.Random.Range(min.y, max.y),
+            UnityEngine.Random.Range(min.z, max.z));
     }
 
     public static bool HasParameter(this Animator _animator, int _nameHash) {
