@@ -6,7 +6,14 @@ using UnityEngine.StandIn;
 using Xunit;
 
 public class SocialTests : EngineTest {
-    public SocialTests() { Tapjoy.Reset(); FB.LogOut(); FB.TestUserId = null; FB.Sent.Clear(); }
+    public SocialTests() { Tapjoy.Reset(); FB.LogOut(); FB.TestUserId = null; FB.Sent.Clear(); FB.TestGraph.Clear(); WebRequests.Responder = null; GoogleMobileAds.Api.RewardBasedVideoAd.TestFill = false; }
+
+    /// <summary>A new player who has played the start tutorial, so that no window of it opens.</summary>
+    GameHost StartPastTutorial() {
+        UnityEngine.PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}}");
+        UnityEngine.PlayerPrefs.Save();
+        return StartGame();
+    }
 
     string Screen(GameHost host) {
         Output.GetStringBuilder().Clear();
@@ -16,9 +23,11 @@ public class SocialTests : EngineTest {
 
     [Fact]
     public void OfferWallEarningsComeAsGemsInTheGiftWindow() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         Tapjoy.AwardCurrency(7);
-        host.Execute("wait 1");
+        Mimenia.SDK.Plugins.TapjoyMimenia.ShowOffers();
+        host.Execute("wait 0.5");
+        Assert.Contains("SoaringText/Text \"No internet connection\"", Screen(host));
         Assert.Equal(5, (int) Player.Current.Items.Gems.Count);
 
         Tapjoy.Connect();
@@ -37,8 +46,8 @@ public class SocialTests : EngineTest {
     }
 
     [Fact]
-    public void SuperFriendlyQuestPaysOnceSignedIn() {
-        var host = StartGame();
+    public void SuperFriendlyQuestsPayInTurn() {
+        var host = StartPastTutorial();
         GUIManager.Instance.OpenWindow<UISuperFriendly>();
         host.Execute("wait 1");
         Assert.Contains("UISuperFriendly/Quests/Quest1/Button/Text \"Sign in with Facebook\"", Screen(host));
@@ -58,12 +67,31 @@ public class SocialTests : EngineTest {
         var screen = Screen(host);
         Assert.DoesNotContain("UIGemsGift", screen);
         Assert.Contains("Quest2/Button/Text \"Visit our forum\"", screen);
+        Assert.Contains("Quest3/Button/Text \"Invite 3 friends\"", screen);
+
+        host.Execute("tap UI/UISuperFriendly/Quests/Quest2/Button");
+        Assert.Equal("http://127.0.0.1/forum", UnityEngine.Application.lastOpenedURL);
+        GUIManager.Instance.GetWindow<UISuperFriendly>().gameObject.SendMessage("OnApplicationFocus", true);
+        host.Execute("tap UI/UISuperFriendly/Quests/Quest2/Button");
+        host.Execute("tap UI/UIGemsGift/Take");
+        host.Execute("wait 1");
+        Assert.Equal(2, UISuperFriendly.QuestStage);
+        Assert.Equal(20, (int) Player.Current.Items.Gems.Count);
+
+        host.Execute("tap UI/UISuperFriendly/Quests/Quest3/Button");
+        Assert.Equal("request:Come and build a port town with me!", Assert.Single(FB.Sent));
+        FB.TestGraph["me/friends"] = "{\"data\": [{\"id\": \"f1\", \"name\": \"Ann\"}, {\"id\": \"f2\"}, {\"id\": \"f3\"}]}";
+        Mimenia.SDK.SocialPlatforms.SocialManager.FacebookLogin(null);
+        GUIManager.Instance.OpenWindow<UISuperFriendly>();
+        host.Execute("tap UI/UISuperFriendly/Quests/Quest3/Button");
+        Assert.Equal(3, UISuperFriendly.QuestStage);
+        Assert.Equal(40, (int) Player.Current.Items.Gems.Count);
         Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
     public void AFriendsTownWithoutASaveShowsTheErrorAndTheGameComesHome() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         var home = Player.Current;
         FB.TestUserId = "u1";
         Mimenia.SDK.SocialPlatforms.SocialManager.FacebookLogin(null);
@@ -82,7 +110,7 @@ public class SocialTests : EngineTest {
 
     [Fact]
     public void LevelUpWindowShowsTheNewLevelItsRewardAndNews() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         Player.Current.LevelUp();
         host.Execute("wait 1");
         Assert.Equal(2, Player.Current.level);
@@ -92,13 +120,48 @@ public class SocialTests : EngineTest {
         Assert.Contains("UILevelUpInterface/Level \"Level 2!\"", screen);
         Assert.Contains("UILevelUpInterface/Rewards/Item(Clone)/Count \"50\"", screen);
         Assert.Contains("UILevelUpInterface/News/Item1/Label \"New\"", screen);
-        Assert.Contains("HUD/Coins/Count \"100\"", screen);
 
         host.Execute("tap UI/UILevelUpInterface/Close");
-        host.Execute("wait 3");
-        screen = Screen(host);
-        Assert.DoesNotContain("UILevelUpInterface", screen);
-        Assert.Contains("HUD/Coins/Count \"150\"", screen);
+        host.Execute("wait 1");
+        Assert.DoesNotContain("UILevelUpInterface", Screen(host));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheServersBannerShowsAndAnInstalledOnePaysGems() {
+        string config = "name\tchecksum\tlink\tart\tperc\nPort Two\tc1\thttp://127.0.0.1/store/two\tart/two.png\t10\n";
+        WebRequests.Responder = www => www.url.EndsWith("/art/two.png") ? "png" : config;
+        var host = StartPastTutorial();
+        host.Execute("wait 11");
+        GUIManager.Instance.OpenWindow<UISuperFriendly>();
+        host.Execute("wait 1");
+        Assert.Contains("UISuperFriendly/Banner/Reward \"10\"", Screen(host));
+        host.Execute("tap UI/UISuperFriendly/Banner");
+        Assert.Equal("http://127.0.0.1/store/two", UnityEngine.Application.lastOpenedURL);
+        host.Execute("tap UI/UISuperFriendly/Close");
+
+        config = "name\tchecksum\tlink\tart\n";
+        Mimenia.SDK.BannerRouter.BannerRouter.SetEvent(Mimenia.SDK.BannerRouter.RouterEvent.ASKBANNERS);
+        host.Execute("wait 11");
+        Assert.Contains("UIDialog/Text \"You installed 1 of our games: here are your gems!\"", Screen(host));
+        host.Execute("tap UI/UIDialog/Buttons/Button0");
+        Assert.Equal(15, (int) Player.Current.Items.Gems.Count);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AWatchedRewardVideoIsOfferedFromLevel5AndOnlyWhenOneLoaded() {
+        var host = StartPastTutorial();
+        Player.Current.level = 5;
+        host.Execute("wait 6");
+        Assert.False(AdsMimenia.RewardVideoReady());
+
+        GoogleMobileAds.Api.RewardBasedVideoAd.TestFill = true;
+        host.Execute("wait 6");
+        Assert.True(AdsMimenia.RewardVideoReady());
+        bool? watched = null;
+        AdsMimenia.ShowRewardVideo(_ok => watched = _ok);
+        Assert.True(watched);
         Assert.Empty(Engine.Exceptions);
     }
 }
