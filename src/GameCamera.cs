@@ -49,12 +49,6 @@ public class GameCamera : MonoBehaviour
     /// <summary>A click hit no object.</summary>
     public static event Action OnEmptyClick;
 
-    /// <summary>What a step of the game holds the camera from doing.</summary>
-    [Flags]
-    public enum Restrictions { None = 0, Move = 1 << 0, Clicks = 1 << 1, SwipeUp = 1 << 2 }
-
-    private static Restrictions restrictions;
-
     /// <summary>Raised once the camera has reached the point Show moved it to; its handlers are then dropped.</summary>
     public event EventHandler onCameraReach;
 
@@ -187,11 +181,6 @@ public class GameCamera : MonoBehaviour
         Vector3 looked = new Plane(Vector3.up, Vector3.zero).Raycast(ray, out distance) ? ray.GetPoint(distance) : transform.position.SetY(0);
         transform.position += (_position - looked).SetY(0);
         reaching = true;
-    }
-
-    public static Restrictions GetRestrictions()
-    {
-        return restrictions;
     }
 
     private void LateUpdate()
