@@ -10,12 +10,19 @@ namespace Mimenia.SDK.Entities
 	/// names (EntityData.GetBehaviour); subclasses save their own state beside the base's.
 	/// Each database component that the behaviour requires ([RequireComponent] on the class) keeps
 	/// a data object for the entity, with the settings the entity's data has for that component.
+	/// Every entity stands on the map (ComponentMapObject).
 	/// </summary>
+	[RequireComponent(typeof(ComponentMapObject))]
 	public class EntityBase
 	{
 		private EntityData entityData;
 
 		private readonly List<iComponentData> components = new List<iComponentData>();
+
+		/// <summary>
+		/// The entity's view was made (true) or taken off the map (false).
+		/// </summary>
+		public event Action<EntityView, bool> OnThisEntityVisibility;
 
 		/// <summary>
 		/// The position of the view: on the map, or in the child node of the parent's view.
@@ -39,10 +46,24 @@ namespace Mimenia.SDK.Entities
 		/// </summary>
 		public ushort ID { get; internal set; }
 
+		private EntityBase parent;
+
 		/// <summary>
-		/// The entity whose view holds this entity's view (an animal's yard); null on the map.
+		/// The entity whose view holds this entity's view (an animal's yard); null on the map. A view
+		/// shown moves there, keeping its place in the world.
 		/// </summary>
-		public EntityBase Parent { get; set; }
+		public EntityBase Parent
+		{
+			get { return parent; }
+			set
+			{
+				parent = value;
+				if (ViewObject == null)
+					return;
+				ViewObject.Transform.SetParent(ParentNode, true);
+				position = ViewObject.Transform.localPosition;
+			}
+		}
 
 		/// <summary>
 		/// An entity for a while only (a mower on an area being cleared): its town does not save it.
@@ -102,8 +123,14 @@ namespace Mimenia.SDK.Entities
 			}
 			set
 			{
+				if (ViewObject != null)
+				{
+					ViewObject.Transform.position = value;
+					position = ViewObject.Transform.localPosition;
+					return;
+				}
 				Transform node = ParentNode;
-				ViewObjectPosition = node != null ? node.InverseTransformPoint(value) : value;
+				position = node != null ? node.InverseTransformPoint(value) : value;
 			}
 		}
 
@@ -252,18 +279,31 @@ namespace Mimenia.SDK.Entities
 
 		public EntityView ViewObjectCreate()
 		{
-			return ViewObjectCreate(position);
+			return ViewObjectCreate(EntityData, position);
+		}
+
+		public EntityView ViewObjectCreate(Vector3 _position)
+		{
+			return ViewObjectCreate(EntityData, _position);
+		}
+
+		/// <summary>
+		/// Shows the entity in the look of _entity (a builder in its building's).
+		/// </summary>
+		public EntityView ViewObjectCreate(EntityData _entity)
+		{
+			return ViewObjectCreate(_entity, position);
 		}
 
 		/// <summary>
 		/// Shows the entity at _position: makes its view, in place of the one it had; the view's
 		/// scripts and the entity's components take it up. Null when the entity has no view to show.
 		/// </summary>
-		public EntityView ViewObjectCreate(Vector3 _position)
+		private EntityView ViewObjectCreate(EntityData _entity, Vector3 _position)
 		{
 			ViewObjectDestroy();
 
-			GameObject view = ViewObjectInstantiate(EntityData);
+			GameObject view = ViewObjectInstantiate(_entity);
 			if (view == null)
 				return null;
 
@@ -282,6 +322,7 @@ namespace Mimenia.SDK.Entities
 			foreach (iComponentData data in components)
 				data.OnViewEnable(ViewObject);
 			OnViewEnable();
+			OnThisEntityVisibility.Execute(ViewObject, true);
 			return ViewObject;
 		}
 
@@ -298,6 +339,7 @@ namespace Mimenia.SDK.Entities
 			foreach (iComponentData data in components)
 				data.OnViewDisable();
 			OnViewDisable();
+			OnThisEntityVisibility.Execute(view, false);
 			if (view != null)
 				UnityEngine.Object.Destroy(view.gameObject);
 		}
