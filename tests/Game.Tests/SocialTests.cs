@@ -6,7 +6,9 @@ using UnityEngine.StandIn;
 using Xunit;
 
 public class SocialTests : EngineTest {
-    public SocialTests() { Tapjoy.Reset(); FB.LogOut(); FB.TestUserId = null; FB.Sent.Clear(); FB.TestGraph.Clear(); WebRequests.Responder = null; GoogleMobileAds.Api.RewardBasedVideoAd.TestFill = false; }
+    public SocialTests() { Tapjoy.Reset(); FB.LogOut(); FB.TestUserId = null; FB.Sent.Clear(); FB.TestGraph.Clear(); WebRequests.Responder = null; GoogleMobileAds.Api.RewardBasedVideoAd.TestFill = false;
+        Mimenia.SDK.SocialPlatforms.SocialManager.friends.Clear();
+    }
 
     /// <summary>A new player who has played the start tutorial, so that no window of it opens.</summary>
     GameHost StartPastTutorial() {
@@ -162,6 +164,30 @@ public class SocialTests : EngineTest {
         bool? watched = null;
         AdsMimenia.ShowRewardVideo(_ok => watched = _ok);
         Assert.True(watched);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void FriendsWindowListsTheFriendsAndAVisitToAMissingTownComesHome() {
+        var host = StartPastTutorial();
+        FB.TestUserId = "u1";
+        FB.TestGraph["me/friends"] = "{\"data\": [{\"id\": \"f1\", \"name\": \"Ann\"}]}";
+        WebRequests.Responder = www => www.url.EndsWith("/profiles/") ? "{\"lv\": 7}" : null;
+        UIFriendsInterface.Show();
+        host.Execute("wait 1");
+        Assert.Contains("UIFriendsInterface/Facebook [button]", Screen(host));
+        host.Execute("tap UI/UIFriendsInterface/Facebook");
+        var screen = Screen(host);
+        Assert.DoesNotContain("UIFriendsInterface/Facebook", screen);
+        Assert.Contains("UIFriendsInterface/Friends/Friend(Clone)/Name \"Ann\"", screen);
+        Assert.Contains("UIFriendsInterface/Friends/Friend(Clone)/Level \"?\"", screen);
+
+        host.Execute("tap UI/UIFriendsInterface/Friends/Friend(Clone)/Visit");
+        host.Execute("wait 1");
+        screen = Screen(host);
+        Assert.Equal(7, Mimenia.SDK.SocialPlatforms.SocialManager.friends[0].level);
+        Assert.Contains("\"Your friend's town could not be found.\"", screen);
+        Assert.DoesNotContain("UIFriendsInterface", screen);
         Assert.Empty(Engine.Exceptions);
     }
 }
