@@ -1,13 +1,19 @@
 using Facebook.Unity;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
+using Mimenia.SDK.SocialPlatforms;
 using TapjoyUnity;
 using UnityEngine.StandIn;
 using Xunit;
 
 public class SocialTests : EngineTest {
-    public SocialTests() { Tapjoy.Reset(); FB.LogOut(); FB.TestUserId = null; FB.Sent.Clear(); FB.TestGraph.Clear(); WebRequests.Responder = null; GoogleMobileAds.Api.RewardBasedVideoAd.TestFill = false;
-        Mimenia.SDK.SocialPlatforms.SocialManager.friends.Clear();
+    /// <summary>The outside services as on a fresh install: nothing connected, signed in, sent or filled.</summary>
+    public SocialTests() {
+        Tapjoy.Reset();
+        FB.LogOut(); FB.TestUserId = null; FB.Sent.Clear(); FB.TestGraph.Clear();
+        WebRequests.Responder = null;
+        GoogleMobileAds.Api.RewardBasedVideoAd.TestFill = false;
+        SocialManager.friends.Clear();
     }
 
     /// <summary>A new player who has played the start tutorial, so that no window of it opens.</summary>
@@ -83,7 +89,7 @@ public class SocialTests : EngineTest {
         host.Execute("tap UI/UISuperFriendly/Quests/Quest3/Button");
         Assert.Equal("request:Come and build a port town with me!", Assert.Single(FB.Sent));
         FB.TestGraph["me/friends"] = "{\"data\": [{\"id\": \"f1\", \"name\": \"Ann\"}, {\"id\": \"f2\"}, {\"id\": \"f3\"}]}";
-        Mimenia.SDK.SocialPlatforms.SocialManager.FacebookLogin(null);
+        SocialManager.FacebookLogin(null);
         GUIManager.Instance.OpenWindow<UISuperFriendly>();
         host.Execute("tap UI/UISuperFriendly/Quests/Quest3/Button");
         Assert.Equal(3, UISuperFriendly.QuestStage);
@@ -96,7 +102,7 @@ public class SocialTests : EngineTest {
         var host = StartPastTutorial();
         var home = Player.Current;
         FB.TestUserId = "u1";
-        Mimenia.SDK.SocialPlatforms.SocialManager.FacebookLogin(null);
+        SocialManager.FacebookLogin(null);
         Players.LoadFriend("f1", "Ann");
         host.Execute("wait 1");
         var screen = Screen(host);
@@ -185,7 +191,7 @@ public class SocialTests : EngineTest {
         host.Execute("tap UI/UIFriendsInterface/Friends/Friend(Clone)/Visit");
         host.Execute("wait 1");
         screen = Screen(host);
-        Assert.Equal(7, Mimenia.SDK.SocialPlatforms.SocialManager.friends[0].level);
+        Assert.Equal(7, SocialManager.friends[0].level);
         Assert.Contains("\"Your friend's town could not be found.\"", screen);
         Assert.DoesNotContain("UIFriendsInterface", screen);
         Assert.Empty(Engine.Exceptions);
