@@ -5,12 +5,13 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The HUD's indicator of one storage: the items of that storage fly to it, and it shows how full
-/// the storage is.
+/// the storage is; a tap opens the storage window on it.
 /// </summary>
 public class StorageIndicator : ResourceIndicator
 {
     [SerializeField] private StorageProgressBar bar;
     [SerializeField] private Image icon;
+    [SerializeField] private Button button;
 
     private Mimenia.SDK.Items.PlayerItems.Storage storage;
 
@@ -18,6 +19,7 @@ public class StorageIndicator : ResourceIndicator
     {
         storage = Player.Current.Items.GetStorage(_storageName);
         icon.sprite = storage.StorageIcon;
+        button.onClick.AddListener(() => UINewStorage.Show(storage));
     }
 
     protected override bool Shows(int _id)

@@ -6,13 +6,22 @@ namespace Mimenia.SDK.GUI
 {
 	/// <summary>
 	/// A small hint over the other windows while an item is held: its icon, its name and how many
-	/// the player has.
+	/// the player has; over the storage window, a button to sell the goods.
 	/// </summary>
 	public class UIItemHint : WindowBase
 	{
 		[SerializeField] Image icon;
 		[SerializeField] Text nameText;
 		[SerializeField] Text countText;
+		[SerializeField] Button sellButton;
+
+		ItemData item;
+
+		protected override void Awake()
+		{
+			base.Awake();
+			sellButton.onClick.AddListener(() => GUIManager.Instance.OpenWindow<UISaleItem>().Init(new Item(item.id, Player.Current.Items.ItemCount(item.id))));
+		}
 
 		public void Init(Item _item)
 		{
@@ -28,6 +37,7 @@ namespace Mimenia.SDK.GUI
 			icon.sprite = _data.icon;
 			nameText.text = Language.Get(_data.name);
 			countText.text = Player.Current.Entities.GetEntities(_data).Count.ToString();
+			sellButton.gameObject.SetActive(false);
 		}
 
 		public void Init(ItemData _data)
@@ -36,6 +46,8 @@ namespace Mimenia.SDK.GUI
 			icon.sprite = _data.icon;
 			nameText.text = Language.Get(_data.name);
 			countText.text = Player.Current.Items.ItemCount(_data.id).ToString();
+			item = _data;
+			sellButton.gameObject.SetActive(GUIManager.IsWindowOpened<UINewStorage>() && Player.Current.Items.ItemCount(_data.id) > 0);
 		}
 	}
 }

@@ -282,11 +282,14 @@ namespace Mimenia.SDK.Items
 
 		/// <summary>
 		/// canInterrut: the caller lets a full storage interrupt the player with the offer to extend
-		/// it (the storage window's part, UIExtendStorageInterface).
+		/// it (UIExtendStorageInterface).
 		/// </summary>
 		public bool CanAddItems(IEnumerable<Item> _items, ProcessMethod _method = ProcessMethod.Reject, bool canInterrut = false)
 		{
-			return GetStorageTight(_items, _method) == null;
+			Storage storage = GetStorageTight(_items, _method);
+			if (storage != null && canInterrut)
+				UIExtendStorageInterface.Show(storage);
+			return storage == null;
 		}
 
 		public bool CanRemoveItem(Item _item)
