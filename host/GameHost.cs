@@ -15,7 +15,7 @@ using UnityEngine.UI;
 public class GameHost {
     /// <summary>The views under Resources that make each scene's root objects, in the order they are created.</summary>
     public static readonly Dictionary<string, string[]> SceneRoots = new Dictionary<string, string[]> {
-        { "DevelopUI", new[] { "Scenes/DataManager", "Scenes/Player", "UI/GUIManager", "UI/HUD", "UI/SoaringText" } },
+        { "DevelopUI", new[] { "Scenes/DataManager", "Scenes/Player", "UI/GUIManager", "UI/HUD", "UI/SoaringText", "Scenes/SpecialOffers" } },
         { "main decor", new[] { "Scenes/GameCamera" } },
     };
 

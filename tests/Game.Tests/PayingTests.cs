@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
+using Mimenia.SDK.IAP;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
 using UnityEngine.StandIn;
@@ -81,6 +82,30 @@ public class PayingTests : EngineTest {
         Pay();
         Assert.Equal((1, 2), (accepted, declined));
         Assert.Equal((0, 0, 5), (items.ItemCount(1), items.ItemCount(20), items.ItemCount(2)));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void FromLevelTwoTheGemOfferShowsInsteadOfTheBankUntilItsBundleIsBought() {
+        var host = StartGame();
+        var items = Player.Current.Items;
+        items.AddItem(4, 10, null, StatisticTag.NONE);
+        Assert.Equal(2, Player.Current.level);
+        host.Execute("wait 6");
+        Pay(new Item(2, 50));
+        var screen = Screen(host);
+        Assert.Contains("UI/UISuperOfferInterface/Sale \"-50%\"", screen);
+        Assert.Contains("UI/UISuperOfferInterface/OldPrice \"4.99 $\"", screen);
+        Assert.Contains("UI/UISuperOfferInterface/Buy/Price \"2.49 $\"", screen);
+
+        host.Execute("tap UI/UISuperOfferInterface/Buy");
+        Assert.False(GUIManager.IsWindowOpened<UISuperOfferInterface>());
+        Assert.Equal(6, items.ItemCount(2));
+        PlayerItems.Purchase(SpecialOffers.Offer.myGood.tag);
+        Assert.Null(SpecialOffers.Offer);
+        Assert.Equal(306, items.ItemCount(2));
+        Pay(new Item(2, 500));
+        Assert.Contains("UI/UIBank/Title \"Buy gems\"", Screen(host));
         Assert.Empty(Engine.Exceptions);
     }
 }
