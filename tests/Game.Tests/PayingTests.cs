@@ -24,7 +24,7 @@ public class PayingTests : EngineTest {
 
     [Fact]
     public void PayWithEnoughCoinsTakesThem() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         Pay(new Item(1, 30));
         Assert.Equal(1, accepted);
         Assert.True(Payment.DidPaid);
@@ -35,7 +35,7 @@ public class PayingTests : EngineTest {
 
     [Fact]
     public void MissingGoodsAreOfferedForTheirGemPriceAndOkBuysAndPays() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         Pay(new Item(20, 5), new Item(1, 10));
         var screen = Screen(host);
         Assert.Contains("UI/UINeedResourcesInterface/Items/Item(Clone)/Count \"2\"", screen);
@@ -54,7 +54,7 @@ public class PayingTests : EngineTest {
 
     [Fact]
     public void TooFewGemsOpenTheBankOnTheGemsPage() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         Pay(new Item(20, 20));
         Assert.Contains("UI/UINeedResourcesInterface/Ok/Price \"17\"", Screen(host));
         host.Execute("tap UI/UINeedResourcesInterface/Ok");
@@ -68,7 +68,7 @@ public class PayingTests : EngineTest {
 
     [Fact]
     public void PayingWithNothingTakesNothing() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         var items = Player.Current.Items;
         items.RemoveItems(new[] { new Item(1, 100), new Item(20, 3) }, null, StatisticTag.NONE);
         Pay(new Item(1, 10));
@@ -87,7 +87,7 @@ public class PayingTests : EngineTest {
 
     [Fact]
     public void FromLevelTwoTheGemOfferShowsInsteadOfTheBankUntilItsBundleIsBought() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         var items = Player.Current.Items;
         items.AddItem(4, 10, null, StatisticTag.NONE);
         Assert.Equal(2, Player.Current.level);

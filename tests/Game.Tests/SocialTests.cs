@@ -16,13 +16,6 @@ public class SocialTests : EngineTest {
         SocialManager.friends.Clear();
     }
 
-    /// <summary>A new player who has played the start tutorial, so that no window of it opens.</summary>
-    GameHost StartPastTutorial() {
-        UnityEngine.PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}}");
-        UnityEngine.PlayerPrefs.Save();
-        return StartGame();
-    }
-
     string Screen(GameHost host) {
         Output.GetStringBuilder().Clear();
         host.Execute("screen");

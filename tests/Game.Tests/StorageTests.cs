@@ -21,7 +21,7 @@ public class StorageTests : EngineTest {
 
     [Fact]
     public void ATapOnTheIndicatorListsTheGoodsByCategoryWithTheFillBar() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         Items.AddItem(21, 2, null, StatisticTag.NONE);
         host.Execute("tap HUD/Storages/StorageIndicator(Clone)");
         var screen = Screen(host);
@@ -44,7 +44,7 @@ public class StorageTests : EngineTest {
 
     [Fact]
     public void SellingAStackTurnsItIntoCoins() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         host.Execute("tap HUD/Storages/StorageIndicator(Clone)");
         host.Execute("tap UI/UINewStorage/Items/Item(Clone)");
         host.Execute("tap UI/UIItemHint/Sell");
@@ -64,7 +64,7 @@ public class StorageTests : EngineTest {
 
     [Fact]
     public void ExtendingPaysTheUpgradeAndRaisesTheCapacity() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         Items.AddItem(21, 2, null, StatisticTag.NONE);
         UINewStorage.Show(Items.Storages[1]);
         host.Execute("tap UI/UINewStorage/Extend");
@@ -82,7 +82,7 @@ public class StorageTests : EngineTest {
 
     [Fact]
     public void AnUpgradeShortOfGoodsBuysThemForGems() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         Items.AddItem(21, 1, null, StatisticTag.NONE);
         UIExtendStorageInterface.Show(Items.Storages[1]);
         host.Execute("tap UI/UIExtendStorageInterface/Extend");
@@ -97,7 +97,7 @@ public class StorageTests : EngineTest {
 
     [Fact]
     public void AFullStorageOpensTheExtendWindow() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         Items.AddItem(10, 40, null, StatisticTag.NONE);
         var wheat = new[] { new Item(10, 1) };
         Assert.False(Items.CanAddItems(wheat));
@@ -111,7 +111,7 @@ public class StorageTests : EngineTest {
 
     [Fact]
     public void AnEmptyStorageListsNothing() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         Items.RemoveItem(10, 10, null, StatisticTag.NONE);
         Assert.True(Items.CanAddItems(new[] { new Item(10, 50) }, canInterrut: true));
         host.Execute("tap HUD/Storages/StorageIndicator(Clone)");

@@ -20,5 +20,12 @@ public abstract class EngineTest {
         return host;
     }
 
+    /// <summary>A new player who has played the start tutorial, so that no window of it opens.</summary>
+    protected GameHost StartPastTutorial() {
+        UnityEngine.PlayerPrefs.SetString(Mimenia.SDK.Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}}");
+        UnityEngine.PlayerPrefs.Save();
+        return StartGame();
+    }
+
     protected readonly StringWriter Output = new StringWriter();
 }
