@@ -66,6 +66,10 @@ public static partial class Extensions {
         return false;
     }
 
+    public static bool Contains<T>(this T[] _array, T _value) {
+        return Array.IndexOf(_array, _value) >= 0;
+    }
+
     /// <summary>
     /// Adds the value unless the list already holds it; true when added.
     /// </summary>

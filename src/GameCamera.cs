@@ -183,6 +183,12 @@ public class GameCamera : MonoBehaviour
         reaching = true;
     }
 
+    /// <summary>Moves the camera to look at the object.</summary>
+    public void ShowObject(Transform _target)
+    {
+        Show(_target.position);
+    }
+
     private void LateUpdate()
     {
         if (!reaching)

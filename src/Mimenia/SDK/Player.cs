@@ -60,6 +60,8 @@ namespace Mimenia.SDK
 		private PlayerItems items;
 		private EntitiesController entities;
 		private Population population;
+		private Quests.TaskManagerBasic tasks;
+		private Quests.QuestManager quests;
 
 		/// <summary>
 		/// Ids of the entities that the last level-ups opened in the shop and the player has not
@@ -134,6 +136,32 @@ namespace Mimenia.SDK
 				if (population == null)
 					population = GetComponent<Population>();
 				return population;
+			}
+		}
+
+		/// <summary>
+		/// The player's orders.
+		/// </summary>
+		public Quests.TaskManagerBasic Tasks
+		{
+			get
+			{
+				if (tasks == null)
+					tasks = GetComponent<Quests.TaskManagerBasic>();
+				return tasks;
+			}
+		}
+
+		/// <summary>
+		/// The player's story quests.
+		/// </summary>
+		public Quests.QuestManager Quests
+		{
+			get
+			{
+				if (quests == null)
+					quests = GetComponent<Quests.QuestManager>();
+				return quests;
 			}
 		}
 

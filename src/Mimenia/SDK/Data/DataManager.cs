@@ -17,6 +17,12 @@ public class DataManager : MonoBehaviour
 	[SerializeField]
 	private PlayerExperience playerExperience;
 
+	[SerializeField]
+	private TaskDatabase taskDatabase;
+
+	[SerializeField]
+	private Mimenia.SDK.Quests.QuestDatabase questDatabase;
+
 	public static ItemDatabase items
 	{
 		get { return instance != null ? instance.itemDatabase : null; }
@@ -25,6 +31,16 @@ public class DataManager : MonoBehaviour
 	public static EntityDatabase entities
 	{
 		get { return instance != null ? instance.entityDatabase : null; }
+	}
+
+	public static TaskDatabase tasks
+	{
+		get { return instance != null ? instance.taskDatabase : null; }
+	}
+
+	public static Mimenia.SDK.Quests.QuestDatabase quests
+	{
+		get { return instance != null ? instance.questDatabase : null; }
 	}
 
 	public static PlayerExperience levelData

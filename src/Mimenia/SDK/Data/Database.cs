@@ -6,7 +6,9 @@ using UnityEngine;
 public enum EntryTypes
 {
 	Entity,
-	Item
+	Item,
+	Task,
+	Quest
 }
 
 /// <summary>

@@ -67,6 +67,14 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// The first of the player's entities made from _data.
+		/// </summary>
+		public EntityBase GetEntity(EntityData _data)
+		{
+			return entities.Find(_e => _e.EntityDataActual == _data);
+		}
+
+		/// <summary>
 		/// The first of the player's entities of that behaviour.
 		/// </summary>
 		public T GetEntity<T>() where T : EntityBase

@@ -29,7 +29,20 @@ namespace Mimenia.SDK.Entities
 		/// </summary>
 		private Vector3 position;
 
+		/// <summary>
+		/// A new entity was made in a town.
+		/// </summary>
+		public static event Action<EntityBase> OnEntityCreate;
+
 		public virtual EntityData EntityData
+		{
+			get { return entityData; }
+		}
+
+		/// <summary>
+		/// The data the entity was made from, whatever data it shows (EntityData).
+		/// </summary>
+		public EntityData EntityDataActual
 		{
 			get { return entityData; }
 		}
@@ -170,6 +183,7 @@ namespace Mimenia.SDK.Entities
 			entity.Init();
 			if (_controller.Started)
 				entity.Start();
+			OnEntityCreate.Execute(entity);
 			return entity;
 		}
 
@@ -342,6 +356,14 @@ namespace Mimenia.SDK.Entities
 			OnThisEntityVisibility.Execute(view, false);
 			if (view != null)
 				UnityEngine.Object.Destroy(view.gameObject);
+		}
+
+		/// <summary>
+		/// The first T on the entity's view or below it; null while the map does not show it.
+		/// </summary>
+		public T GetViewComponentInChildren<T>() where T : Component
+		{
+			return ViewObject != null ? ViewObject.GetComponentInChildren<T>() : null;
 		}
 
 		/// <summary>

@@ -32,6 +32,14 @@ namespace Mimenia.SDK
             return _coins > 0 ? (_coins + Settings.coinsPerGem - 1) / Settings.coinsPerGem : 0;
         }
 
+        /// <summary>
+        /// The speed-up of something of a category (an entity's, a quest's): priced by its time.
+        /// </summary>
+        public static int SpeedUpPrice(long _seconds, Enum _category)
+        {
+            return SpeedUpPrice(_seconds);
+        }
+
         private void OnValidate()
         {
             PriceCalculationModified.Execute();

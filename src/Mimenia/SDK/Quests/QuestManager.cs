@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using Mimenia.SDK.Plugins;
+using UnityEngine;
+
+namespace Mimenia.SDK.Quests
+{
+	/// <summary>
+	/// The home player's story quests (Player.Quests), a part saved with it: the quests complete
+	/// and the progress of those running. Once the player has loaded, and at each level-up, each
+	/// quest of QuestDatabase whose level and required quests are reached begins.
+	/// </summary>
+	public class QuestManager : PlayerStored
+	{
+		public const string NameShort = "q";
+		public const string NameFull = "Quests";
+
+		private readonly List<int> complete = new List<int>();
+		private readonly Dictionary<int, QuestActions> playing = new Dictionary<int, QuestActions>();
+		private JsonObject savedProgress;
+
+		public bool IsPlayingOrComplete(QuestData _quest)
+		{
+			return _quest != null && (complete.Contains(_quest.id) || playing.ContainsKey(_quest.id));
+		}
+
+		private void OnEnable()
+		{
+			Player.OnLoaded += OnPlayerLoaded;
+			Player.OnLevelUp += BeginAvailable;
+		}
+
+		private void OnDisable()
+		{
+			Player.OnLoaded -= OnPlayerLoaded;
+			Player.OnLevelUp -= BeginAvailable;
+		}
+
+		private void OnPlayerLoaded(Player _player, bool _isFirstLoad)
+		{
+			BeginAvailable(_player);
+		}
+
+		private void BeginAvailable(Player _player)
+		{
+			if (_player != Player || !Player.IsCurrent() || QuestDatabase.Instance == null)
+				return;
+			foreach (DatabaseEntry entry in QuestDatabase.Instance.entries)
+			{
+				var quest = (QuestData) entry;
+				if (IsPlayingOrComplete(quest) || Player.level < quest.Level || !quest.RequiredQuests.TrueForAll(complete.Contains))
+					continue;
+				QuestActions actions = Instantiate(quest.prefab);
+				actions.name = quest.name;
+				playing[quest.id] = actions;
+				actions.Begin(quest, JSONHelper.Get(savedProgress, quest.id.ToString(), (JsonArray) null), Done);
+			}
+		}
+
+		private void Done(QuestActions _actions)
+		{
+			playing.Remove(_actions.Data.id);
+			complete.Add(_actions.Data.id);
+			Destroy(_actions.gameObject);
+			Player.Items.AddItems(_actions.Data.Rewards, null, StatisticTag.QUEST, Items.ProcessMethod.DirectCount);
+			Player.Save();
+			BeginAvailable(Player);
+		}
+
+		public override void BeforeDeserialize()
+		{
+			foreach (QuestActions actions in playing.Values)
+				Destroy(actions.gameObject);
+			playing.Clear();
+			complete.Clear();
+		}
+
+		public override JsonObject Serialize()
+		{
+			var data = new JsonObject();
+			var done = new JsonArray();
+			foreach (int id in complete)
+				done.Add(id);
+			data["c"] = done;
+			var progress = new JsonObject();
+			foreach (KeyValuePair<int, QuestActions> pair in playing)
+				progress[pair.Key.ToString()] = pair.Value.Serialize();
+			data["p"] = progress;
+			return data;
+		}
+
+		public override void Deserialize(JsonObject _data)
+		{
+			foreach (object id in JSONHelper.Get(_data, "c", new JsonArray()))
+				complete.Add(id.Cast(0));
+			savedProgress = JSONHelper.Get(_data, "p", (JsonObject) null);
+		}
+	}
+}
