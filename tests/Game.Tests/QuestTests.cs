@@ -59,4 +59,61 @@ public class QuestTests : EngineTest {
         Assert.True(Player.Current.Quests.IsPlayingOrComplete(quest));
         Assert.Null(GameObject.Find("board_orders"));
     }
+
+    [Fact]
+    public void AQuestBeginsOnlyOnceItsLevelAndItsRequiredQuestAreReached() {
+        StartPastTutorial();
+        var next = QuestDatabase.Instance[2];
+        Assert.False(Player.Current.Quests.IsPlayingOrComplete(next));
+        var board = PlaceBoard();
+        Assert.False(Player.Current.Quests.IsPlayingOrComplete(next));
+        Deliver(board, board.Tasks[0]);
+        Deliver(board, board.Tasks[1]);
+        Assert.True(Player.Current.Quests.IsPlayingOrComplete(next));
+    }
+
+    [Fact]
+    public void ARejectedOrderWaitsInItsSlotAcrossASaveThenANewOrderTakesIt() {
+        var host = StartPastTutorial();
+        var board = PlaceBoard();
+        board.ViewObjectCreate();
+        var order = board.Tasks[0];
+        Assert.True(board.TryRejectQuest(order));
+        Assert.Same(order, board.Tasks[0]);
+        Assert.DoesNotContain(order, Player.Current.Tasks.ActiveQuests);
+        Player.Current.Save(true);
+
+        host = StartGame();
+        board = Player.Current.Entities.GetEntity<EntityBoard>();
+        Assert.True(board.Tasks[0].time > 0);
+        Assert.DoesNotContain(board.Tasks[0], Player.Current.Tasks.ActiveQuests);
+        Assert.Equal(2, Player.Current.Tasks.ActiveQuests.Count);
+        host.Execute("wait 301");
+        Assert.Equal(-1, board.Tasks[0].time);
+        Assert.Equal(3, Player.Current.Tasks.ActiveQuests.Count);
+    }
+
+    [Fact]
+    public void AnOrderOfAnUnskippableGeneratorCannotBeRejected() {
+        StartPastTutorial();
+        TaskDatabase.instance[0].Skipable = false;
+        var board = PlaceBoard();
+        Assert.False(board.TryRejectQuest(board.Tasks[0]));
+        Assert.Equal(-1, board.Tasks[0].time);
+        Assert.Contains(board.Tasks[0], Player.Current.Tasks.ActiveQuests);
+    }
+
+    [Fact]
+    public void AnOrderWithoutItsGoodsAsksToBuyThemAndPaysNothingUntilThen() {
+        StartPastTutorial();
+        var board = PlaceBoard();
+        var order = board.Tasks[0];
+        foreach (var task in order.tasks)
+            Player.Current.Items.RemoveItem(task.itemID, Player.Current.Items.ItemCount(task.itemID), null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+        int coins = Player.Current.Items.ItemCount(1);
+        board.TryCompleteQuest(order);
+        Assert.True(Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UINeedResourcesInterface>().IsOpened);
+        Assert.Equal(coins, Player.Current.Items.ItemCount(1));
+        Assert.Equal(QuestState.Active, order.state);
+    }
 }

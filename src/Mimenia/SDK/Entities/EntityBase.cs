@@ -217,7 +217,8 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
-		/// Called once the entity is made (and loaded): the place to take its data objects.
+		/// Called once the entity is made, before a saved entity reads its own data: the place to take
+		/// its data objects.
 		/// </summary>
 		protected virtual void Init()
 		{
@@ -240,7 +241,7 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
-		/// Loads a saved entity: its components' data, then its own.
+		/// Loads a saved entity: its components' data, then, made ready (Init), its own.
 		/// </summary>
 		internal void Load(JsonObject _data)
 		{
@@ -252,8 +253,8 @@ namespace Mimenia.SDK.Entities
 					data.Deserialize(part);
 			}
 			position = new Vector3(JSONHelper.Get(_data, "x", 0f), 0f, JSONHelper.Get(_data, "z", 0f));
-			Deserialize(_data);
 			Init();
+			Deserialize(_data);
 		}
 
 		/// <summary>

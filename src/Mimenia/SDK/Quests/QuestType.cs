@@ -25,8 +25,7 @@ namespace Mimenia.SDK.Quests
 	public enum QuestState
 	{
 		Active,
-		Complete,
-		Rejected
+		Complete
 	}
 
 	/// <summary>

@@ -54,7 +54,8 @@ namespace Mimenia.SDK.Quests
 		}
 
 		/// <summary>
-		/// A saved quest back; an active one counts again among ActiveQuests.
+		/// A saved quest back; one neither complete nor rejected (waiting to be replaced, its time
+		/// set) counts again among ActiveQuests.
 		/// </summary>
 		public QuestInfo AddQuest(JsonObject _data)
 		{
@@ -68,7 +69,7 @@ namespace Mimenia.SDK.Quests
 		private QuestInfo Add(QuestInfo _quest)
 		{
 			_quest.Manager = this;
-			if (_quest.state == QuestState.Active)
+			if (_quest.state == QuestState.Active && _quest.time <= 0)
 			{
 				ActiveQuests.Add(_quest);
 				OnUpdate.Execute();
@@ -87,18 +88,15 @@ namespace Mimenia.SDK.Quests
 		}
 
 		/// <summary>
-		/// False for a quest that cannot be skipped, which stays active.
+		/// Takes the quest off the active ones; false for a quest that cannot be skipped, which
+		/// stays.
 		/// </summary>
 		public bool QuestReject(QuestInfo _quest)
 		{
 			if (!_quest.IsSkipable)
 				return false;
-			if (_quest.state == QuestState.Active)
-			{
-				_quest.state = QuestState.Rejected;
-				ActiveQuests.Remove(_quest);
+			if (ActiveQuests.Remove(_quest))
 				OnUpdate.Execute();
-			}
 			return true;
 		}
 
