@@ -55,6 +55,9 @@ public class GameCamera : MonoBehaviour
     private bool reaching;
 
     private Vector3 pressPosition;
+
+    /// <summary>Objects watched until the drag under way ends: owner, object, call on a drop over it.</summary>
+    private static readonly Dictionary<object, KeyValuePair<GameObject, Action>> dragOverObservers = new Dictionary<object, KeyValuePair<GameObject, Action>>();
     private bool dragging;
     private Camera view;
 
@@ -140,6 +143,8 @@ public class GameCamera : MonoBehaviour
             if (OnDragStart != null)
                 OnDragStart(target);
         }
+        if (Input.GetMouseButtonUp(0) && dragOverObservers.Count > 0)
+            DropOver();
         if (Input.GetMouseButtonUp(0) && !IsOverUI() && (GetRestrictions() & Restrictions.Clicks) == 0)
         {
             if ((Input.mousePosition - pressPosition).magnitude < threshold)
@@ -149,6 +154,26 @@ public class GameCamera : MonoBehaviour
                 Click();
             }
         }
+    }
+
+    /// <summary>
+    /// Until the drag under way (one out of a window) ends, watches _target: released over it, the
+    /// drag calls _onDrop. An owner watches one object at a time.
+    /// </summary>
+    public static void StartDragOverObserving(object _owner, GameObject _target, Action _onDrop)
+    {
+        dragOverObservers[_owner] = new KeyValuePair<GameObject, Action>(_target, _onDrop);
+    }
+
+    private void DropOver()
+    {
+        RaycastHit hit;
+        GameObject over = view != null && Physics.Raycast(view.ScreenPointToRay(Input.mousePosition), out hit) ? hit.collider.gameObject : null;
+        var observers = new List<KeyValuePair<GameObject, Action>>(dragOverObservers.Values);
+        dragOverObservers.Clear();
+        foreach (KeyValuePair<GameObject, Action> observer in observers)
+            if (over != null && observer.Key == over)
+                observer.Value();
     }
 
     private void Click()

@@ -116,4 +116,21 @@ public class QuestTests : EngineTest {
         Assert.Equal(coins, Player.Current.Items.ItemCount(1));
         Assert.Equal(QuestState.Active, order.state);
     }
+
+    [Fact]
+    public void AnOrderDraggedOutOfTheMobsMenuAndDroppedOnItsCitizenCompletesIt() {
+        var host = StartPastTutorial();
+        var mob = new GameObject("Citizen").AddComponent<Mob>();
+        mob.transform.position = new Vector3(2, 0, 2);
+        mob.index = 1;
+        host.Execute("wait 0.1");
+        int completed = -1;
+        UIEventManager.onUnitOrderComplete = _index => completed = _index;
+        UIEventManager.onMobMenuDragEnd = () => { };
+
+        UIEventManager.onMobMenuDragStart(1);
+        Assert.True(UnityEngine.StandIn.Pointer.Drag(GameObject.Find("HUD"), mob.gameObject));
+        host.Execute("wait 0.1");
+        Assert.Equal(1, completed);
+    }
 }
