@@ -130,6 +130,13 @@ public static partial class Extensions {
             _action(_arg1, _arg2);
     }
 
+    /// <summary>
+    /// The sign of each coordinate (1 for zero).
+    /// </summary>
+    public static Vector3 Sign(this Vector3 _vector) {
+        return new Vector3(Mathf.Sign(_vector.x), Mathf.Sign(_vector.y), Mathf.Sign(_vector.z));
+    }
+
     public static Vector3 SetY(this Vector3 _vector, float _y) {
         _vector.y = _y;
         return _vector;

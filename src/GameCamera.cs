@@ -40,6 +40,14 @@ public class GameCamera : MonoBehaviour
 
     public static GameCamera instance;
 
+    /// <summary>The camera's transform.</summary>
+    public static Transform Transform { get; private set; }
+
+    /// <summary>How far the camera is zoomed out: 0 nearest, 1 farthest.</summary>
+    public float zoom { get; private set; }
+
+    public Camera camera { get { return view; } }
+
     public event EventHandler preClick;
 
     public event Action<Transform> OnDragStart;
@@ -120,6 +128,7 @@ public class GameCamera : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        Transform = transform;
         view = GetComponent<Camera>();
     }
 
