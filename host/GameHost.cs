@@ -33,9 +33,21 @@ public class GameHost {
         Engine.Reset();
         foreach (var order in ScriptOrder) Engine.ScriptOrder[order.Key] = order.Value;
         PlayerPrefs.Reload();
+        RuntimeInitialize();
         SceneManager.sceneLoaded += OnSceneLoaded;
         new GameObject("GameLoader").AddComponent<GameLoader>();
         Engine.Step();
+    }
+
+    static bool initialized;
+
+    /// <summary>As Unity does once when the game loads: the scripts' [RuntimeInitializeOnLoadMethod] methods.</summary>
+    static void RuntimeInitialize() {
+        if (initialized) return;
+        initialized = true;
+        foreach (var type in typeof(GameLoader).Assembly.GetTypes())
+            foreach (var method in type.GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                if (method.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false)) method.Invoke(null, null);
     }
 
     void OnSceneLoaded(Scene scene, LoadSceneMode mode) {

@@ -301,6 +301,10 @@ public static partial class Extensions {
         return Array.IndexOf(_array, _value);
     }
 
+    public static bool Contains<T>(this T[] _array, T _value) {
+        return Array.IndexOf(_array, _value) >= 0;
+    }
+
     public static T[] ToArray<T>(this T[] _array) {
         return (T[])_array.Clone();
     }

@@ -35,6 +35,21 @@ namespace Mimenia.SDK.Entities
 		public Sprite CollectorImage;
 
 		/// <summary>
+		/// The window that a tap on a producer opens (unset: none).
+		/// </summary>
+		public TypeSerialized Window;
+
+		/// <summary>
+		/// How many jobs the queue holds at first, the running one counted.
+		/// </summary>
+		public int QueueSlots = 2;
+
+		/// <summary>
+		/// The gem price of each slot bought after those, in order; no more are sold.
+		/// </summary>
+		public List<int> SlotPrices = new List<int>();
+
+		/// <summary>
 		/// The recipe making the item with that id; null when none does.
 		/// </summary>
 		public ItemCraftData GetRecipe(int _itemId)
@@ -64,15 +79,20 @@ namespace Mimenia.SDK.Entities
 		{
 			Recipe = _recipe;
 			Timer = _recipe.Time;
-			Count = _recipe.Item.Count;
+			Count = _recipe.Item != null ? _recipe.Item.Count : 0;
 		}
 
 		/// <summary>
-		/// The id of the item made.
+		/// The id of the item made (-1: a job that only takes time).
 		/// </summary>
 		public int ID
 		{
-			get { return Recipe.Item.id; }
+			get { return Recipe.Item != null ? Recipe.Item.id : -1; }
+		}
+
+		public ItemData AsItem
+		{
+			get { return Recipe.Item != null ? Recipe.Item.Data : null; }
 		}
 	}
 }

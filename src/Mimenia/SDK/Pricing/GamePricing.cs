@@ -27,6 +27,15 @@ namespace Mimenia.SDK
             return _seconds > 0 ? (int)((_seconds + Settings.secondsPerGem - 1) / Settings.secondsPerGem) : 0;
         }
 
+        /// <summary>
+        /// The gem price of ending the running job at once.
+        /// </summary>
+        public static int SpeedUpPrice(Entities.ComponentJobQueueData _jobs)
+        {
+            Entities.EntityJob job = _jobs.GetCurrentJob();
+            return job != null ? SpeedUpPrice((long)Math.Ceiling(job.Timer)) : 0;
+        }
+
         public static int CoinPrice(int _coins)
         {
             return _coins > 0 ? (_coins + Settings.coinsPerGem - 1) / Settings.coinsPerGem : 0;
