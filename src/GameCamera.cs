@@ -25,6 +25,29 @@ public class GameCamera : MonoBehaviour
         NoBase = 8
     }
 
+    /// <summary>
+    /// Zoom levels, from the nearest.
+    /// </summary>
+    public enum ZoomLevel
+    {
+        MIN,
+        Close,
+        Normal,
+        Default,
+        Far
+    }
+
+    private static readonly Dictionary<ZoomLevel, float> zoomValues = new Dictionary<ZoomLevel, float> {
+        { ZoomLevel.MIN, 0f }, { ZoomLevel.Close, 0.25f }, { ZoomLevel.Normal, 0.5f }, { ZoomLevel.Default, 0.5f }, { ZoomLevel.Far, 1f }
+    };
+
+    /// <summary>
+    /// The camera's distance from the point it looks at, zoomed nearest and farthest.
+    /// </summary>
+    private const float NearDistance = 8f, FarDistance = 30f;
+
+    private const float ZoomTime = 0.3f;
+
     private const Restrictions All = Restrictions.Clicks | Restrictions.Move | Restrictions.SwipeUp | Restrictions.NoBase;
 
     private class Restriction
@@ -56,6 +79,9 @@ public class GameCamera : MonoBehaviour
     public static event Action<Transform> OnClick;
     /// <summary>A click hit no object.</summary>
     public static event Action OnEmptyClick;
+
+    /// <summary>A drag over no object began to scroll the map.</summary>
+    public static event Action OnScrollBegin;
 
     /// <summary>Raised once the camera has reached the point Show moved it to; its handlers are then dropped.</summary>
     public event EventHandler onCameraReach;
@@ -130,6 +156,7 @@ public class GameCamera : MonoBehaviour
         instance = this;
         Transform = transform;
         view = GetComponent<Camera>();
+        zoom = Mathf.InverseLerp(NearDistance, FarDistance, Vector3.Distance(transform.position, GetPivot()));
     }
 
     private void Update()
@@ -148,6 +175,8 @@ public class GameCamera : MonoBehaviour
             Transform target = view != null && Physics.Raycast(view.ScreenPointToRay(pressPosition), out hit) ? hit.collider.transform : null;
             if (OnDragStart != null)
                 OnDragStart(target);
+            if (target == null)
+                OnScrollBegin.Execute();
         }
         if (Input.GetMouseButtonUp(0) && !IsOverUI() && (GetRestrictions() & Restrictions.Clicks) == 0)
         {
@@ -182,14 +211,89 @@ public class GameCamera : MonoBehaviour
         return new Plane(Vector3.up, Vector3.zero).Raycast(ray, out distance) ? ray.GetPoint(distance) : ray.origin.SetY(0);
     }
 
-    /// <summary>Moves the camera over the ground so that it looks at _position.</summary>
-    public void Show(Vector3 _position)
+    /// <summary>The point of the ground the camera looks at.</summary>
+    public Vector3 GetPivot()
     {
         Ray ray = new Ray(transform.position, transform.forward);
         float distance;
-        Vector3 looked = new Plane(Vector3.up, Vector3.zero).Raycast(ray, out distance) ? ray.GetPoint(distance) : transform.position.SetY(0);
-        transform.position += (_position - looked).SetY(0);
+        return new Plane(Vector3.up, Vector3.zero).Raycast(ray, out distance) ? ray.GetPoint(distance) : transform.position.SetY(0);
+    }
+
+    /// <summary>Moves the camera over the ground so that it looks at _position.</summary>
+    public void Show(Vector3 _position)
+    {
+        transform.position += (_position - GetPivot()).SetY(0);
         reaching = true;
+    }
+
+    public void Show(MapObject _object)
+    {
+        Show(_object.transform.position);
+    }
+
+    public void Zoom(ZoomLevel _level, bool _animated = true)
+    {
+        Zoom(zoomValues[_level], _animated);
+    }
+
+    /// <summary>
+    /// Moves the camera along its view to _zoom (0 nearest, 1 farthest), looking at the same point.
+    /// </summary>
+    public void Zoom(float _zoom, bool _animated = true)
+    {
+        StopCoroutine("ZoomRoutine");
+        if (_animated && gameObject.activeInHierarchy)
+            StartCoroutine("ZoomRoutine", Mathf.Clamp01(_zoom));
+        else
+            SetZoom(Mathf.Clamp01(_zoom));
+    }
+
+    private System.Collections.IEnumerator ZoomRoutine(float _zoom)
+    {
+        float from = zoom;
+        for (float time = 0f; time < ZoomTime; time += Time.deltaTime)
+        {
+            SetZoom(Mathf.Lerp(from, _zoom, time / ZoomTime));
+            yield return null;
+        }
+        SetZoom(_zoom);
+    }
+
+    private void SetZoom(float _zoom)
+    {
+        Vector3 pivot = GetPivot();
+        zoom = _zoom;
+        transform.position = pivot - transform.forward * Mathf.Lerp(NearDistance, FarDistance, _zoom);
+    }
+
+    /// <summary>The object under the pointer; null over none.</summary>
+    public GameObject GetScreenPointObject()
+    {
+        RaycastHit hit;
+        return Physics.Raycast(view.ScreenPointToRay(Input.mousePosition), out hit) ? hit.collider.gameObject : null;
+    }
+
+    /// <summary>The objects under the pointer, the nearest first.</summary>
+    public GameObject[] GetScreenPointObjects()
+    {
+        return Array.ConvertAll(Physics.RaycastAll(view.ScreenPointToRay(Input.mousePosition)), _hit => _hit.collider.gameObject);
+    }
+
+    /// <summary>Sorts the entities by their distance from _point, the nearest first.</summary>
+    public void SortByDistance(List<Mimenia.SDK.Entities.EntityBase> _entities, Vector3 _point)
+    {
+        _entities.Sort((_a, _b) => (_a.ViewObjectWorldPosition - _point).sqrMagnitude.CompareTo((_b.ViewObjectWorldPosition - _point).sqrMagnitude));
+    }
+
+    /// <summary>Of the entities that meet _condition, the one nearest to the point the camera looks at; null when none does.</summary>
+    public Mimenia.SDK.Entities.EntityBase FindNearest(Mimenia.SDK.Entities.EntityBase[] _entities, Func<Mimenia.SDK.Entities.EntityBase, bool> _condition)
+    {
+        Vector3 pivot = GetPivot();
+        Mimenia.SDK.Entities.EntityBase nearest = null;
+        foreach (Mimenia.SDK.Entities.EntityBase entity in _entities)
+            if (_condition(entity) && (nearest == null || (entity.ViewObjectWorldPosition - pivot).sqrMagnitude < (nearest.ViewObjectWorldPosition - pivot).sqrMagnitude))
+                nearest = entity;
+        return nearest;
     }
 
     private void LateUpdate()

@@ -25,6 +25,11 @@ namespace Mimenia.SDK
 			get { return value ^ key; }
 		}
 
+		public int count
+		{
+			get { return Value; }
+		}
+
 		public static implicit operator int(ProtectedValue _value)
 		{
 			return _value.Value;

@@ -83,6 +83,14 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// The player's entities of that category.
+		/// </summary>
+		public List<EntityBase> GetEntities(EntityCategory _category)
+		{
+			return entities.FindAll(_e => _e.EntityData.Category == _category);
+		}
+
+		/// <summary>
 		/// The player's entities made from the data with that id.
 		/// </summary>
 		public List<EntityBase> GetEntities(int _id)

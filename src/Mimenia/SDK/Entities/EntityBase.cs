@@ -35,6 +35,14 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// As a Unity object: true for an entity, false for none.
+		/// </summary>
+		public static implicit operator bool(EntityBase _entity)
+		{
+			return !ReferenceEquals(_entity, null);
+		}
+
+		/// <summary>
 		/// The player whose town holds the entity.
 		/// </summary>
 		public Player Player { get; internal set; }

@@ -5,5 +5,21 @@ namespace Mimenia.SDK.Entities
 	/// </summary>
 	public class EntityFarm : EntityProducer
 	{
+		/// <summary>
+		/// No field of the home player grows the item or holds it to collect: all of it was sown
+		/// and spent.
+		/// </summary>
+		public static bool IsAllSpent(int _itemId)
+		{
+			foreach (EntityBase entity in Player.Current.Entities.GetEntities(EntityCategory.Farm))
+			{
+				var farm = entity as EntityFarm;
+				if (farm == null) continue;
+				EntityJob job = farm.jobs.GetCurrentJob();
+				if ((job != null && job.ID == _itemId) || farm.GetDrop().Contains(_d => _d.ID == _itemId))
+					return false;
+			}
+			return true;
+		}
 	}
 }

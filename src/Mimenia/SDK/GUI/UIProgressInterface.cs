@@ -50,6 +50,41 @@ namespace Mimenia.SDK
 			Tick();
 		}
 
+		/// <summary>
+		/// Shows the running job of an entity.
+		/// </summary>
+		public override bool Open(Entities.EntityBase _entity)
+		{
+			Open(new[] { _entity.GetData<Entities.ComponentJobQueueData>() }, true);
+			return IsOpened;
+		}
+
+		/// <summary>
+		/// Shows the running job of the first of _targets, or, with _autoMainTarget, the one that
+		/// ends first; its speed-up pays gems and ends it at once.
+		/// </summary>
+		public void Open(Entities.ComponentJobQueueData[] _targets, bool _autoMainTarget)
+		{
+			Entities.ComponentJobQueueData main = null;
+			foreach (Entities.ComponentJobQueueData target in _targets)
+			{
+				if (target == null || !target.GotJob()) continue;
+				if (main == null || (_autoMainTarget && target.GetCurrentJob().Timer < main.GetCurrentJob().Timer))
+					main = target;
+				if (!_autoMainTarget) break;
+			}
+			if (main == null) return;
+			Entities.EntityJob job = main.GetCurrentJob();
+			Open(Clocks.time + (long)Math.Ceiling(job.Timer), (int)job.Recipe.Time, main.Entity.EntityData.name.Localize(), () =>
+			{
+				Payment.Pay(new Items.Item(main.Entity.Player.Items.Gems.id, GamePricing.SpeedUpPrice(main)), Plugins.StatisticTag.JOB_SPEED_UP, () =>
+				{
+					main.DoCurrentJob();
+					Close();
+				}, null, main.Entity.ViewGameObject);
+			}, () => GamePricing.SpeedUpPrice(main));
+		}
+
 		void Tick()
 		{
 			long left = Math.Max(0, finishTime - Clocks.time);

@@ -208,6 +208,16 @@ namespace Mimenia.SDK.GUI
 			return GUIManager.Instance.OpenWindow<T>();
 		}
 
+		/// <summary>
+		/// Opens the window of type T for an entity of the town.
+		/// </summary>
+		public static T Open<T>(Entities.EntityBase _entity) where T : WindowBase
+		{
+			T window = GUIManager.Instance.GetWindow<T>();
+			window.Open(_entity);
+			return window;
+		}
+
 		public static void Close<T>() where T : WindowBase
 		{
 			GUIManager.Instance.CloseWindow<T>();

@@ -58,7 +58,7 @@ namespace Mimenia.SDK.Items
 		/// <summary>
 		/// The item's data, as Data.
 		/// </summary>
-		public static explicit operator ItemData(Item _item)
+		public static implicit operator ItemData(Item _item)
 		{
 			return _item.Data;
 		}

@@ -49,6 +49,15 @@ public class ItemData : DatabaseEntry
 	{
 		return Category.ToString();
 	}
+
+	/// <summary>
+	/// The recipe by which entities of _entity make this item; null when they make none.
+	/// </summary>
+	public ItemCraftData GetRecipe(EntityData _entity)
+	{
+		var settings = _entity.GetSettings<Mimenia.SDK.Entities.ComponentJobQueueSettings>();
+		return settings != null ? settings.GetRecipe(id) : null;
+	}
 }
 
 /// <summary>
