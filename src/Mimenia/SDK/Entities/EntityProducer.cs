@@ -6,8 +6,8 @@ using Mimenia.SDK.Plugins;
 namespace Mimenia.SDK.Entities
 {
 	/// <summary>
-	/// A building that produces through its job queue: a tap collects what waits, or opens its
-	/// window to start a job.
+	/// A building that produces through its job queue: a tap collects what waits, shows the running
+	/// job's progress, or opens its window to start a job.
 	/// </summary>
 	[UnityEngine.RequireComponent(typeof(ComponentJobQueue))]
 	public class EntityProducer : EntityBase
@@ -57,7 +57,15 @@ namespace Mimenia.SDK.Entities
 			{
 				return false;
 			}
-			if (!IsReady() || !TryCollect())
+			if (IsReady() && TryCollect())
+			{
+				return true;
+			}
+			if (IsWorking())
+			{
+				WindowBase.Open<UIProgressInterface>(this);
+			}
+			else
 			{
 				OpenWindow();
 			}
