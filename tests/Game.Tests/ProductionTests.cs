@@ -10,7 +10,8 @@ using Xunit;
 /// <summary>
 /// The workshop (entity 6) makes a bread (id 12) of two wheat (id 10) in 30 s, two jobs at a
 /// time, a third and fourth slot for 5 and 10 gems; the forge (entity 7) crafts three nails (id 21)
-/// of a plank (id 20). A new profile's barn holds 10 wheat of 50 places.
+/// of a plank (id 20); rubbish (entity 8) is cleared in two stages, a nail each. A new profile's
+/// barn holds 10 wheat of 50 places.
 /// </summary>
 public class ProductionTests : EngineTest {
     PlayerItems Items { get { return Player.Current.Items; } }
@@ -64,6 +65,20 @@ public class ProductionTests : EngineTest {
         host.Execute("tap forge");
         Assert.Equal(3, Items.ItemCount(21));
         Assert.False(forge.jobs.GotDrop());
+    }
+
+    [Fact]
+    public void RubbishIsClearedOneToolAStageAndGoesWithItsLastStage() {
+        var host = StartPastTutorial();
+        var rubbish = (EntityCollectable)Place(host, 8);
+        Assert.False(rubbish.Collect(false));
+        Items.AddItem(21, 2, null, StatisticTag.NONE);
+        Assert.True(rubbish.Collect(false));
+        Assert.Equal(1, rubbish.Lives);
+        Assert.True(rubbish.Collect(false));
+        host.Execute("wait 1");
+        Assert.Equal(0, Items.ItemCount(21));
+        Assert.Null(Player.Current.Entities.GetEntity("rubbish"));
     }
 
     [Fact]
