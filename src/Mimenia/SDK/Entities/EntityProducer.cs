@@ -51,7 +51,7 @@ namespace Mimenia.SDK.Entities
 			}
 		}
 
-		private bool OnSelect(bool _isSelf)
+		protected virtual bool OnSelect(bool _isSelf)
 		{
 			if (!_isSelf)
 			{
