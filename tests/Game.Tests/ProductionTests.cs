@@ -8,9 +8,9 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
-/// The workshop (entity 6) makes a bread (id 12) of two wheat (id 10) in 30 s, two jobs at a
-/// time, a third and fourth slot for 5 and 10 gems; the forge (entity 7) crafts three nails (id 21)
-/// of a plank (id 20); rubbish (entity 8) is cleared in two stages, a nail each. A new profile's
+/// The workshop (entity 20) makes a bread (id 12) of two wheat (id 10) in 30 s, two jobs at a
+/// time, a third and fourth slot for 5 and 10 gems; the forge (entity 21) crafts three nails (id 21)
+/// of a plank (id 20); rubbish (entity 22) is cleared in two stages, a nail each. A new profile's
 /// barn holds 10 wheat of 50 places.
 /// </summary>
 public class ProductionTests : EngineTest {
@@ -26,7 +26,7 @@ public class ProductionTests : EngineTest {
     [Fact]
     public void AJobRunsItsTimeShowsItsProductOverTheBuildingAndATapCollectsItIntoStorage() {
         var host = StartPastTutorial();
-        var workshop = (EntityProducer)Place(host, 6);
+        var workshop = (EntityProducer)Place(host, 20);
         Assert.True(workshop.StartJob(ItemDatabase.instance[12]));
         Assert.Equal(8, Items.ItemCount(10));
         host.Execute("tap workshop");
@@ -45,7 +45,7 @@ public class ProductionTests : EngineTest {
     [Fact]
     public void SpeedingUpAJobPaysItsGemsAndEndsIt() {
         var host = StartPastTutorial();
-        var workshop = (EntityProducer)Place(host, 6);
+        var workshop = (EntityProducer)Place(host, 20);
         workshop.StartJob(ItemDatabase.instance[12]);
         host.Execute("tap workshop");
         int gems = Items.Gems.Count, price = GamePricing.SpeedUpPrice(workshop.jobs);
@@ -59,7 +59,7 @@ public class ProductionTests : EngineTest {
     [Fact]
     public void ACrafterHandsItsGoodsOverWhenTapped() {
         var host = StartPastTutorial();
-        var forge = (EntityCrafter)Place(host, 7);
+        var forge = (EntityCrafter)Place(host, 21);
         forge.jobs.AddJob(forge.jobs.Settings.RecipeList[0]);
         host.Execute("wait 21");
         host.Execute("tap forge");
@@ -70,7 +70,7 @@ public class ProductionTests : EngineTest {
     [Fact]
     public void RubbishIsClearedOneToolAStageAndGoesWithItsLastStage() {
         var host = StartPastTutorial();
-        var rubbish = (EntityCollectable)Place(host, 8);
+        var rubbish = (EntityCollectable)Place(host, 22);
         Assert.False(rubbish.Collect(false));
         Items.AddItem(21, 2, null, StatisticTag.NONE);
         Assert.True(rubbish.Collect(false));
@@ -84,7 +84,7 @@ public class ProductionTests : EngineTest {
     [Fact]
     public void AFullStorageKeepsTheProductAtTheBuildingAndOffersToExtend() {
         var host = StartPastTutorial();
-        var workshop = (EntityProducer)Place(host, 6);
+        var workshop = (EntityProducer)Place(host, 20);
         workshop.StartJob(ItemDatabase.instance[12]);
         Items.AddItem(10, 42, null, StatisticTag.NONE);
         host.Execute("wait 31");
@@ -98,7 +98,7 @@ public class ProductionTests : EngineTest {
     [Fact]
     public void TooFewGoodsOrGemsStartNothingAndBuyNoSlot() {
         var host = StartPastTutorial();
-        var workshop = (EntityProducer)Place(host, 6);
+        var workshop = (EntityProducer)Place(host, 20);
         Items.RemoveItem(10, 9, null, StatisticTag.NONE);
         Assert.False(workshop.StartJob(ItemDatabase.instance[12]));
         Assert.Equal(1, Items.ItemCount(10));
