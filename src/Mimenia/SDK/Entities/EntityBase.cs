@@ -40,6 +40,14 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// As a Unity object: true for an entity, false for none.
+		/// </summary>
+		public static implicit operator bool(EntityBase _entity)
+		{
+			return !ReferenceEquals(_entity, null);
+		}
+
+		/// <summary>
 		/// The data the entity was made from, whatever data it shows (EntityData).
 		/// </summary>
 		public EntityData EntityDataActual
