@@ -46,12 +46,14 @@ public class TaskData : DatabaseEntry
 	}
 
 	/// <summary>
-	/// A new order for a player of level _level: up to TaskPositionsMax goods open at that level,
-	/// their counts sharing the order's price (TaskPrice) over its size (TaskSize), the currency
-	/// rewards priced by the goods, and by chance (ItemDropProbability) some goods of RewardList.
+	/// A new order for the home player: up to TaskPositionsMax goods open at its level (first
+	/// _preferedItem, when the list has it), their counts sharing the order's price (TaskPrice)
+	/// over its size (TaskSize), the currency rewards priced by the goods, and by chance
+	/// (ItemDropProbability) some goods of RewardList.
 	/// </summary>
-	public QuestInfo Generate(int _level)
+	public QuestInfo Generate(ItemData _preferedItem = null)
 	{
+		int _level = Player.Current.level;
 		TaskDatabase.CategorySettings s = TaskDatabase.instance.Settings.Find(c => c.Category == Category) ?? new TaskDatabase.CategorySettings();
 		var quest = new QuestInfo { OwnerID = id, type = Category };
 		var L = new Expression.Arg("L", _level);
@@ -64,7 +66,7 @@ public class TaskData : DatabaseEntry
 		var rewardCounts = new Dictionary<ItemData, float>();
 		for (int p = 0; p < positions; p++)
 		{
-			ItemData item = goods[UnityEngine.Random.Range(0, goods.Count)];
+			ItemData item = p == 0 && goods.Contains(_preferedItem) ? _preferedItem : goods[UnityEngine.Random.Range(0, goods.Count)];
 			goods.Remove(item);
 			var itemArgs = new[] { L, R, new Expression.Arg("P", item.BasicPrice), new Expression.Arg("S", size / positions),
 				new Expression.Arg("SF", size), new Expression.Arg("E", item.ExpOnUse), new Expression.Arg("l", item.Level),

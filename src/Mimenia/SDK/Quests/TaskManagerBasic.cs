@@ -44,13 +44,13 @@ namespace Mimenia.SDK.Quests
 		}
 
 		/// <summary>
-		/// A new quest of _generator, made for the player's level; null without a generator.
+		/// A new quest of _generator; null without a generator.
 		/// </summary>
 		public QuestInfo AddQuest(TaskData _generator)
 		{
 			if (_generator == null)
 				return null;
-			return Add(_generator.Generate(Player.level));
+			return Add(_generator.Generate());
 		}
 
 		/// <summary>
