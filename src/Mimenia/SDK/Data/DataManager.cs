@@ -21,7 +21,7 @@ public class DataManager : MonoBehaviour
 	private TaskDatabase taskDatabase;
 
 	[SerializeField]
-	private Mimenia.SDK.Quests.QuestDatabase questDatabase;
+	private QuestDatabase questDatabase;
 
 	public static ItemDatabase items
 	{
@@ -38,7 +38,7 @@ public class DataManager : MonoBehaviour
 		get { return instance != null ? instance.taskDatabase : null; }
 	}
 
-	public static Mimenia.SDK.Quests.QuestDatabase quests
+	public static QuestDatabase quests
 	{
 		get { return instance != null ? instance.questDatabase : null; }
 	}

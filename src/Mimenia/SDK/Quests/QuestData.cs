@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Mimenia.SDK.Items;
 using UnityEngine;
 
-namespace Mimenia.SDK.Quests
+namespace Mimenia.SDK
 {
 	/// <summary>
 	/// A story quest of QuestDatabase: from its level, once the quests it requires are complete,
