@@ -42,7 +42,7 @@ public class QuestTests : EngineTest {
 
     [Fact]
     public void AStoryQuestsProgressSurvivesASaveAndPaysWhenMet() {
-        var host = StartPastTutorial();
+        StartPastTutorial();
         var quest = QuestDatabase.Instance[1];
         Assert.True(Player.Current.Quests.IsPlayingOrComplete(quest));
         var board = PlaceBoard();
@@ -132,5 +132,19 @@ public class QuestTests : EngineTest {
         Assert.True(UnityEngine.StandIn.Pointer.Drag(GameObject.Find("HUD"), mob.gameObject));
         host.Execute("wait 0.1");
         Assert.Equal(1, completed);
+    }
+
+    [Fact]
+    public void TheWaitOfARejectedOrderIsBoughtWithGemsForTheTimeLeft() {
+        StartPastTutorial();
+        var board = PlaceBoard();
+        var order = board.Tasks[0];
+        board.TryRejectQuest(order);
+        Player.Current.Items.AddItem(2, 20, null, Mimenia.SDK.Plugins.StatisticTag.NONE, Mimenia.SDK.Items.ProcessMethod.DirectCount);
+        int gems = Player.Current.Items.ItemCount(2);
+        board.SpeedUp(order);
+        Assert.Equal(gems - GamePricing.SpeedUpPrice(300), Player.Current.Items.ItemCount(2));
+        Assert.Equal(-1, board.Tasks[0].time);
+        Assert.Contains(board.Tasks[0], Player.Current.Tasks.ActiveQuests);
     }
 }
