@@ -24,11 +24,27 @@ public class UnitPath
     }
 
     /// <summary>
+    /// Whether the path has no stop.
+    /// </summary>
+    public bool IsEmtpy()
+    {
+        return Positions.Count == 0;
+    }
+
+    /// <summary>
     /// The stop under the world point _point; null when none.
     /// </summary>
     public UnitPathPosition GetOverlapping(Vector3 _point)
     {
         return Positions.Find(_p => _p.Contains(_point));
+    }
+
+    /// <summary>
+    /// A stop taken at random; null when the path has none.
+    /// </summary>
+    public UnitPathPosition GetRandom()
+    {
+        return Positions.GetRandom();
     }
 
     /// <summary>

@@ -129,6 +129,8 @@ namespace Mimenia.SDK.Entities
 			var list = new JsonArray();
 			foreach (EntityBase entity in entities)
 			{
+				if (entity.IsTemporary)
+					continue;
 				JsonObject entityData = entity.Serialize();
 				if (entityData != null)
 					list.Add(entityData);
@@ -156,7 +158,7 @@ namespace Mimenia.SDK.Entities
 				}
 
 			var list = JSONHelper.Get(_data, "e", new JsonArray());
-			var loaded = new List<JsonObject>();
+			var loaded = new List<KeyValuePair<EntityBase, JsonObject>>();
 			foreach (JsonObject entityData in list)
 			{
 				// An entity whose data is gone from the database is dropped.
@@ -168,15 +170,43 @@ namespace Mimenia.SDK.Entities
 				ushort id = JSONHelper.Get(entityData, "id", (ushort) 0);
 				Add(entity, id > 0 ? id : (ushort?) null);
 				entity.Load(entityData);
-				loaded.Add(entityData);
+				loaded.Add(new KeyValuePair<EntityBase, JsonObject>(entity, entityData));
 			}
 
 			// Joined once all are loaded, then started; entities made while starting start at once.
-			for (int i = 0; i < loaded.Count; i++)
-				entities[i].AfterDeserialize(loaded[i]);
+			foreach (KeyValuePair<EntityBase, JsonObject> pair in loaded)
+				pair.Key.AfterDeserialize(pair.Value);
 			Started = true;
 			foreach (EntityBase entity in entities.ToArray())
 				entity.Start();
+			if (enabled)
+				Show();
+		}
+
+		/// <summary>
+		/// Shows the town on the map: the view of each entity on it (the others show in their
+		/// parents' views).
+		/// </summary>
+		private void Show()
+		{
+			foreach (EntityBase entity in entities.ToArray())
+				if (entity.Parent == null && entity.ViewObject == null)
+					entity.ViewObjectCreate();
+		}
+
+		private void OnEnable()
+		{
+			if (Started)
+				Show();
+		}
+
+		/// <summary>
+		/// A hidden town leaves the map to the town shown instead.
+		/// </summary>
+		private void OnDisable()
+		{
+			foreach (EntityBase entity in entities)
+				entity.ViewObjectDestroy();
 		}
 	}
 }
