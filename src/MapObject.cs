@@ -26,6 +26,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
     [SerializeField] private bool isFlipped;
 
     private bool clickable = true;
+    private bool madeCollider;
     private bool started;
     private Vector3 baseScale;
     private Coroutine selectRoutine;
@@ -101,16 +102,19 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
         objectList.Add(this);
         collidersWaiting++;
         Collider = GetComponent<BoxCollider>();
-        if (Collider != null)
-            Collider.enabled = false;
+        if (Collider == null)
+        {
+            Collider = gameObject.AddComponent<BoxCollider>();
+            madeCollider = true;
+        }
+        Collider.enabled = false;
     }
 
     /// <summary>Takes its cells and turns its collider on; the last to start raises OnAllCollidersActivated.</summary>
     private void Start()
     {
-        if (Collider == null)
+        if (madeCollider)
         {
-            Collider = gameObject.AddComponent<BoxCollider>();
             Collider.size = MapSize;
             Collider.center = new Vector3(0, MapSize.y * 0.5f, 0);
         }
@@ -133,7 +137,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
         {
             if (Map.instance.CurrenltyDragged == this)
                 Map.instance.DragCancel(true);
-            Map.instance.Deselect(this);
+            Deselect();
         }
         Map.ApplyNavArea(BoundingBox, this, false);
         OnRemove.Execute(this);
@@ -150,11 +154,13 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
             Select();
     }
 
-    /// <summary>Makes it the selected object, with a short bounce of its view.</summary>
+    /// <summary>Makes it the selected object, framed on the ground (the frame follows it while dragged), with a short bounce of its view.</summary>
     public void Select()
     {
         if (Map.instance != null)
             Map.instance.Select(this);
+        if (SelectionHighlight.instance != null)
+            SelectionHighlight.instance.ShowHighlight(this, IsDynamic);
         SelectSkipToEnd();
         selectRoutine = StartCoroutine(Bounce());
     }
@@ -172,8 +178,11 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
     public void Deselect()
     {
         SelectSkipToEnd();
-        if (Map.instance != null)
-            Map.instance.Deselect(this);
+        if (Map.instance == null || Map.instance.Selected != this)
+            return;
+        Map.instance.Deselect(this);
+        if (SelectionHighlight.instance != null)
+            SelectionHighlight.instance.Hide();
     }
 
     /// <summary>Starts moving it with the finger (unless its entity may not move); see Map.StartDrag.</summary>
@@ -186,13 +195,13 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
 
     private void OnMouseDrag()
     {
-        if (IsDynamic)
+        if (Map.instance != null && Map.instance.CurrenltyDragged == this)
             Map.instance.DragTo(GameCamera.instance.ScreenPointToNavCoord());
     }
 
     private void OnMouseUp()
     {
-        if (IsDynamic)
+        if (Map.instance != null && Map.instance.CurrenltyDragged == this)
             Map.instance.DragEnd();
     }
 

@@ -1,3 +1,5 @@
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using Pathfinding;
 using UnityEngine;
@@ -28,10 +30,13 @@ public class MapTests : EngineTest {
         host.Execute("tap House");
         host.Execute("wait 0.1");
         Assert.Same(house, Map.instance.Selected);
+        var frame = GameObject.Find("Map/Selection/Frame");
+        Assert.True(frame.activeSelf);
 
         host.Execute("tap Grass");
-        host.Execute("wait 0.1");
+        host.Execute("wait 0.5");
         Assert.Null(Map.instance.Selected);
+        Assert.False(frame.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -51,9 +56,10 @@ public class MapTests : EngineTest {
         Assert.Equal(new Vector3(3.5f, 0, 0.5f), barn.transform.position);
         Assert.Same(shed, NodeAt(shed.transform.position).mapObject);
 
+        // Dragged by the finger and let go over a free place, it is put down there.
+        new GameObject("Spot").transform.position = new Vector3(6.2f, 0, 0.9f);
         barn.StartDrag(() => accepted++, () => cancelled++);
-        Map.instance.DragTo(new Vector3(6.2f, 0, 0.9f));
-        Assert.True(Map.instance.DragAccept());
+        host.Execute("drag Barn Spot");
         Assert.Equal((1, 1), (accepted, cancelled));
         Assert.Equal(new Vector3(6.5f, 0, 0.5f), barn.transform.position);
         Assert.True(NodeAt(new Vector3(3.5f, 0, 0.5f)).Walkable);
@@ -62,17 +68,29 @@ public class MapTests : EngineTest {
     }
 
     [Fact]
-    public void ALockedAreaBesideTheOpenOneIsBoughtByATapAndStaysOpen() {
+    public void ALockedAreaBesideTheOpenOneIsBoughtByATapClearedByAMowerAndStaysOpen() {
         var host = StartGame();
         host.Execute("wait 1");
-        new GameObject("Field").transform.position = new Vector3(6, 0, 6);
+        new GameObject("Field").transform.position = new Vector3(9, 0, 9);
         host.Execute("tap Field");
         host.Execute("screen");
         Assert.Contains("UIExtendBigAreaInterface/Items/Item(Clone)/Count \"100/72\"", Output.ToString());
 
+        // Paid, the area is cleared for a quarter of a second a cell by a mower walking in it.
         host.Execute("tap UI/UIExtendBigAreaInterface/Ok");
-        Assert.True(AreaManager.instance[1].Unlocked);
-        Assert.False(GUIManager.IsWindowOpened<UIExtendBigAreaInterface>());
+        var area = AreaManager.instance[1];
+        Assert.Equal(28, (int)Player.Current.Items.Coins.Count);
+        Assert.False(area.Unlocked);
+        host.Execute("wait 10");
+        var mower = GameObject.Find("mower");
+        Assert.True(area.IsInside(mower.transform.position));
+        Assert.True(mower.GetComponent<TownUnit>().IsMoving);
+
+        host.Execute("wait 27");
+        host.Execute("tap Field");
+        Assert.True(area.Unlocked);
+        host.Execute("wait 1");
+        Assert.Null(GameObject.Find("mower"));
         host.Execute("quit");
 
         StartGame().Execute("wait 1");
@@ -115,5 +133,35 @@ public class MapTests : EngineTest {
         Assert.True(stopped);
         Assert.True(farthest > 6);
         Assert.True((walker.transform.position - new Vector3(1.5f, 0, 0.5f)).magnitude < 0.2f);
+    }
+
+    [Fact]
+    public void AnEntitysTapFollowsItsStrongestClickableVoteAndItsFirstHandlerAndItsMirroringIsSaved() {
+        var host = StartGame();
+        host.Execute("wait 1");
+        var yard = EntityBase.Create(EntityDatabase.instance[3], new Vector3(-6, 0, 4));
+        yard.ViewObjectCreate();
+        var map = yard.GetData<ComponentMapObjectData>();
+        host.Execute("wait 0.1");
+
+        map.IsClickableSet(this, false, 1);
+        host.Execute("tap sheepfold");
+        Assert.Null(Map.instance.Selected);
+        map.IsClickableSet(map, true, 5);
+        bool asked = false;
+        map.OnSelectFirst += _first => { asked = _first; return false; };
+        host.Execute("tap sheepfold");
+        Assert.True(asked);
+        Assert.Same(map.mapObject, Map.instance.Selected);
+
+        map.OnSelectFirst += _first => true;
+        Map.instance.Selected.Deselect();
+        host.Execute("tap sheepfold");
+        Assert.Null(Map.instance.Selected);
+
+        map.mapObject.IsFlipped = true;
+        Player.Current.Save(true);
+        StartGame();
+        Assert.True(Player.Current.Entities.GetEntity("sheepfold").GetData<ComponentMapObjectData>().IsFlipped);
     }
 }
