@@ -1,3 +1,6 @@
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
 using Pathfinding;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -27,36 +30,145 @@ public class MapTests : EngineTest {
         host.Execute("tap House");
         host.Execute("wait 0.1");
         Assert.Same(house, Map.instance.Selected);
+        var frame = GameObject.Find("Map/Selection/Frame");
+        Assert.True(frame.activeSelf);
 
         host.Execute("tap Grass");
-        host.Execute("wait 0.1");
+        host.Execute("wait 0.5");
         Assert.Null(Map.instance.Selected);
+        Assert.False(frame.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
-    public void ADropOnATakenPlaceIsPutBackAndADropOnAFreeOneMovesTheCells() {
+    public void ADropOnATakenPlaceOrOnLockedLandIsPutBackAndADropOnAFreeOneMovesTheCells() {
         var host = StartGame();
         host.Execute("wait 1");
-        var shed = Place("Shed", new Vector3(0.5f, 0, 0.5f));
-        var barn = Place("Barn", new Vector3(3.5f, 0, 0.5f));
+        var shed = Place("Shed", new Vector3(-5.5f, 0, 0.5f));
+        var barn = Place("Barn", new Vector3(-8.5f, 0, 0.5f));
         host.Execute("wait 0.1");
         int accepted = 0, cancelled = 0;
 
-        barn.StartDrag(() => accepted++, () => cancelled++);
-        Map.instance.DragTo(new Vector3(0.7f, 0, 0.2f));
-        Assert.False(Map.instance.DragAccept());
-        Assert.Equal((0, 1), (accepted, cancelled));
-        Assert.Equal(new Vector3(3.5f, 0, 0.5f), barn.transform.position);
+        foreach (var taken in new[] { new Vector3(-5.3f, 0, 0.2f), new Vector3(6.2f, 0, 0.9f) }) {
+            barn.StartDrag(() => accepted++, () => cancelled++);
+            Map.instance.DragTo(taken);
+            Assert.False(Map.instance.DragAccept());
+            Assert.Equal(new Vector3(-8.5f, 0, 0.5f), barn.transform.position);
+        }
+        Assert.Equal((0, 2), (accepted, cancelled));
         Assert.Same(shed, NodeAt(shed.transform.position).mapObject);
 
+        // Dragged by the finger and let go over a free place, it is put down there.
+        new GameObject("Spot").transform.position = new Vector3(-2.2f, 0, 0.9f);
         barn.StartDrag(() => accepted++, () => cancelled++);
-        Map.instance.DragTo(new Vector3(6.2f, 0, 0.9f));
-        Assert.True(Map.instance.DragAccept());
-        Assert.Equal((1, 1), (accepted, cancelled));
-        Assert.Equal(new Vector3(6.5f, 0, 0.5f), barn.transform.position);
-        Assert.True(NodeAt(new Vector3(3.5f, 0, 0.5f)).Walkable);
+        host.Execute("drag Barn Spot");
+        Assert.Equal((1, 2), (accepted, cancelled));
+        Assert.Equal(new Vector3(-2.5f, 0, 0.5f), barn.transform.position);
+        Assert.True(NodeAt(new Vector3(-8.5f, 0, 0.5f)).Walkable);
         Assert.Same(barn, NodeAt(barn.transform.position).mapObject);
         Assert.Null(Map.instance.CurrenltyDragged);
+    }
+
+    [Fact]
+    public void ALockedAreaBesideTheOpenOneIsBoughtByATapClearedByAMowerAndStaysOpen() {
+        var host = StartGame();
+        host.Execute("wait 1");
+        new GameObject("Field").transform.position = new Vector3(9, 0, 9);
+        host.Execute("tap Field");
+        host.Execute("screen");
+        Assert.Contains("UIExtendBigAreaInterface/Items/Item(Clone)/Count \"100/72\"", Output.ToString());
+
+        // Paid, the area is cleared for a quarter of a second a cell by a mower walking in it.
+        host.Execute("tap UI/UIExtendBigAreaInterface/Ok");
+        var area = AreaManager.instance[1];
+        Assert.Equal(28, (int)Player.Current.Items.Coins.Count);
+        Assert.False(area.Unlocked);
+        host.Execute("wait 0.1");
+        var mower = GameObject.Find("mower").transform;
+        float walked = 0;
+        for (var last = mower.position; Time.time < 11; last = mower.position) {
+            Engine.Step();
+            walked += (mower.position - last).magnitude;
+            Assert.True(area.IsInside(mower.position));
+        }
+        Assert.True(walked > 5);
+
+        host.Execute("wait 27");
+        host.Execute("tap Field");
+        Assert.True(area.Unlocked);
+        host.Execute("wait 1");
+        Assert.Null(GameObject.Find("mower"));
+        host.Execute("quit");
+
+        StartGame().Execute("wait 1");
+        Assert.True(AreaManager.instance[1].Unlocked);
+        Assert.False(AreaManager.instance[2].Unlocked);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AnAreaAboveThePlayersLevelShowsTheLevelAndNoPrice() {
+        var host = StartGame();
+        host.Execute("wait 1");
+        new GameObject("Meadow").transform.position = new Vector3(6, 0, -6);
+        host.Execute("tap Meadow");
+        host.Execute("screen");
+        Assert.Contains("\"Level 3 needed\"", Output.ToString());
+        Assert.False(GUIManager.IsWindowOpened<UIExtendBigAreaInterface>());
+    }
+
+    [Fact]
+    public void AUnitWalksAroundAWallOfMapObjectsToItsPoint() {
+        var host = StartGame();
+        host.Execute("wait 1");
+        for (int z = -6; z < 6; z++)
+            Place("Wall" + z, new Vector3(-3.5f, 0, z + 0.5f));
+        var walker = new GameObject("Walker");
+        walker.transform.position = new Vector3(-8.5f, 0, 0.5f);
+        var unit = walker.AddComponent<TownUnit>();
+        unit.MoveAroundWithNavigator = true;
+        host.Execute("wait 0.1");
+        bool stopped = false;
+        unit.OnStop += _u => stopped = true;
+
+        Assert.True(unit.Move(new Vector3(1.5f, 0, 0.5f)));
+        float farthest = 0;
+        for (int i = 0; i < 1000 && !stopped; i++) {
+            Engine.Step();
+            farthest = Mathf.Max(farthest, Mathf.Abs(walker.transform.position.z));
+        }
+        Assert.True(stopped);
+        Assert.True(farthest > 6);
+        Assert.True((walker.transform.position - new Vector3(1.5f, 0, 0.5f)).magnitude < 0.2f);
+    }
+
+    [Fact]
+    public void AnEntitysTapFollowsItsStrongestClickableVoteAndItsFirstHandlerAndItsMirroringIsSaved() {
+        var host = StartGame();
+        host.Execute("wait 1");
+        var yard = EntityBase.Create(EntityDatabase.instance[3], new Vector3(-6, 0, 4));
+        yard.ViewObjectCreate();
+        var map = yard.GetData<ComponentMapObjectData>();
+        host.Execute("wait 0.1");
+
+        map.IsClickableSet(this, false, 1);
+        host.Execute("tap sheepfold");
+        Assert.Null(Map.instance.Selected);
+        map.IsClickableSet(map, true, 5);
+        bool asked = false;
+        map.OnSelectFirst += _first => { asked = _first; return false; };
+        host.Execute("tap sheepfold");
+        Assert.True(asked);
+        Assert.Same(map.mapObject, Map.instance.Selected);
+
+        map.OnSelectFirst += _first => true;
+        Map.instance.Selected.Deselect();
+        host.Execute("tap sheepfold");
+        Assert.Null(Map.instance.Selected);
+
+        map.mapObject.IsFlipped = true;
+        Player.Current.Save(true);
+        StartGame();
+        Assert.True(Player.Current.Entities.GetEntity("sheepfold").GetData<ComponentMapObjectData>().IsFlipped);
     }
 }
