@@ -31,11 +31,24 @@ public class GameHost {
     /// <summary>A fresh start: the first scene holds GameLoader; one frame lets the scenes it asks for load.</summary>
     public void Start() {
         Engine.Reset();
+        DropStaleHandlers();
         foreach (var order in ScriptOrder) Engine.ScriptOrder[order.Key] = order.Value;
         PlayerPrefs.Reload();
         SceneManager.sceneLoaded += OnSceneLoaded;
         new GameObject("GameLoader").AddComponent<GameLoader>();
         Engine.Step();
+    }
+
+    /// <summary>
+    /// A start after another in the same program (the tests'): the handlers that the objects the reset
+    /// destroyed left on the scripts' static events go, as a fresh program has none.
+    /// </summary>
+    static void DropStaleHandlers() {
+        foreach (var type in typeof(GameLoader).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+            foreach (var field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && field.GetValue(null) is Delegate handlers)
+                    field.SetValue(null, Delegate.Combine(handlers.GetInvocationList()
+                        .Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
     }
 
     void OnSceneLoaded(Scene scene, LoadSceneMode mode) {

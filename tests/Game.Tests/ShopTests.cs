@@ -1,0 +1,64 @@
+using Mimenia.SDK;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>The main screen: its level, the shop it opens, the daily bonus.</summary>
+public class ShopTests : EngineTest {
+    string Screen(GameHost host) {
+        Output.GetStringBuilder().Clear();
+        host.Execute("screen");
+        return Output.ToString();
+    }
+
+    [Fact]
+    public void MainScreenShowsTheLevelAndItsShopButtonListsTheBuildings() {
+        var host = StartGame();
+        var screen = Screen(host);
+        Assert.Contains("UIMainInterface/Level/Number \"1\"", screen);
+        Assert.Contains("UIMainInterface/Coins/Count \"100\"", screen);
+
+        host.Execute("tap UIMainInterface/Shop");
+        screen = Screen(host);
+        Assert.Contains("UI/ShopWindow/Scroll/Items/Item0/Dragger/Name \"House\"", screen);
+        Assert.Contains("UI/ShopWindow/Scroll/Items/Item0/Dragger/Price \"50\"", screen);
+        host.Execute("tap UI/ShopWindow/Close");
+
+        Player.Current.LevelUp();
+        host.Execute("wait 1");
+        screen = Screen(host);
+        Assert.Contains("UIMainInterface/Level/Number \"2\"", screen);
+        Assert.Contains("UIMainInterface/Shop/New/Count \"1\"", screen);
+        host.Execute("tap UIMainInterface/Shop");
+        host.Execute("tap UI/ShopWindow/Tabs/Factories");
+        Assert.Contains("Dragger/Name \"Bakery\"", Screen(host));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheDailyBonusPaysTheDaysRewardOnceADay() {
+        StartGame();
+        var save = JsonObject.FromJson(PlayerPrefs.GetString(Player.SaveKey));
+        save.Get<JsonObject>("plr")["lv"] = 5;
+        save["ent"] = JsonObject.FromJson("{\"e\":[{\"eid\":6}]}");
+        PlayerPrefs.SetString(Player.SaveKey, save.ToJson());
+        PlayerPrefs.Save();
+        var host = StartGame();
+        host.Execute("wait 4");
+        host.Execute("tap UI/UIBank/Close");
+
+        UIMainInterface.MainInterface.ShowDaily();
+        host.Execute("wait 4");
+        var screen = Screen(host);
+        Assert.Contains("Panel/Day \"Day 1\"", screen);
+        Assert.Contains("Panel/Count \"50\"", screen);
+        int coins = (int)Player.Current.Items.Coins.Count;
+        host.Execute("tap UI/UIDailyBonus/Take");
+        Assert.Equal(coins + 50, (int)Player.Current.Items.Coins.Count);
+
+        UIMainInterface.MainInterface.ShowDaily();
+        host.Execute("wait 3");
+        Assert.DoesNotContain("UIDailyBonus", Screen(host));
+        Assert.Empty(Engine.Exceptions);
+    }
+}
