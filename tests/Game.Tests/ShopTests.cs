@@ -13,7 +13,7 @@ public class ShopTests : EngineTest {
 
     [Fact]
     public void MainScreenShowsTheLevelAndItsShopButtonListsTheBuildings() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         var screen = Screen(host);
         Assert.Contains("UIMainInterface/Level/Number \"1\"", screen);
         Assert.Contains("UIMainInterface/Coins/Count \"100\"", screen);
@@ -37,15 +37,10 @@ public class ShopTests : EngineTest {
 
     [Fact]
     public void TheDailyBonusPaysTheDaysRewardOnceADay() {
-        StartGame();
-        var save = JsonObject.FromJson(PlayerPrefs.GetString(Player.SaveKey));
-        save.Get<JsonObject>("plr")["lv"] = 5;
-        save["ent"] = JsonObject.FromJson("{\"e\":[{\"eid\":6}]}");
-        PlayerPrefs.SetString(Player.SaveKey, save.ToJson());
+        // Past the start tutorial, at level 5, with the daily bonus in town.
+        PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}, \"plr\": {\"lv\": 5}, \"ent\": {\"e\": [{\"eid\": 6}]}}");
         PlayerPrefs.Save();
         var host = StartGame();
-        host.Execute("wait 4");
-        host.Execute("tap UI/UIBank/Close");
 
         UIMainInterface.MainInterface.ShowDaily();
         host.Execute("wait 4");
