@@ -31,6 +31,22 @@ namespace Mimenia.SDK.IAP
 		}
 
 		/// <summary>
+		/// The bundle the store sells under that SKU (its tag with the build's identifier); null when none.
+		/// </summary>
+		public static VirtualGood getBySKU(string _sku)
+		{
+			return list.Find(_g => _g.tag == _sku);
+		}
+
+		/// <summary>
+		/// The SKUs of all bundles, the products the store is opened on.
+		/// </summary>
+		public static string[] assets()
+		{
+			return list.ConvertAll(_g => _g.tag).ToArray();
+		}
+
+		/// <summary>
 		/// What the player has paid for bundles so far, in whole units of the store's currency.
 		/// </summary>
 		public static int BuySum

@@ -415,7 +415,7 @@ namespace Mimenia.SDK.Items
 		/// </summary>
 		public static void Purchase(string _sku)
 		{
-			VirtualGood good = BankBundles.list.Find(_g => _g.tag == _sku);
+			VirtualGood good = BankBundles.getBySKU(_sku);
 			if (good == null)
 			{
 				Debug.LogError("Unknown bundle [" + _sku + "]");
