@@ -1,12 +1,35 @@
+using System.Collections.Generic;
 using System.Linq;
+using Facebook.Unity;
 using Mimenia.SDK;
 using Mimenia.SDK.IAP;
 using Mimenia.SDK.Plugins;
+using Mimenia.SDK.SocialPlatforms;
 using UnityEngine.Purchasing;
 using UnityEngine.StandIn;
 using Xunit;
 
 public class PluginTests : EngineTest {
+    /// <summary>The game's profile server on this machine: keeps each uploaded save under its id.</summary>
+    readonly Dictionary<string, string> cloud = new Dictionary<string, string>();
+
+    public PluginTests() {
+        FB.LogOut(); FB.TestUserId = null;
+        WebRequests.Responder = www => {
+            if (!www.url.StartsWith("http://127.0.0.1/profiles/")) return null;
+            var form = www.Form.Fields.ToDictionary(f => f.Key, f => f.Value);
+            if (form.ContainsKey("data"))
+                cloud[form["id"]] = MiniJson.Serialize(new Dictionary<string, object> { { "lv", int.Parse(form["lv"]) }, { "t", long.Parse(form["t"]) }, { "data", form["data"] } });
+            return cloud.TryGetValue(form["id"], out var save) ? save : "{}";
+        };
+    }
+
+    string Screen(GameHost host) {
+        Output.GetStringBuilder().Clear();
+        host.Execute("screen");
+        return Output.ToString();
+    }
+
     [Fact]
     public void ABankBundleTappedIsPaidOnlyWhenTheStoreCompletesItsPurchase() {
         var host = StartPastTutorial();
@@ -23,6 +46,32 @@ public class PluginTests : EngineTest {
         Assert.Empty(UnityPurchasing.Pending);
         Assert.False(UnityPurchasing.TestPay(sku));
         Assert.Equal(55, Player.Current.Items.ItemCount(2));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AfterSignInTheSaveGoesToTheServerAndANewInstallMayTakeItBack() {
+        StartPastTutorial();
+        FB.TestUserId = "u1";
+        SocialManager.FacebookLogin(null);
+        Player.Current.Items.AddItem(2, 10, null, StatisticTag.NONE);
+        Assert.Contains("u1", cloud.Keys);
+
+        FB.LogOut();
+        var host = StartPastTutorial();
+        Assert.Equal(5, Player.Current.Items.ItemCount(2));
+        SocialManager.FacebookLogin(null);
+        host.Execute("wait 1");
+        var screen = Screen(host);
+        Assert.Contains("There is a newer savegame", screen);
+        host.Execute("tap UI/UIDialog/Buttons/Button0");
+        host.Execute("wait 6");
+        Assert.Equal(15, Player.Current.Items.ItemCount(2));
+        Assert.Contains("Preview Mode", Screen(host));
+        host.Execute("tap UI/UIDialog/Buttons/Button0");
+        Player.Current.Save(true, false);
+        Assert.Equal("u1", Player.Current.UserId);
+        Assert.Contains("u1", UnityEngine.PlayerPrefs.GetString(Player.SaveKey));
         Assert.Empty(Engine.Exceptions);
     }
 }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
+using Mimenia.SDK.SocialPlatforms;
 using Mimenia.SDK.Tools;
 using UnityEngine;
 
@@ -320,17 +321,22 @@ namespace Mimenia.SDK
 				OnBeforeLoad(this, remote);
 			Active = this;
 
-			// A remote profile comes from the game's servers, and none answers here: the load fails
-			// a frame later, as a missing profile does.
+			// A remote profile comes from the game's server; one it does not keep fails to load.
+			JsonObject data;
 			if (remote)
 			{
-				yield return null;
+				JsonObject answer = null;
+				yield return StartCoroutine(SocialManager.AskSave(_id, _answer => answer = _answer));
 				UserId = _id;
-				Debug.LogWarning("No profile for " + _id);
-				yield break;
+				data = JsonObject.FromJson(JSONHelper.Get(answer, "data", "null"));
+				if (data == null)
+				{
+					Debug.LogWarning("No profile for " + _id);
+					yield break;
+				}
 			}
-
-			JsonObject data = JsonObject.FromJson(PlayerPrefs.GetString(SaveKey, "null"));
+			else
+				data = JsonObject.FromJson(PlayerPrefs.GetString(SaveKey, "null"));
 			Deserialize(data);
 			Loaded = true;
 			if (OnLoaded != null)
@@ -413,6 +419,37 @@ namespace Mimenia.SDK
 			PlayerPrefs.SetString(SaveKey, data.ToJson());
 			if (_immediately)
 				PlayerPrefs.Save();
+			if (_upload && SocialManager.facebookLoggedIn)
+				SocialManager.UploadProfile(UserId, currentLevel, Clocks.time, data.ToJson());
+		}
+
+		/// <summary>
+		/// A save kept on the game's server: its level and when it was made.
+		/// </summary>
+		public class CloudInfo
+		{
+			public int Level;
+			public DateTime SaveTime;
+		}
+
+		/// <summary>
+		/// After a sign-in the home player takes the social id, under which the server keeps its
+		/// save; _onChecked hears that save's level and time, or null when the server keeps none.
+		/// </summary>
+		public void CheckUploadedProfile(Action<CloudInfo> _onChecked)
+		{
+			if (!SocialManager.facebookLoggedIn)
+			{
+				_onChecked(null);
+				return;
+			}
+			UserId = SocialManager.id;
+			StartCoroutine(SocialManager.AskSave(UserId, _answer =>
+				_onChecked(JSONHelper.Get(_answer, "data", string.Empty) == string.Empty ? null : new CloudInfo
+				{
+					Level = JSONHelper.Get(_answer, "lv", 1),
+					SaveTime = ToDate(JSONHelper.Get(_answer, "t", 0L))
+				})));
 		}
 	}
 }

@@ -164,6 +164,32 @@ namespace Mimenia.SDK.SocialPlatforms
 		}
 
 		/// <summary>
+		/// Sends the player's save to the server, which keeps it under the id with its level and time.
+		/// </summary>
+		public static void UploadProfile(string _id, int _level, long _time, string _data)
+		{
+			var form = new WWWForm();
+			form.AddField("id", _id);
+			form.AddField("lv", _level);
+			form.AddField("t", _time.ToString());
+			form.AddField("data", _data);
+			new WWW(instance.profileServer, form);
+		}
+
+		/// <summary>
+		/// Asks the server for the save kept under the id: _onAnswer hears its level "lv", time "t"
+		/// and save "data", or null when the server cannot be reached.
+		/// </summary>
+		public static IEnumerator AskSave(string _id, Action<JsonObject> _onAnswer)
+		{
+			var form = new WWWForm();
+			form.AddField("id", _id);
+			var www = new WWW(instance.profileServer, form);
+			yield return www;
+			_onAnswer(string.IsNullOrEmpty(www.error) ? JsonObject.FromJson(www.text) : null);
+		}
+
+		/// <summary>
 		/// The friend's picture, downloaded once; _onLoaded hears nothing if it cannot be had.
 		/// </summary>
 		public void LoadIcon(SocialData _friend, Action<Texture2D> _onLoaded)
