@@ -1,4 +1,4 @@
-// Stands in for the audio toolkit's AudioController: nothing sounds; it keeps the ids of the sounds played.
+// Stands in for the audio toolkit's AudioController: nothing sounds; it keeps the ids of the sounds played, and the sounds played at a point that are not stopped.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,5 +10,16 @@ public class AudioController : MonoBehaviour
     public static void Play(string _audioID)
     {
         Played.Add(_audioID);
+    }
+
+    /// <summary>The sounds played at a point and not stopped: nothing sounds, so none plays to its end.</summary>
+    public static readonly List<AudioObject> Playing = new List<AudioObject>();
+
+    public static AudioObject Play(string _audioID, Vector3 _worldPosition)
+    {
+        Played.Add(_audioID);
+        var sound = new AudioObject();
+        Playing.Add(sound);
+        return sound;
     }
 }
