@@ -42,9 +42,9 @@ public class GameCamera : MonoBehaviour
     };
 
     /// <summary>
-    /// The camera's distance from the point it looks at, zoomed nearest and farthest.
+    /// The camera's distance from the point it looks at, zoomed nearest and farthest (SetZoom).
     /// </summary>
-    private const float NearDistance = 8f, FarDistance = 30f;
+    private float NearDistance = 8f, FarDistance = 30f;
 
     private const float ZoomTime = 0.3f;
 
@@ -246,6 +246,23 @@ public class GameCamera : MonoBehaviour
             StartCoroutine("ZoomRoutine", Mathf.Clamp01(_zoom));
         else
             SetZoom(Mathf.Clamp01(_zoom));
+    }
+
+    /// <summary>
+    /// Sets the camera's distance from the point it looks at, zoomed nearest and farthest.
+    /// </summary>
+    public void SetZoom(float _near, float _far)
+    {
+        NearDistance = _near;
+        FarDistance = _far;
+    }
+
+    /// <summary>
+    /// Sets the zoom (0 nearest, 1 farthest) that a level moves the camera to.
+    /// </summary>
+    public void SetZoomValues(ZoomLevel _level, float _zoom)
+    {
+        zoomValues[_level] = _zoom;
     }
 
     private System.Collections.IEnumerator ZoomRoutine(float _zoom)
