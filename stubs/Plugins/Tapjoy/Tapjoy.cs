@@ -1,5 +1,6 @@
-// Stands in for the Tapjoy SDK for Unity (TapjoyUnity): no network; it connects only when a test calls Tapjoy.Connect, keeps a currency balance that only a test's Tapjoy.AwardCurrency raises, and its placements never have content.
+// Stands in for the Tapjoy SDK for Unity (TapjoyUnity): no network; it connects only when a test calls Tapjoy.Connect, keeps a currency balance that only a test's Tapjoy.AwardCurrency raises, records the purchases and events tracked, and its placements never have content.
 using System;
+using System.Collections.Generic;
 
 namespace TapjoyUnity
 {
@@ -29,6 +30,27 @@ namespace TapjoyUnity
         public static void SetUserLevel(int _level)
         {
             UserLevel = _level;
+        }
+
+        /// <summary>The friend count last reported.</summary>
+        public static int UserFriendCount { get; private set; }
+
+        public static void SetUserFriendCount(int _count)
+        {
+            UserFriendCount = _count;
+        }
+
+        /// <summary>The purchases and events tracked: "purchase:product:price", "event:category:name".</summary>
+        public static readonly List<string> Tracked = new List<string>();
+
+        public static void TrackPurchase(string productId, string currencyCode, double productPrice, string campaignId)
+        {
+            Tracked.Add("purchase:" + productId + ":" + productPrice.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        public static void TrackEvent(string category, string name, string parameter1, string parameter2, string value1name, long value1, string value2name, long value2, string value3name, long value3)
+        {
+            Tracked.Add("event:" + category + ":" + name);
         }
 
         /// <summary>As the offer wall pays: raises the balance and tells of the earning.</summary>
@@ -65,6 +87,8 @@ namespace TapjoyUnity
             IsConnected = false;
             balance = 0;
             UserLevel = 0;
+            UserFriendCount = 0;
+            Tracked.Clear();
         }
     }
 

@@ -99,6 +99,14 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// Which of the player's entities of its data this one is: 1 for the first, 0 for none.
+		/// </summary>
+		public int GetEntityNo(EntityBase _entity)
+		{
+			return GetEntities(_entity.EntityData).IndexOf(_entity) + 1;
+		}
+
+		/// <summary>
 		/// The entities in the storage made from the data with that id, one entry each.
 		/// </summary>
 		public List<EntityData> GetEntitiesInStorage(int _id)

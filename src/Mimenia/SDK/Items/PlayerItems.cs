@@ -43,14 +43,19 @@ namespace Mimenia.SDK.Items
 			public List<Item> UpgradeCost = new List<Item>();
 
 			[NonSerialized]
-			public int Level;
+			public int StorageLevel;
+
+			/// <summary>
+			/// (storage, the object it was upgraded from, or null): a storage was upgraded.
+			/// </summary>
+			public static event Action<Storage, GameObject> OnStorageUpdate;
 
 			[NonSerialized]
 			public PlayerItems Owner;
 
 			public int Size
 			{
-				get { return BaseSize + SizeStep * Level; }
+				get { return BaseSize + SizeStep * StorageLevel; }
 			}
 
 			public int NextSize
@@ -96,7 +101,7 @@ namespace Mimenia.SDK.Items
 			{
 				var price = new List<Item>();
 				foreach (Item item in UpgradeCost)
-					price.Add(new Item(item.id, item.Count * (Level + 1)));
+					price.Add(new Item(item.id, item.Count * (StorageLevel + 1)));
 				return price;
 			}
 
@@ -109,8 +114,9 @@ namespace Mimenia.SDK.Items
 				List<Item> price = UpgradePrice();
 				if (!Owner.RemoveItems(price, null, StatisticTag.SLOTBUY))
 					return false;
-				Level++;
+				StorageLevel++;
 				Owner.Player.Save();
+				OnStorageUpdate.Execute(this, (GameObject) null);
 				return true;
 			}
 		}
@@ -268,7 +274,7 @@ namespace Mimenia.SDK.Items
 		{
 			foreach (Storage storage in Storages)
 				while (storage.Size < _capacity && storage.SizeStep > 0)
-					storage.Level++;
+					storage.StorageLevel++;
 		}
 
 		#endregion
@@ -533,7 +539,7 @@ namespace Mimenia.SDK.Items
 		{
 			items = new Dictionary<int, Item>();
 			foreach (Storage storage in Storages)
-				storage.Level = 0;
+				storage.StorageLevel = 0;
 		}
 
 		public override JsonObject Serialize()
@@ -545,7 +551,7 @@ namespace Mimenia.SDK.Items
 
 			var levels = new JsonArray();
 			foreach (Storage storage in Storages)
-				levels.Add(storage.Level);
+				levels.Add(storage.StorageLevel);
 
 			var data = new JsonObject();
 			data["c"] = counts;
@@ -563,7 +569,7 @@ namespace Mimenia.SDK.Items
 			JsonArray levels = JSONHelper.Get(_data, "s", (JsonArray) null);
 			if (levels != null)
 				for (int i = 0; i < levels.Count && i < Storages.Length; i++)
-					Storages[i].Level = levels[i].Cast(0);
+					Storages[i].StorageLevel = levels[i].Cast(0);
 		}
 
 		#endregion
