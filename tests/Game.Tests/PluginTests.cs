@@ -15,6 +15,8 @@ public class PluginTests : EngineTest {
 
     public PluginTests() {
         FB.LogOut(); FB.TestUserId = null;
+        // The sign-in handlers of the ProfileLoaders that earlier tests' games left (as the host's start will drop them).
+        typeof(SocialManager).GetField("OnLogin", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         WebRequests.Responder = www => {
             if (!www.url.StartsWith("http://127.0.0.1/profiles/")) return null;
             var form = www.Form.Fields.ToDictionary(f => f.Key, f => f.Value);
@@ -72,6 +74,23 @@ public class PluginTests : EngineTest {
         Player.Current.Save(true, false);
         Assert.Equal("u1", Player.Current.UserId);
         Assert.Contains("u1", UnityEngine.PlayerPrefs.GetString(Player.SaveKey));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ACloudSaveThatFailsToLoadLeavesTheLocalProfileAndTellsSo() {
+        cloud["u1"] = "{\"lv\": 3, \"t\": 0, \"data\": \"{}\"}";
+        var host = StartPastTutorial();
+        FB.TestUserId = "u1";
+        SocialManager.FacebookLogin(null);
+        host.Execute("wait 1");
+        cloud.Clear();
+        WebRequests.Responder = null;
+        host.Execute("tap UI/UIDialog/Buttons/Button0");
+        host.Execute("wait 4");
+        Assert.True(Player.Current.Loaded);
+        Assert.Equal(5, Player.Current.Items.ItemCount(2));
+        Assert.Contains("Failed to load profile", Screen(host));
         Assert.Empty(Engine.Exceptions);
     }
 }
