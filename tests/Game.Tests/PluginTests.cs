@@ -71,10 +71,10 @@ public class PluginTests : EngineTest {
         Assert.Equal(15, Player.Current.Items.ItemCount(2));
         Assert.Contains("Preview Mode", Screen(host));
         host.Execute("tap UI/UIDialog/Buttons/Button0");
-        Player.Current.Save(true, false);
-        Assert.Equal("u1", Player.Current.UserId);
-        Assert.Contains("u1", UnityEngine.PlayerPrefs.GetString(Player.SaveKey));
         Assert.Empty(Engine.Exceptions);
+        UnityEngine.PlayerPrefs.Save();
+        StartGame();
+        Assert.Equal(("u1", 15), (Player.Current.UserId, Player.Current.Items.ItemCount(2)));
     }
 
     [Fact]
