@@ -15,7 +15,7 @@ using UnityEngine.UI;
 public class GameHost {
     /// <summary>The views under Resources that make each scene's root objects, in the order they are created.</summary>
     public static readonly Dictionary<string, string[]> SceneRoots = new Dictionary<string, string[]> {
-        { "DevelopUI", new[] { "Scenes/DataManager", "Scenes/Player", "Scenes/Social", "UI/GUIManager", "UI/HUD", "UI/SoaringText", "Scenes/Tutorial", "Scenes/SpecialOffers" } },
+        { "DevelopUI", new[] { "Scenes/DataManager", "Scenes/Player", "Scenes/Social", "UI/GUIManager", "UI/HUD", "UI/SoaringText", "Scenes/Tutorial", "Scenes/SpecialOffers", "Scenes/Store" } },
         { "main decor", new[] { "Scenes/GameCamera", "Scenes/Map" } },
     };
 
@@ -34,6 +34,7 @@ public class GameHost {
         DropStaleHandlers();
         foreach (var order in ScriptOrder) Engine.ScriptOrder[order.Key] = order.Value;
         PlayerPrefs.Reload();
+        RuntimeInitialize();
         SceneManager.sceneLoaded += OnSceneLoaded;
         new GameObject("GameLoader").AddComponent<GameLoader>();
         Engine.Step();
@@ -49,6 +50,17 @@ public class GameHost {
                 if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && field.GetValue(null) is Delegate handlers)
                     field.SetValue(null, Delegate.Combine(handlers.GetInvocationList()
                         .Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
+    }
+
+    static bool initialized;
+
+    /// <summary>As Unity does once when the game loads: the scripts' [RuntimeInitializeOnLoadMethod] methods.</summary>
+    static void RuntimeInitialize() {
+        if (initialized) return;
+        initialized = true;
+        foreach (var type in typeof(GameLoader).Assembly.GetTypes())
+            foreach (var method in type.GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                if (method.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false)) method.Invoke(null, null);
     }
 
     void OnSceneLoaded(Scene scene, LoadSceneMode mode) {

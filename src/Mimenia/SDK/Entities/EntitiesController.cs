@@ -83,11 +83,27 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// The player's entities of that category.
+		/// </summary>
+		public List<EntityBase> GetEntities(EntityCategory _category)
+		{
+			return entities.FindAll(_e => _e.EntityData.Category == _category);
+		}
+
+		/// <summary>
 		/// The player's entities made from the data with that id.
 		/// </summary>
 		public List<EntityBase> GetEntities(int _id)
 		{
 			return entities.FindAll(_e => _e.EntityData.id == _id);
+		}
+
+		/// <summary>
+		/// Which of the player's entities of its data this one is: 1 for the first, 0 for none.
+		/// </summary>
+		public int GetEntityNo(EntityBase _entity)
+		{
+			return GetEntities(_entity.EntityData).IndexOf(_entity) + 1;
 		}
 
 		/// <summary>
