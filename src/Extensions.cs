@@ -130,6 +130,13 @@ public static partial class Extensions {
             _action(_arg1, _arg2);
     }
 
+    /// <summary>
+    /// The sign of each coordinate (1 for zero).
+    /// </summary>
+    public static Vector3 Sign(this Vector3 _vector) {
+        return new Vector3(Mathf.Sign(_vector.x), Mathf.Sign(_vector.y), Mathf.Sign(_vector.z));
+    }
+
     public static Vector3 SetY(this Vector3 _vector, float _y) {
         _vector.y = _y;
         return _vector;
@@ -292,6 +299,10 @@ public static partial class Extensions {
 
     public static int IndexOf<T>(this T[] _array, T _value) {
         return Array.IndexOf(_array, _value);
+    }
+
+    public static bool Contains<T>(this T[] _array, T _value) {
+        return Array.IndexOf(_array, _value) >= 0;
     }
 
     public static T[] ToArray<T>(this T[] _array) {
