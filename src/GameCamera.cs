@@ -88,6 +88,9 @@ public class GameCamera : MonoBehaviour
 
     private bool reaching;
 
+    /// <summary>The transform the camera keeps looking at, until a drag of the map.</summary>
+    private Transform followed;
+
     private Vector3 pressPosition;
     private bool dragging;
     private Camera view;
@@ -171,6 +174,7 @@ public class GameCamera : MonoBehaviour
             && (GetRestrictions() & Restrictions.Move) == 0)
         {
             dragging = true;
+            followed = null;
             RaycastHit hit;
             Transform target = view != null && Physics.Raycast(view.ScreenPointToRay(pressPosition), out hit) ? hit.collider.transform : null;
             if (OnDragStart != null)
@@ -229,6 +233,12 @@ public class GameCamera : MonoBehaviour
     public void Show(MapObject _object)
     {
         Show(_object.transform.position);
+    }
+
+    /// <summary>Keeps the camera looking at _target while it lives, until the player drags the map.</summary>
+    public void Follow(Transform _target)
+    {
+        followed = _target;
     }
 
     public void Zoom(ZoomLevel _level, bool _animated = true)
@@ -298,6 +308,8 @@ public class GameCamera : MonoBehaviour
 
     private void LateUpdate()
     {
+        if (followed != null)
+            transform.position += (followed.position - GetPivot()).SetY(0);
         if (!reaching)
             return;
         reaching = false;

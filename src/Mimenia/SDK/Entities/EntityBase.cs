@@ -13,7 +13,7 @@ namespace Mimenia.SDK.Entities
 	/// Every entity stands on the map (ComponentMapObject).
 	/// </summary>
 	[RequireComponent(typeof(ComponentMapObject))]
-	public class EntityBase
+	public class EntityBase : UnityEngine.Object
 	{
 		private EntityData entityData;
 
@@ -23,6 +23,27 @@ namespace Mimenia.SDK.Entities
 		/// The entity's view was made (true) or taken off the map (false).
 		/// </summary>
 		public event Action<EntityView, bool> OnThisEntityVisibility;
+
+		/// <summary>
+		/// Asked before the entity's view is made: a handler that answers false keeps it off the map.
+		/// </summary>
+		public event Func<EntityBase, bool> OnThisVisibilityConfirm;
+
+		/// <summary>
+		/// The entity's state changed (after its own handling of the change).
+		/// </summary>
+		public event Action<EntityBase, EntityState> OnStateChangedEvent;
+
+		private EntityState currentEntityState;
+
+		/// <summary>
+		/// What the entity is doing; setting it changes the state as StateChange does.
+		/// </summary>
+		public EntityState CurrentEntityState
+		{
+			get { return currentEntityState; }
+			set { StateChange(value); }
+		}
 
 		/// <summary>
 		/// The position of the view: on the map, or in the child node of the parent's view.
@@ -81,7 +102,7 @@ namespace Mimenia.SDK.Entities
 		/// <summary>
 		/// The name of its data; a storage's building bears the tag of the storage's name.
 		/// </summary>
-		public string name
+		public override string name
 		{
 			get { return EntityData.name; }
 		}
@@ -205,6 +226,37 @@ namespace Mimenia.SDK.Entities
 			return null;
 		}
 
+		/// <summary>
+		/// The component of type T in the entity's view; null while the map does not show it.
+		/// </summary>
+		public T GetViewComponentInChildren<T>() where T : Component
+		{
+			return ViewObject != null ? ViewObject.GetComponentInChildren<T>() : null;
+		}
+
+		/// <summary>
+		/// Moves the entity to _state, as its OnStateChanged settles it, and raises OnStateChangedEvent.
+		/// </summary>
+		public void StateChange(EntityState _state)
+		{
+			currentEntityState = OnStateChanged(_state);
+			OnAfterStateChanged(currentEntityState);
+			OnStateChangedEvent.Execute(this, currentEntityState);
+		}
+
+		/// <summary>
+		/// Called before the state changes (CurrentEntityState is still the old one): returns the
+		/// state to take in place of _newState.
+		/// </summary>
+		protected virtual EntityState OnStateChanged(EntityState _newState)
+		{
+			return _newState;
+		}
+
+		protected virtual void OnAfterStateChanged(EntityState _newState)
+		{
+		}
+
 		public T GetSettings<T>() where T : class, iComponentSettings
 		{
 			return EntityData.GetSettings<T>();
@@ -309,6 +361,11 @@ namespace Mimenia.SDK.Entities
 		/// </summary>
 		private EntityView ViewObjectCreate(EntityData _entity, Vector3 _position)
 		{
+			if (OnThisVisibilityConfirm != null)
+				foreach (Func<EntityBase, bool> confirm in OnThisVisibilityConfirm.GetInvocationList())
+					if (!confirm(this))
+						return null;
+
 			ViewObjectDestroy();
 
 			GameObject view = ViewObjectInstantiate(_entity);
