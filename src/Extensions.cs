@@ -309,6 +309,12 @@ public static partial class Extensions {
         return (T[])_array.Clone();
     }
 
+    public static KeyValuePair<TKey, TValue>[] ToArray<TKey, TValue>(this Dictionary<TKey, TValue> _dictionary) {
+        var pairs = new KeyValuePair<TKey, TValue>[_dictionary.Count];
+        ((ICollection<KeyValuePair<TKey, TValue>>)_dictionary).CopyTo(pairs, 0);
+        return pairs;
+    }
+
     /// <summary>
     /// Starts the coroutine only where it can run: null when the object is inactive or destroyed.
     /// </summary>

@@ -40,5 +40,11 @@ namespace Mimenia.SDK.Entities
 		/// The footprint in cells on x and z, and the height; zero leaves it to the view's MapObject.
 		/// </summary>
 		public Vector3 Size;
+
+		/// <summary>
+		/// The size the view takes in the world (x and z in cells, and the height), for what stands
+		/// over it; zero where it is no larger than the footprint.
+		/// </summary>
+		public Vector3 WorldSize;
 	}
 }

@@ -67,6 +67,14 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// The first of the player's entities that meets _condition.
+		/// </summary>
+		public EntityBase GetEntity(Predicate<EntityBase> _condition)
+		{
+			return entities.Find(_condition);
+		}
+
+		/// <summary>
 		/// The first of the player's entities of that behaviour.
 		/// </summary>
 		public T GetEntity<T>() where T : EntityBase
