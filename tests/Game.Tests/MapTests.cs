@@ -70,7 +70,7 @@ public class MapTests : EngineTest {
 
     [Fact]
     public void ALockedAreaBesideTheOpenOneIsBoughtByATapClearedByAMowerAndStaysOpen() {
-        var host = StartGame();
+        var host = StartPastTutorial();
         host.Execute("wait 1");
         host.Execute("tap Map/Areas/Area1");
         host.Execute("screen");

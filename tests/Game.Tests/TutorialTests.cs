@@ -17,6 +17,14 @@ public class TutorialTests : EngineTest {
         host.Execute("wait 2");
         Assert.False(GUIManager.IsWindowOpened<UIBank>());
         host.Execute("wait 2");
+        // The welcome dialog waits for its Next button.
+        Assert.True(UITutorialInterface.IsOpen());
+        host.Execute("screen");
+        Assert.Contains("UI/UITutorialInterface/Panel/Bubble/Text \"Welcome to your port!", Output.ToString());
+        Assert.False(GUIManager.IsWindowOpened<UIBank>());
+        host.Execute("tap UI/UITutorialInterface/Panel/Bubble/Next");
+        host.Execute("wait 1");
+        Assert.False(UITutorialInterface.IsOpen());
         host.Execute("screen");
         Assert.Contains("UI/UIBank/Close [button]", Output.ToString());
 
@@ -38,8 +46,11 @@ public class TutorialTests : EngineTest {
         host.Execute("wait 2");
         Player.Current.Load();
         host.Execute("wait 2");
-        Assert.False(GUIManager.IsWindowOpened<UIBank>());
+        Assert.False(UITutorialInterface.IsOpen());
         host.Execute("wait 2");
+        Assert.True(UITutorialInterface.IsOpen());
+        host.Execute("tap UI/UITutorialInterface/Panel/Bubble/Next");
+        host.Execute("wait 1");
         Assert.True(GUIManager.IsWindowOpened<UIBank>());
         host.Execute("wait 8");
         Assert.False(GUIManager.IsWindowOpened<UISettingsInterface>());
@@ -55,6 +66,25 @@ public class TutorialTests : EngineTest {
         Assert.False(GameCamera.CheckUINoChild(GameObject.Find("HUD/Coins")));
         Assert.True(GameCamera.CheckUINoChild(GameObject.Find("SoaringText")));
         host.Execute("wait 4");
+        // The welcome dialog's step lets input go only to its Next button, until it is tapped.
+        Assert.True(GameCamera.CheckUINoChild(GameObject.Find("HUD/Coins")));
+        host.Execute("tap UI/UITutorialInterface/Panel/Bubble/Next");
+        host.Execute("wait 1");
         Assert.Equal(GameCamera.Restrictions.None, GameCamera.GetRestrictions());
+    }
+
+    [Fact]
+    public void AnEntitysStateChangeRaisesItsEventAndAVetoKeepsItsViewOff() {
+        StartPastTutorial();
+        var house = Mimenia.SDK.Entities.EntityBase.Create(EntityDatabase.instance[1], Vector3.zero);
+        Mimenia.SDK.Entities.EntityState raised = Mimenia.SDK.Entities.EntityState.NONE;
+        house.OnStateChangedEvent += (_entity, _state) => raised = _entity == house ? _state : raised;
+        house.StateChange(Mimenia.SDK.Entities.EntityState.Working);
+        Assert.Equal(Mimenia.SDK.Entities.EntityState.Working, raised);
+        Assert.Equal(raised, house.CurrentEntityState);
+
+        house.ViewObjectDestroy();
+        house.OnThisVisibilityConfirm += _entity => false;
+        Assert.Null(house.ViewObjectCreate());
     }
 }
