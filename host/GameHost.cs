@@ -15,7 +15,7 @@ using UnityEngine.UI;
 public class GameHost {
     /// <summary>The views under Resources that make each scene's root objects, in the order they are created.</summary>
     public static readonly Dictionary<string, string[]> SceneRoots = new Dictionary<string, string[]> {
-        { "DevelopUI", new[] { "Scenes/DataManager", "Scenes/Player", "Scenes/Social", "UI/GUIManager", "UI/HUD", "UI/SoaringText", "Scenes/Tutorial", "Scenes/SpecialOffers" } },
+        { "DevelopUI", new[] { "Scenes/DataManager", "Scenes/Player", "Scenes/Social", "UI/GUIManager", "UI/HUD", "UI/SoaringText", "Scenes/Tutorial", "Scenes/SpecialOffers", "Scenes/Store" } },
         { "main decor", new[] { "Scenes/GameCamera", "Scenes/Map" } },
     };
 
@@ -31,12 +31,25 @@ public class GameHost {
     /// <summary>A fresh start: the first scene holds GameLoader; one frame lets the scenes it asks for load.</summary>
     public void Start() {
         Engine.Reset();
+        DropStaleHandlers();
         foreach (var order in ScriptOrder) Engine.ScriptOrder[order.Key] = order.Value;
         PlayerPrefs.Reload();
         RuntimeInitialize();
         SceneManager.sceneLoaded += OnSceneLoaded;
         new GameObject("GameLoader").AddComponent<GameLoader>();
         Engine.Step();
+    }
+
+    /// <summary>
+    /// A start after another in the same program (the tests'): the handlers that the objects the reset
+    /// destroyed left on the scripts' static events go, as a fresh program has none.
+    /// </summary>
+    static void DropStaleHandlers() {
+        foreach (var type in typeof(GameLoader).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+            foreach (var field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && field.GetValue(null) is Delegate handlers)
+                    field.SetValue(null, Delegate.Combine(handlers.GetInvocationList()
+                        .Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
     }
 
     static bool initialized;

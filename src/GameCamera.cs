@@ -42,9 +42,9 @@ public class GameCamera : MonoBehaviour
     };
 
     /// <summary>
-    /// The camera's distance from the point it looks at, zoomed nearest and farthest.
+    /// The camera's distance from the point it looks at, zoomed nearest and farthest (SetZoom).
     /// </summary>
-    private const float NearDistance = 8f, FarDistance = 30f;
+    private float NearDistance = 8f, FarDistance = 30f;
 
     private const float ZoomTime = 0.3f;
 
@@ -87,6 +87,9 @@ public class GameCamera : MonoBehaviour
     public event EventHandler onCameraReach;
 
     private bool reaching;
+
+    /// <summary>The transform the camera keeps looking at, until a drag of the map.</summary>
+    private Transform followed;
 
     private Vector3 pressPosition;
 
@@ -174,6 +177,7 @@ public class GameCamera : MonoBehaviour
             && (GetRestrictions() & Restrictions.Move) == 0)
         {
             dragging = true;
+            followed = null;
             RaycastHit hit;
             Transform target = view != null && Physics.Raycast(view.ScreenPointToRay(pressPosition), out hit) ? hit.collider.transform : null;
             if (OnDragStart != null)
@@ -256,6 +260,12 @@ public class GameCamera : MonoBehaviour
         Show(_object.transform.position);
     }
 
+    /// <summary>Keeps the camera looking at _target while it lives, until the player drags the map.</summary>
+    public void Follow(Transform _target)
+    {
+        followed = _target;
+    }
+
     public void Zoom(ZoomLevel _level, bool _animated = true)
     {
         Zoom(zoomValues[_level], _animated);
@@ -271,6 +281,23 @@ public class GameCamera : MonoBehaviour
             StartCoroutine("ZoomRoutine", Mathf.Clamp01(_zoom));
         else
             SetZoom(Mathf.Clamp01(_zoom));
+    }
+
+    /// <summary>
+    /// Sets the camera's distance from the point it looks at, zoomed nearest and farthest.
+    /// </summary>
+    public void SetZoom(float _near, float _far)
+    {
+        NearDistance = _near;
+        FarDistance = _far;
+    }
+
+    /// <summary>
+    /// Sets the zoom (0 nearest, 1 farthest) that a level moves the camera to.
+    /// </summary>
+    public void SetZoomValues(ZoomLevel _level, float _zoom)
+    {
+        zoomValues[_level] = _zoom;
     }
 
     private System.Collections.IEnumerator ZoomRoutine(float _zoom)
@@ -329,6 +356,8 @@ public class GameCamera : MonoBehaviour
 
     private void LateUpdate()
     {
+        if (followed != null)
+            transform.position += (followed.position - GetPivot()).SetY(0);
         if (!reaching)
             return;
         reaching = false;

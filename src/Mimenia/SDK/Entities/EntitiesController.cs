@@ -75,6 +75,14 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// The first of the player's entities that meets _condition.
+		/// </summary>
+		public EntityBase GetEntity(Predicate<EntityBase> _condition)
+		{
+			return entities.Find(_condition);
+		}
+
+		/// <summary>
 		/// The first of the player's entities of that behaviour.
 		/// </summary>
 		public T GetEntity<T>() where T : EntityBase
@@ -104,6 +112,14 @@ namespace Mimenia.SDK.Entities
 		public List<EntityBase> GetEntities(int _id)
 		{
 			return entities.FindAll(_e => _e.EntityData.id == _id);
+		}
+
+		/// <summary>
+		/// Which of the player's entities of its data this one is: 1 for the first, 0 for none.
+		/// </summary>
+		public int GetEntityNo(EntityBase _entity)
+		{
+			return GetEntities(_entity.EntityData).IndexOf(_entity) + 1;
 		}
 
 		/// <summary>
