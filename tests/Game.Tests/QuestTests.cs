@@ -147,4 +147,24 @@ public class QuestTests : EngineTest {
         Assert.Equal(-1, board.Tasks[0].time);
         Assert.Contains(board.Tasks[0], Player.Current.Tasks.ActiveQuests);
     }
+
+    [Fact]
+    public void TheVoteWindowOpensTheStoreOnAVoteAndStaysShutDuringACutscene() {
+        var host = StartPastTutorial();
+        bool voted = false;
+        UIVoteInterface.Show(() => voted = true);
+        host.Execute("tap UI/UIVoteInterface/Vote");
+        Assert.True(voted);
+        Assert.Equal(Mimenia.SDK.Config.BundleManager.AppLink(), Application.lastOpenedURL);
+
+        voted = false;
+        UIVoteInterface.Show(() => voted = true);
+        host.Execute("tap UI/UIVoteInterface/Close");
+        Assert.False(voted);
+        Assert.False(Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UIVoteInterface>().IsOpened);
+
+        GameObject.Find("board_orders").GetComponent<QuestActions>().Cutscene = true;
+        UIVoteInterface.Show(() => voted = true);
+        Assert.False(Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UIVoteInterface>().IsOpened);
+    }
 }
