@@ -1,5 +1,6 @@
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Quests;
 using UnityEngine;
