@@ -15,7 +15,7 @@ using UnityEngine.UI;
 public class GameHost {
     /// <summary>The views under Resources that make each scene's root objects, in the order they are created.</summary>
     public static readonly Dictionary<string, string[]> SceneRoots = new Dictionary<string, string[]> {
-        { "DevelopUI", new[] { "Scenes/DataManager", "Scenes/Player", "Scenes/Social", "UI/GUIManager", "UI/HUD", "UI/SoaringText", "Scenes/Tutorial", "Scenes/SpecialOffers", "Scenes/Store" } },
+        { "DevelopUI", new[] { "Scenes/DataManager", "Scenes/Player", "Scenes/Social", "UI/GUIManager", "UI/HUD", "UI/UIMainInterface", "UI/SoaringText", "Scenes/Tutorial", "Scenes/SpecialOffers", "Scenes/Store" } },
         { "main decor", new[] { "Scenes/GameCamera", "Scenes/Map" } },
     };
 

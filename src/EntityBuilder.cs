@@ -11,7 +11,7 @@ using Mimenia.SDK.Tools;
 using UnityEngine;
 
 [RequireComponent(typeof(ComponentJobQueue), typeof(ComponentMapObject))]
-public class EntityBuilder : EntityBase, ITent, ISender {
+public class EntityBuilder : EntityBase, TentGenerator.ITent, ISender {
 
 	public static event Action<EntityBuilder> OnGlobalPlaced;
 	public static event Action<EntityBuilder, bool> OnGlobalConfirm;

@@ -110,9 +110,17 @@ public class EntityDatabase : Database
 	/// <summary>
 	/// The entries of any of the _categories.
 	/// </summary>
-	public List<DatabaseEntry> GetByCategory(EntityCategory[] _categories)
+	public List<DatabaseEntry> GetByCategory(params EntityCategory[] _categories)
 	{
 		return entries.FindAll(e => e != null && Array.IndexOf(_categories, ((EntityData) e).Category) >= 0);
+	}
+
+	/// <summary>
+	/// The entities that live as a T (their own behaviour, else their category's).
+	/// </summary>
+	public List<DatabaseEntry> GetByBehaviour<T>() where T : EntityBase
+	{
+		return entries.FindAll(e => e != null && typeof(T).IsAssignableFrom(((EntityData) e).GetBehaviour()));
 	}
 
 	public new EntityData this[int _id]

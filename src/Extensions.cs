@@ -141,6 +141,13 @@ public static partial class Extensions {
         return new Vector3(Mathf.Sign(_vector.x), Mathf.Sign(_vector.y), Mathf.Sign(_vector.z));
     }
 
+    /// <summary>
+    /// Each coordinate rounded up to a whole number.
+    /// </summary>
+    public static Vector3 Ceil(this Vector3 _vector) {
+        return new Vector3(Mathf.Ceil(_vector.x), Mathf.Ceil(_vector.y), Mathf.Ceil(_vector.z));
+    }
+
     public static Vector3 SetY(this Vector3 _vector, float _y) {
         _vector.y = _y;
         return _vector;

@@ -1,3 +1,4 @@
+global using TouchRestrictions = GameCamera.Restrictions;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -22,7 +23,11 @@ public class GameCamera : MonoBehaviour
         Clicks = 1,
         Move = 2,
         SwipeUp = 4,
-        NoBase = 8
+        NoBase = 8,
+        /// <summary>Not a restriction: the camera is zoomed out as far as it goes.</summary>
+        PinchedOut = 16,
+        /// <summary>Not a restriction: the press under way is still a click, not yet a drag.</summary>
+        ReadyForClick = 32
     }
 
     /// <summary>
@@ -106,6 +111,10 @@ public class GameCamera : MonoBehaviour
         var result = Restrictions.None;
         foreach (Restriction restriction in restrictions.Values)
             result |= restriction.restricted;
+        if (instance != null && instance.zoom >= 1f)
+            result |= Restrictions.PinchedOut;
+        if (instance != null && Input.GetMouseButton(0) && !instance.dragging)
+            result |= Restrictions.ReadyForClick;
         return result;
     }
 
@@ -298,6 +307,29 @@ public class GameCamera : MonoBehaviour
     public void SetZoomValues(ZoomLevel _level, float _zoom)
     {
         zoomValues[_level] = _zoom;
+    }
+
+    /// <summary>
+    /// Shakes the camera for _milliseconds, by up to _strength, dying away with _fade.
+    /// </summary>
+    public static void SetCameraShake(int _milliseconds, bool _fade, float _strength)
+    {
+        if (instance != null)
+            instance.StartCoroutine(instance.Shake(_milliseconds / 1000f, _fade, _strength));
+    }
+
+    private System.Collections.IEnumerator Shake(float _time, bool _fade, float _strength)
+    {
+        Vector3 offset = Vector3.zero;
+        for (float time = 0f; time < _time; time += Time.deltaTime)
+        {
+            float strength = _fade ? _strength * (1f - time / _time) : _strength;
+            transform.position -= offset;
+            offset = new Vector3(UnityEngine.Random.Range(-strength, strength), UnityEngine.Random.Range(-strength, strength), 0f);
+            transform.position += offset;
+            yield return null;
+        }
+        transform.position -= offset;
     }
 
     private System.Collections.IEnumerator ZoomRoutine(float _zoom)

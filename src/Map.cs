@@ -121,7 +121,11 @@ public class Map : MonoBehaviour
         {
             if (node.mapObject != null ? node.mapObject != _object : !node.Walkable)
                 return false;
-            if (AreaManager.instance != null && !AreaManager.GetAvailable(node.area))
+            if ((_object.data == null || _object.data.AreaMethod == MapObject.AreaMethod.Opened)
+                && AreaManager.instance != null && !AreaManager.GetAvailable(node.area))
+                return false;
+            if (_object.data != null && _object.data.IsNodeAvailable != null
+                && !_object.data.IsNodeAvailable(node, _object.data.Entity.EntityData, _object))
                 return false;
         }
         return true;

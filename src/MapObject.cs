@@ -11,6 +11,20 @@ using UnityEngine;
 /// </summary>
 public class MapObject : MonoBehaviour, IMapObject, IClickable
 {
+    /// <summary>What kind of object it is, for the rules of where it may stand.</summary>
+    public enum Type
+    {
+        Normal,
+        Fence
+    }
+
+    /// <summary>Which cells it may stand on: in opened areas only, or in any.</summary>
+    public enum AreaMethod
+    {
+        Opened,
+        Any
+    }
+
     /// <summary>Every map object alive.</summary>
     public static readonly List<MapObject> objectList = new List<MapObject>();
 

@@ -28,7 +28,7 @@ public class ShopTests : EngineTest {
         host.Execute("wait 1");
         screen = Screen(host);
         Assert.Contains("UIMainInterface/Level/Number \"2\"", screen);
-        Assert.Contains("UIMainInterface/Shop/New/Count \"1\"", screen);
+        Assert.Contains("UIMainInterface/Shop/New/Count \"2\"", screen);
         host.Execute("tap UIMainInterface/Shop");
         host.Execute("tap UI/ShopWindow/Tabs/Factories");
         Assert.Contains("Dragger/Name \"Bakery\"", Screen(host));
@@ -38,7 +38,7 @@ public class ShopTests : EngineTest {
     [Fact]
     public void TheDailyBonusPaysTheDaysRewardOnceADay() {
         // Past the start tutorial, at level 5, with the daily bonus in town.
-        PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}, \"plr\": {\"lv\": 5}, \"ent\": {\"e\": [{\"eid\": 6}]}}");
+        PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}, \"plr\": {\"lv\": 5}, \"ent\": {\"e\": [{\"eid\": 8}]}}");
         PlayerPrefs.Save();
         var host = StartGame();
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Mimenia.SDK.Items;
+using Mimenia.SDK.Tools;
 using UnityEngine;
 
 namespace Mimenia.SDK.Entities
@@ -74,6 +75,14 @@ namespace Mimenia.SDK.Entities
 		/// How many of the item the job makes (zero: a job that makes nothing, as a repair).
 		/// </summary>
 		public int Count;
+
+		/// <summary>
+		/// The time (Clocks.time) the job is done at.
+		/// </summary>
+		public long endingTime
+		{
+			get { return Clocks.time + (long) Mathf.Ceil(Timer); }
+		}
 
 		public EntityJob(ItemCraftData _recipe)
 		{

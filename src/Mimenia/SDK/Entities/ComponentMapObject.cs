@@ -1,3 +1,5 @@
+using System;
+using Pathfinding;
 using UnityEngine;
 
 namespace Mimenia.SDK.Entities
@@ -46,5 +48,34 @@ namespace Mimenia.SDK.Entities
 		/// over it; zero where it is no larger than the footprint.
 		/// </summary>
 		public Vector3 WorldSize;
+
+		/// <summary>
+		/// The height of the tent over it while it is being built.
+		/// </summary>
+		public float TentHeight;
+
+		public MapObject.Type ObjectType;
+
+		public MapObject.AreaMethod AreaMethod;
+
+		/// <summary>
+		/// Whether it has an entrance: the road to it starts at PreEntrancePosition, the cell in
+		/// front of EntrancePosition (both from its centre, unflipped).
+		/// </summary>
+		public bool SpecifyEntrance;
+		public Vector3 EntrancePosition;
+		public Vector3 PreEntrancePosition;
+
+		/// <summary>
+		/// What a cell under it must be besides free, for its kind: a fence stands only around a
+		/// house, in the ring of cells beside it. Null where any free cell will do.
+		/// </summary>
+		public Func<GraphNode, EntityData, MapObject, bool> GetDragLogic()
+		{
+			if (ObjectType != MapObject.Type.Fence)
+				return null;
+			return (_node, _entity, _object) => _node.SafetyZones != null && _node.SafetyZones.Exists(_m =>
+				_m.data != null && _m.data.Entity.EntityData.Category == EntityCategory.House);
+		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Pathfinding;
 using UnityEngine;
 
 namespace Mimenia.SDK.Entities
@@ -30,6 +31,21 @@ namespace Mimenia.SDK.Entities
 		/// </summary>
 		public bool IsDynamic;
 
+		/// <summary>
+		/// A footprint that stands in for the settings' (a building site's, as big as its building).
+		/// </summary>
+		public Vector3 CustomMapSize;
+
+		/// <summary>
+		/// Asked for each cell under the object where it is put down, with the entity it shows;
+		/// false keeps it from standing there. Null: any free cell.
+		/// </summary>
+		public Func<GraphNode, EntityData, MapObject, bool> IsNodeAvailable;
+
+		public MapObject.Type ObjectType;
+
+		public MapObject.AreaMethod AreaMethod;
+
 		private bool isFlipped;
 
 		private readonly Dictionary<object, KeyValuePair<int, bool>> clickableVotes = new Dictionary<object, KeyValuePair<int, bool>>();
@@ -41,11 +57,19 @@ namespace Mimenia.SDK.Entities
 		{
 			get
 			{
-				Vector3 size = Settings != null ? Settings.Size : Vector3.zero;
+				Vector3 size = CustomMapSize != Vector3.zero ? CustomMapSize : Settings != null ? Settings.Size : Vector3.zero;
 				if (size == Vector3.zero && mapObject != null)
 					return mapObject.ViewSize;
 				return isFlipped ? new Vector3(size.z, size.y, size.x) : size;
 			}
+		}
+
+		/// <summary>
+		/// Where the entrance _offset (from the centre, unflipped) of an object at _position lies.
+		/// </summary>
+		public static Vector3 EntrancePosition(Vector3 _position, Vector3 _offset, bool _isFlipped)
+		{
+			return _position + (_isFlipped ? new Vector3(_offset.z, _offset.y, _offset.x) : _offset);
 		}
 
 		public bool IsFlipped

@@ -301,10 +301,18 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// Called on a new entity that a building site has just turned into.
+		/// </summary>
+		public virtual void OnBuilt()
+		{
+		}
+
+		/// <summary>
 		/// Loads a saved entity: its components' data, then, made ready (Init), its own.
 		/// </summary>
 		internal void Load(JsonObject _data)
 		{
+			JSONData = _data;
 			JsonObject saved = JSONHelper.Get(_data, "c", (JsonObject) null);
 			foreach (iComponentData data in components)
 			{
@@ -316,6 +324,11 @@ namespace Mimenia.SDK.Entities
 			Init();
 			Deserialize(_data);
 		}
+
+		/// <summary>
+		/// The data the entity was loaded from; null for a new one.
+		/// </summary>
+		protected JsonObject JSONData;
 
 		/// <summary>
 		/// Null leaves the entity out of the save.
