@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Mimenia.SDK.Entities
 {
@@ -26,6 +27,57 @@ namespace Mimenia.SDK.Entities
 		private ushort maxID;
 
 		/// <summary>
+		/// The entities each town starts with (the map's rubbish, its broken buildings).
+		/// </summary>
+		[SerializeField]
+		private List<EntityDefaults> defaultEntities = new List<EntityDefaults>();
+
+		/// <summary>
+		/// The default entities of the map, as the last town made took them.
+		/// </summary>
+		private static List<EntityDefaults> defaults = new List<EntityDefaults>();
+
+		/// <summary>
+		/// The ids of the default entities that the player removed (rubbish cleared): they are not
+		/// made again.
+		/// </summary>
+		private readonly List<ushort> removedDefaults = new List<ushort>();
+
+		private void Awake()
+		{
+			defaults = defaultEntities;
+		}
+
+		/// <summary>
+		/// The default entity with that id; null when none has it.
+		/// </summary>
+		public static EntityDefaults GetDefaults(ushort _id)
+		{
+			return defaults.Find(_d => _d.ID == _id);
+		}
+
+		/// <summary>
+		/// Where the map places the default entity with that id; null when none has it.
+		/// </summary>
+		public static Vector3? GetDefaultPosition(ushort _id)
+		{
+			EntityDefaults found = GetDefaults(_id);
+			return found != null ? found.Position : (Vector3?) null;
+		}
+
+		/// <summary>
+		/// Raises the next free id above every entity's and every default entity's.
+		/// </summary>
+		public void RecalculateMaxID()
+		{
+			maxID = 0;
+			foreach (EntityBase entity in entities)
+				maxID = Math.Max(maxID, entity.ID);
+			foreach (EntityDefaults entry in defaults)
+				maxID = Math.Max(maxID, entry.ID);
+		}
+
+		/// <summary>
 		/// Null for an id no entity has.
 		/// </summary>
 		public EntityBase GetEntityByID(ushort _id)
@@ -48,7 +100,11 @@ namespace Mimenia.SDK.Entities
 		public void Remove(EntityBase _entity)
 		{
 			if (entities.Remove(_entity))
+			{
+				if (_entity.IsDefault && !removedDefaults.Contains(_entity.ID))
+					removedDefaults.Add(_entity.ID);
 				Player.Save();
+			}
 		}
 
 		private void Update()
@@ -152,6 +208,7 @@ namespace Mimenia.SDK.Entities
 				entity.Destroy(true);
 			entities.Clear();
 			storage.Clear();
+			removedDefaults.Clear();
 			maxID = 0;
 			Started = false;
 		}
@@ -175,6 +232,8 @@ namespace Mimenia.SDK.Entities
 			var data = new JsonObject();
 			data["e"] = list;
 			data["s"] = stored;
+			if (removedDefaults.Count > 0)
+				data["rd"] = new JsonArray(removedDefaults.ConvertAll(_id => (object) _id));
 			return data;
 		}
 
@@ -189,10 +248,23 @@ namespace Mimenia.SDK.Entities
 						storage.Add(data);
 				}
 
+			foreach (object id in JSONHelper.Get(_data, "rd", new JsonArray()))
+				removedDefaults.Add(id.Cast((ushort) 0));
+
 			var list = JSONHelper.Get(_data, "e", new JsonArray());
 			var loaded = new List<KeyValuePair<EntityBase, JsonObject>>();
 			foreach (JsonObject entityData in list)
 			{
+				// A default entity saved short: its id ("eID") and its own state, the rest from the
+				// defaults.
+				if (entityData.ContainsKey("eID"))
+				{
+					EntityDefaults entry = GetDefaults(JSONHelper.Get(entityData, "eID", (ushort) 0));
+					if (entry != null && entry.Entity != null && GetEntityByID(entry.ID) == null)
+						loaded.Add(new KeyValuePair<EntityBase, JsonObject>(AddDefault(entry, entityData), entityData));
+					continue;
+				}
+
 				// An entity whose data is gone from the database is dropped.
 				EntityData data = EntityDatabase.instance[JSONHelper.Get(entityData, "eid", 0)];
 				if (data == null)
@@ -201,9 +273,21 @@ namespace Mimenia.SDK.Entities
 				EntityBase entity = EntityBase.Create(data);
 				ushort id = JSONHelper.Get(entityData, "id", (ushort) 0);
 				Add(entity, id > 0 ? id : (ushort?) null);
+				EntityDefaults defaultEntry = GetDefaults(entity.ID);
+				entity.IsDefault = defaultEntry != null && defaultEntry.Entity == data;
 				entity.Load(entityData);
 				loaded.Add(new KeyValuePair<EntityBase, JsonObject>(entity, entityData));
 			}
+
+			// The default entities not saved stand where the map places them, unless removed.
+			foreach (EntityDefaults entry in defaults)
+			{
+				if (entry.Entity == null || removedDefaults.Contains(entry.ID) || GetEntityByID(entry.ID) != null)
+					continue;
+				var placed = new JsonObject { { "x", entry.Position.x }, { "z", entry.Position.z } };
+				loaded.Add(new KeyValuePair<EntityBase, JsonObject>(AddDefault(entry, placed), placed));
+			}
+			RecalculateMaxID();
 
 			// Joined once all are loaded, then started; entities made while starting start at once.
 			foreach (KeyValuePair<EntityBase, JsonObject> pair in loaded)
@@ -213,6 +297,24 @@ namespace Mimenia.SDK.Entities
 				entity.Start();
 			if (enabled)
 				Show();
+		}
+
+		/// <summary>
+		/// Makes the default entity _entry under its id, at its place unless _data says another,
+		/// and loads its state from _data.
+		/// </summary>
+		private EntityBase AddDefault(EntityDefaults _entry, JsonObject _data)
+		{
+			EntityBase entity = EntityBase.Create(_entry.Entity);
+			Add(entity, _entry.ID);
+			entity.IsDefault = true;
+			if (!_data.ContainsKey("x"))
+			{
+				_data["x"] = _entry.Position.x;
+				_data["z"] = _entry.Position.z;
+			}
+			entity.Load(_data);
+			return entity;
 		}
 
 		/// <summary>

@@ -108,6 +108,21 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// One of the entities every town starts with (EntitiesController's defaults), under the id
+		/// the map gives it.
+		/// </summary>
+		public bool IsDefault { get; internal set; }
+
+		/// <summary>
+		/// Where and what the map makes this default entity; null for an entity the player made,
+		/// or a default one the map no longer places.
+		/// </summary>
+		public EntityDefaults Defaults
+		{
+			get { return IsDefault ? EntitiesController.GetDefaults(ID) : null; }
+		}
+
+		/// <summary>
 		/// An entity for a while only (a mower on an area being cleared): its town does not save it.
 		/// </summary>
 		public bool IsTemporary { get; protected set; }
@@ -121,9 +136,10 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
-		/// The entity's view on the map; null while the map does not show it.
+		/// The entity's view on the map; null while the map does not show it. A subclass that sets it
+		/// to null leaves the old view to itself (a tent that plays out and goes).
 		/// </summary>
-		public EntityView ViewObject { get; private set; }
+		public EntityView ViewObject { get; protected set; }
 
 		/// <summary>
 		/// The object of the entity's view on the map; null while the map does not show it.

@@ -132,7 +132,7 @@ namespace Mimenia.SDK.Entities
 		public override void Deserialize(JsonObject _data)
 		{
 			base.Deserialize(_data);
-			Lives = JSONHelper.Get(_data, "lv", -1);
+			Lives = JSONHelper.Get(_data, "lv", LivesMax);
 		}
 	}
 }
