@@ -27,6 +27,8 @@ public class EntityTests : EngineTest {
         Assert.Equal(EntityData.CanBuyResult.FailPoplulationLimit, (EntityData.CanBuyResult)bakery.CanBuy());
 
         Player.Current.Save();
-        Assert.Equal(3, ((JsonArray)JsonObject.FromJson(PlayerPrefs.GetString(Player.SaveKey)).Get<JsonObject>("ent")["e"]).Count);
+        // The three houses are saved (beside the map's broken lighthouse, kept as a default entity).
+        var saved = (JsonArray)JsonObject.FromJson(PlayerPrefs.GetString(Player.SaveKey)).Get<JsonObject>("ent")["e"];
+        Assert.Equal(3, saved.FindAll(_e => ((JsonObject)_e).Get("eid", 0) == 1).Count);
     }
 }

@@ -208,7 +208,14 @@ namespace Mimenia.SDK.Entities
 		{
 			var entity = (EntityBase) Activator.CreateInstance(_data.GetBehaviour());
 			entity.entityData = _data;
-			foreach (Type type in RequiredComponents(entity.GetType()))
+			List<Type> types = RequiredComponents(entity.GetType());
+			// The database components its category's entities carry, besides.
+			EntityDatabase.CategorySettings category = EntityDatabase.instance.categorySettings.Find(_c => _c.category == _data.Category);
+			if (category != null)
+				foreach (UnityEngine.ScriptableObject component in category.Components)
+					if (component is iComponent && !types.Contains(component.GetType()))
+						types.Add(component.GetType());
+			foreach (Type type in types)
 				entity.components.Add(_data.Owner.RequestComponent(type).MakeData(entity));
 			return entity;
 		}

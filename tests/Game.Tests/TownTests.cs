@@ -1,0 +1,137 @@
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>
+/// The map's default entities, each town's from the start: a broken lighthouse (entity 90, id 90)
+/// repaired for 2 planks and 30 coins in 20 s, a broken mine (entity 91, id 91) repaired for 20
+/// coins and a plank, then dug for the same for 2 nails, and a garbage pile (entity 92, id 92)
+/// cleared in three stages, a nail each.
+/// </summary>
+public class TownTests : EngineTest {
+    PlayerItems Items { get { return Player.Current.Items; } }
+
+    string Screen(GameHost _host) {
+        int start = Output.ToString().Length;
+        _host.Execute("screen");
+        return Output.ToString().Substring(start);
+    }
+
+    [Fact]
+    public void TheBrokenLighthouseIsRepairedFromItsDialogAndATapOnItsDropEndsTheRepair() {
+        var host = StartPastTutorial();
+        var lighthouse = (EntityRepairable)Player.Current.Entities.GetEntityByID(90);
+        bool repaired = false;
+        lighthouse.OnRepaired += () => repaired = true;
+        host.Execute("tap lighthouse");
+        host.Execute("wait 1");
+        Assert.Contains("UI/UIDialog/Buttons/Button0/Text \"Repair\"", Screen(host));
+        int coins = (int)Items.Coins.Count, planks = Items.ItemCount(20);
+        host.Execute("tap UI/UIDialog/Buttons/Button0");
+        Assert.Equal(coins - 30, (int)Items.Coins.Count);
+        Assert.Equal(planks - 2, Items.ItemCount(20));
+        Assert.True(lighthouse.IsRepairing);
+
+        host.Execute("tap lighthouse");
+        Assert.True(GUIManager.Instance.GetWindow<UIProgressInterface>().IsOpened);
+        host.Execute("wait 21");
+        Assert.True(repaired);
+        host.Execute("tap lighthouse");
+        // Its 10 experience points make level 2.
+        Assert.Equal(2, Player.Current.level);
+        Assert.True(lighthouse.IsRepaired && !lighthouse.IsRepairing);
+        Assert.True(lighthouse.ViewObject.GetComponentInChildren<Animator>().GetBool("IsRepaired"));
+        Assert.Empty(Engine.Exceptions);
+
+        // Repaired it stays, saved.
+        Player.Current.Save(true);
+        StartGame();
+        Assert.True(((EntityRepairable)Player.Current.Entities.GetEntityByID(90)).IsRepaired);
+    }
+
+    [Fact]
+    public void TheBrokenMineIsRepairedFromItsWindowThenDigsNailsThatATapCollects() {
+        var host = StartPastTutorial();
+        var mine = (EntityMine)Player.Current.Entities.GetEntityByID(91);
+        host.Execute("tap mine");
+        var screen = Screen(host);
+        Assert.Contains("UI/UIMine/Coins/Count \"20\"", screen);
+        Assert.Contains("UI/UIMine/Items/Item(Clone)/Count \"1\"", screen);
+        int coins = (int)Items.Coins.Count;
+        host.Execute("tap UI/UIMine/Ok");
+        Assert.Equal(coins - 20, (int)Items.Coins.Count);
+        Assert.True(mine.IsRepairing);
+        host.Execute("wait 31");
+        Assert.True(mine.IsRepaired);
+        Assert.False(mine.jobs.GotDrop());
+
+        // Repaired, the same window starts a dig; its end leaves two nails to collect.
+        host.Execute("tap mine");
+        host.Execute("tap UI/UIMine/Ok");
+        Assert.True(mine.IsWorking());
+        host.Execute("wait 31");
+        Assert.True(mine.ViewObject.GetComponentInChildren<Animator>().GetBool("ready"));
+        host.Execute("tap mine");
+        Assert.Equal(2, Items.ItemCount(21));
+        Assert.False(mine.ViewObject.GetComponentInChildren<Animator>().GetBool("ready"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AnUntouchedMineIsNotSavedAndComesBackAtItsPlaceARepairedOneIsSaved() {
+        StartPastTutorial();
+        var mine = (EntityMine)Player.Current.Entities.GetEntityByID(91);
+        Assert.True(mine.IsDefault);
+        Assert.Null(mine.Serialize());
+        Assert.Equal(new Vector3(-10.5f, 0, -7.5f), EntitiesController.GetDefaultPosition(91));
+        Assert.Null(EntitiesController.GetDefaultPosition(7));
+
+        mine.IsRepaired = true;
+        Player.Current.Save(true);
+        StartGame();
+        mine = (EntityMine)Player.Current.Entities.GetEntityByID(91);
+        Assert.True(mine.IsRepaired && mine.IsDefault);
+        Assert.Equal(new Vector3(-10.5f, 0, -7.5f), mine.ViewObjectPosition);
+        // New entities take ids above the defaults'.
+        Assert.True(EntityBase.Create(EntityDatabase.instance[1], Vector3.zero).ID > 92);
+    }
+
+    [Fact]
+    public void TheGarbageIsClearedANailAStageKeepsItsStageSavedAndOnceGoneStaysGone() {
+        var host = StartPastTutorial();
+        var garbage = (EntityGarbage)Player.Current.Entities.GetEntityByID(92);
+        var map = garbage.GetData<ComponentMapObjectData>();
+        Items.AddItem(21, 3, null, StatisticTag.NONE);
+        Assert.Null(garbage.Serialize());
+        Assert.True(garbage.Collect(false));
+        // Taps wait for the stage's animation, less its last 0.6 s.
+        Assert.False(map.IsClickable);
+        host.Execute("wait 0.1");
+        Assert.True(garbage.ViewObject.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Harvest_2"));
+        host.Execute("wait 0.4");
+        Assert.True(map.IsClickable);
+
+        Player.Current.Save(true);
+        Assert.Contains("{\"eID\":92,\"lv\":2}", PlayerPrefs.GetString(Player.SaveKey));
+        host = StartGame();
+        garbage = (EntityGarbage)Player.Current.Entities.GetEntityByID(92);
+        Assert.Equal(2, garbage.Lives);
+        Assert.Equal(new Vector3(-7.5f, 0, -10.5f), garbage.ViewObjectPosition);
+
+        EntityGarbage removed = null;
+        EntityGarbage.OnRemoved += _g => removed = _g;
+        garbage.Collect(false);
+        garbage.Collect(false);
+        host.Execute("wait 2");
+        Assert.Same(garbage, removed);
+        Player.Current.Save(true);
+        StartGame();
+        Assert.Null(Player.Current.Entities.GetEntityByID(92));
+        Assert.Empty(Engine.Exceptions);
+    }
+}
