@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Mimenia.SDK.GUI;
 using Pathfinding;
 using UnityEngine;
 
@@ -178,6 +179,10 @@ public class Map : MonoBehaviour
         dragAccepted = _onAccept;
         dragCancelled = _onCancel;
         _object.Select();
+
+        // An entity's object asks the player to confirm its new place, or to put it back.
+        if (_object.data != null && !GUIManager.IsWindowOpened<UIConfirmBuyEntity>())
+            WindowBase.Open<UIConfirmBuyEntity>(_object.data.Entity);
     }
 
     /// <summary>Moves the dragged object to _position, snapped to the grid.</summary>

@@ -38,6 +38,8 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
     /// <summary>The footprint in cells on x and z and the height, unflipped.</summary>
     [SerializeField] private Vector3 size = Vector3.one;
     [SerializeField] private bool isFlipped;
+    /// <summary>The plate on the ground under it that the edit mode shows (unset: none).</summary>
+    [SerializeField] private GameObject foundation;
 
     private bool clickable = true;
     private bool madeCollider;
@@ -197,6 +199,13 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
         Map.instance.Deselect(this);
         if (SelectionHighlight.instance != null)
             SelectionHighlight.instance.Hide();
+    }
+
+    /// <summary>Shows or hides its foundation (EntitiesController.ShowFoundations).</summary>
+    public void ShowFoundation(bool _show)
+    {
+        if (foundation != null)
+            foundation.SetActive(_show);
     }
 
     /// <summary>Starts moving it with the finger (unless its entity may not move); see Map.StartDrag.</summary>

@@ -215,7 +215,7 @@ public class UIConfirmBuyEntity : WindowBase
         if (toStorage != null)
             toStorage.gameObject.SetActive(false);
 
-        Item _item = entity.Price();
+        Item _item = entity.GetPrice();
 
         priceText.text = _item.Count.ToString();
         // The previous sprite is kept when the price item has no data.

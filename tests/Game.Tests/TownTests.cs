@@ -134,4 +134,24 @@ public class TownTests : EngineTest {
         Assert.Null(Player.Current.Entities.GetEntityByID(92));
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void ABuildingDraggedOutOfTheShopWaitsForItsConfirmationThenIsPaidAndBuilt() {
+        var host = StartPastTutorial();
+        host.Execute("tap UIMainInterface/Shop");
+        host.Execute("tap UI/ShopWindow/Tabs/Factories");
+        int coins = (int)Items.Coins.Count;
+        host.Execute("drag UI/ShopWindow/Scroll/Items/Item0/Dragger Map/Areas/Area0");
+        var screen = Screen(host);
+        Assert.Contains("UI/UIConfirmBuyEntity/Ok [button]", screen);
+        Assert.Equal(coins, (int)Items.Coins.Count);
+        Assert.Empty(Player.Current.Entities.GetEntities(EntityDatabase.instance[20]));
+
+        host.Execute("tap UI/UIConfirmBuyEntity/Ok");
+        host.Execute("wait 1");
+        Assert.Equal(coins - 50, (int)Items.Coins.Count);
+        Assert.Single(Player.Current.Entities.GetEntities(EntityDatabase.instance[20]));
+        Assert.False(GUIManager.IsWindowOpened<UIConfirmBuyEntity>());
+        Assert.Empty(Engine.Exceptions);
+    }
 }

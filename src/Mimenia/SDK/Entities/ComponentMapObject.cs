@@ -59,6 +59,11 @@ namespace Mimenia.SDK.Entities
 		public MapObject.AreaMethod AreaMethod;
 
 		/// <summary>
+		/// Whether the player may pack it into the storage, off the map.
+		/// </summary>
+		public bool Storeable;
+
+		/// <summary>
 		/// Whether it has an entrance: the road to it starts at PreEntrancePosition, the cell in
 		/// front of EntrancePosition (both from its centre, unflipped).
 		/// </summary>

@@ -44,6 +44,14 @@ namespace Mimenia.SDK.Entities
 
 		public MapObject.Type ObjectType;
 
+		/// <summary>
+		/// Whether the player may pack the entity into the storage, as its settings say.
+		/// </summary>
+		public bool Storeable
+		{
+			get { return Settings != null && Settings.Storeable; }
+		}
+
 		public MapObject.AreaMethod AreaMethod;
 
 		private bool isFlipped;

@@ -192,6 +192,57 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// Packs _entity into the storage: it leaves the map, and its data waits in the storage to be
+		/// placed again. With _checkStoreable, an entity whose map object is not Storeable is
+		/// refused (false).
+		/// </summary>
+		public bool AddEntityInStorage(EntityBase _entity, bool _checkStoreable)
+		{
+			if (_entity == null || !entities.Contains(_entity))
+				return false;
+			ComponentMapObjectData map = _entity.GetData<ComponentMapObjectData>();
+			if (_checkStoreable && (map == null || !map.Storeable))
+				return false;
+			storage.Add(_entity.EntityData);
+			_entity.Destroy();
+			return true;
+		}
+
+		/// <summary>
+		/// Whether the edit mode shows the foundations of the town's buildings; it stays on until
+		/// set off, though HideFoundations hides them.
+		/// </summary>
+		public bool FoundationsOn { get; set; }
+
+		/// <summary>
+		/// Turns the edit mode on: shows the foundation of each of the town's entities on the map
+		/// but _except (the one being placed).
+		/// </summary>
+		public void ShowFoundations(EntityBase _except)
+		{
+			FoundationsOn = true;
+			foreach (EntityBase entity in entities)
+			{
+				ComponentMapObjectData map = entity.GetData<ComponentMapObjectData>();
+				if (map != null && map.mapObject != null)
+					map.mapObject.ShowFoundation(entity != _except);
+			}
+		}
+
+		/// <summary>
+		/// Hides the foundations of the town's entities.
+		/// </summary>
+		public void HideFoundations()
+		{
+			foreach (EntityBase entity in entities)
+			{
+				ComponentMapObjectData map = entity.GetData<ComponentMapObjectData>();
+				if (map != null && map.mapObject != null)
+					map.mapObject.ShowFoundation(false);
+			}
+		}
+
+		/// <summary>
 		/// Takes one entity made from _data out of the storage; false when there is none.
 		/// </summary>
 		public bool RemoveEntityFromStorage(EntityData _data)

@@ -432,6 +432,9 @@ namespace Mimenia.SDK.Entities
 				ViewObject = view.AddComponent<EntityView>();
 			ViewObject.Init(this);
 			ViewObjectPosition = _position;
+			// A view made inactive to be set up first (a building site's root) shows now.
+			if (!view.activeSelf)
+				view.SetActive(true);
 
 			foreach (IEntityView part in view.GetComponentsInChildren<IEntityView>(true))
 				part.Init(this, EntityData);
