@@ -97,6 +97,8 @@ public class GameCamera : MonoBehaviour
     private Transform followed;
 
     private Vector3 pressPosition;
+    /// <summary>The press began over the UI (a drag out of a window): it moves no camera.</summary>
+    private bool pressOverUI;
 
     /// <summary>Objects watched until the drag under way ends: owner, object, call on a drop over it.</summary>
     private static readonly Dictionary<object, KeyValuePair<GameObject, Action>> dragOverObservers = new Dictionary<object, KeyValuePair<GameObject, Action>>();
@@ -180,9 +182,10 @@ public class GameCamera : MonoBehaviour
         if (Input.GetMouseButtonDown(0))
         {
             pressPosition = Input.mousePosition;
+            pressOverUI = IsOverUI();
             dragging = false;
         }
-        if (Input.GetMouseButton(0) && !dragging && !IsOverUI() && (Input.mousePosition - pressPosition).magnitude >= threshold
+        if (Input.GetMouseButton(0) && !dragging && !pressOverUI && !IsOverUI() && (Input.mousePosition - pressPosition).magnitude >= threshold
             && (GetRestrictions() & Restrictions.Move) == 0)
         {
             dragging = true;

@@ -154,4 +154,19 @@ public class TownTests : EngineTest {
         Assert.False(GUIManager.IsWindowOpened<UIConfirmBuyEntity>());
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void ATapOnTheGarbageOpensItsWindowAndItsNailDraggedOntoItClearsAStage() {
+        var host = StartPastTutorial();
+        var garbage = (EntityGarbage)Player.Current.Entities.GetEntityByID(92);
+        Items.AddItem(21, 1, null, StatisticTag.NONE);
+        host.Execute("tap garbage");
+        host.Execute("wait 1");
+        Assert.True(GUIManager.IsWindowOpened<UIGarbageInterface>());
+        Assert.Contains("UI/UIGarbageInterface/Recipes/Item(Clone)/Count \"1\"", Screen(host));
+        host.Execute("drag UI/UIGarbageInterface/Recipes/Item(Clone) garbage");
+        Assert.Equal(2, garbage.Lives);
+        Assert.Equal(0, Items.ItemCount(21));
+        Assert.Empty(Engine.Exceptions);
+    }
 }

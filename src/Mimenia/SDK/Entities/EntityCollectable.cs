@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Mimenia.SDK.GUI;
 using Mimenia.SDK.Plugins;
 
 namespace Mimenia.SDK.Entities
@@ -59,6 +60,32 @@ namespace Mimenia.SDK.Entities
 			{
 				Lives = LivesMax;
 			}
+			ComponentMapObjectData map = GetData<ComponentMapObjectData>();
+			if (map != null)
+			{
+				map.OnSelectFirst += OnSelect;
+			}
+		}
+
+		/// <summary>
+		/// A tap opens its window, where its tool is dragged onto it.
+		/// </summary>
+		protected virtual bool OnSelect(bool _isSelf)
+		{
+			if (!_isSelf || !IsCollectable)
+			{
+				return false;
+			}
+			OpenWindow();
+			return true;
+		}
+
+		/// <summary>
+		/// The clearing window, UIGarbageInterface.
+		/// </summary>
+		protected virtual void OpenWindow()
+		{
+			GUIManager.Instance.GetWindow<UIGarbageInterface>().Open(this);
 		}
 
 		/// <summary>
