@@ -169,4 +169,31 @@ public class TownTests : EngineTest {
         Assert.Equal(0, Items.ItemCount(21));
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void TheFieldIsSownWithAWheatGrowsThreeAndTheBasketHarvestsThem() {
+        var host = StartPastTutorial();
+        var field = (EntityPlant)Player.Current.Entities.GetEntityByID(94);
+        Assert.True(field.IsDead);
+        host.Execute("tap field");
+        host.Execute("wait 1");
+        Assert.True(GUIManager.IsWindowOpened<UIPlantsInterface>());
+        host.Execute("drag UI/UIPlantsInterface/Recipes/Item(Clone) field");
+        Assert.Equal(9, Items.ItemCount(10));
+        Assert.True(field.jobs.GotJob() && !field.IsCollectable);
+
+        // Growing, a tap shows its progress.
+        host.Execute("tap field");
+        host.Execute("wait 1");
+        Assert.True(GUIManager.Instance.GetWindow<UIProgressInterface>().IsOpened);
+        host.Execute("wait 40");
+        Assert.True(field.GotDrop());
+        host.Execute("tap field");
+        host.Execute("wait 1");
+        host.Execute("drag UI/UIPlantsInterface/Recipes/Item(Clone) field");
+        Assert.Equal(12, Items.ItemCount(10));
+        Assert.True(field.IsDead);
+        Assert.Equal(9, field.Lives);
+        Assert.Empty(Engine.Exceptions);
+    }
 }

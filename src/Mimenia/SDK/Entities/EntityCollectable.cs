@@ -40,7 +40,7 @@ namespace Mimenia.SDK.Entities
 		/// </summary>
 		public int Lives { get; protected set; }
 
-		public bool IsCollectable
+		public virtual bool IsCollectable
 		{
 			get { return Lives > 0 && ItemRequired != null; }
 		}
