@@ -196,4 +196,47 @@ public class TownTests : EngineTest {
         Assert.Equal(9, field.Lives);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void NoCancelsTheBuyingForFreeAndTheEditModeShowsTheOtherBuildingsFoundations() {
+        var host = StartPastTutorial();
+        host.Execute("tap UIMainInterface/Shop");
+        host.Execute("tap UI/ShopWindow/Tabs/Factories");
+        host.Execute("drag UI/ShopWindow/Scroll/Items/Item0/Dragger Map/Areas/Area0");
+        var foundation = Player.Current.Entities.GetEntityByID(90).ViewObject.transform.Find("Foundation").gameObject;
+        Assert.False(foundation.activeSelf);
+        host.Execute("tap UI/UIConfirmBuyEntity/EditMode");
+        Assert.True(foundation.activeSelf && Player.Current.Entities.FoundationsOn);
+
+        host.Execute("tap UI/UIConfirmBuyEntity/No");
+        host.Execute("wait 1");
+        Assert.False(GUIManager.IsWindowOpened<UIConfirmBuyEntity>());
+        Assert.Equal(100, (int)Items.Coins.Count);
+        Assert.Null(Player.Current.Entities.GetEntity<EntityBuilder>());
+        Assert.Empty(Player.Current.Entities.GetEntities(EntityDatabase.instance[20]));
+        // Closing hides the foundations but keeps the edit mode for the next placing.
+        Assert.False(foundation.activeSelf);
+        Assert.True(Player.Current.Entities.FoundationsOn);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheMovedFieldIsBackAtItsPlaceOnTheNextLoad() {
+        StartPastTutorial();
+        Player.Current.Entities.GetEntityByID(94).ViewObjectPosition = new Vector3(-4.5f, 0, -4.5f);
+        Player.Current.Save(true);
+        StartGame();
+        Assert.Equal(new Vector3(-7.5f, 0, -7.5f), Player.Current.Entities.GetEntityByID(94).ViewObjectPosition);
+    }
+
+    [Fact]
+    public void OnlyAStoreableEntityIsPackedIntoTheStorageWhenAskedToCheck() {
+        StartPastTutorial();
+        var entities = Player.Current.Entities;
+        var field = entities.GetEntityByID(94);
+        Assert.False(entities.AddEntityInStorage(field, true));
+        Assert.True(entities.AddEntityInStorage(field, false));
+        Assert.Null(entities.GetEntityByID(94));
+        Assert.Single(entities.GetEntitiesInStorage(94));
+    }
 }
