@@ -239,4 +239,30 @@ public class TownTests : EngineTest {
         Assert.Null(entities.GetEntityByID(94));
         Assert.Single(entities.GetEntitiesInStorage(94));
     }
+
+    [Fact]
+    public void ATutorialWaitingForTheRepairGoesOnOnlyOnceItsResultIsCollected() {
+        var host = StartPastTutorial();
+        var root = new GameObject("RepairTutorial");
+        var stage = new GameObject("Stage");
+        stage.transform.SetParent(root.transform);
+        stage.AddComponent<Mimenia.SDK.Tutorial.TutorialStage>();
+        stage.AddComponent<TutorialConditionEntityRepaired>();
+        System.Action<Player, bool> target = (_player, _first) => stage.GetComponent<Mimenia.SDK.Tutorial.TutorialStage>().Targets.Add(_player.Entities.GetEntityByID(90));
+        Player.OnLoaded += target;
+        var tutorial = root.AddComponent<Mimenia.SDK.Tutorial.Tutorial>();
+        tutorial.SavegameKey = "tut_repair";
+        Player.Current.Load();
+        host.Execute("wait 1");
+        Player.OnLoaded -= target;
+
+        var lighthouse = (EntityRepairable)Player.Current.Entities.GetEntityByID(90);
+        Assert.True(lighthouse.TryRepair());
+        host.Execute("wait 21");
+        Assert.True(lighthouse.IsRepaired);
+        Assert.Equal(0, Mimenia.SDK.Tutorial.Tutorials.PlayeCount(tutorial));
+        host.Execute("tap lighthouse");
+        Assert.Equal(1, Mimenia.SDK.Tutorial.Tutorials.PlayeCount(tutorial));
+        Assert.Empty(Engine.Exceptions);
+    }
 }
