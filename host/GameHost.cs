@@ -49,7 +49,16 @@ public class GameHost {
             foreach (var field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
                 if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && field.GetValue(null) is Delegate handlers)
                     field.SetValue(null, Delegate.Combine(handlers.GetInvocationList()
-                        .Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
+                        .Where(h => !IsStale(h.Target)).ToArray()));
+    }
+
+    /// <summary>A handler's target is stale when it is a destroyed object, or a closure (a lambda's captured
+    /// variables) that holds one.</summary>
+    static bool IsStale(object target) {
+        if (target is UnityEngine.Object o) return o == null;
+        if (target == null || !target.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false)) return false;
+        return target.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+            .Any(f => IsStale(f.GetValue(target)));
     }
 
     static bool initialized;

@@ -63,6 +63,7 @@ namespace Mimenia.SDK
 		private Population population;
 		private Quests.TaskManagerBasic tasks;
 		private Quests.QuestManager quests;
+		private Quests.AchievementManager achievements;
 
 		/// <summary>
 		/// Ids of the entities that the last level-ups opened in the shop and the player has not
@@ -163,6 +164,19 @@ namespace Mimenia.SDK
 				if (quests == null)
 					quests = GetComponent<Quests.QuestManager>();
 				return quests;
+			}
+		}
+
+		/// <summary>
+		/// The player's achievements.
+		/// </summary>
+		public Quests.AchievementManager Achievements
+		{
+			get
+			{
+				if (achievements == null)
+					achievements = GetComponent<Quests.AchievementManager>();
+				return achievements;
 			}
 		}
 

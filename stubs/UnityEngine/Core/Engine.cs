@@ -255,7 +255,8 @@ namespace UnityEngine.StandIn {
             Time.Advance(FrameStep);
             SceneManager.CompletePendingLoads();
             foreach (var b in behaviours.OrderBy(x => ScriptOrder.TryGetValue(x.GetType().Name, out var order) ? order : 0).ToArray())
-                if (!b.destroyed && b.isActiveAndEnabled && RunsNow(b) && started.Add(b)) Call(b, "Start");
+                if (!b.destroyed && b.isActiveAndEnabled && RunsNow(b) && started.Add(b) && Call(b, "Start") is IEnumerator routine)
+                    StartCoroutine(b, routine, "Start"); // a Start that yields runs as a coroutine, as in Unity
             foreach (var b in behaviours.ToArray())
                 if (!b.destroyed && b.isActiveAndEnabled && started.Contains(b)) Call(b, "Update");
             foreach (var i in invocations.Where(i => Time.time >= i.Due).ToArray()) {

@@ -299,8 +299,8 @@ namespace Mimenia.SDK.Quests
                     }
 				};
 
-				UI.UIExtendBigAreaInterface.OnGlobalBuyed -= ByeArea;
-				UI.UIExtendBigAreaInterface.OnGlobalBuyed += ByeArea;
+				UIExtendBigAreaInterface.OnGlobalBuyed -= ByeArea;
+				UIExtendBigAreaInterface.OnGlobalBuyed += ByeArea;
 
 				break;
 
@@ -401,7 +401,7 @@ namespace Mimenia.SDK.Quests
 					
 					ib.Set(achievementsIcons[achidementLvl], () =>
 					       {
-						GUIManager.Instance.OpenWindow<UI.UIAchievementInterface>();
+						GUIManager.Instance.OpenWindow<UIAchievementInterface>();
 					});
 					
 					Bubbles.ShowCustom(AchievementBuilding.BubbleNode, 1, ib);

@@ -1,0 +1,146 @@
+using System.Linq;
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
+using Mimenia.SDK.Quests;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>
+/// The achievements (Player.Achievements, from level 3): 0 opens areas (1, 2, 3; 5 gems first),
+/// 2 collects bread (id 12), 4 counts rubbish cleared; the hall of fame (entity 80) shows one ready. And the roulette.
+/// </summary>
+public class AchievementTests : EngineTest {
+    static Achievement Achievement(int _index) { return Player.Current.Achievements.Achivements[_index]; }
+
+    string Screen(GameHost host) {
+        Output.GetStringBuilder().Clear();
+        host.Execute("screen");
+        return Output.ToString();
+    }
+
+    /// <summary>Past the start tutorial at level _level, with the hall of fame in town.</summary>
+    GameHost StartWithHall(int _level = 3) {
+        PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}, \"plr\": {\"lv\": " + _level + "}, \"ent\": {\"e\": [{\"eid\": 80, \"x\": 6, \"z\": -6}]}}");
+        PlayerPrefs.Save();
+        var host = StartGame();
+        host.Execute("wait 1");
+        return host;
+    }
+
+    [Fact]
+    public void AnAreaBoughtCountsAndTheFinishedAchievementPaysThroughItsWindow() {
+        var host = StartWithHall();
+        Player.Current.Items.AddItem(1, 200, null, StatisticTag.NONE);
+        Assert.DoesNotContain("hall/Bubbles", Screen(host));
+        host.Execute("tap Map/Areas/Area1");
+        host.Execute("tap UI/UIExtendBigAreaInterface/Ok");
+        Assert.Equal(1, Achievement(0).progress);
+
+        // Done, it shows over the hall; a tap on that opens the window, the done one first.
+        Assert.Contains("hall/Bubbles 1/Icon(Clone)", Screen(host));
+        host.Execute("tap hall/Bubbles 1/Icon(Clone)");
+        host.Execute("wait 1");
+        var screen = Screen(host);
+        Assert.Contains("UIAchievementInterface/DoneCount \"0/21\"", screen);
+        Assert.Contains("Lines/Line0/Title \"Pioneer\"", screen);
+        Assert.Contains("Lines/Line0/Take [button]", screen);
+        Assert.Contains("Lines/Line1/Progress/Score \"0/1\"", screen);
+
+        int gems = Player.Current.Items.ItemCount(2);
+        host.Execute("tap UI/UIAchievementInterface/Scroll/Lines/Line0/Take");
+        host.Execute("wait 1");
+        Assert.Equal(gems + 5, Player.Current.Items.ItemCount(2));
+        Assert.Equal(1, Achievement(0).level);
+        screen = Screen(host);
+        Assert.Contains("UIAchievementInterface/DoneCount \"1/21\"", screen);
+        Assert.Contains("Description \"Open 2 areas\"", screen);
+        Assert.Contains("Progress/Score \"1/2\"", screen);
+        Assert.DoesNotContain("Take [button]", screen);
+        Assert.DoesNotContain("hall/Bubbles", screen);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void EachAchievementCountsOnlyItsOwnEvents() {
+        var host = StartWithHall();
+        var items = Player.Current.Items;
+        items.AddItem(12, 2, null, StatisticTag.NONE);
+        items.AddItem(10, 3, null, StatisticTag.NONE);
+        items.RemoveItem(12, 1, null, StatisticTag.NONE);
+        Assert.Equal(2, Achievement(2).progress);
+
+        // Each stage of the rubbish (entity 22) cleared counts.
+        var rubbish = (EntityCollectable)EntityBase.Create(EntityDatabase.instance[22], new Vector3(-6, 0, 4));
+        items.AddItem(21, 2, null, StatisticTag.NONE);
+        rubbish.Collect(false);
+        rubbish.Collect(false);
+        Assert.Equal(2, Achievement(4).progress);
+        Assert.Equal(0, Achievement(0).progress);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void BelowItsLevelProgressCountsButNothingShowsAndTheWindowStaysShut() {
+        var host = StartWithHall(2);
+        Player.Current.Items.AddItem(12, 5, null, StatisticTag.NONE);
+        Assert.True(Achievement(2).done);
+        Assert.DoesNotContain("hall/Bubbles", Screen(host));
+        GUIManager.Instance.OpenWindow<UIAchievementInterface>();
+        Assert.False(GUIManager.Instance.GetWindow<UIAchievementInterface>().IsOpened);
+
+        // The level-up shows the achievement ready.
+        Player.Current.level = 3;
+        Assert.Contains("hall/Bubbles 1/Icon(Clone)", Screen(host));
+    }
+
+    [Fact]
+    public void ProgressLevelsAndTheLastRewardTakenSurviveASave() {
+        StartWithHall();
+        Player.Current.Items.AddItem(12, 60, null, StatisticTag.NONE, ProcessMethod.NoCheck);
+        var baker = Achievement(2);
+        int coins = Player.Current.Items.ItemCount(1);
+        baker.GetReward();
+        baker.GetReward();
+        baker.GetReward();
+        baker.GetReward();
+        Assert.True(baker.RewardDone);
+        Assert.Equal(coins + 90, Player.Current.Items.ItemCount(1));
+        Player.Current.Save(true);
+
+        StartGame();
+        baker = Achievement(2);
+        Assert.Equal((60, 2, true), (baker.progress, baker.level, baker.RewardDone));
+        Assert.Equal(-1, Player.Current.Achievements.GetDoneAchievementLevel());
+    }
+
+    [Fact]
+    public void TheRouletteSpinsOnceAnOpeningAndPaysTheSectorItStopsOn() {
+        var host = StartWithHall();
+        var roulette = GUIManager.Instance.OpenWindow<UIRoulette>();
+        host.Execute("wait 1");
+        Assert.Contains("UIRoulette/Wheel/Sectors/Item(Clone)/Count \"+100\"", Screen(host));
+        var before = roulette.sectors.Select(s => Player.Current.Items.ItemCount(s.id)).ToArray();
+
+        host.Execute("tap UI/UIRoulette/Spin");
+        host.Execute("wait 1");
+        Assert.True(UIRoulette.rolling);
+        // The wheel turns; its icons stay upright.
+        Assert.True(GameObject.Find("UI/UIRoulette/Wheel").transform.rotation != Quaternion.identity);
+        Assert.True(GameObject.Find("UI/UIRoulette/Wheel/Sectors/Item(Clone)").transform.rotation == Quaternion.identity);
+        host.Execute("tap UI/UIRoulette/Close");
+        Assert.True(roulette.IsOpened);
+
+        host.Execute("wait 4");
+        Assert.False(UIRoulette.rolling);
+        var won = roulette.sectors[roulette.LastSector];
+        Assert.Equal(before[roulette.LastSector] + won.Count, Player.Current.Items.ItemCount(won.id));
+        Assert.DoesNotContain("UIRoulette/Spin", Screen(host));
+        host.Execute("tap UI/UIRoulette/Close");
+        Assert.False(roulette.IsOpened);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
