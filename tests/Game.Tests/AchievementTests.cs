@@ -5,13 +5,15 @@ using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Quests;
+using Mimenia.SDK.SocialPlatforms;
+using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
 /// The achievements (Player.Achievements, from level 3): 0 opens areas (1, 2, 3; 5 gems first),
-/// 2 collects bread (id 12), 4 counts rubbish cleared; the hall of fame (entity 80) shows one ready. And the roulette.
+/// 2 collects bread (id 12), 4 counts rubbish cleared, 6 friends; the hall of fame (entity 80) shows one ready. And the roulette.
 /// </summary>
 public class AchievementTests : EngineTest {
     static Achievement Achievement(int _index) { return Player.Current.Achievements.Achivements[_index]; }
@@ -79,6 +81,13 @@ public class AchievementTests : EngineTest {
         rubbish.Collect(false);
         rubbish.Collect(false);
         Assert.Equal(2, Achievement(4).progress);
+
+        // The friends' count, once signed in.
+        FB.TestUserId = "u1";
+        FB.TestGraph["me/friends"] = "{\"data\": [{\"id\": \"f1\"}, {\"id\": \"f2\"}]}";
+        SocialManager.FacebookLogin(null);
+        FB.LogOut(); FB.TestUserId = null; FB.TestGraph.Clear(); SocialManager.friends.Clear();
+        Assert.Equal(2, Achievement(6).progress);
         Assert.Equal(0, Achievement(0).progress);
         Assert.Empty(Engine.Exceptions);
     }
@@ -95,6 +104,7 @@ public class AchievementTests : EngineTest {
         // The level-up shows the achievement ready.
         Player.Current.level = 3;
         Assert.Contains("hall/Bubbles 1/Icon(Clone)", Screen(host));
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
