@@ -19,9 +19,11 @@ public class GameHost {
         { "main decor", new[] { "Scenes/GameCamera", "Scenes/Map" } },
     };
 
-    /// <summary>The project's Script Execution Order: the map's cells are laid out before the player's save applies the areas.</summary>
+    /// <summary>The project's Script Execution Order: the map's cells are laid out before the player's save applies the areas;
+    /// the achievements listen before the player's first load.</summary>
     public static readonly Dictionary<string, int> ScriptOrder = new Dictionary<string, int> {
         { "MapSimple", -100 },
+        { "AchievementManager", -50 },
     };
 
     readonly TextWriter output;

@@ -13,7 +13,7 @@ using Xunit;
 
 /// <summary>
 /// The achievements (Player.Achievements, from level 3): 0 opens areas (1, 2, 3; 5 gems first),
-/// 2 collects bread (id 12), 4 counts rubbish cleared, 6 friends; the hall of fame (entity 80) shows one ready. And the roulette.
+/// 2 collects bread (id 12), 4 counts rubbish cleared, 5 the daily bonus's row, 6 friends; the hall of fame (entity 80) shows one ready. And the roulette.
 /// </summary>
 public class AchievementTests : EngineTest {
     static Achievement Achievement(int _index) { return Player.Current.Achievements.Achivements[_index]; }
@@ -90,6 +90,17 @@ public class AchievementTests : EngineTest {
         Assert.Equal(2, Achievement(6).progress);
         Assert.Equal(0, Achievement(0).progress);
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheDailyBonusRowCountsFromTheFirstLoad() {
+        // The bonus taken yesterday at the third day of its row: today is the fourth.
+        long yesterday = Mimenia.SDK.Tools.Clocks.ToTime(System.DateTime.Now.AddDays(-1));
+        PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}, \"ent\": {\"e\": [{\"eid\": 8, \"p\": 2, \"t\": " + yesterday + "}]}}");
+        PlayerPrefs.Save();
+        StartGame();
+        Assert.Equal(3, Achievement(5).progress);
+        Assert.True(Achievement(5).done);
     }
 
     [Fact]
