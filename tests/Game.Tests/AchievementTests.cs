@@ -13,7 +13,7 @@ using Xunit;
 
 /// <summary>
 /// The achievements (Player.Achievements, from level 3): 0 opens areas (1, 2, 3; 5 gems first),
-/// 2 collects bread (id 12), 4 counts rubbish cleared, 5 the daily bonus's row, 6 friends; the hall of fame (entity 80) shows one ready. And the roulette.
+/// 2 collects bread (id 12), 3 orders of the board, 4 counts rubbish cleared, 5 the daily bonus's row, 6 friends; the hall of fame (entity 80) shows one ready. And the roulette.
 /// </summary>
 public class AchievementTests : EngineTest {
     static Achievement Achievement(int _index) { return Player.Current.Achievements.Achivements[_index]; }
@@ -81,6 +81,14 @@ public class AchievementTests : EngineTest {
         rubbish.Collect(false);
         rubbish.Collect(false);
         Assert.Equal(2, Achievement(4).progress);
+
+        // An order of the board delivered (a Bundle order).
+        Player.Current.level = 5;
+        var board = (EntityBoard)EntityBase.Create(EntityDatabase.instance[6], new Vector3(4, 0, 4));
+        foreach (var task in board.Tasks[0].tasks)
+            items.AddItem(task.itemID, task.itemCount, null, StatisticTag.NONE, ProcessMethod.NoCheck);
+        board.TryCompleteQuest(board.Tasks[0]);
+        Assert.Equal(1, Achievement(3).progress);
 
         // The friends' count, once signed in.
         FB.TestUserId = "u1";
