@@ -44,6 +44,20 @@ public class Map : MonoBehaviour
             instance = null;
     }
 
+    /// <summary>
+    /// The dragged object follows the finger wherever the press began (one out of the shop too),
+    /// and is put down when the finger lifts.
+    /// </summary>
+    private void Update()
+    {
+        if (CurrenltyDragged == null || GameCamera.instance == null)
+            return;
+        if (Input.GetMouseButton(0))
+            DragTo(GameCamera.instance.ScreenPointToNavCoord());
+        else if (Input.GetMouseButtonUp(0))
+            DragEnd();
+    }
+
     /// <summary>A click beside every object deselects the selected one.</summary>
     private void DeselectOnEmptyClick()
     {
@@ -196,8 +210,9 @@ public class Map : MonoBehaviour
         bool showConfirm = true;
         if (BeforeDragEnd != null)
             BeforeDragEnd(ref showConfirm);
-        if (showConfirm)
-            DragAccept();
+        // A handler that clears showConfirm wants the object put down with no prompt; the prompt
+        // (UIConfirmBuyEntity) is still left out of the build, so the object is put down either way.
+        DragAccept();
     }
 
     /// <summary>Mirrors the dragged object.</summary>
@@ -226,6 +241,9 @@ public class Map : MonoBehaviour
         Action accepted = dragAccepted;
         Finish();
         ApplyNavArea(dragged.BoundingBox, dragged);
+        // An entity's place (saved, and where its view is made anew) is where its view now stands.
+        if (dragged.data != null && dragged.data.Entity.ViewObject != null)
+            dragged.data.Entity.ViewObjectPosition = dragged.data.Entity.ViewObject.Transform.localPosition;
         dragged.Deselect();
         accepted.Execute();
         OnDragFinalize.Execute(dragged);

@@ -35,6 +35,45 @@ public class ShopTests : EngineTest {
         Assert.Empty(Engine.Exceptions);
     }
 
+    GameHost DragTheHouseOutOfTheShopOnto(string _area) {
+        var host = StartPastTutorial();
+        host.Execute("tap UIMainInterface/Shop");
+        host.Execute("drag UI/ShopWindow/Scroll/Items/Item0/Dragger Map/Areas/" + _area);
+        host.Execute("wait 1");
+        return host;
+    }
+
+    [Fact]
+    public void AHouseDraggedOutOfTheShopIsPaidBuiltAndOpenedByATap() {
+        var host = DragTheHouseOutOfTheShopOnto("Area0");
+        Assert.Equal(50, (int)Player.Current.Items.Coins.Count);
+        var site = (EntityBuilder)Player.Current.Entities.GetEntity(_e => _e is EntityBuilder);
+        Assert.False(site.IsComplete);
+
+        host.Execute("wait 11");
+        Assert.True(site.IsComplete);
+        host.Execute("tap house");
+        host.Execute("wait 8");
+        var screen = Screen(host);
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, @"house \[on the map at \(-6\.5, 0\.0, 0\.5\)\]"));
+        Assert.Null(Player.Current.Entities.GetEntity(_e => _e is EntityBuilder));
+        Assert.Single(Player.Current.Entities.GetEntities(1));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ASiteDroppedOnLockedLandStaysOnTheFingerUnpaidUntilDroppedOnFreeLand() {
+        var host = DragTheHouseOutOfTheShopOnto("Area1");
+        Assert.Equal(100, (int)Player.Current.Items.Coins.Count);
+        Assert.NotNull(Map.instance.CurrenltyDragged);
+
+        host.Execute("drag tent Map/Areas/Area0");
+        host.Execute("wait 1");
+        Assert.Null(Map.instance.CurrenltyDragged);
+        Assert.Equal(50, (int)Player.Current.Items.Coins.Count);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     [Fact]
     public void TheDailyBonusPaysTheDaysRewardOnceADay() {
         // Past the start tutorial, at level 5, with the daily bonus in town.

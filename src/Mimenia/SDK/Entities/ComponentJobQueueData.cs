@@ -170,9 +170,13 @@ namespace Mimenia.SDK.Entities
 				Finish();
 		}
 
+		/// <summary>
+		/// The entity produces (PRODUCE) while a job runs, and is IDLE once the queue is done.
+		/// </summary>
 		private void Begin(EntityJob _job)
 		{
 			_job.Timer = _job.Recipe.Time;
+			Entity.StateChange(EntityState.PRODUCE);
 			OnProduceBegin.Execute(this, _job);
 			if (_job.Timer <= 0f)
 				Finish();
@@ -188,6 +192,8 @@ namespace Mimenia.SDK.Entities
 			OnQueueUpdate.Execute();
 			if (jobs.Count > 0)
 				Begin(jobs.Peek());
+			else
+				Entity.StateChange(EntityState.IDLE);
 		}
 
 		public override void UpdateSecond(float _delta)
@@ -234,7 +240,10 @@ namespace Mimenia.SDK.Entities
 					jobs.Enqueue(new EntityJob(recipe));
 			}
 			if (jobs.Count > 0)
+			{
 				jobs.Peek().Timer = JSONHelper.Get(_data, "t", 0f);
+				Entity.StateChange(EntityState.PRODUCE);
+			}
 			foreach (JsonObject drop in JSONHelper.Get(_data, "d", new JsonArray()))
 				drops.Add(new EntityDrop(new Item(drop)));
 			slotsBought = JSONHelper.Get(_data, "s", 0);

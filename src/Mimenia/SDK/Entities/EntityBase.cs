@@ -385,7 +385,7 @@ namespace Mimenia.SDK.Entities
 
 		/// <summary>
 		/// Shows the entity at _position: makes its view, in place of the one it had; the view's
-		/// scripts and the entity's components take it up. Null when the entity has no view to show.
+		/// scripts and the entity's components take it up, then it is active. Null when the entity has no view to show.
 		/// </summary>
 		private EntityView ViewObjectCreate(EntityData _entity, Vector3 _position)
 		{
@@ -414,6 +414,8 @@ namespace Mimenia.SDK.Entities
 				part.Init(this, EntityData);
 			foreach (iComponentData data in components)
 				data.OnViewEnable(ViewObject);
+			// A view made inactive (a building site's root) comes alive once it is taken up.
+			view.SetActive(true);
 			OnViewEnable();
 			OnThisEntityVisibility.Execute(ViewObject, true);
 			return ViewObject;
