@@ -13,7 +13,7 @@ using Xunit;
 
 /// <summary>
 /// The achievements (Player.Achievements, from level 3): 0 opens areas (1, 2, 3; 5 gems first),
-/// 2 collects bread (id 12), 3 orders of the board, 4 counts rubbish cleared, 5 the daily bonus's row, 6 friends; the hall of fame (entity 80) shows one ready. And the roulette.
+/// 1 builds houses, 2 collects bread (id 12), 3 orders of the board, 4 counts rubbish cleared, 5 the daily bonus's row, 6 friends; the hall of fame (entity 80) shows one ready. And the roulette.
 /// </summary>
 public class AchievementTests : EngineTest {
     static Achievement Achievement(int _index) { return Player.Current.Achievements.Achivements[_index]; }
@@ -74,6 +74,11 @@ public class AchievementTests : EngineTest {
         items.AddItem(10, 3, null, StatisticTag.NONE);
         items.RemoveItem(12, 1, null, StatisticTag.NONE);
         Assert.Equal(2, Achievement(2).progress);
+
+        // A house built counts; a bakery (a factory) does not.
+        EntityBuilder.CreateStatic(EntityDatabase.instance[1], new Vector3(-6, 0, 4)).Build();
+        EntityBuilder.CreateStatic(EntityDatabase.instance[2], new Vector3(-6, 0, -4)).Build();
+        Assert.Equal(1, Achievement(1).progress);
 
         // Each stage of the rubbish (entity 22) cleared counts.
         var rubbish = (EntityCollectable)EntityBase.Create(EntityDatabase.instance[22], new Vector3(-6, 0, 4));
