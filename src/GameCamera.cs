@@ -110,6 +110,7 @@ public class GameCamera : MonoBehaviour
     /// </summary>
     public static Restrictions GetRestrictions()
     {
+        DropDestroyedOwners();
         var result = Restrictions.None;
         foreach (Restriction restriction in restrictions.Values)
             result |= restriction.restricted;
@@ -153,11 +154,22 @@ public class GameCamera : MonoBehaviour
     }
 
     /// <summary>
+    /// An owner that is gone (a window of an earlier start, destroyed open) restricts nothing.
+    /// </summary>
+    private static void DropDestroyedOwners()
+    {
+        foreach (object owner in new List<object>(restrictions.Keys))
+            if (owner is UnityEngine.Object && (UnityEngine.Object) owner == null)
+                restrictions.Remove(owner);
+    }
+
+    /// <summary>
     /// True when a restriction lets input through only elsewhere: _object is none of its allowed
     /// objects nor their child.
     /// </summary>
     public static bool CheckUINoChild(GameObject _object)
     {
+        DropDestroyedOwners();
         foreach (Restriction restriction in restrictions.Values)
         {
             if (restriction.restricted == Restrictions.None)
