@@ -36,6 +36,8 @@ public class TownTests : EngineTest {
         Assert.Equal(coins - 30, (int)Items.Coins.Count);
         Assert.Equal(planks - 2, Items.ItemCount(20));
         Assert.True(lighthouse.IsRepairing);
+        // It is repaired under a tent.
+        Assert.NotNull(lighthouse.ViewObject.GetComponent<TentGenerator>());
 
         host.Execute("tap lighthouse");
         Assert.True(GUIManager.Instance.GetWindow<UIProgressInterface>().IsOpened);
@@ -45,6 +47,9 @@ public class TownTests : EngineTest {
         // Its 10 experience points make level 2.
         Assert.Equal(2, Player.Current.level);
         Assert.True(lighthouse.IsRepaired && !lighthouse.IsRepairing);
+        // The tent opens, and the lighthouse stands in its place.
+        host.Execute("wait 8");
+        Assert.Null(lighthouse.ViewObject.GetComponent<TentGenerator>());
         Assert.True(lighthouse.ViewObject.GetComponentInChildren<Animator>().GetBool("IsRepaired"));
         Assert.Empty(Engine.Exceptions);
 
@@ -262,6 +267,7 @@ public class TownTests : EngineTest {
         Assert.True(lighthouse.IsRepaired);
         Assert.Equal(0, Mimenia.SDK.Tutorial.Tutorials.PlayeCount(tutorial));
         host.Execute("tap lighthouse");
+        host.Execute("wait 8");
         Assert.Equal(1, Mimenia.SDK.Tutorial.Tutorials.PlayeCount(tutorial));
         Assert.Empty(Engine.Exceptions);
     }
