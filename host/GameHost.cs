@@ -112,7 +112,18 @@ public class GameHost {
                 root.BroadcastMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
     }
 
-    static GameObject Find(string path) { return path.Length == 0 ? null : GameObject.Find(path); }
+    static GameObject Find(string path) {
+        if (path.Length == 0) return null;
+        // PATH#N: the N-th of the active objects that `screen` lists under the same path (list entries share a name).
+        int hash = path.LastIndexOf('#'), slash = path.LastIndexOf('/');
+        if (hash < 0 || slash < 0 || !int.TryParse(path.Substring(hash + 1), out var n)) return GameObject.Find(path);
+        var parent = GameObject.Find(path.Substring(0, slash));
+        if (parent == null) return null;
+        var name = path.Substring(slash + 1, hash - slash - 1);
+        foreach (Transform child in parent.transform)
+            if (child.name == name && child.gameObject.activeInHierarchy && --n == 0) return child.gameObject;
+        return null;
+    }
 
     public static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 

@@ -37,6 +37,7 @@ public class EntityYard : EntityBase
         this.MinUnits = this.EntityData.GetValue<int>("min", 0);
         this.MaxUnits = this.EntityData.GetValue<int>("max", 0);
         this.Map = GetData<ComponentMapObjectData>();
+        this.Map.OnSelectFirst += this.OnSelect;
         this.YardSize = new Vector2(this.Map.MapSize.x, this.Map.MapSize.z );
     }
     
@@ -52,6 +53,18 @@ public class EntityYard : EntityBase
     }
 
     
+    /// <summary>
+    /// A tap on the pen (an animal passes its tap on to it) opens the window its animals' job
+    /// queue names, to feed them and collect what they made.
+    /// </summary>
+    private bool OnSelect(bool _isSelf)
+    {
+        ComponentJobQueueSettings jobs = this.UnitType != null ? this.UnitType.GetSettings<ComponentJobQueueSettings>() : null;
+        if (!_isSelf || jobs == null || jobs.Window == null) return false;
+        Mimenia.SDK.GUI.GUIManager.Instance.GetWindow(jobs.Window).Open(this);
+        return true;
+    }
+
     public bool UnitExist(EntityAnimal _unit)
     {
         return this.Units.Contains(_unit);

@@ -98,6 +98,9 @@ public class GameCamera : MonoBehaviour
 
     private Vector3 pressPosition;
 
+    /// <summary>The press began over the UI (a drag out of a window): it doesn't scroll the map.</summary>
+    private bool pressOverUI;
+
     /// <summary>Objects watched until the drag under way ends: owner, object, call on a drop over it.</summary>
     private static readonly Dictionary<object, KeyValuePair<GameObject, Action>> dragOverObservers = new Dictionary<object, KeyValuePair<GameObject, Action>>();
     private bool dragging;
@@ -180,6 +183,7 @@ public class GameCamera : MonoBehaviour
         if (Input.GetMouseButtonDown(0))
         {
             pressPosition = Input.mousePosition;
+            pressOverUI = IsOverUI();
             dragging = false;
         }
         if (Input.GetMouseButton(0) && !dragging && !IsOverUI() && (Input.mousePosition - pressPosition).magnitude >= threshold
@@ -191,7 +195,7 @@ public class GameCamera : MonoBehaviour
             Transform target = view != null && Physics.Raycast(view.ScreenPointToRay(pressPosition), out hit) ? hit.collider.transform : null;
             if (OnDragStart != null)
                 OnDragStart(target);
-            if (target == null)
+            if (target == null && !pressOverUI)
                 OnScrollBegin.Execute();
         }
         if (Input.GetMouseButtonUp(0) && dragOverObservers.Count > 0)

@@ -143,29 +143,29 @@ public class MapTests : EngineTest {
     public void AnEntitysTapFollowsItsStrongestClickableVoteAndItsFirstHandlerAndItsMirroringIsSaved() {
         var host = StartGame();
         host.Execute("wait 1");
-        var yard = EntityBase.Create(EntityDatabase.instance[3], new Vector3(-6, 0, 4));
-        yard.ViewObjectCreate();
-        var map = yard.GetData<ComponentMapObjectData>();
+        var house = EntityBase.Create(EntityDatabase.instance[1], new Vector3(-6, 0, 4));
+        house.ViewObjectCreate();
+        var map = house.GetData<ComponentMapObjectData>();
         host.Execute("wait 0.1");
 
         map.IsClickableSet(this, false, 1);
-        host.Execute("tap sheepfold");
+        host.Execute("tap house");
         Assert.Null(Map.instance.Selected);
         map.IsClickableSet(map, true, 5);
         bool asked = false;
         map.OnSelectFirst += _first => { asked = _first; return false; };
-        host.Execute("tap sheepfold");
+        host.Execute("tap house");
         Assert.True(asked);
         Assert.Same(map.mapObject, Map.instance.Selected);
 
         map.OnSelectFirst += _first => true;
         Map.instance.Selected.Deselect();
-        host.Execute("tap sheepfold");
+        host.Execute("tap house");
         Assert.Null(Map.instance.Selected);
 
         map.mapObject.IsFlipped = true;
         Player.Current.Save(true);
         StartGame();
-        Assert.True(Player.Current.Entities.GetEntity("sheepfold").GetData<ComponentMapObjectData>().IsFlipped);
+        Assert.True(Player.Current.Entities.GetEntity("house").GetData<ComponentMapObjectData>().IsFlipped);
     }
 }

@@ -57,8 +57,11 @@ namespace Mimenia.SDK.Entities
 			{
 				return false;
 			}
-			if (IsReady() && TryCollect())
+			if (IsReady())
 			{
+				// Collected, or it doesn't fit and the full storage offers to extend: the tap is
+				// taken either way.
+				TryCollect();
 				return true;
 			}
 			if (IsWorking())
