@@ -93,6 +93,7 @@ public class ProductionWindowTests : EngineTest {
         }
         Assert.Equal(3, yard.Units[0].GetData<ComponentJobQueueData>().GetJobs().Count);
         Assert.Equal(7, Items.ItemCount(10));
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -111,6 +112,7 @@ public class ProductionWindowTests : EngineTest {
         host.Execute("drag UI/UIFactory/Recipes/Recipe(Clone) bakery");
         Assert.Equal(7, Items.ItemCount(10));
         Assert.Single(bakery.jobs.GetJobs());
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -130,6 +132,7 @@ public class ProductionWindowTests : EngineTest {
         host.Execute("drag UI/UIGarbageInterface/Recipes/Item(Clone) rubbish");
         Assert.Equal(1, rubbish.Lives);
         Assert.True(GUIManager.IsWindowOpened<UINeedResourcesInterface>());
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -143,5 +146,33 @@ public class ProductionWindowTests : EngineTest {
         Assert.Equal("Not enough people", GameObject.Find("UI/NeedPeopleMessages/Title").GetComponent<UnityEngine.UI.Text>().text);
         host.Execute("tap UI/NeedPeopleMessages/Ok");
         Assert.False(prompt.IsOpened);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ATutorialStepPointsAtTheOpenWindowsFirstRecipe() {
+        var host = StartPastTutorial();
+        var tutorial = new GameObject("FeedTutorial");
+        tutorial.SetActive(false);
+        tutorial.AddComponent<Mimenia.SDK.Tutorial.Tutorial>().SavegameKey = "tut_feed";
+        var wait = new GameObject("Wait");
+        wait.transform.SetParent(tutorial.transform);
+        wait.AddComponent<Mimenia.SDK.Tutorial.TutorialStage>();
+        wait.AddComponent<TutorialActionWait>().Seconds = 2;
+        var point = new GameObject("Point");
+        point.transform.SetParent(tutorial.transform);
+        point.AddComponent<Mimenia.SDK.Tutorial.TutorialStage>();
+        point.AddComponent<TutorialActionTargetUIGarbageInterface>().DragItem = true;
+        point.AddComponent<TutorialActionWait>().Seconds = 60;
+        tutorial.SetActive(true);
+        Player.Current.Load();
+        host.Execute("wait 0.5");
+
+        Place(host, 20);
+        host.Execute("tap workshop");
+        host.Execute("wait 2");
+        Assert.False(GameCamera.CheckUINoChild(GameObject.Find("UI/UIProduceInterface/Recipes/Recipe(Clone)")));
+        Assert.True(GameCamera.CheckUINoChild(GameObject.Find("HUD")));
+        Assert.Empty(Engine.Exceptions);
     }
 }
