@@ -56,7 +56,7 @@ public class QuestTests : EngineTest {
         Assert.Equal(gems + 5, Player.Current.Items.ItemCount(2));
         Player.Current.Save(true);
         StartGame();
-        Assert.True(Player.Current.Quests.IsPlayingOrComplete(quest));
+        Assert.True(Player.Current.Quests.IsPlayingOrComplete(QuestDatabase.Instance[1]));
         Assert.Null(GameObject.Find("board_orders"));
     }
 
