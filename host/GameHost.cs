@@ -44,8 +44,7 @@ public class GameHost {
 
     /// <summary>
     /// A start after another in the same program (the tests'): the handlers that the objects the reset
-    /// destroyed left on the scripts' static events go, as a fresh program has none, and so do the
-    /// database entries the scripts keep, as the databases are read anew.
+    /// destroyed left on the scripts' static events go, as a fresh program has none.
     /// </summary>
     static void DropStaleHandlers() {
         foreach (var type in typeof(GameLoader).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
@@ -53,9 +52,6 @@ public class GameHost {
                 if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && field.GetValue(null) is Delegate handlers)
                     field.SetValue(null, Delegate.Combine(handlers.GetInvocationList()
                         .Where(h => !IsStale(h.Target)).ToArray()));
-                // An entry of the databases a script keeps (the building site's data) is read anew with them.
-                else if (typeof(DatabaseEntry).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !field.IsLiteral)
-                    field.SetValue(null, null);
     }
 
     /// <summary>A handler's target is stale when it is a destroyed object, or a closure (a lambda's captured
@@ -127,7 +123,18 @@ public class GameHost {
                 root.BroadcastMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
     }
 
-    static GameObject Find(string path) { return path.Length == 0 ? null : GameObject.Find(path); }
+    static GameObject Find(string path) {
+        if (path.Length == 0) return null;
+        // PATH#N: the N-th of the active objects that `screen` lists under the same path (list entries share a name).
+        int hash = path.LastIndexOf('#'), slash = path.LastIndexOf('/');
+        if (hash < 0 || slash < 0 || !int.TryParse(path.Substring(hash + 1), out var n)) return GameObject.Find(path);
+        var parent = GameObject.Find(path.Substring(0, slash));
+        if (parent == null) return null;
+        var name = path.Substring(slash + 1, hash - slash - 1);
+        foreach (Transform child in parent.transform)
+            if (child.name == name && child.gameObject.activeInHierarchy && --n == 0) return child.gameObject;
+        return null;
+    }
 
     public static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 

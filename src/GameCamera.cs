@@ -97,7 +97,8 @@ public class GameCamera : MonoBehaviour
     private Transform followed;
 
     private Vector3 pressPosition;
-    /// <summary>The press began over the UI (a drag out of a window): it moves no camera.</summary>
+
+    /// <summary>The press began over the UI (a drag out of a window): it doesn't scroll the map.</summary>
     private bool pressOverUI;
 
     /// <summary>Objects watched until the drag under way ends: owner, object, call on a drop over it.</summary>
@@ -197,7 +198,7 @@ public class GameCamera : MonoBehaviour
             pressOverUI = IsOverUI();
             dragging = false;
         }
-        if (Input.GetMouseButton(0) && !dragging && !pressOverUI && !IsOverUI() && (Input.mousePosition - pressPosition).magnitude >= threshold
+        if (Input.GetMouseButton(0) && !dragging && !IsOverUI() && (Input.mousePosition - pressPosition).magnitude >= threshold
             && (GetRestrictions() & Restrictions.Move) == 0)
         {
             dragging = true;
@@ -206,7 +207,7 @@ public class GameCamera : MonoBehaviour
             Transform target = view != null && Physics.Raycast(view.ScreenPointToRay(pressPosition), out hit) ? hit.collider.transform : null;
             if (OnDragStart != null)
                 OnDragStart(target);
-            if (target == null)
+            if (target == null && !pressOverUI)
                 OnScrollBegin.Execute();
         }
         if (Input.GetMouseButtonUp(0) && dragOverObservers.Count > 0)

@@ -140,13 +140,19 @@ public class TownTests : EngineTest {
         Assert.Empty(Engine.Exceptions);
     }
 
+    /// <summary>Opens the shop's production tab; the path of the workshop's item.</summary>
+    string TheWorkshopInTheShop(GameHost _host) {
+        _host.Execute("tap UIMainInterface/Shop");
+        _host.Execute("tap UI/ShopWindow/Tabs/Factories");
+        var item = System.Text.RegularExpressions.Regex.Match(Screen(_host), @"(UI/ShopWindow/Scroll/Items/Item\d+/Dragger)/Name ""Workshop""");
+        return item.Groups[1].Value;
+    }
+
     [Fact]
     public void ABuildingDraggedOutOfTheShopWaitsForItsConfirmationThenIsPaidAndBuilt() {
         var host = StartPastTutorial();
-        host.Execute("tap UIMainInterface/Shop");
-        host.Execute("tap UI/ShopWindow/Tabs/Factories");
         int coins = (int)Items.Coins.Count;
-        host.Execute("drag UI/ShopWindow/Scroll/Items/Item0/Dragger Map/Areas/Area0");
+        host.Execute("drag " + TheWorkshopInTheShop(host) + " Map/Areas/Area0");
         var screen = Screen(host);
         Assert.Contains("UI/UIConfirmBuyEntity/Ok [button]", screen);
         Assert.Equal(coins, (int)Items.Coins.Count);
@@ -205,9 +211,7 @@ public class TownTests : EngineTest {
     [Fact]
     public void NoCancelsTheBuyingForFreeAndTheEditModeShowsTheOtherBuildingsFoundations() {
         var host = StartPastTutorial();
-        host.Execute("tap UIMainInterface/Shop");
-        host.Execute("tap UI/ShopWindow/Tabs/Factories");
-        host.Execute("drag UI/ShopWindow/Scroll/Items/Item0/Dragger Map/Areas/Area0");
+        host.Execute("drag " + TheWorkshopInTheShop(host) + " Map/Areas/Area0");
         var foundation = Player.Current.Entities.GetEntityByID(90).ViewObject.transform.Find("Foundation").gameObject;
         Assert.False(foundation.activeSelf);
         host.Execute("tap UI/UIConfirmBuyEntity/EditMode");
