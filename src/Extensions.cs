@@ -52,6 +52,14 @@ public static partial class Extensions {
         return _list;
     }
 
+    /// <summary>
+    /// A new list with the items of the list or array (a copy to change or walk while the original
+    /// changes).
+    /// </summary>
+    public static List<T> ToList<T>(this IList<T> _list) {
+        return new List<T>(_list);
+    }
+
     public static int IndexOf<T>(this IList<T> _list, Predicate<T> _match) {
         for (int i = 0; i < _list.Count; i++)
             if (_match(_list[i]))

@@ -380,6 +380,17 @@ public class GameCamera : MonoBehaviour
         return nearest;
     }
 
+    /// <summary>Of the objects, the one nearest to the point the camera looks at; null for none.</summary>
+    public GameObject FindNearest(List<GameObject> _objects)
+    {
+        Vector3 pivot = GetPivot();
+        GameObject nearest = null;
+        foreach (GameObject item in _objects)
+            if (item != null && (nearest == null || (item.transform.position - pivot).sqrMagnitude < (nearest.transform.position - pivot).sqrMagnitude))
+                nearest = item;
+        return nearest;
+    }
+
     /// <summary>Moves the camera to look at the object.</summary>
     public void ShowObject(Transform _target)
     {

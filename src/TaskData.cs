@@ -35,6 +35,11 @@ public class TaskData : DatabaseEntry
 
 	public ItemDataList RewardList = new ItemDataList();
 
+	/// <summary>
+	/// Fixed orders of the generator (story orders), beside those it makes.
+	/// </summary>
+	public List<QuestInfo> PremadeQuests = new List<QuestInfo>();
+
 	public override EntryTypes Type
 	{
 		get { return EntryTypes.Task; }

@@ -260,7 +260,7 @@ public class UIMobsInterface: WindowBase
 					if (Mimenia.SDK.Player.Current.Items.ItemCount(item.id) > 0)
 						return;
 
-					foreach (var taskData in TaskDatabase.instance.entries)
+					foreach (TaskData taskData in TaskDatabase.instance.entries)
 					{
 						foreach (var task in taskData.PremadeQuests)
 						{

@@ -40,6 +40,14 @@ public class UnitPath
     }
 
     /// <summary>
+    /// The path's first stop; null when the path has none.
+    /// </summary>
+    public UnitPathPosition GetFirst()
+    {
+        return Positions.Count > 0 ? Positions[0] : null;
+    }
+
+    /// <summary>
     /// A stop taken at random; null when the path has none.
     /// </summary>
     public UnitPathPosition GetRandom()

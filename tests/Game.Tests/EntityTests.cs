@@ -27,6 +27,8 @@ public class EntityTests : EngineTest {
         Assert.Equal(EntityData.CanBuyResult.FailPoplulationLimit, (EntityData.CanBuyResult)bakery.CanBuy());
 
         Player.Current.Save();
-        Assert.Equal(3, ((JsonArray)JsonObject.FromJson(PlayerPrefs.GetString(Player.SaveKey)).Get<JsonObject>("ent")["e"]).Count);
+        // The town's people (customers and tourists, ids 60 and up) come by themselves.
+        var saved = (JsonArray)JsonObject.FromJson(PlayerPrefs.GetString(Player.SaveKey)).Get<JsonObject>("ent")["e"];
+        Assert.Equal(3, new System.Collections.Generic.List<object>(saved).FindAll(e => JSONHelper.Get((JsonObject)e, "eid", 0) < 60).Count);
     }
 }

@@ -87,10 +87,10 @@ public class QuestTests : EngineTest {
         board = Player.Current.Entities.GetEntity<EntityBoard>();
         Assert.True(board.Tasks[0].time > 0);
         Assert.DoesNotContain(board.Tasks[0], Player.Current.Tasks.ActiveQuests);
-        Assert.Equal(2, Player.Current.Tasks.ActiveQuests.Count);
+        Assert.Equal(2, Player.Current.Tasks.ActiveQuests.FindAll(q => q.OwnerID == 0).Count);
         host.Execute("wait 301");
         Assert.Equal(-1, board.Tasks[0].time);
-        Assert.Equal(3, Player.Current.Tasks.ActiveQuests.Count);
+        Assert.Equal(3, Player.Current.Tasks.ActiveQuests.FindAll(q => q.OwnerID == 0).Count);
     }
 
     [Fact]

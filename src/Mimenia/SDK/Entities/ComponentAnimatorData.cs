@@ -21,6 +21,41 @@ namespace Mimenia.SDK.Entities
 					animator.Play(_state);
 		}
 
+		/// <summary>
+		/// The seconds left of the animation the view plays; 0 without a view.
+		/// </summary>
+		public float TimeTillAnimationEnd
+		{
+			get
+			{
+				Animator animator = FirstAnimator();
+				if (animator == null)
+					return 0f;
+				AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(0);
+				return info.length * Mathf.Max(0f, 1f - info.normalizedTime);
+			}
+		}
+
+		/// <summary>
+		/// The length in seconds of the animation the view plays; 0 without a view.
+		/// </summary>
+		public float AnimationLength
+		{
+			get
+			{
+				Animator animator = FirstAnimator();
+				return animator != null ? animator.GetCurrentAnimatorStateInfo(0).length : 0f;
+			}
+		}
+
+		private Animator FirstAnimator()
+		{
+			foreach (Animator animator in animators)
+				if (animator != null && animator.isActiveAndEnabled)
+					return animator;
+			return null;
+		}
+
 		public override void OnViewEnable(EntityView _viewObject)
 		{
 			base.OnViewEnable(_viewObject);

@@ -49,6 +49,20 @@ namespace Mimenia.SDK.Entities
 		public List<Value> values = new List<Value>();
 
 		/// <summary>
+		/// The first value that refers to a T (whatever its key); null when none does.
+		/// </summary>
+		public T GetValue<T>() where T : ScriptableObject
+		{
+			foreach (Value value in values)
+			{
+				var found = value.reference as T;
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		/// <summary>
 		/// The value under _key as a T; _default when there is none.
 		/// </summary>
 		public T GetValue<T>(string _key, T _default)
@@ -60,5 +74,14 @@ namespace Mimenia.SDK.Entities
 				return found.reference is T ? (T) (object) found.reference : _default;
 			return (T) Convert.ChangeType(found.value, typeof(T), CultureInfo.InvariantCulture);
 		}
+	}
+
+	/// <summary>
+	/// A filter value that names an entry of a database (a customer's order generator, a
+	/// TaskData): the entities read it with ComponentFilterSettings.GetValue.
+	/// </summary>
+	public class FilterDatabaseLocalData : ScriptableObject
+	{
+		public DatabaseEntry Entry;
 	}
 }

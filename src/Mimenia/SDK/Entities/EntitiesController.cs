@@ -91,6 +91,18 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// The player's entities that are a T (a behaviour or an interface).
+		/// </summary>
+		public List<T> GetEntities<T>()
+		{
+			var found = new List<T>();
+			foreach (EntityBase entity in entities)
+				if (entity is T)
+					found.Add((T) (object) entity);
+			return found;
+		}
+
+		/// <summary>
 		/// The player's entities made from _data.
 		/// </summary>
 		public List<EntityBase> GetEntities(EntityData _data)

@@ -55,6 +55,11 @@ namespace Mimenia.SDK.Entities
 		/// </summary>
 		public static event Action<EntityBase> OnEntityCreate;
 
+		/// <summary>
+		/// (entity, the whole town is cleared): an entity was removed from its town.
+		/// </summary>
+		public static event Action<EntityBase, bool> OnEntityDestroy;
+
 		public virtual EntityData EntityData
 		{
 			get { return entityData; }
@@ -428,10 +433,11 @@ namespace Mimenia.SDK.Entities
 			if (ReferenceEquals(view, null))
 				return;
 
-			ViewObject = null;
 			foreach (iComponentData data in components)
 				data.OnViewDisable();
+			// The entity's own OnViewDisable still sees its view, as a script's OnDisable does.
 			OnViewDisable();
+			ViewObject = null;
 			OnThisEntityVisibility.Execute(view, false);
 			if (view != null)
 				UnityEngine.Object.Destroy(view.gameObject);
@@ -461,6 +467,7 @@ namespace Mimenia.SDK.Entities
 			components.Clear();
 			if (!_isClearing && Controller != null)
 				Controller.Remove(this);
+			OnEntityDestroy.Execute(this, _isClearing);
 		}
 	}
 }

@@ -20,6 +20,14 @@ namespace Mimenia.SDK.Quests
 			get { return ItemDatabase.instance[itemID]; }
 		}
 
+		/// <summary>
+		/// The goods asked, as an item and its count.
+		/// </summary>
+		public Item Item
+		{
+			get { return new Item(itemID, itemCount); }
+		}
+
 		public JsonObject Serialize()
 		{
 			var data = new JsonObject();

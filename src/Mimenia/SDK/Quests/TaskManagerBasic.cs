@@ -66,6 +66,30 @@ namespace Mimenia.SDK.Quests
 			return Add(quest);
 		}
 
+		/// <summary>
+		/// A quest made elsewhere (a tourist's target gave it) taken among the active ones.
+		/// </summary>
+		public QuestInfo AddQuest(QuestInfo _quest)
+		{
+			if (_quest == null)
+				return null;
+			if (ActiveQuests.Contains(_quest))
+				return _quest;
+			return Add(_quest);
+		}
+
+		/// <summary>
+		/// Drops a quest its owner no longer gives (a giver gone, a quest replaced), whatever its
+		/// generator's rules; nothing for null.
+		/// </summary>
+		public void QuestCancel(QuestInfo _quest)
+		{
+			if (_quest == null)
+				return;
+			if (ActiveQuests.Remove(_quest))
+				OnUpdate.Execute();
+		}
+
 		private QuestInfo Add(QuestInfo _quest)
 		{
 			_quest.Manager = this;
@@ -85,6 +109,14 @@ namespace Mimenia.SDK.Quests
 			ActiveQuests.Remove(_quest);
 			OnGlobalQuestComplete.Execute(this, _quest);
 			OnUpdate.Execute();
+		}
+
+		/// <summary>
+		/// Whether the quest was completed.
+		/// </summary>
+		public bool QuestIsComplete(QuestInfo _quest)
+		{
+			return _quest != null && _quest.state == QuestState.Complete;
 		}
 
 		/// <summary>
