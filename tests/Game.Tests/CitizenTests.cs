@@ -35,4 +35,70 @@ public class CitizenTests : EngineTest {
         Assert.Equal(held, order.tasks.ConvertAll(t => Player.Current.Items.ItemCount(t.itemID)));
         Assert.Empty(UnityEngine.StandIn.Engine.Exceptions);
     }
+
+    [Fact]
+    public void ATouristWalksToATradeZoneAndItsOrderIsDeliveredThroughTheCitizensWindow() {
+        var host = StartPastTutorial();
+        var zone = EntityBase.Create(EntityDatabase.instance[63], new Vector3(-6, 0, -6));
+        zone.ViewObjectCreate();
+        Player.Current.Save(true);
+        host = StartGame();
+        host.Execute("wait 10");
+        var tourist = Player.Current.Entities.GetEntity<EntityTourist>();
+        var order = tourist.Quest;
+        Assert.NotNull(order);
+        Assert.Equal(61, order.OwnerID);
+        Assert.False(((EntityTradeZone)Player.Current.Entities.GetEntity<EntityTradeZone>()).CanGetTask());
+        Assert.True((tourist.ViewObjectWorldPosition - new Vector3(-6, 0, -6)).magnitude < 2);
+
+        host.Execute("tap tourist");
+        Give(order);
+        host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
+        Assert.Equal(QuestState.Complete, order.state);
+        Assert.Equal(1, tourist.QuestsComplete);
+        Assert.True(Player.Current.Entities.GetEntity<EntityTradeZone>().CanGetTask());
+        host.Execute("wait 5");
+        Assert.Empty(UnityEngine.StandIn.Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ARejectedOrderFreesTheCustomersPlaceAndItWaitsItsCooldownForTheNext() {
+        var host = StartPastTutorial();
+        host.Execute("wait 5");
+        var customer = Player.Current.Entities.GetEntity<EntityCustomer>();
+        var order = customer.Quest;
+        host.Execute("tap customer");
+        host.Execute("tap UI/UIMobsInterface/No");
+        Assert.Null(customer.Quest);
+        Assert.DoesNotContain(order, Player.Current.Tasks.ActiveQuests);
+        Assert.False(CustomerSpawner.IsActive(customer));
+        host.Execute("wait 20");
+        Assert.Null(customer.Quest);
+        host.Execute("wait 10");
+        Assert.NotNull(customer.Quest);
+        Assert.NotSame(order, customer.Quest);
+    }
+
+    [Fact]
+    public void ACustomersOrderSurvivesASaveAndNoMoreCustomersThanThePoolHoldsTakeOrders() {
+        var host = StartPastTutorial();
+        Player.Current.level = 2;
+        host.Execute("wait 5");
+        var customer = Player.Current.Entities.GetEntity<EntityCustomer>();
+        var order = customer.Quest;
+        Player.Current.Save(true);
+
+        StartGame();
+        customer = Player.Current.Entities.GetEntity<EntityCustomer>();
+        Assert.Equal(order.Serialize().ToString(), customer.Quest.Serialize().ToString());
+        Assert.Contains(customer.Quest, Player.Current.Tasks.ActiveQuests);
+        Assert.True(CustomerSpawner.IsActive(customer));
+
+        // The fisherman (from level 2) takes the pool's second place; a third customer waits.
+        var third = (EntityCustomer)EntityBase.Create(EntityDatabase.instance[60], new Vector3(-8, 0, 0));
+        third.ViewObjectCreate();
+        Assert.NotNull(Player.Current.Entities.GetEntity<EntityFisherman>().Quest);
+        Assert.Null(third.Quest);
+        Assert.False(CustomerSpawner.CanTakePosition(third));
+    }
 }

@@ -51,7 +51,7 @@ namespace Mimenia.SDK.Entities
 		private Vector3 position;
 
 		/// <summary>
-		/// A new entity was made in a town.
+		/// An entity was made in a town: a new one, or one loaded from the save.
 		/// </summary>
 		public static event Action<EntityBase> OnEntityCreate;
 
@@ -328,6 +328,8 @@ namespace Mimenia.SDK.Entities
 			position = new Vector3(JSONHelper.Get(_data, "x", 0f), 0f, JSONHelper.Get(_data, "z", 0f));
 			Init();
 			Deserialize(_data);
+			// A loaded entity is made in its town as a new one is (a tourist's targets gather so).
+			OnEntityCreate.Execute(this);
 		}
 
 		/// <summary>
