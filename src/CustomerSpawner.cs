@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
@@ -66,10 +67,20 @@ public class CustomerSpawner : MonoBehaviour
             positions.Add(_customer);
     }
 
+    /// <summary>
+    /// The customer leaves its place; the next frame the others hear of it (a town being cleared
+    /// has its customers gone by then).
+    /// </summary>
     public static void FreePosition(EntityCustomer _customer)
     {
-        if (positions.Remove(_customer))
-            OnQuestPoolChanged.Execute(MaxCustomers - positions.Count);
+        if (positions.Remove(_customer) && instance != null && instance.isActiveAndEnabled)
+            instance.StartCoroutine(PoolChanged());
+    }
+
+    private static IEnumerator PoolChanged()
+    {
+        yield return null;
+        OnQuestPoolChanged.Execute(MaxCustomers - positions.Count);
     }
 
     private void Awake()

@@ -10,6 +10,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 using Event = System.Action;
+using Tools = Mimenia.SDK.Tools;
 
 public class FestivalManager : MonoBehaviour
 {

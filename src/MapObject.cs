@@ -69,6 +69,16 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
         get { return GetComponentInParent<EntityView>(); }
     }
 
+    /// <summary>Where the object's bubbles show: its entity view's bubble node, else the object itself.</summary>
+    public Transform BubbleNode
+    {
+        get
+        {
+            EntityView view = View;
+            return view != null && view.BubbleNode != null ? view.BubbleNode : transform;
+        }
+    }
+
     public Vector3 Size { get { return MapSize; } }
 
     public bool IsClickable

@@ -36,6 +36,11 @@ public class TaskData : DatabaseEntry
 	public ItemDataList RewardList = new ItemDataList();
 
 	/// <summary>
+	/// The goods a trader of this stock may be asked to bring.
+	/// </summary>
+	public ItemDataList RequestList = new ItemDataList();
+
+	/// <summary>
 	/// Fixed orders of the generator (story orders), beside those it makes.
 	/// </summary>
 	public List<QuestInfo> PremadeQuests = new List<QuestInfo>();

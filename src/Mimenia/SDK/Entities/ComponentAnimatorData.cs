@@ -48,6 +48,27 @@ namespace Mimenia.SDK.Entities
 			}
 		}
 
+		/// <summary>
+		/// Whether an animator of the view has the parameter.
+		/// </summary>
+		public bool HasParameter(int _nameHash)
+		{
+			foreach (Animator animator in animators)
+				if (animator != null && animator.HasParameter(_nameHash))
+					return true;
+			return false;
+		}
+
+		/// <summary>
+		/// Sets the bool parameter on the view's animators.
+		/// </summary>
+		public void SetBool(int _nameHash, bool _value)
+		{
+			foreach (Animator animator in animators)
+				if (animator != null && animator.isActiveAndEnabled)
+					animator.SetBool(_nameHash, _value);
+		}
+
 		private Animator FirstAnimator()
 		{
 			foreach (Animator animator in animators)

@@ -245,6 +245,17 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// The player's object gone (a new start), its town's entities go with it: they stop hearing
+		/// the game's events.
+		/// </summary>
+		private void OnDestroy()
+		{
+			foreach (EntityBase entity in entities.ToArray())
+				entity.Destroy(true);
+			entities.Clear();
+		}
+
+		/// <summary>
 		/// A hidden town leaves the map to the town shown instead.
 		/// </summary>
 		private void OnDisable()

@@ -125,10 +125,23 @@ namespace Mimenia.SDK.Entities
 			get { return EntityData.name; }
 		}
 
+		private EntityView viewObject;
+
 		/// <summary>
-		/// The entity's view on the map; null while the map does not show it.
+		/// The entity's view on the map; null while the map does not show it. A subclass that sets
+		/// it to null takes the view off the map (a repaired building's tent).
 		/// </summary>
-		public EntityView ViewObject { get; private set; }
+		public EntityView ViewObject
+		{
+			get { return viewObject; }
+			protected set
+			{
+				if (value == null)
+					ViewObjectDestroy();
+				else
+					viewObject = value;
+			}
+		}
 
 		/// <summary>
 		/// The object of the entity's view on the map; null while the map does not show it.
@@ -411,9 +424,9 @@ namespace Mimenia.SDK.Entities
 			if (ParentNode != null)
 				view.transform.SetParent(ParentNode, false);
 
-			ViewObject = view.GetComponent<EntityView>();
-			if (ViewObject == null)
-				ViewObject = view.AddComponent<EntityView>();
+			viewObject = view.GetComponent<EntityView>();
+			if (viewObject == null)
+				viewObject = view.AddComponent<EntityView>();
 			ViewObject.Init(this);
 			ViewObjectPosition = _position;
 
@@ -439,7 +452,7 @@ namespace Mimenia.SDK.Entities
 				data.OnViewDisable();
 			// The entity's own OnViewDisable still sees its view, as a script's OnDisable does.
 			OnViewDisable();
-			ViewObject = null;
+			viewObject = null;
 			OnThisEntityVisibility.Execute(view, false);
 			if (view != null)
 				UnityEngine.Object.Destroy(view.gameObject);
