@@ -2,6 +2,7 @@ using System;
 using Mimenia.SDK.Entities;
 using UnityEngine;
 
+[RequireComponent(typeof(ComponentJobQueue))]
 public class EntityFestival : Mimenia.SDK.Entities.EntityBase
 {
     public event Action OnRewardTaken;

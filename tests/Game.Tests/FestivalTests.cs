@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.Items;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The festival: goods sold there pay their takings once its time has passed.</summary>
+public class FestivalTests : EngineTest {
+    [Fact]
+    public void GoodsSoldAtTheFestivalPayTheirTakingsByATapOnceItsTimeHasPassed() {
+        var host = StartPastTutorial();
+        EntityBase.Create(EntityDatabase.instance[64], new Vector3(-6, 0, 6)).ViewObjectCreate();
+        Player.Current.Save(true);
+        host = StartGame();
+        var festival = FestivalManager.Instance;
+        // The first offer: the fixed goods first, then others up to its size.
+        Assert.Equal(4, festival.Items.Count);
+        Assert.Equal(10, festival.Items[0].id);
+        Assert.Equal(5, (int)festival.Items[0].Count);
+        Assert.True(festival.IsAvailable);
+
+        var goods = new List<Item> { new Item(10, 4) };
+        int wheat = Player.Current.Items.ItemCount(10), coins = Player.Current.Items.ItemCount(1);
+        int wait = festival.GetWaitTime(goods);
+        Assert.True(festival.Sell(goods));
+        Assert.Equal(wheat - 4, Player.Current.Items.ItemCount(10));
+        Assert.Equal(7, festival.RewardCount);
+        Assert.False(festival.IsAvailable);
+
+        host.Execute("tap festival");
+        Assert.Equal(coins, Player.Current.Items.ItemCount(1));
+        host.Execute("wait " + (wait + 2));
+        Assert.True(festival.IsAvailable);
+        host.Execute("tap festival");
+        Assert.Equal(coins + 7, Player.Current.Items.ItemCount(1));
+        Assert.False(festival.GotReward());
+        Assert.Empty(UnityEngine.StandIn.Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AGoodOfTheFestivalsOfferIsBoughtForItsPriceAndAnEmptySaleStartsNothing() {
+        var host = StartPastTutorial();
+        EntityBase.Create(EntityDatabase.instance[64], new Vector3(-6, 0, 6)).ViewObjectCreate();
+        Player.Current.Save(true);
+        StartGame();
+        var festival = FestivalManager.Instance;
+        var offer = festival.Items[1];
+        int price = (int)festival.GetBuyPrice(offer).Count, held = Player.Current.Items.ItemCount(offer.id);
+        int coins = Player.Current.Items.ItemCount(1);
+        Assert.Equal(FestivalManager.Result.Success, festival.CanBuy(offer));
+        Assert.True(festival.Buy(offer));
+        Assert.True(offer.IsBought);
+        Assert.Equal(coins - price, Player.Current.Items.ItemCount(1));
+        Assert.Equal(held + (int)offer.Count, Player.Current.Items.ItemCount(offer.id));
+        Assert.Equal(FestivalManager.Result.NotInTheList, festival.CanBuy(new FestivalManager.ItemFlagged(10, 1)));
+
+        Assert.False(festival.Sell(new List<Item>()));
+        Assert.True(festival.IsAvailable);
+    }
+}
