@@ -179,6 +179,17 @@ public static class Bubbles
         return MakeIcon("Icon", _icon, _onClick);
     }
 
+    /// <summary>
+    /// An icon that stays at the edge of the screen, pointing at its owner, while the owner is off
+    /// screen.
+    /// </summary>
+    public static BubbleBounded BIconBounded(Sprite _icon, Action _onClick = null)
+    {
+        BubbleBounded bubble = Make<BubbleBounded>("IconBounded");
+        bubble.Set(_icon, _onClick);
+        return bubble;
+    }
+
     public static Bubble BCustom(Sprite _icon, Action _onClick)
     {
         return MakeIcon("Icon", _icon, _onClick);

@@ -259,6 +259,15 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// The component of type T on the root of the entity's view; null while the map does not
+		/// show it.
+		/// </summary>
+		public T GetViewComponent<T>() where T : Component
+		{
+			return ViewObject != null ? ViewObject.GetComponent<T>() : null;
+		}
+
+		/// <summary>
 		/// The component of type T in the entity's view; null while the map does not show it.
 		/// </summary>
 		public T GetViewComponentInChildren<T>() where T : Component

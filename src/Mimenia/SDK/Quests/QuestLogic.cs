@@ -63,6 +63,15 @@ namespace Mimenia.SDK.Quests
 		public abstract QuestActions.Objective GetObjectivesInfo();
 
 		/// <summary>
+		/// Moves the camera to the entity's view; nothing while the map does not show it.
+		/// </summary>
+		protected void ShowObject(Entities.EntityBase _entity)
+		{
+			if (_entity != null && _entity.ViewObjectTransform != null && GameCamera.instance != null)
+				GameCamera.instance.ShowObject(_entity.ViewObjectTransform);
+		}
+
+		/// <summary>
 		/// Shows the player where the objective is met.
 		/// </summary>
 		public virtual void Show()
