@@ -101,4 +101,25 @@ public class CitizenTests : EngineTest {
         Assert.Null(third.Quest);
         Assert.False(CustomerSpawner.CanTakePosition(third));
     }
+
+    [Fact]
+    public void ATutorialStepPointsAtTheCitizensWindowsGoodsAndModel() {
+        var host = StartPastTutorial();
+        var root = new GameObject("MobTutorial");
+        root.SetActive(false);
+        root.AddComponent<Mimenia.SDK.Tutorial.Tutorial>().SavegameKey = "tut_mobs";
+        var stageObject = new GameObject("Stage");
+        stageObject.transform.SetParent(root.transform);
+        var stage = stageObject.AddComponent<Mimenia.SDK.Tutorial.TutorialStage>();
+        stageObject.AddComponent<TutorialActionTargetMobUI>();
+        stageObject.AddComponent<TutorialActionWait>().Seconds = 60;
+        root.SetActive(true);
+        Player.Current.Load();
+        host.Execute("wait 1");
+
+        var window = Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UIMobsInterface>();
+        Assert.Equal(new[] { window.needs, window.mobParent }, stage.UITargets);
+        Assert.True(GameCamera.CheckUINoChild(GameObject.Find("UIMainInterface/Shop")));
+        Assert.False(GameCamera.CheckUINoChild(window.needs));
+    }
 }
