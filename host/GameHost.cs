@@ -19,9 +19,11 @@ public class GameHost {
         { "main decor", new[] { "Scenes/GameCamera", "Scenes/Map" } },
     };
 
-    /// <summary>The project's Script Execution Order: the map's cells are laid out before the player's save applies the areas.</summary>
+    /// <summary>The project's Script Execution Order: the map's cells are laid out before the player's save applies the areas;
+    /// the achievements listen before the player's first load.</summary>
     public static readonly Dictionary<string, int> ScriptOrder = new Dictionary<string, int> {
         { "MapSimple", -100 },
+        { "AchievementManager", -50 },
     };
 
     readonly TextWriter output;
@@ -49,7 +51,16 @@ public class GameHost {
             foreach (var field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
                 if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && field.GetValue(null) is Delegate handlers)
                     field.SetValue(null, Delegate.Combine(handlers.GetInvocationList()
-                        .Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
+                        .Where(h => !IsStale(h.Target)).ToArray()));
+    }
+
+    /// <summary>A handler's target is stale when it is a destroyed object, or a closure (a lambda's captured
+    /// variables) that holds one.</summary>
+    static bool IsStale(object target) {
+        if (target is UnityEngine.Object o) return o == null;
+        if (target == null || !target.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false)) return false;
+        return target.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+            .Any(f => IsStale(f.GetValue(target)));
     }
 
     static bool initialized;
@@ -112,7 +123,18 @@ public class GameHost {
                 root.BroadcastMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
     }
 
-    static GameObject Find(string path) { return path.Length == 0 ? null : GameObject.Find(path); }
+    static GameObject Find(string path) {
+        if (path.Length == 0) return null;
+        // PATH#N: the N-th of the active objects that `screen` lists under the same path (list entries share a name).
+        int hash = path.LastIndexOf('#'), slash = path.LastIndexOf('/');
+        if (hash < 0 || slash < 0 || !int.TryParse(path.Substring(hash + 1), out var n)) return GameObject.Find(path);
+        var parent = GameObject.Find(path.Substring(0, slash));
+        if (parent == null) return null;
+        var name = path.Substring(slash + 1, hash - slash - 1);
+        foreach (Transform child in parent.transform)
+            if (child.name == name && child.gameObject.activeInHierarchy && --n == 0) return child.gameObject;
+        return null;
+    }
 
     public static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 

@@ -36,7 +36,11 @@ namespace UnityEngine {
         static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
         static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml" };
 
-        internal static void ClearCache() { cache.Clear(); assets.Clear(); }
+        /// <summary>A new run unloads the assets of the one before: what still holds one (a static cache) sees it as null, as after a restart.</summary>
+        internal static void ClearCache() {
+            foreach (var asset in cache.Values.Concat(assets.Values)) if (!ReferenceEquals(asset, null)) asset.destroyed = true;
+            cache.Clear(); assets.Clear();
+        }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
