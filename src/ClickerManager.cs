@@ -103,6 +103,7 @@ public class ClickerManager : MonoBehaviour
     {
         ClickerObject clicker = Instantiate(_template.Prefab.gameObject).GetComponent<ClickerObject>();
         clicker.transform.position = _position;
+        clicker.gameObject.SetActive(true);
         _template.Shown = clicker;
         clicker.OnCollectThis += () =>
         {

@@ -1,5 +1,6 @@
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.Items;
 using Mimenia.SDK.Quests;
 using UnityEngine;
 using Xunit;
@@ -121,5 +122,32 @@ public class CitizenTests : EngineTest {
         Assert.Equal(new[] { window.needs, window.mobParent }, stage.UITargets);
         Assert.True(GameCamera.CheckUINoChild(GameObject.Find("UIMainInterface/Shop")));
         Assert.False(GameCamera.CheckUINoChild(window.needs));
+    }
+
+    [Fact]
+    public void AClickerAppearsOnAnOpenAreaGivesItsGoodsToATapAndComesBackAfterItsPeriod() {
+        var host = StartPastTutorial();
+        var prefab = new GameObject("Mushroom");
+        prefab.AddComponent<BoxCollider>();
+        prefab.AddComponent<ClickerObject>();
+        prefab.SetActive(false);
+        var template = new ClickerManager.ClickerTemplate { Index = 3, Prefab = prefab.GetComponent<ClickerObject>(), Period = 30 };
+        template.Items.Add(new Item(11, 2));
+        ClickerManager.Instance.temps.Add(template);
+        Assert.Equal(new[] { 3 }, ClickerManager.Instance.GetProducer(11));
+        Assert.Empty(ClickerManager.Instance.GetProducer(10));
+
+        host.Execute("wait 1");
+        var shown = template.Shown;
+        Assert.NotNull(shown);
+        Assert.Single(new Item(11, 1).GetProducers(Extensions.ProducerType.Clicker));
+        int fish = Player.Current.Items.ItemCount(11);
+        host.Execute("tap Mushroom(Clone)");
+        Assert.Equal(fish + 2, Player.Current.Items.ItemCount(11));
+        Assert.Null(template.Shown);
+        host.Execute("wait 20");
+        Assert.Null(template.Shown);
+        host.Execute("wait 11");
+        Assert.NotNull(template.Shown);
     }
 }
