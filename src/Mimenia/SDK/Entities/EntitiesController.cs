@@ -147,6 +147,18 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// The player's entities that are a T (a behaviour or an interface).
+		/// </summary>
+		public List<T> GetEntities<T>()
+		{
+			var found = new List<T>();
+			foreach (EntityBase entity in entities)
+				if (entity is T)
+					found.Add((T) (object) entity);
+			return found;
+		}
+
+		/// <summary>
 		/// The player's entities made from _data.
 		/// </summary>
 		public List<EntityBase> GetEntities(EntityData _data)
@@ -383,6 +395,17 @@ namespace Mimenia.SDK.Entities
 		{
 			if (Started)
 				Show();
+		}
+
+		/// <summary>
+		/// The player's object gone (a new start), its town's entities go with it: they stop hearing
+		/// the game's events.
+		/// </summary>
+		private void OnDestroy()
+		{
+			foreach (EntityBase entity in entities.ToArray())
+				entity.Destroy(true);
+			entities.Clear();
 		}
 
 		/// <summary>
