@@ -1,7 +1,6 @@
 using System.Collections;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
-using Mimenia.SDK.Map.Object;
 using Mimenia.SDK.Tools;
 using Pathfinding;
 using UnityEngine;

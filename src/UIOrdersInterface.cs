@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Mimenia.SDK.Database;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Quests;
 using Mimenia.SDK.Tools;

@@ -5,6 +5,8 @@ public class AudioObject
 {
     public AudioEventDelegate completelyPlayedDelegate;
     public bool stopAfterFadeOut;
+    /// <summary>The id it was played by.</summary>
+    public string audioID;
 
     public void Stop()
     {

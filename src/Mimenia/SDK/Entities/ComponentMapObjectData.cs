@@ -119,7 +119,13 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
-		/// A tap on the object: OnSelectFirst may handle it; otherwise the object is selected.
+		/// A tap that selects the object also brings the camera to it.
+		/// </summary>
+		public bool FocusOnTap;
+
+		/// <summary>
+		/// A tap on the object: OnSelectFirst may handle it; otherwise the object is selected (and
+		/// shown by the camera when FocusOnTap).
 		/// </summary>
 		public void OnObjectSelect()
 		{
@@ -135,6 +141,8 @@ namespace Mimenia.SDK.Entities
 				}
 			}
 			mapObject.Select();
+			if (FocusOnTap && GameCamera.instance != null)
+				GameCamera.instance.ShowObject(mapObject.transform);
 		}
 
 		public override void OnViewEnable(EntityView _viewObject)

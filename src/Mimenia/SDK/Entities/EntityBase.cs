@@ -358,11 +358,12 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
-		/// The object of the view: an instance of the prefab of _entity (normally the entity's data).
+		/// The object of the view: an instance of the prefab of _entity (normally the entity's data) at
+		/// the entity's place, so that its parts wake where they stand.
 		/// </summary>
 		protected virtual GameObject ViewObjectInstantiate(EntityData _entity)
 		{
-			return _entity.prefab != null ? UnityEngine.Object.Instantiate(_entity.prefab) : new GameObject(_entity.name);
+			return _entity.prefab != null ? UnityEngine.Object.Instantiate(_entity.prefab, position, Quaternion.identity) : new GameObject(_entity.name);
 		}
 
 		public EntityView ViewObjectCreate()

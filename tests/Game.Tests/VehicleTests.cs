@@ -1,0 +1,90 @@
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>The vehicles: the board's delivery car.</summary>
+public class VehicleTests : EngineTest {
+    /// <summary>The order board on the map with its car, for a player at the last level.</summary>
+    static EntityBoard ShowBoard() {
+        Player.Current.level = 5;
+        var board = (EntityBoard)EntityBase.Create(EntityDatabase.instance[6], new Vector3(4, 0, 4));
+        board.ViewObjectCreate();
+        return board;
+    }
+
+    static void Deliver(EntityBoard _board, int _slot) {
+        foreach (var task in _board.Tasks[_slot].tasks)
+            Player.Current.Items.AddItem(task.itemID, task.itemCount, null, Mimenia.SDK.Plugins.StatisticTag.NONE, Mimenia.SDK.Items.ProcessMethod.DirectCount);
+        _board.TryCompleteQuest(_board.Tasks[_slot]);
+    }
+
+    [Fact]
+    public void AnOrderDeliveredSendsTheBoardsCarAlongItsRouteAndBack() {
+        var host = StartPastTutorial();
+        var board = ShowBoard();
+        var car = (Car3D)board.Vehicle;
+        Assert.NotNull(car);
+        Assert.True(board.IsAvailable);
+        var parking = car.transform.position;
+        Assert.Equal(new Vector3(4, 0, 2), parking);
+
+        bool back = false;
+        board.OnAvailable += () => back = true;
+        Deliver(board, 0);
+        Assert.False(board.IsAvailable);
+        float farthest = parking.x;
+        for (int i = 0; i < 20; i++) {
+            host.Execute("wait 0.1");
+            farthest = Mathf.Min(farthest, car.transform.position.x);
+        }
+        Assert.Equal(-4f, farthest, 1);
+        Assert.False(board.IsAvailable);
+        Assert.Contains("box", AudioController.Played);
+        host.Execute("wait 2");
+        Assert.True(back);
+        Assert.True(board.IsAvailable);
+        Assert.Equal(parking, car.transform.position);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ACarSentToADeliveryTargetDrivesThereOnTheRoadsAndComesBack() {
+        var host = StartPastTutorial();
+        var board = ShowBoard();
+        var car = (Car3D)board.Vehicle;
+        board.PossibleTargets = new[] { new EntityBoard.DeliveryTarget { Position = new Vector3(-8, 0, -8), TaskId = 0 } };
+        board.Tasks[0].questGiver = 0;
+
+        Deliver(board, 0);
+        float nearest = float.MaxValue;
+        for (int i = 0; i < 100 && !board.IsAvailable; i++) {
+            host.Execute("wait 0.2");
+            nearest = Mathf.Min(nearest, Vector3.Distance(car.transform.position, new Vector3(-8, 0, -8)));
+        }
+        Assert.True(nearest < 0.5f);
+        Assert.True(board.IsAvailable);
+        Assert.True(Vector3.Distance(new Vector3(4, 0, 2), car.transform.position) < 0.5f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ABusyCarCannotBeSentAgainAndALockedOneNotAtAll() {
+        var host = StartPastTutorial();
+        var board = ShowBoard();
+        var car = board.Vehicle;
+        car.Send();
+        Assert.False(car.available);
+        long due = car.ReturnTime;
+        car.Send();
+        Assert.Equal(due, car.ReturnTime);
+        host.Execute("wait 5");
+        Assert.True(car.available);
+        Assert.Equal(-1, car.ReturnTime);
+
+        board.RequiredLevel = 6;
+        car.Send();
+        Assert.True(car.available);
+    }
+}
