@@ -386,6 +386,19 @@ public class GameCamera : MonoBehaviour
         Show(_target.position);
     }
 
+    /// <summary>
+    /// Moves the camera to look at the object shifted by _offset (at once: it moves in one step,
+    /// animated or not); _onReach hears it arrive; with _follow it then keeps following the object.
+    /// </summary>
+    public void ShowObject(Transform _target, EventHandler _onReach, bool _follow, Vector3 _offset, bool _animated)
+    {
+        if (_onReach != null)
+            onCameraReach += _onReach;
+        Show(_target.position + _offset);
+        if (_follow)
+            Follow(_target);
+    }
+
     private void LateUpdate()
     {
         if (followed != null)

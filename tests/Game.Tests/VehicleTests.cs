@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-/// <summary>The vehicles: the board's delivery car.</summary>
+/// <summary>The vehicles: the board's delivery car, the delivery station's helicopter.</summary>
 public class VehicleTests : EngineTest {
     /// <summary>The order board on the map with its car, for a player at the last level.</summary>
     static EntityBoard ShowBoard() {
@@ -86,5 +86,46 @@ public class VehicleTests : EngineTest {
         board.RequiredLevel = 6;
         car.Send();
         Assert.True(car.available);
+    }
+
+    [Fact]
+    public void TheDeliveryHelicopterArrivesFliesAnOrderOutAndBackAndItsRewardIsCollectedWithATap() {
+        var host = StartPastTutorial();
+        Player.Current.level = 5;
+        var station = (EntityDelivery)EntityBase.Create(EntityDatabase.instance[40], new Vector3(-6, 0, -6));
+        station.ViewObjectCreate();
+        var heli = station.Vehicle;
+        var pad = new Vector3(-6, 0, -8);
+        host.Execute("wait 2");
+        Assert.True(heli.available);
+        Assert.Equal(pad, heli.transform.position);
+        Assert.Equal(3, station.CarQuests.Count);
+
+        var order = station.CarQuests[0];
+        foreach (var task in order.tasks)
+            Player.Current.Items.AddItem(task.Item.id, task.Item.Count, null, Mimenia.SDK.Plugins.StatisticTag.NONE, Mimenia.SDK.Items.ProcessMethod.NoCheck);
+        host.Execute("tap UI/UILevelUpInterface/Close");
+        Assert.True(order.IsReady());
+        Assert.Equal(station.CarQuests.FindAll(q => q.IsReady()).Count.ToString(), station.ViewObject.GetComponentInChildren<TextMesh>().text);
+
+        station.ActiveCarQuest = order;
+        station.StartQuest();
+        Assert.True(station.NextArriveTime > 0);
+        host.Execute("wait 10");
+        Assert.False(heli.available);
+        Assert.True(heli.transform.position.x < -20);
+        host.Execute("wait 50");
+        Assert.True(heli.available);
+        Assert.True(station.CanTakeReward);
+        Assert.True(station.ViewObject.transform.Find("Present").gameObject.activeSelf);
+
+        int coins = Player.Current.Items.ItemCount(1);
+        host.Execute("tap delivery");
+        host.Execute("wait 3");
+        Assert.Equal(coins + order.GetCoinReward(), Player.Current.Items.ItemCount(1));
+        Assert.Equal(Mimenia.SDK.Quests.QuestState.Complete, order.quest.state);
+        Assert.False(station.CanTakeReward);
+        Assert.False(station.ViewObject.transform.Find("Present").gameObject.activeSelf);
+        Assert.Empty(Engine.Exceptions);
     }
 }

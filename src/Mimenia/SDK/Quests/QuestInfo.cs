@@ -20,6 +20,14 @@ namespace Mimenia.SDK.Quests
 			get { return ItemDatabase.instance[itemID]; }
 		}
 
+		/// <summary>
+		/// The goods asked for, as an item.
+		/// </summary>
+		public Item Item
+		{
+			get { return new Item(itemID, itemCount); }
+		}
+
 		public JsonObject Serialize()
 		{
 			var data = new JsonObject();
@@ -79,6 +87,10 @@ namespace Mimenia.SDK.Quests
 		public QuestType type;
 		public QuestState state;
 		public sbyte questGiver = -1;
+		/// <summary>
+		/// How the quest was made: generated from its generator's settings, or premade.
+		/// </summary>
+		public QuestComplexity complex;
 		public long time = -1;
 		public List<QuestTask> tasks = new List<QuestTask>();
 		public List<QuestReward> rewards = new List<QuestReward>();
@@ -121,6 +133,8 @@ namespace Mimenia.SDK.Quests
 			data["t"] = time;
 			data["ts"] = tasks.Serialize();
 			data["r"] = rewards.Serialize();
+			if (complex != QuestComplexity.Generated)
+				data["cx"] = (int) complex;
 			return data;
 		}
 
@@ -133,6 +147,7 @@ namespace Mimenia.SDK.Quests
 			time = JSONHelper.Get(_data, "t", -1L);
 			tasks = new List<QuestTask>(_data.Deserialize<QuestTask>("ts"));
 			rewards = new List<QuestReward>(_data.Deserialize<QuestReward>("r"));
+			complex = (QuestComplexity) JSONHelper.Get(_data, "cx", 0);
 		}
 	}
 
@@ -147,7 +162,7 @@ namespace Mimenia.SDK.Quests
 			return items;
 		}
 
-		public static Item[] ToItems(IList<QuestReward> _rewards)
+		public static Item[] ToItems(this IList<QuestReward> _rewards)
 		{
 			var items = new Item[_rewards.Count];
 			for (int i = 0; i < items.Length; i++)

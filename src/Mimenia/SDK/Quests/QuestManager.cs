@@ -18,6 +18,22 @@ namespace Mimenia.SDK.Quests
 		private readonly Dictionary<int, QuestActions> playing = new Dictionary<int, QuestActions>();
 		private JsonObject savedProgress;
 
+		/// <summary>
+		/// The ids of the goods that orders may ask for at its player's level: the goods of each
+		/// generator of TaskDatabase open at that level, each once.
+		/// </summary>
+		public List<int> QuestItemList()
+		{
+			var result = new List<int>();
+			if (TaskDatabase.instance == null)
+				return result;
+			foreach (DatabaseEntry entry in TaskDatabase.instance.entries)
+				foreach (ItemData item in ((TaskData) entry).TaskList.GetItems())
+					if (item.Level <= Player.level && !result.Contains(item.id))
+						result.Add(item.id);
+			return result;
+		}
+
 		public bool IsPlayingOrComplete(QuestData _quest)
 		{
 			return _quest != null && (complete.Contains(_quest.id) || playing.ContainsKey(_quest.id));
