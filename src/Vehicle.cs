@@ -258,11 +258,11 @@ public class Vehicle : MonoBehaviour
 	/// Leaves along its route backwards and waits away until it is summoned (a vehicle with a way
 	/// back of its own, as Car3D, comes back by it); _onReturn hears its return once. Without a
 	/// route it is away at once. A due time not yet set is the time of the way there and back.
-	/// Refused while it is away or locked.
+	/// Refused while it is away.
 	/// </summary>
 	public void Send(EventHandler _onReturn = null)
 	{
-		if (!available || !unlocked)
+		if (!available)
 			return;
 		available = false;
 		AddReturnOnce(_onReturn);
@@ -453,8 +453,13 @@ public class Vehicle : MonoBehaviour
 			onReturn -= once;
 	}
 
+	/// <summary>
+	/// _onReturn becomes the trip's own handler; none keeps the one the trip has.
+	/// </summary>
 	private void AddReturnOnce(EventHandler _onReturn)
 	{
+		if (_onReturn == null)
+			return;
 		if (onReturnOnce != null)
 			onReturn -= onReturnOnce;
 		onReturnOnce = _onReturn;

@@ -70,7 +70,7 @@ public class VehicleTests : EngineTest {
     }
 
     [Fact]
-    public void ABusyCarCannotBeSentAgainAndALockedOneNotAtAll() {
+    public void ABusyCarCannotBeSentAgainUntilItIsBack() {
         var host = StartPastTutorial();
         var board = ShowBoard();
         var car = board.Vehicle;
@@ -82,10 +82,6 @@ public class VehicleTests : EngineTest {
         host.Execute("wait 5");
         Assert.True(car.available);
         Assert.Equal(-1, car.ReturnTime);
-
-        board.RequiredLevel = 6;
-        car.Send();
-        Assert.True(car.available);
     }
 
     [Fact]
