@@ -124,4 +124,28 @@ public class VehicleTests : EngineTest {
         Assert.False(station.ViewObject.transform.Find("Present").gameObject.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void TheDeliveryOrdersAndTheOneUnderWaySurviveASave() {
+        var host = StartPastTutorial();
+        var station = (EntityDelivery)EntityBase.Create(EntityDatabase.instance[40], new Vector3(-6, 0, -6));
+        station.ViewObjectCreate();
+        host.Execute("wait 2");
+        var order = station.CarQuests[1];
+        station.ActiveCarQuest = station.CarQuests[0];
+        station.StartQuest();
+        long due = station.NextArriveTime;
+        Player.Current.Save(true);
+
+        host = StartGame();
+        station = Player.Current.Entities.GetEntity<EntityDelivery>();
+        Assert.Equal(due, station.NextArriveTime);
+        Assert.NotNull(station.ActiveCarQuest);
+        var loaded = station.CarQuests.Find(q => q.Number == order.Number);
+        Assert.Equal(order.Name, loaded.Name);
+        Assert.Equal(order.GetCoinReward(), loaded.GetCoinReward());
+        Assert.Equal(order.tasks[0].Item.id, loaded.tasks[0].Item.id);
+        Assert.Contains(loaded.quest, Player.Current.Tasks.ActiveQuests);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
