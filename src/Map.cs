@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Mimenia.SDK.GUI;
 using Pathfinding;
 using UnityEngine;
 
@@ -192,6 +193,10 @@ public class Map : MonoBehaviour
         dragAccepted = _onAccept;
         dragCancelled = _onCancel;
         _object.Select();
+
+        // An entity's object asks the player to confirm its new place, or to put it back.
+        if (_object.data != null && !GUIManager.IsWindowOpened<UIConfirmBuyEntity>())
+            WindowBase.Open<UIConfirmBuyEntity>(_object.data.Entity);
     }
 
     /// <summary>Moves the dragged object to _position, snapped to the grid.</summary>
@@ -210,9 +215,10 @@ public class Map : MonoBehaviour
         bool showConfirm = true;
         if (BeforeDragEnd != null)
             BeforeDragEnd(ref showConfirm);
-        // A handler that clears showConfirm wants the object put down with no prompt; the prompt
-        // (UIConfirmBuyEntity) is still left out of the build, so the object is put down either way.
-        DragAccept();
+        // A handler that clears showConfirm (a building site's) leaves the drop to the confirm prompt,
+        // UIConfirmBuyEntity, whose Ok puts it down.
+        if (showConfirm)
+            DragAccept();
     }
 
     /// <summary>Mirrors the dragged object.</summary>

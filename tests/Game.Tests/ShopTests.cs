@@ -40,6 +40,10 @@ public class ShopTests : EngineTest {
         host.Execute("tap UIMainInterface/Shop");
         host.Execute("drag UI/ShopWindow/Scroll/Items/Item0/Dragger Map/Areas/" + _area);
         host.Execute("wait 1");
+        // The drop waits for the confirm prompt.
+        Assert.Equal(100, (int)Player.Current.Items.Coins.Count);
+        host.Execute("tap UI/UIConfirmBuyEntity/Ok");
+        host.Execute("wait 1");
         return host;
     }
 
@@ -68,6 +72,7 @@ public class ShopTests : EngineTest {
         Assert.NotNull(Map.instance.CurrenltyDragged);
 
         host.Execute("drag tent Map/Areas/Area0");
+        host.Execute("tap UI/UIConfirmBuyEntity/Ok");
         host.Execute("wait 1");
         Assert.Null(Map.instance.CurrenltyDragged);
         Assert.Equal(50, (int)Player.Current.Items.Coins.Count);
