@@ -20,6 +20,13 @@ public static partial class Extensions {
         return _list.Count == 0 ? default(T) : _list[Mathf.Clamp(_index, 0, _list.Count - 1)];
     }
 
+    /// <summary>
+    /// A list of the array's elements.
+    /// </summary>
+    public static List<T> ToList<T>(this T[] _array) {
+        return new List<T>(_array);
+    }
+
     public static bool IsInRange<T>(this IList<T> _list, int _index) {
         return _list != null && _index >= 0 && _index < _list.Count;
     }

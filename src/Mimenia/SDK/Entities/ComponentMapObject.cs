@@ -56,6 +56,11 @@ namespace Mimenia.SDK.Entities
 
 		public MapObject.Type ObjectType;
 
+		/// <summary>
+		/// The window that a tap selecting it opens on its entity; none when null.
+		/// </summary>
+		public TypeSerialized Window;
+
 		public MapObject.AreaMethod AreaMethod;
 
 		/// <summary>

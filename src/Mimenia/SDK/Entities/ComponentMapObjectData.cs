@@ -133,7 +133,7 @@ namespace Mimenia.SDK.Entities
 
 		/// <summary>
 		/// A tap on the object: OnSelectFirst may handle it; otherwise the object is selected (and
-		/// shown by the camera when FocusOnTap).
+		/// shown by the camera when FocusOnTap) and its settings' Window opens on the entity.
 		/// </summary>
 		public void OnObjectSelect()
 		{
@@ -151,6 +151,8 @@ namespace Mimenia.SDK.Entities
 			mapObject.Select();
 			if (FocusOnTap && GameCamera.instance != null)
 				GameCamera.instance.ShowObject(mapObject.transform);
+			if (Settings != null && Settings.Window != null && GUI.GUIManager.Instance != null)
+				GUI.GUIManager.Instance.GetWindow(Settings.Window).Open(Entity);
 		}
 
 		public override void OnViewEnable(EntityView _viewObject)

@@ -73,6 +73,14 @@ namespace Mimenia.SDK.Items
 			return new Item(_a.id, _a.Count + _b.Count);
 		}
 
+		/// <summary>
+		/// The item with _count more of it.
+		/// </summary>
+		public static Item operator +(Item _a, int _count)
+		{
+			return new Item(_a.id, _a.Count + _count);
+		}
+
 		public virtual JsonObject Serialize()
 		{
 			var data = new JsonObject();

@@ -101,6 +101,16 @@ namespace Mimenia.SDK.Quests
 		}
 
 		/// <summary>
+		/// Takes the quest off the active ones, whether or not it can be skipped (its owner drops
+		/// it).
+		/// </summary>
+		public void QuestCancel(QuestInfo _quest)
+		{
+			if (_quest != null && ActiveQuests.Remove(_quest))
+				OnUpdate.Execute();
+		}
+
+		/// <summary>
 		/// Drops the quests of the player loaded before.
 		/// </summary>
 		private void OnEnable()

@@ -1,0 +1,211 @@
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>The port: its ship, the requests in its boxes and the cargo collected.</summary>
+public class PortTests : EngineTest {
+    /// <summary>Closes the level-up windows that the rewards opened, as a player does.</summary>
+    static void CloseLevelUps(GameHost _host) {
+        for (int i = 0; i < 5 && GUIManager.Instance.GetWindow<UILevelUpInterface>().IsOpened; i++) {
+            _host.Execute("tap UI/UILevelUpInterface/Close");
+            _host.Execute("wait 1");
+        }
+    }
+
+    /// <summary>A port on the map, repaired through its dialog; its first ship is on its way.</summary>
+    static EntityPort RepairedPort(GameHost _host) {
+        var port = (EntityPort)EntityBase.Create(EntityDatabase.instance[41], new Vector3(-6, 0, 6));
+        port.ViewObjectCreate();
+        _host.Execute("wait 1");
+        _host.Execute("tap port");
+        _host.Execute("tap UI/UIDialog/Buttons/Button0");
+        return port;
+    }
+
+    [Fact]
+    public void ARepairedPortsShipArrivesWithItsCargoWhichATapCollects() {
+        var host = StartPastTutorial();
+        var port = RepairedPort(host);
+        Assert.True(port.IsRepaired);
+        Assert.True(port.IsSent);
+        Assert.Equal(3, port.CompleteRequests);
+        Assert.False(port.Ship.available);
+        host.Execute("wait 6");
+        Assert.True(port.Ship.available);
+        Assert.Equal(new Vector3(-6, 0, 3), port.Ship.transform.position);
+        CloseLevelUps(host);
+
+        int coins = Player.Current.Items.ItemCount(1);
+        host.Execute("tap port");
+        Assert.True(port.IsCollected);
+        Assert.False(port.IsSent);
+        Assert.True(Player.Current.Items.ItemCount(1) > coins);
+        host.Execute("wait 3");
+        Assert.Equal(3, port.Requests.Length);
+        Assert.Equal(0, port.CompleteRequests);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheBoxesFilledSendTheShipWhichComesBackAfterItsCooldownWithTheRewards() {
+        var host = StartPastTutorial();
+        var port = RepairedPort(host);
+        host.Execute("wait 6");
+        CloseLevelUps(host);
+        host.Execute("tap port");
+        host.Execute("wait 3");
+        CloseLevelUps(host);
+
+        foreach (var request in port.Requests)
+            Player.Current.Items.AddItem(request.Item.id, request.Item.Count, null, Mimenia.SDK.Plugins.StatisticTag.NONE, Mimenia.SDK.Items.ProcessMethod.NoCheck);
+        var need = port.Requests[0].Item;
+        int held = Player.Current.Items.ItemCount(need.id);
+        host.Execute("tap port/Boxes/Box0");
+        Assert.True(port.Requests[0].IsComplete);
+        Assert.Equal(held - need.Count, Player.Current.Items.ItemCount(need.id));
+        Assert.False(port.IsSent);
+        host.Execute("tap port/Boxes/Box1");
+        host.Execute("tap port/Boxes/Box2");
+        Assert.True(port.IsSent);
+        Assert.Equal(1, port.SendCount);
+        Assert.Equal(60, port.SecondsTillArrival);
+        host.Execute("wait 10");
+        Assert.False(port.Ship.available);
+        Assert.True(port.Ship.transform.position.x < -20);
+
+        host.Execute("wait 60");
+        Assert.True(port.Ship.available);
+        Assert.False(port.IsCollected);
+        CloseLevelUps(host);
+        host.Execute("tap port");
+        Assert.True(port.IsCollected);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AShipSentWithABoxLeftEmptyIsBroughtBackEarlyWithGemsFromTheSpeedUpWindow() {
+        var host = StartPastTutorial();
+        var port = RepairedPort(host);
+        host.Execute("wait 6");
+        CloseLevelUps(host);
+        host.Execute("tap port");
+        host.Execute("wait 3");
+        CloseLevelUps(host);
+
+        var need = port.Requests[0].Item;
+        Player.Current.Items.AddItem(need.id, need.Count, null, Mimenia.SDK.Plugins.StatisticTag.NONE, Mimenia.SDK.Items.ProcessMethod.NoCheck);
+        host.Execute("tap port/Boxes/Box0");
+        Assert.False(port.IsSent);
+        host.Execute("tap port/Boxes/Box0");
+        host.Execute("tap UI/UIDialog/Buttons/Button0");
+        Assert.True(port.IsSent);
+        Assert.Equal(60 + 2 * 300, port.SecondsTillArrival);
+        host.Execute("wait 10");
+        host.Execute("tap port");
+        var window = GUIManager.Instance.GetWindow<UISpeedUpShip>();
+        Assert.True(window.IsOpened);
+
+        int price = GamePricing.SpeedUpPrice(port.SecondsTillArrival);
+        Player.Current.Items.AddItem(2, price, null, Mimenia.SDK.Plugins.StatisticTag.NONE, Mimenia.SDK.Items.ProcessMethod.DirectCount);
+        int gems = Player.Current.Items.ItemCount(2);
+        host.Execute("tap UI/UISpeedUpShip/Now");
+        Assert.Equal(gems - price, Player.Current.Items.ItemCount(2));
+        Assert.Equal(0, port.SecondsTillArrival);
+        host.Execute("wait 3");
+        Assert.False(window.IsOpened);
+        Assert.True(port.Ship.available);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void APortsRequestsAndItsShipsTripSurviveASave() {
+        var host = StartPastTutorial();
+        var port = RepairedPort(host);
+        host.Execute("wait 6");
+        CloseLevelUps(host);
+        host.Execute("tap port");
+        host.Execute("wait 3");
+        var item = port.Requests[1].Item;
+        Player.Current.Save(true);
+
+        host = StartGame();
+        port = Player.Current.Entities.GetEntity<EntityPort>();
+        Assert.True(port.IsRepaired);
+        Assert.Equal(3, port.Requests.Length);
+        Assert.Equal(item.id, port.Requests[1].Item.id);
+        Assert.Equal((int)item.Count, (int)port.Requests[1].Item.Count);
+        Assert.Contains(port.Requests[1].BaseQuest, Player.Current.Tasks.ActiveQuests);
+        Assert.False(port.IsSent);
+        host.Execute("wait 6");
+        Assert.True(port.Ship.available);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ATutorialStartsThePortsShipAndWaitsUntilItsCargoIsCollected() {
+        var host = StartPastTutorial();
+        var tutorial = new GameObject("PortTutorial");
+        tutorial.SetActive(false);
+        tutorial.AddComponent<Mimenia.SDK.Tutorial.Tutorial>().SavegameKey = "tut_port";
+        var wait = new GameObject("Wait");
+        wait.transform.SetParent(tutorial.transform);
+        wait.AddComponent<Mimenia.SDK.Tutorial.TutorialStage>();
+        wait.AddComponent<TutorialActionWait>().Seconds = 3;
+        var ship = new GameObject("Ship");
+        ship.transform.SetParent(tutorial.transform);
+        var stage = ship.AddComponent<Mimenia.SDK.Tutorial.TutorialStage>();
+        ship.AddComponent<TutorialActionStartShip>().DeskType = TutorialActionStartShip.Kind.Port;
+        ship.AddComponent<TutorialActionPortCollect>();
+        tutorial.SetActive(true);
+        string ended = null;
+        Mimenia.SDK.Tutorial.Tutorial.OnGlobalTutorialEnd += _key => ended = _key;
+        Player.Current.Load();
+
+        var port = RepairedPort(host);
+        stage.Targets.Add(port);
+        host.Execute("wait 6");
+        Assert.True(port.Ship.available);
+        Assert.Null(ended);
+        CloseLevelUps(host);
+        host.Execute("tap port");
+        Assert.Equal("tut_port", ended);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
+
+/// <summary>The wharf: its flying ship calls, waits, leaves and comes back on its times.</summary>
+public class WharfTests : EngineTest {
+    [Fact]
+    public void TheWharfsShipCallsLeavesAfterItsWaitAndTheWindowBringsItBackEarly() {
+        var host = StartPastTutorial();
+        var wharf = (EntityWharf)EntityBase.Create(EntityDatabase.instance[42], new Vector3(-6, 0, -4));
+        wharf.ViewObjectCreate();
+        host.Execute("wait 3");
+        Assert.True(wharf.Ship.available);
+        Assert.True(wharf.IsTask);
+        Assert.InRange(wharf.SecondsTillArrival, 55, 60);
+        host.Execute("tap wharf");
+        var window = GUIManager.Instance.GetWindow<UIWharf>();
+        Assert.True(window.IsOpened);
+        Assert.Null(GameObject.Find("UI/UIWharf/Boost"));
+        host.Execute("tap UI/UIWharf/Close");
+
+        host.Execute("wait 62");
+        Assert.False(wharf.Ship.available);
+        Assert.False(wharf.IsTask);
+        Assert.Equal(1, wharf.SendCount);
+        Assert.InRange(wharf.SecondsTillArrival, 115, 120);
+        host.Execute("wait 1");
+        host.Execute("tap wharf");
+        Assert.True(window.IsOpened);
+        host.Execute("tap UI/UIWharf/Boost");
+        Assert.False(window.IsOpened);
+        host.Execute("wait 3");
+        Assert.True(wharf.Ship.available);
+        Assert.True(wharf.IsTask);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
