@@ -43,6 +43,21 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// The length in seconds of the current state of the view's first active animator (0 with
+		/// none).
+		/// </summary>
+		public float AnimationLength
+		{
+			get
+			{
+				foreach (Animator animator in animators)
+					if (animator != null && animator.isActiveAndEnabled)
+						return animator.GetCurrentAnimatorStateInfo(0).length;
+				return 0f;
+			}
+		}
+
+		/// <summary>
 		/// Seconds left until the current state of the view's first active animator plays to its end
 		/// (0 with none, or once it has).
 		/// </summary>

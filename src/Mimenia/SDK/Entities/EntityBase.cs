@@ -51,9 +51,14 @@ namespace Mimenia.SDK.Entities
 		private Vector3 position;
 
 		/// <summary>
-		/// A new entity was made in a town.
+		/// An entity was made in a town: a new one, or one loaded from the save.
 		/// </summary>
 		public static event Action<EntityBase> OnEntityCreate;
+
+		/// <summary>
+		/// (entity, the whole town is cleared): an entity was removed from its town.
+		/// </summary>
+		public static event Action<EntityBase, bool> OnEntityDestroy;
 
 		public virtual EntityData EntityData
 		{
@@ -264,6 +269,15 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// The component of type T on the root of the entity's view; null while the map does not
+		/// show it.
+		/// </summary>
+		public T GetViewComponent<T>() where T : Component
+		{
+			return ViewObject != null ? ViewObject.GetComponent<T>() : null;
+		}
+
+		/// <summary>
 		/// The component of type T in the entity's view; null while the map does not show it.
 		/// </summary>
 		public T GetViewComponentInChildren<T>() where T : Component
@@ -346,6 +360,8 @@ namespace Mimenia.SDK.Entities
 			position = new Vector3(JSONHelper.Get(_data, "x", 0f), 0f, JSONHelper.Get(_data, "z", 0f));
 			Init();
 			Deserialize(_data);
+			// A loaded entity is made in its town as a new one is (a tourist's targets gather so).
+			OnEntityCreate.Execute(this);
 		}
 
 		/// <summary>
@@ -454,10 +470,11 @@ namespace Mimenia.SDK.Entities
 			if (ReferenceEquals(view, null))
 				return;
 
-			ViewObject = null;
 			foreach (iComponentData data in components)
 				data.OnViewDisable();
+			// The entity's own OnViewDisable still sees its view, as a script's OnDisable does.
 			OnViewDisable();
+			ViewObject = null;
 			OnThisEntityVisibility.Execute(view, false);
 			if (view != null)
 				UnityEngine.Object.Destroy(view.gameObject);
@@ -487,6 +504,7 @@ namespace Mimenia.SDK.Entities
 			components.Clear();
 			if (!_isClearing && Controller != null)
 				Controller.Remove(this);
+			OnEntityDestroy.Execute(this, _isClearing);
 		}
 	}
 }

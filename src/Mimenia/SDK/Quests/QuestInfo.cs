@@ -21,7 +21,7 @@ namespace Mimenia.SDK.Quests
 		}
 
 		/// <summary>
-		/// The goods asked for, as an item.
+		/// The goods asked, as an item and its count.
 		/// </summary>
 		public Item Item
 		{

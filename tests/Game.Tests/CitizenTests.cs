@@ -1,0 +1,153 @@
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Quests;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The town's people: customers that take orders, tourists and their trade zones.</summary>
+public class CitizenTests : EngineTest {
+    static void Give(QuestInfo _order) {
+        foreach (var task in _order.tasks)
+            Player.Current.Items.AddItem(task.itemID, task.itemCount, null, Mimenia.SDK.Plugins.StatisticTag.NONE, Mimenia.SDK.Items.ProcessMethod.DirectCount);
+    }
+
+    [Fact]
+    public void ACustomerTakesAnOrderAndATapThenADragOfItsGoodsDeliversIt() {
+        var host = StartPastTutorial();
+        host.Execute("wait 5");
+        var customer = Player.Current.Entities.GetEntity<EntityCustomer>();
+        var order = customer.Quest;
+        Assert.NotNull(order);
+        Assert.Contains(order, Player.Current.Tasks.ActiveQuests);
+        Assert.True(customer.IsWaitingForQuest);
+
+        host.Execute("tap customer");
+        host.Execute("screen");
+        Assert.Contains("UI/UIMobsInterface/Name \"customer\"", Output.ToString());
+        var held = order.tasks.ConvertAll(t => Player.Current.Items.ItemCount(t.itemID));
+        Give(order);
+        int coins = Player.Current.Items.ItemCount(1);
+        host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
+        // (The order's experience may raise a level, whose reward pays coins too.)
+        Assert.True(Player.Current.Items.ItemCount(1) >= coins + order.rewards.Find(r => r.itemID == 1).itemCount);
+        Assert.Equal(QuestState.Complete, order.state);
+        Assert.Null(customer.Quest);
+        Assert.Equal(held, order.tasks.ConvertAll(t => Player.Current.Items.ItemCount(t.itemID)));
+        Assert.Empty(UnityEngine.StandIn.Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ATouristWalksToATradeZoneAndItsOrderIsDeliveredThroughTheCitizensWindow() {
+        var host = StartPastTutorial();
+        var zone = EntityBase.Create(EntityDatabase.instance[63], new Vector3(-6, 0, -6));
+        zone.ViewObjectCreate();
+        Player.Current.Save(true);
+        host = StartGame();
+        host.Execute("wait 10");
+        var tourist = Player.Current.Entities.GetEntity<EntityTourist>();
+        var order = tourist.Quest;
+        Assert.NotNull(order);
+        Assert.Equal(61, order.OwnerID);
+        Assert.False(((EntityTradeZone)Player.Current.Entities.GetEntity<EntityTradeZone>()).CanGetTask());
+        Assert.True((tourist.ViewObjectWorldPosition - new Vector3(-6, 0, -6)).magnitude < 2);
+
+        host.Execute("tap tourist");
+        Give(order);
+        host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
+        Assert.Equal(QuestState.Complete, order.state);
+        Assert.Equal(1, tourist.QuestsComplete);
+        Assert.True(Player.Current.Entities.GetEntity<EntityTradeZone>().CanGetTask());
+        host.Execute("wait 5");
+        Assert.Empty(UnityEngine.StandIn.Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ARejectedOrderFreesTheCustomersPlaceAndItWaitsItsCooldownForTheNext() {
+        var host = StartPastTutorial();
+        host.Execute("wait 5");
+        var customer = Player.Current.Entities.GetEntity<EntityCustomer>();
+        var order = customer.Quest;
+        host.Execute("tap customer");
+        host.Execute("tap UI/UIMobsInterface/No");
+        Assert.Null(customer.Quest);
+        Assert.DoesNotContain(order, Player.Current.Tasks.ActiveQuests);
+        Assert.False(CustomerSpawner.IsActive(customer));
+        host.Execute("wait 20");
+        Assert.Null(customer.Quest);
+        host.Execute("wait 10");
+        Assert.NotNull(customer.Quest);
+        Assert.NotSame(order, customer.Quest);
+    }
+
+    [Fact]
+    public void ACustomersOrderSurvivesASaveAndNoMoreCustomersThanThePoolHoldsTakeOrders() {
+        var host = StartPastTutorial();
+        Player.Current.level = 2;
+        host.Execute("wait 5");
+        var customer = Player.Current.Entities.GetEntity<EntityCustomer>();
+        var order = customer.Quest;
+        Player.Current.Save(true);
+
+        StartGame();
+        customer = Player.Current.Entities.GetEntity<EntityCustomer>();
+        Assert.Equal(order.Serialize().ToString(), customer.Quest.Serialize().ToString());
+        Assert.Contains(customer.Quest, Player.Current.Tasks.ActiveQuests);
+        Assert.True(CustomerSpawner.IsActive(customer));
+
+        // The fisherman (from level 2) takes the pool's second place; a third customer waits.
+        var third = (EntityCustomer)EntityBase.Create(EntityDatabase.instance[60], new Vector3(-8, 0, 0));
+        third.ViewObjectCreate();
+        Assert.NotNull(Player.Current.Entities.GetEntity<EntityFisherman>().Quest);
+        Assert.Null(third.Quest);
+        Assert.False(CustomerSpawner.CanTakePosition(third));
+    }
+
+    [Fact]
+    public void ATutorialStepPointsAtTheCitizensWindowsGoodsAndModel() {
+        var host = StartPastTutorial();
+        var root = new GameObject("MobTutorial");
+        root.SetActive(false);
+        root.AddComponent<Mimenia.SDK.Tutorial.Tutorial>().SavegameKey = "tut_mobs";
+        var stageObject = new GameObject("Stage");
+        stageObject.transform.SetParent(root.transform);
+        var stage = stageObject.AddComponent<Mimenia.SDK.Tutorial.TutorialStage>();
+        stageObject.AddComponent<TutorialActionTargetMobUI>();
+        stageObject.AddComponent<TutorialActionWait>().Seconds = 60;
+        root.SetActive(true);
+        Player.Current.Load();
+        host.Execute("wait 1");
+
+        var window = Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UIMobsInterface>();
+        Assert.Equal(new[] { window.needs, window.mobParent }, stage.UITargets);
+        Assert.True(GameCamera.CheckUINoChild(GameObject.Find("UIMainInterface/Shop")));
+        Assert.False(GameCamera.CheckUINoChild(window.needs));
+    }
+
+    [Fact]
+    public void AClickerAppearsOnAnOpenAreaGivesItsGoodsToATapAndComesBackAfterItsPeriod() {
+        var host = StartPastTutorial();
+        var prefab = new GameObject("Mushroom");
+        prefab.AddComponent<BoxCollider>();
+        prefab.AddComponent<ClickerObject>();
+        prefab.SetActive(false);
+        var template = new ClickerManager.ClickerTemplate { Index = 3, Prefab = prefab.GetComponent<ClickerObject>(), Period = 30 };
+        template.Items.Add(new Item(11, 2));
+        ClickerManager.Instance.temps.Add(template);
+        Assert.Equal(new[] { 3 }, ClickerManager.Instance.GetProducer(11));
+        Assert.Empty(ClickerManager.Instance.GetProducer(10));
+
+        host.Execute("wait 1");
+        var shown = template.Shown;
+        Assert.NotNull(shown);
+        Assert.Single(new Item(11, 1).GetProducers(Extensions.ProducerType.Clicker));
+        int fish = Player.Current.Items.ItemCount(11);
+        host.Execute("tap Mushroom(Clone)");
+        Assert.Equal(fish + 2, Player.Current.Items.ItemCount(11));
+        Assert.Null(template.Shown);
+        host.Execute("wait 20");
+        Assert.Null(template.Shown);
+        host.Execute("wait 11");
+        Assert.NotNull(template.Shown);
+    }
+}
