@@ -127,7 +127,13 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
-		/// A tap on the object: OnSelectFirst may handle it; otherwise the object is selected.
+		/// A tap that selects the object also brings the camera to it.
+		/// </summary>
+		public bool FocusOnTap;
+
+		/// <summary>
+		/// A tap on the object: OnSelectFirst may handle it; otherwise the object is selected (and
+		/// shown by the camera when FocusOnTap) and its settings' Window opens on the entity.
 		/// </summary>
 		public void OnObjectSelect()
 		{
@@ -143,6 +149,10 @@ namespace Mimenia.SDK.Entities
 				}
 			}
 			mapObject.Select();
+			if (FocusOnTap && GameCamera.instance != null)
+				GameCamera.instance.ShowObject(mapObject.transform);
+			if (Settings != null && Settings.Window != null && GUI.GUIManager.Instance != null)
+				GUI.GUIManager.Instance.GetWindow(Settings.Window).Open(Entity);
 		}
 
 		public override void OnViewEnable(EntityView _viewObject)
