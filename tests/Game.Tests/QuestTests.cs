@@ -29,6 +29,12 @@ public class QuestTests : EngineTest {
         var order = board.Tasks[0];
         Assert.False(order.ready);
         Assert.Contains(order, Player.Current.Tasks.ActiveQuests);
+        // The board's view marks each slot's order: waiting for goods, then ready once they are held.
+        var icons = board.ViewObjectCreate().GetComponent<EntityBoardView>().Icons;
+        Assert.EndsWith("active", icons[0].sprite.name);
+        foreach (var task in order.tasks)
+            Player.Current.Items.AddItem(task.itemID, task.itemCount, null, Mimenia.SDK.Plugins.StatisticTag.NONE, Mimenia.SDK.Items.ProcessMethod.NoCheck);
+        Assert.EndsWith("ready", icons[0].sprite.name);
 
         int coinReward = order.rewards.Find(r => r.itemID == 1).itemCount;
         var held = order.tasks.ConvertAll(t => Player.Current.Items.ItemCount(t.itemID));
