@@ -9,10 +9,8 @@ using Xunit;
 public class FestivalTests : EngineTest {
     [Fact]
     public void GoodsSoldAtTheFestivalPayTheirTakingsByATapOnceItsTimeHasPassed() {
+        // The festival stands in each town from the start.
         var host = StartPastTutorial();
-        EntityBase.Create(EntityDatabase.instance[64], new Vector3(-6, 0, 6)).ViewObjectCreate();
-        Player.Current.Save(true);
-        host = StartGame();
         var festival = FestivalManager.Instance;
         // The first offer: the fixed goods first, then others up to its size.
         Assert.Equal(4, festival.Items.Count);
@@ -40,10 +38,7 @@ public class FestivalTests : EngineTest {
 
     [Fact]
     public void AGoodOfTheFestivalsOfferIsBoughtForItsPriceAndAnEmptySaleStartsNothing() {
-        var host = StartPastTutorial();
-        EntityBase.Create(EntityDatabase.instance[64], new Vector3(-6, 0, 6)).ViewObjectCreate();
-        Player.Current.Save(true);
-        StartGame();
+        StartPastTutorial();
         var festival = FestivalManager.Instance;
         var offer = festival.Items[1];
         int price = (int)festival.GetBuyPrice(offer).Count, held = Player.Current.Items.ItemCount(offer.id);
