@@ -73,6 +73,9 @@ public class EntitySleds : EntityBoard
                 santa.OnThisEntityVisibility += DisableSanta;
             else
                 OnEntityCreate += FindSanta;
+        // Without pending rewards the Santa that SummonSanta creates is found the same way.
+        else if (santa == null)
+            OnEntityCreate += FindSanta;
     }
 
     private void FindSanta(EntityBase _entityBase)

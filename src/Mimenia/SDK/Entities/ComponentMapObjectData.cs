@@ -80,6 +80,17 @@ namespace Mimenia.SDK.Entities
 			return _position + (_isFlipped ? new Vector3(_offset.z, _offset.y, _offset.x) : _offset);
 		}
 
+		/// <summary>
+		/// Where the cell in front of the entrance (the settings' PreEntrancePosition) of this
+		/// object lies on the map, as it stands and is mirrored now: where someone coming to it
+		/// appears. The entity's place when it has no settings.
+		/// </summary>
+		public Vector3 PreEntrancePosition()
+		{
+			Vector3 position = Entity.ViewObjectWorldPosition;
+			return Settings != null ? EntrancePosition(position, Settings.PreEntrancePosition, IsFlipped) : position;
+		}
+
 		public bool IsFlipped
 		{
 			get { return isFlipped; }

@@ -7,10 +7,14 @@ namespace Mimenia.SDK.Quests
 	/// <summary>
 	/// A player's orders (Player.Tasks): gives the quests of TaskData generators and keeps the
 	/// active ones until they are completed or rejected. The owners (boards, ports…) keep their
-	/// quests in their own saves and hand them back with AddQuest(JsonObject) on load.
+	/// quests in their own saves and hand them back with AddQuest(JsonObject) on load. A
+	/// generator's premade quests are given in their order, each once completed the next; how many
+	/// of each generator's are complete is the manager's save (key "tk").
 	/// </summary>
-	public class TaskManagerBasic : MonoBehaviour
+	public class TaskManagerBasic : PlayerStored
 	{
+		public const string NameShort = "tk";
+
 		/// <summary>
 		/// (manager, quest): a quest of any player was completed.
 		/// </summary>
@@ -23,17 +27,10 @@ namespace Mimenia.SDK.Quests
 
 		public readonly List<QuestInfo> ActiveQuests = new List<QuestInfo>();
 
-		private Player player;
-
-		public Player Player
-		{
-			get
-			{
-				if (player == null)
-					player = GetComponent<Player>();
-				return player;
-			}
-		}
+		/// <summary>
+		/// How many premade quests of each generator (by id) the player has completed.
+		/// </summary>
+		private readonly Dictionary<int, int> premadeDone = new Dictionary<int, int>();
 
 		/// <summary>
 		/// Takes quests while its player's town is shown.
@@ -44,13 +41,44 @@ namespace Mimenia.SDK.Quests
 		}
 
 		/// <summary>
-		/// A new quest of _generator; null without a generator.
+		/// A new quest of _generator: a copy of its next premade quest while it has one the player
+		/// has not completed, else one it generates; null without a generator.
 		/// </summary>
 		public QuestInfo AddQuest(TaskData _generator)
 		{
 			if (_generator == null)
 				return null;
-			return Add(_generator.Generate());
+			QuestInfo premade = NextPremade(_generator);
+			if (premade == null)
+				return Add(_generator.Generate());
+
+			var quest = new QuestInfo();
+			quest.Deserialize(premade.Serialize());
+			quest.OwnerID = _generator.id;
+			quest.complex = QuestComplexity.Premade;
+			quest.state = QuestState.Active;
+			quest.time = -1;
+			return Add(quest);
+		}
+
+		/// <summary>
+		/// Whether _generator has a premade quest the player has not completed yet.
+		/// </summary>
+		public bool GotPremade(TaskData _generator)
+		{
+			return NextPremade(_generator) != null;
+		}
+
+		/// <summary>
+		/// The first premade quest of _generator the player has not completed; null when none is left.
+		/// </summary>
+		private QuestInfo NextPremade(TaskData _generator)
+		{
+			if (_generator == null)
+				return null;
+			int done;
+			premadeDone.TryGetValue(_generator.id, out done);
+			return done < _generator.PremadeQuests.Count ? _generator.PremadeQuests[done] : null;
 		}
 
 		/// <summary>
@@ -107,16 +135,35 @@ namespace Mimenia.SDK.Quests
 				return;
 			_quest.state = QuestState.Complete;
 			ActiveQuests.Remove(_quest);
+			// A premade quest completed: its generator gives the next one.
+			if (_quest.complex == QuestComplexity.Premade)
+			{
+				int done;
+				premadeDone.TryGetValue(_quest.OwnerID, out done);
+				premadeDone[_quest.OwnerID] = done + 1;
+			}
 			OnGlobalQuestComplete.Execute(this, _quest);
 			OnUpdate.Execute();
 		}
 
 		/// <summary>
-		/// Whether the quest was completed.
+		/// Whether the quest was completed; for a premade quest of a generator's data, whether the
+		/// player completed it.
 		/// </summary>
 		public bool QuestIsComplete(QuestInfo _quest)
 		{
-			return _quest != null && _quest.state == QuestState.Complete;
+			if (_quest == null)
+				return false;
+			if (_quest.state == QuestState.Complete)
+				return true;
+			foreach (KeyValuePair<int, int> done in premadeDone)
+			{
+				TaskData generator = TaskDatabase.instance[done.Key];
+				int index = generator != null ? generator.PremadeQuests.IndexOf(_quest) : -1;
+				if (index >= 0 && index < done.Value)
+					return true;
+			}
+			return false;
 		}
 
 		/// <summary>
@@ -143,6 +190,35 @@ namespace Mimenia.SDK.Quests
 		private void OnDisable()
 		{
 			Player.OnBeforeLoad -= Clear;
+		}
+
+		public override void BeforeDeserialize()
+		{
+			premadeDone.Clear();
+		}
+
+		/// <summary>
+		/// The premade quests complete, by generator ("p": generator id to count); null while none is.
+		/// </summary>
+		public override JsonObject Serialize()
+		{
+			if (premadeDone.Count == 0)
+				return null;
+			var premade = new JsonObject();
+			foreach (KeyValuePair<int, int> done in premadeDone)
+				premade[done.Key.ToString()] = done.Value;
+			var data = new JsonObject();
+			data["p"] = premade;
+			return data;
+		}
+
+		public override void Deserialize(JsonObject _data)
+		{
+			JsonObject premade = JSONHelper.Get(_data, "p", (JsonObject) null);
+			if (premade == null)
+				return;
+			foreach (KeyValuePair<string, object> done in premade)
+				premadeDone[int.Parse(done.Key)] = done.Value.Cast(0);
 		}
 
 		private void Clear(Player _player, bool _remote)
