@@ -108,13 +108,30 @@ public class EntityCitizen : EntityNPC
         }, Random.Range(unit.WaitMin, unit.WaitMax));
     }
 
+    /// <summary>
+    /// Shown, it sets out about the town and takes an order; shown while its player loads (the
+    /// town's entities come before its open areas), it sets out once the player has loaded.
+    /// </summary>
     protected override void OnViewEnable()
     {
         base.OnViewEnable();
 
+        if (!Player.Loaded)
+        {
+            ViewObject.StartCoroutine(SetOutWhenLoaded());
+            return;
+        }
+
         if (CurrentEntityState != EntityState.IDLE)
             StartMoving(null);
-        if (Player.Loaded)
-            TakeQuest();
+        TakeQuest();
+    }
+
+    private System.Collections.IEnumerator SetOutWhenLoaded()
+    {
+        yield return new WaitUntil(() => Player.Loaded);
+        if (CurrentEntityState != EntityState.IDLE)
+            StartMoving(null);
+        TakeQuest();
     }
 }
