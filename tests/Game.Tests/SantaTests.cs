@@ -32,7 +32,10 @@ public class SantaTests : EngineTest {
         host.Execute("wait 1");
         host.Execute("tap UI/ShopWindow/Tabs/Special");
         host.Execute("wait 1");
-        host.Execute("drag UI/ShopWindow/Scroll/Items/Item10/Dragger Map/Areas/Area0");
+        host.Execute("screen");
+        var item = System.Text.RegularExpressions.Regex.Match(Output.ToString(), @"(UI/ShopWindow/Scroll/Items/Item\d+/Dragger)/Name ""Sleds""");
+        Assert.True(item.Success);
+        host.Execute("drag " + item.Groups[1].Value + " Map/Areas/Area0");
         host.Execute("tap UI/UIConfirmBuyEntity/Ok");
         host.Execute("wait 12");
         host.Execute("tap sleds");
