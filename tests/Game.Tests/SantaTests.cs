@@ -49,9 +49,10 @@ public class SantaTests : EngineTest {
         host.Execute("screen");
         Assert.Contains("UI/UIMobsInterface/Name \"santa\"", Output.ToString());
         Assert.Contains("UI/UIMobsInterface/Needs/Items/Item0/Count \"10/2\"", Output.ToString());
-        int coins = Player.Current.Items.ItemCount(1);
+        // The sleds cost 40 of the 100 coins.
+        Assert.Equal(60, Player.Current.Items.ItemCount(1));
         host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
-        Assert.Equal(coins + 25, Player.Current.Items.ItemCount(1));
+        Assert.Equal(85, Player.Current.Items.ItemCount(1));
         Assert.Equal(8, Player.Current.Items.ItemCount(10));
         Assert.Equal(QuestState.Complete, first.state);
         // He asks for the next premade order at once.
