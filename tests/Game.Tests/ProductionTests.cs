@@ -14,15 +14,6 @@ using Xunit;
 /// barn holds 10 wheat of 50 places.
 /// </summary>
 public class ProductionTests : EngineTest {
-    PlayerItems Items { get { return Player.Current.Items; } }
-
-    EntityBase Place(GameHost _host, int _id) {
-        var entity = EntityBase.Create(EntityDatabase.instance[_id], new Vector3(-6, 0, 4));
-        entity.ViewObjectCreate();
-        _host.Execute("wait 0.1");
-        return entity;
-    }
-
     [Fact]
     public void AJobRunsItsTimeShowsItsProductOverTheBuildingAndATapCollectsItIntoStorage() {
         var host = StartPastTutorial();

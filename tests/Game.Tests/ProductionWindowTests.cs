@@ -14,15 +14,6 @@ using Xunit;
 /// A new profile's barn holds 10 wheat (id 10).
 /// </summary>
 public class ProductionWindowTests : EngineTest {
-    PlayerItems Items { get { return Player.Current.Items; } }
-
-    EntityBase Place(GameHost _host, int _id) {
-        var entity = EntityBase.Create(EntityDatabase.instance[_id], new Vector3(-6, 0, 4));
-        entity.ViewObjectCreate();
-        _host.Execute("wait 0.1");
-        return entity;
-    }
-
     /// <summary>The sheepfold, its first sheep standing where no drag to it passes over the second.</summary>
     EntityYard PlaceYard(GameHost _host) {
         var yard = (EntityYard)Place(_host, 3);

@@ -17,7 +17,6 @@ public class StorageTests : EngineTest {
         return Output.ToString();
     }
 
-    PlayerItems Items { get { return Player.Current.Items; } }
 
     [Fact]
     public void ATapOnTheIndicatorListsTheGoodsByCategoryWithTheFillBar() {

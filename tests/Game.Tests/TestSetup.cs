@@ -27,5 +27,15 @@ public abstract class EngineTest {
         return StartGame();
     }
 
+    protected static Mimenia.SDK.Items.PlayerItems Items { get { return Mimenia.SDK.Player.Current.Items; } }
+
+    /// <summary>Puts an entity of that id on the map beside the middle, with its view, and lets a frame show it.</summary>
+    protected static Mimenia.SDK.Entities.EntityBase Place(GameHost _host, int _id) {
+        var entity = Mimenia.SDK.Entities.EntityBase.Create(EntityDatabase.instance[_id], new UnityEngine.Vector3(-6, 0, 4));
+        entity.ViewObjectCreate();
+        _host.Execute("wait 0.1");
+        return entity;
+    }
+
     protected readonly StringWriter Output = new StringWriter();
 }

@@ -14,8 +14,6 @@ using Xunit;
 /// cleared in three stages, a nail each.
 /// </summary>
 public class TownTests : EngineTest {
-    PlayerItems Items { get { return Player.Current.Items; } }
-
     string Screen(GameHost _host) {
         int start = Output.ToString().Length;
         _host.Execute("screen");
