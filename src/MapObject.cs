@@ -226,18 +226,6 @@ public class MapObject : MonoBehaviour, IMapObject, IClickable
         Map.instance.StartDrag(this, _onAccept, _onCancel);
     }
 
-    private void OnMouseDrag()
-    {
-        if (Map.instance != null && Map.instance.CurrenltyDragged == this)
-            Map.instance.DragTo(GameCamera.instance.ScreenPointToNavCoord());
-    }
-
-    private void OnMouseUp()
-    {
-        if (Map.instance != null && Map.instance.CurrenltyDragged == this)
-            Map.instance.DragEnd();
-    }
-
     /// <summary>Grows and squashes the view for 0.3 s.</summary>
     private IEnumerator Bounce()
     {
