@@ -77,8 +77,10 @@ public class TownTests : EngineTest {
         host.Execute("tap mine");
         host.Execute("tap UI/UIMine/Ok");
         Assert.True(mine.IsWorking());
-        host.Execute("wait 31");
+        host.Execute("wait 33");
         Assert.True(mine.ViewObject.GetComponentInChildren<Animator>().GetBool("ready"));
+        // The tap lands on the drop bubble, which holds the nails.
+        Assert.Contains("mine/Bubbles ind/Drop(Clone)", Screen(host));
         host.Execute("tap mine");
         Assert.Equal(2, Items.ItemCount(21));
         Assert.False(mine.ViewObject.GetComponentInChildren<Animator>().GetBool("ready"));

@@ -29,13 +29,21 @@ namespace Mimenia.SDK.Entities
 			base.Init();
 			jobs = GetData<ComponentJobQueueData>();
 			jobs.OnProduceBegin += (_data, _job) => OnStart.Execute(this);
-			jobs.OnProduceFinish += (_data, _job) => OnReady.Execute(this);
 
 			ComponentMapObjectData map = GetData<ComponentMapObjectData>();
 			if (map != null)
 			{
 				map.OnSelectFirst += OnSelect;
 			}
+		}
+
+		/// <summary>
+		/// Ready is told after the finish handlers of the entity's own kind (the mine's drops) have run.
+		/// </summary>
+		public override void Start()
+		{
+			base.Start();
+			jobs.OnProduceFinish += (_data, _job) => OnReady.Execute(this);
 		}
 
 		protected override void OnViewEnable()
