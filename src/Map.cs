@@ -15,7 +15,7 @@ public class Map : MonoBehaviour
 
     public static Map instance;
 
-    /// <summary>The finger left the dragged object. A listener that confirms the drop its own way clears _showConfirm; else the drop is accepted at once.</summary>
+    /// <summary>The finger left the dragged object. A listener that confirms the drop its own way clears _showConfirm; else the drop is accepted at once, or an entity's on a free place waits for the confirm prompt.</summary>
     public static event DragEndHandler BeforeDragEnd;
     /// <summary>Asked before a drag is cancelled; a listener may refuse. _failedToAccept: the cancel follows an accept that found the place taken.</summary>
     public static event DragCancelHandler BeforeDragCancel;
@@ -215,9 +215,9 @@ public class Map : MonoBehaviour
         bool showConfirm = true;
         if (BeforeDragEnd != null)
             BeforeDragEnd(ref showConfirm);
-        // A handler that clears showConfirm (a building site's) leaves the drop to the confirm prompt,
-        // UIConfirmBuyEntity, whose Ok puts it down.
-        if (showConfirm)
+        // An entity's object on a free place waits for the confirm prompt, UIConfirmBuyEntity, whose Ok
+        // puts it down, as does a building site's (whose handler clears showConfirm) wherever it is.
+        if (showConfirm && (CurrenltyDragged.data == null || !IsPlaceFree(CurrenltyDragged)))
             DragAccept();
     }
 

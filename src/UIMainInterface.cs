@@ -77,6 +77,9 @@ public class UIMainInterface : MonoBehaviour
 			
 		draggedObject = obj;
 		startPosition = draggedObject.position;	
+		// A building not already on the finger is lifted; put down, or back where it was, it is forgotten.
+		if (Map.instance.CurrenltyDragged == null)
+			obj.GetComponentInChildren<MapObject>().StartDrag(() => StartCoroutine(ResetObject()), () => StartCoroutine(ResetObject(true)));
 	}
 		
     void ItemUpdate(int pId, int pCount, StatisticTag pStatisticTag)

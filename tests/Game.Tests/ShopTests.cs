@@ -62,6 +62,14 @@ public class ShopTests : EngineTest {
         Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, @"house \[on the map at \(-6\.5, 0\.0, 0\.5\)\]"));
         Assert.Null(Player.Current.Entities.GetEntity(_e => _e is EntityBuilder));
         Assert.Single(Player.Current.Entities.GetEntities(1));
+
+        // Built, it is moved: dropped on a taken place it goes back; on free land, through the confirm.
+        host.Execute("drag house field");
+        Assert.Contains("house [on the map at (-6.5, 0.0, 0.5)]", Screen(host));
+        new GameObject("Spot").transform.position = new Vector3(-2.2f, 0, 4.9f);
+        host.Execute("drag house Spot");
+        host.Execute("tap UI/UIConfirmBuyEntity/Ok");
+        Assert.Equal("(-2.5, 0.0, 4.5)", Player.Current.Entities.GetEntities(1)[0].ViewObjectPosition.ToString());
         Assert.Empty(Engine.Exceptions);
     }
 
