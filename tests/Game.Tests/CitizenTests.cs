@@ -127,14 +127,9 @@ public class CitizenTests : EngineTest {
     [Fact]
     public void AClickerAppearsOnAnOpenAreaGivesItsGoodsToATapAndComesBackAfterItsPeriod() {
         var host = StartPastTutorial();
-        var prefab = new GameObject("Mushroom");
-        prefab.AddComponent<BoxCollider>();
-        prefab.AddComponent<ClickerObject>();
-        prefab.SetActive(false);
-        var template = new ClickerManager.ClickerTemplate { Index = 3, Prefab = prefab.GetComponent<ClickerObject>(), Period = 30 };
-        template.Items.Add(new Item(11, 2));
-        ClickerManager.Instance.temps.Add(template);
-        Assert.Equal(new[] { 3 }, ClickerManager.Instance.GetProducer(11));
+        // The map's template: two fish every minute.
+        var template = ClickerManager.Instance.temps[0];
+        Assert.Equal(new[] { 0 }, ClickerManager.Instance.GetProducer(11));
         Assert.Empty(ClickerManager.Instance.GetProducer(10));
 
         host.Execute("wait 1");
@@ -142,10 +137,10 @@ public class CitizenTests : EngineTest {
         Assert.NotNull(shown);
         Assert.Single(new Item(11, 1).GetProducers(Extensions.ProducerType.Clicker));
         int fish = Player.Current.Items.ItemCount(11);
-        host.Execute("tap Mushroom(Clone)");
+        host.Execute("tap Clicker(Clone)");
         Assert.Equal(fish + 2, Player.Current.Items.ItemCount(11));
         Assert.Null(template.Shown);
-        host.Execute("wait 20");
+        host.Execute("wait 50");
         Assert.Null(template.Shown);
         host.Execute("wait 11");
         Assert.NotNull(template.Shown);
