@@ -388,6 +388,7 @@ public class UIMainInterface : MonoBehaviour
         if (_player.IsCurrent())
         {
             Init();
+            ShowDaily();
         }
     }
 

@@ -79,25 +79,45 @@ public class ShopTests : EngineTest {
         Assert.Empty(Engine.Exceptions);
     }
 
-    [Fact]
-    public void TheDailyBonusPaysTheDaysRewardOnceADay() {
-        // Past the start tutorial, at level 5, with the daily bonus in town.
-        PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}, \"plr\": {\"lv\": 5}, \"ent\": {\"e\": [{\"eid\": 8}]}}");
+    /// <summary>A start past the start tutorial at that level, the daily bonus taken last at that place of its row that many days ago.</summary>
+    GameHost StartDaily(int level, int place = 0, int daysAgo = -1) {
+        string daily = daysAgo < 0 ? "" : ", \"ent\": {\"e\": [{\"eid\": 8, \"id\": 96, \"p\": " + place + ", \"t\": " + (Mimenia.SDK.Tools.Clocks.time - 86400 * daysAgo) + "}]}";
+        PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}, \"plr\": {\"lv\": " + level + "}" + daily + "}");
         PlayerPrefs.Save();
         var host = StartGame();
-
-        UIMainInterface.MainInterface.ShowDaily();
         host.Execute("wait 4");
+        return host;
+    }
+
+    /// <summary>Takes the bonus shown, and tells what it paid.</summary>
+    int Take(GameHost host) {
+        int coins = (int)Player.Current.Items.Coins.Count, gems = (int)Player.Current.Items.Gems.Count;
+        host.Execute("tap UI/UIDailyBonus/Take");
+        host.Execute("wait 1");
+        return (int)Player.Current.Items.Coins.Count - coins + 1000 * ((int)Player.Current.Items.Gems.Count - gems);
+    }
+
+    [Fact]
+    public void TheDailyBonusShowsFromLevel5AndPaysTheDaysRewardOnceADayInARow() {
+        // Each town holds the daily bonus; a start shows it from level 5.
+        Assert.DoesNotContain("UIDailyBonus", Screen(StartDaily(4)));
+        var host = StartDaily(5);
         var screen = Screen(host);
         Assert.Contains("Panel/Day \"Day 1\"", screen);
         Assert.Contains("Panel/Count \"50\"", screen);
-        int coins = (int)Player.Current.Items.Coins.Count;
-        host.Execute("tap UI/UIDailyBonus/Take");
-        Assert.Equal(coins + 50, (int)Player.Current.Items.Coins.Count);
-
-        UIMainInterface.MainInterface.ShowDaily();
-        host.Execute("wait 3");
+        Assert.Equal(50, Take(host));
         Assert.DoesNotContain("UIDailyBonus", Screen(host));
+        host.Execute("quit");
+        // Taken today: it does not show again.
+        host = StartGame();
+        host.Execute("wait 4");
+        Assert.DoesNotContain("UIDailyBonus", Screen(host));
+
+        // The next calendar day gives the next reward; a missed day starts the row again.
+        Assert.Equal(100, Take(StartDaily(5, 0, 1)));
+        Assert.Equal(1000, Take(StartDaily(5, 1, 1)));
+        Assert.Equal(50, Take(StartDaily(5, 3, 2)));
+        Assert.Equal(50, Take(StartDaily(5, 4, 1)));
         Assert.Empty(Engine.Exceptions);
     }
 }
