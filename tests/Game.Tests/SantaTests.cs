@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-/// <summary>The sleds and Santa: his premade orders, delivered through the citizens' window.</summary>
+/// <summary>The sleds and Santa, and the snowman: their premade orders, delivered through the citizens' window.</summary>
 public class SantaTests : EngineTest {
     static void Give(QuestInfo _order) {
         foreach (var task in _order.tasks)
@@ -107,6 +107,23 @@ public class SantaTests : EngineTest {
         Assert.NotNull(santa.ViewObject);
         Assert.Same(santa, Player.Current.Entities.GetEntity<EntitySanta>());
         Assert.Single(Player.Current.Entities.GetEntities<EntitySanta>());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheSnowmanOfTheTownAsksItsPremadeOrdersThroughTheCitizensWindowAndItsProgressSurvivesASave() {
+        var host = StartPastTutorial();
+        host.Execute("wait 1");
+        host.Execute("tap snowman");
+        host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
+        Assert.Equal(130, Player.Current.Items.ItemCount(1));
+        Assert.Equal(7, Player.Current.Items.ItemCount(10));
+        Player.Current.Save(true);
+
+        StartGame().Execute("wait 1");
+        var snowman = Player.Current.Entities.GetEntity<EntitySnowman>();
+        Assert.NotNull(snowman.ViewObject);
+        Assert.Equal(11, snowman.Quest.tasks[0].itemID);
         Assert.Empty(Engine.Exceptions);
     }
 }

@@ -69,7 +69,15 @@ namespace Mimenia.SDK.Quests
 				actions.name = quest.name;
 				playing[quest.id] = actions;
 				actions.Begin(quest, JSONHelper.Get(savedProgress, quest.id.ToString(), (JsonArray) null), Done);
+				QuestBegun(actions);
 			}
+		}
+
+		/// <summary>
+		/// A quest has begun (it may have ended at once, its objectives met by its saved progress).
+		/// </summary>
+		protected virtual void QuestBegun(QuestActions _actions)
+		{
 		}
 
 		private void Done(QuestActions _actions)
