@@ -81,7 +81,7 @@ public class ShopTests : EngineTest {
 
     /// <summary>A start past the start tutorial at that level, the daily bonus taken last at that place of its row that many days ago.</summary>
     GameHost StartDaily(int level, int place = 0, int daysAgo = -1) {
-        string daily = daysAgo < 0 ? "" : ", \"ent\": {\"e\": [{\"eid\": 8, \"id\": 96, \"p\": " + place + ", \"t\": " + (Mimenia.SDK.Tools.Clocks.time - 86400 * daysAgo) + "}]}";
+        string daily = daysAgo < 0 ? "" : ", \"ent\": {\"e\": [{\"eid\": 8, \"id\": 97, \"p\": " + place + ", \"t\": " + (Mimenia.SDK.Tools.Clocks.time - 86400 * daysAgo) + "}]}";
         PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}, \"plr\": {\"lv\": " + level + "}" + daily + "}");
         PlayerPrefs.Save();
         var host = StartGame();
