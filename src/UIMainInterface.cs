@@ -391,6 +391,7 @@ public class UIMainInterface : MonoBehaviour
         if (_player.IsCurrent())
         {
             Init();
+            ShowDaily();
         }
     }
 
