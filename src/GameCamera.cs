@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 /// and is not over the UI) first raises preClick, then goes to the object whose collider it hits
 /// (OnClick, and OnTap of the IClickable on it or above it) or, when it hits none, to OnEmptyClick;
 /// a press that moves past the threshold starts a drag of the map object under it (OnDragStart,
-/// null over bare ground). A window or a tutorial step may restrict the player's input (Allow)
+/// null over bare ground or for a press that began over the UI). A window or a tutorial step may restrict the player's input (Allow)
 /// until it lets go (Disallow).
 /// </summary>
 public class GameCamera : MonoBehaviour
@@ -204,7 +204,7 @@ public class GameCamera : MonoBehaviour
             dragging = true;
             followed = null;
             RaycastHit hit;
-            Transform target = view != null && Physics.Raycast(view.ScreenPointToRay(pressPosition), out hit) ? hit.collider.transform : null;
+            Transform target = !pressOverUI && view != null && Physics.Raycast(view.ScreenPointToRay(pressPosition), out hit) ? hit.collider.transform : null;
             if (OnDragStart != null)
                 OnDragStart(target);
             if (target == null && !pressOverUI)
