@@ -247,9 +247,14 @@ public class Map : MonoBehaviour
         Action accepted = dragAccepted;
         Finish();
         ApplyNavArea(dragged.BoundingBox, dragged);
-        // An entity's place (saved, and where its view is made anew) is where its view now stands.
+        // An entity's place (saved, and where its view is made anew) moves as far as its object did: the
+        // view's root carries the object (its model's child, as on a building site) back under it.
         if (dragged.data != null && dragged.data.Entity.ViewObject != null)
-            dragged.data.Entity.ViewObjectPosition = dragged.data.Entity.ViewObject.Transform.localPosition;
+        {
+            Vector3 moved = dragged.transform.position - dragStartPosition;
+            dragged.transform.position = dragStartPosition;
+            dragged.data.Entity.ViewObjectPosition = dragged.data.Entity.ViewObject.Transform.localPosition + moved;
+        }
         dragged.Deselect();
         accepted.Execute();
         OnDragFinalize.Execute(dragged);

@@ -35,9 +35,10 @@ public class ShopTests : EngineTest {
         Assert.Empty(Engine.Exceptions);
     }
 
-    GameHost DragTheHouseOutOfTheShopOnto(string _area) {
+    GameHost DragTheHouseOutOfTheShopOnto(string _area, string _tab = "Houses") {
         var host = StartPastTutorial();
         host.Execute("tap UIMainInterface/Shop");
+        host.Execute("tap UI/ShopWindow/Tabs/" + _tab);
         host.Execute("drag UI/ShopWindow/Scroll/Items/Item0/Dragger Map/Areas/" + _area);
         host.Execute("wait 1");
         // The drop waits for the confirm prompt.
@@ -71,6 +72,12 @@ public class ShopTests : EngineTest {
         host.Execute("tap UI/UIConfirmBuyEntity/Ok");
         Assert.Equal("(-2.5, 0.0, 4.5)", Player.Current.Entities.GetEntities(1)[0].ViewObjectPosition.ToString());
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ASheepfoldSiteWhoseModelIsTheTentsChildIsBuiltWhereItWasDropped() {
+        var host = DragTheHouseOutOfTheShopOnto("Area0", "Factories");
+        Assert.Contains("sheepfold [on the map at (-6.5, 0.0, -0.5)]", Screen(host));
     }
 
     [Fact]
