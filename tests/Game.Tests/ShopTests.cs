@@ -54,6 +54,8 @@ public class ShopTests : EngineTest {
         Assert.Equal(50, (int)Player.Current.Items.Coins.Count);
         var site = (EntityBuilder)Player.Current.Entities.GetEntity(_e => _e is EntityBuilder);
         Assert.False(site.IsComplete);
+        // Tapped while it builds, it is selected; once built, a tap still opens it.
+        host.Execute("tap house");
 
         host.Execute("wait 11");
         Assert.True(site.IsComplete);

@@ -14,8 +14,9 @@ namespace Mimenia.SDK.Entities
 	public class ComponentMapObjectData : ComponentDataBase<ComponentMapObject, ComponentMapObjectSettings>
 	{
 		/// <summary>
-		/// Asked in turn when the object is tapped, with true when it was not the selected one; the
-		/// first that answers true has handled the tap, and the object is not selected.
+		/// Asked in turn when the object is tapped, with true when the entity is the current player's
+		/// own (not a friend's); the first that answers true has handled the tap, and the object is
+		/// not selected.
 		/// </summary>
 		public event Func<bool, bool> OnSelectFirst;
 
@@ -150,12 +151,12 @@ namespace Mimenia.SDK.Entities
 		{
 			if (mapObject == null)
 				return;
-			bool first = Map.instance == null || Map.instance.Selected != mapObject;
+			bool self = Entity.Player.IsCurrent();
 			if (OnSelectFirst != null)
 			{
 				foreach (Func<bool, bool> handler in OnSelectFirst.GetInvocationList())
 				{
-					if (handler(first))
+					if (handler(self))
 						return;
 				}
 			}
