@@ -33,6 +33,11 @@ public class FestivalTests : EngineTest {
         host.Execute("tap festival");
         Assert.Equal(coins + 7, Player.Current.Items.ItemCount(1));
         Assert.False(festival.GotReward());
+        // The reward plays the fireworks over the screen, five of them, then they go out.
+        host.Execute("wait 1.2");
+        Assert.Equal(5, GameObject.Find("UI/Fireworks").transform.childCount);
+        host.Execute("wait 6");
+        Assert.False(FestivalFireworks.Instance.gameObject.activeSelf);
         Assert.Empty(UnityEngine.StandIn.Engine.Exceptions);
     }
 

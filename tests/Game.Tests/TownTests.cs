@@ -113,13 +113,20 @@ public class TownTests : EngineTest {
         var map = garbage.GetData<ComponentMapObjectData>();
         Items.AddItem(21, 3, null, StatisticTag.NONE);
         Assert.Null(garbage.Serialize());
-        Assert.True(garbage.Collect(false));
-        // Taps wait for the stage's animation, less its last 0.6 s.
+        host.Execute("tap garbage");
+        host.Execute("wait 1");
+        host.Execute("drag UI/UIGarbageInterface/Recipes/Item(Clone) garbage");
+        Assert.Equal(2, garbage.Lives);
+        // The tool's effect plays; taps wait for it (5 s) and for the stage's animation.
+        Assert.NotNull(GameObject.Find("Hammer(Clone)"));
         Assert.False(map.IsClickable);
         host.Execute("wait 0.1");
         Assert.True(garbage.ViewObject.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Harvest_2"));
-        host.Execute("wait 0.4");
+        host.Execute("wait 4.5");
+        Assert.False(map.IsClickable);
+        host.Execute("wait 1");
         Assert.True(map.IsClickable);
+        Assert.Null(GameObject.Find("Hammer(Clone)"));
 
         Player.Current.Save(true);
         Assert.Contains("{\"eID\":92,\"lv\":2}", PlayerPrefs.GetString(Player.SaveKey));
@@ -132,7 +139,7 @@ public class TownTests : EngineTest {
         EntityGarbage.OnRemoved += _g => removed = _g;
         garbage.Collect(false);
         garbage.Collect(false);
-        host.Execute("wait 2");
+        host.Execute("wait 6");
         Assert.Same(garbage, removed);
         Player.Current.Save(true);
         StartGame();
