@@ -81,7 +81,7 @@ public class AchievementTests : EngineTest {
         Assert.Equal(1, Achievement(1).progress);
 
         // Each stage of the rubbish (entity 22) cleared counts.
-        var rubbish = (EntityCollectable)EntityBase.Create(EntityDatabase.instance[22], new Vector3(-6, 0, 4));
+        var rubbish = (EntityCollectable)Place(host, 22);
         items.AddItem(21, 2, null, StatisticTag.NONE);
         rubbish.Collect(false);
         rubbish.Collect(false);

@@ -67,7 +67,7 @@ public class ProductionTests : EngineTest {
         Assert.True(rubbish.Collect(false));
         Assert.Equal(1, rubbish.Lives);
         Assert.True(rubbish.Collect(false));
-        host.Execute("wait 1");
+        host.Execute("wait 6");
         Assert.Equal(0, Items.ItemCount(21));
         Assert.Null(Player.Current.Entities.GetEntity("rubbish"));
     }
