@@ -47,7 +47,7 @@ public class SantaTests : EngineTest {
         host.Execute("tap santa");
         Output.GetStringBuilder().Clear();
         host.Execute("screen");
-        Assert.Contains("UI/UIMobsInterface/Name \"santa\"", Output.ToString());
+        Assert.Contains("UI/UIMobsInterface/Name \"Santa\"", Output.ToString());
         Assert.Contains("UI/UIMobsInterface/Needs/Items/Item0/Count \"10/2\"", Output.ToString());
         // The sleds cost 40 of the 100 coins.
         Assert.Equal(60, Player.Current.Items.ItemCount(1));

@@ -28,7 +28,9 @@ public class TownTests : EngineTest {
         lighthouse.OnRepaired += () => repaired = true;
         host.Execute("tap lighthouse");
         host.Execute("wait 1");
-        Assert.Contains("UI/UIDialog/Buttons/Button0/Text \"Repair\"", Screen(host));
+        var dialog = Screen(host);
+        Assert.Contains("UI/UIDialog/Title \"Lighthouse\"", dialog);
+        Assert.Contains("UI/UIDialog/Buttons/Button0/Text \"Repair\"", dialog);
         int coins = (int)Items.Coins.Count, planks = Items.ItemCount(20);
         host.Execute("tap UI/UIDialog/Buttons/Button0");
         Assert.Equal(coins - 30, (int)Items.Coins.Count);
