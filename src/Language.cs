@@ -15,24 +15,26 @@ public enum LanguageCode {
 
 /// <summary>
 /// The game's texts by key, read from Resources/Languages/&lt;code&gt;; English is the default and
-/// the fallback for keys a language lacks.
+/// the fallback for keys a language lacks. The language chosen is kept in the PlayerPrefs.
 /// </summary>
 public static class Language {
     private const string Folder = "Languages/";
+
+    private const string PrefsKey = "Language";
 
     private static Dictionary<string, string> strings;
 
     private static Dictionary<string, string> fallback;
 
-    private static LanguageCode currentLanguage = LanguageCode.EN;
+    private static LanguageCode loaded;
 
     public static LanguageCode CurrentLanguage {
-        get { return currentLanguage; }
+        get { return (LanguageCode) PlayerPrefs.GetInt(PrefsKey, (int) LanguageCode.EN); }
     }
 
     public static void SwitchLanguage(LanguageCode _code) {
-        currentLanguage = _code;
-        strings = null;
+        PlayerPrefs.SetInt(PrefsKey, (int) _code);
+        PlayerPrefs.Save();
     }
 
     /// <summary>
@@ -40,9 +42,10 @@ public static class Language {
     /// language has it.
     /// </summary>
     public static string Get(string _key, params string[] _args) {
-        if (strings == null) {
+        if (strings == null || loaded != CurrentLanguage) {
+            loaded = CurrentLanguage;
             fallback = fallback ?? Read(LanguageCode.EN);
-            strings = currentLanguage == LanguageCode.EN ? fallback : Read(currentLanguage);
+            strings = loaded == LanguageCode.EN ? fallback : Read(loaded);
         }
         if (string.IsNullOrEmpty(_key))
             return string.Empty;
