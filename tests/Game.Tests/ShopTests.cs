@@ -32,7 +32,47 @@ public class ShopTests : EngineTest {
         host.Execute("tap UIMainInterface/Shop");
         host.Execute("tap UI/ShopWindow/Tabs/Factories");
         Assert.Contains("Dragger/Name \"Bakery\"", Screen(host));
+        // The people of the town are not sold.
+        host.Execute("tap UI/ShopWindow/Tabs/Special");
+        Assert.DoesNotContain("Dragger/Name \"Customer\"", Screen(host));
+        host.Execute("tap UI/ShopWindow/Close");
+
+        // With the houses it needs, the bakery waits for the people it needs.
+        Place(host, 1);
+        Place(host, 1);
+        host.Execute("tap UIMainInterface/Shop");
+        host.Execute("tap UI/ShopWindow/Tabs/Factories");
+        Assert.Contains("Dragger/Description \"Not enough people", Screen(host));
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheLanguageChosenInTheSettingsIsKeptAndOneWithoutStringsShowsEnglish() {
+        var host = StartPastTutorial();
+        host.Execute("tap UIMainInterface/Settings");
+        host.Execute("tap UI/UISettingsInterface/Languages/Language1");
+        host.Execute("quit");
+        host = StartGame();
+        Assert.Equal(LanguageCode.RU, Language.CurrentLanguage);
+        Assert.Contains("UIMainInterface/CityName \"My town\"", Screen(host));
+        // It is kept with the game's preferences, not in the program.
+        PlayerPrefs.DeleteAll();
+        PlayerPrefs.Save();
+        StartGame();
+        Assert.Equal(LanguageCode.EN, Language.CurrentLanguage);
+    }
+
+    [Fact]
+    public void AtLevelSixTheRatingPromptComes() {
+        PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}, \"plr\": {\"lv\": 5}}");
+        PlayerPrefs.Save();
+        var host = StartGame();
+        Items.AddItem(4, 170, null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+        Assert.Equal(6, Player.Current.level);
+        host.Execute("tap UI/UILevelUpInterface/Close");
+        Items.AddItem(1, 1, null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+        host.Execute("wait 6");
+        Assert.True(Mimenia.SDK.GUI.GUIManager.IsWindowOpened<UIVoteInterface>());
     }
 
     GameHost DragTheHouseOutOfTheShopOnto(string _area) {
