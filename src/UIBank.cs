@@ -81,6 +81,14 @@ public class UIBank : WindowBase
 		closeButton.onClick.AddListener(Close);
 	}
 
+	/// <summary>
+	/// Opened without a page, the bank shows the last page shown, at first the bank currency's.
+	/// </summary>
+	public override void OnOpen()
+	{
+		showPage(curPage != null ? curPage.itemId : ItemDatabase.instance.bankCurrencyId);
+	}
+
 	private void LoadItems(string page)
 	{
 		var bundles = BankBundles.list.FindAll(vg => vg.page.Equals(page));

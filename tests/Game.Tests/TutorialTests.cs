@@ -27,6 +27,8 @@ public class TutorialTests : EngineTest {
         Assert.False(UITutorialInterface.IsOpen());
         host.Execute("screen");
         Assert.Contains("UI/UIBank/Close [button]", Output.ToString());
+        Assert.Contains("UI/UIBank/Title \"Buy ", Output.ToString());
+        Assert.Contains("UI/UIBank/Items/Item(Clone)/Count", Output.ToString());
 
         host = Restart();
         host.Execute("wait 1");
