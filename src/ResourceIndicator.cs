@@ -59,7 +59,7 @@ public class ResourceIndicator : MonoBehaviour
             Refresh();
     }
 
-    void Refresh()
+    protected void Refresh()
     {
         shownValue = targetValue = CurrentValue();
         steps = 0;

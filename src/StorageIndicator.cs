@@ -20,6 +20,7 @@ public class StorageIndicator : ResourceIndicator
         storage = Player.Current.Items.GetStorage(_storageName);
         icon.sprite = storage.StorageIcon;
         button.onClick.AddListener(() => UINewStorage.Show(storage));
+        PlayerItems.Storage.OnStorageUpdate += (_storage, _from) => { if (_storage == storage) Refresh(); };
     }
 
     protected override bool Shows(int _id)

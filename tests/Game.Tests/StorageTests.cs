@@ -74,6 +74,7 @@ public class StorageTests : EngineTest {
         host.Execute("tap UI/UIExtendStorageInterface/Extend");
         screen = Screen(host);
         Assert.Contains("UI/UINewStorage/Fill/Count \"3/50\"", screen);
+        Assert.Contains("HUD/Storages/StorageIndicator(Clone)/Count \"3/50\"", screen);
         Assert.Equal(0, Items.ItemCount(21));
         Assert.Equal(50, Items.Storages[1].Size);
         Assert.Empty(Engine.Exceptions);
