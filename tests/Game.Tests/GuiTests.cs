@@ -60,6 +60,8 @@ public class GuiTests : EngineTest {
         var gems = Output.ToString();
         Assert.Contains("UI/UIBank/Title \"Buy gems\"", gems);
         Assert.Contains("UI/UIBank/Items/Item(Clone)/Count \"300\"", gems);
+        // The store's price of each bundle.
+        Assert.Contains("UI/UIBank/Items/Item(Clone)/Price \"$4.99\"", gems);
         Assert.DoesNotContain("\"600\"", gems);
 
         host.Execute("tap UI/UIBank/Tabs/Coins");

@@ -95,8 +95,8 @@ public class PayingTests : EngineTest {
         Pay(new Item(2, 50));
         var screen = Screen(host);
         Assert.Contains("UI/UISuperOfferInterface/Sale \"-50%\"", screen);
-        Assert.Contains("UI/UISuperOfferInterface/OldPrice \"4.99 $\"", screen);
-        Assert.Contains("UI/UISuperOfferInterface/Buy/Price \"2.49 $\"", screen);
+        Assert.Contains("UI/UISuperOfferInterface/OldPrice \"$4.99\"", screen);
+        Assert.Contains("UI/UISuperOfferInterface/Buy/Price \"$2.49\"", screen);
 
         host.Execute("tap UI/UISuperOfferInterface/Buy");
         Assert.False(GUIManager.IsWindowOpened<UISuperOfferInterface>());

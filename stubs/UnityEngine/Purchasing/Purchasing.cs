@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): a store with no payment behind it. It lists the products added, starts each purchase and leaves it unpaid; only a test's UnityPurchasing.TestPay completes one, with a receipt that the validator knows.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): a store with no payment behind it. It lists the products added, with the title, price and currency its own catalog (Catalog.json beside this file) gives each, starts each purchase and leaves it unpaid; only a test's UnityPurchasing.TestPay completes one, with a receipt that the validator knows.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -34,7 +34,7 @@ namespace UnityEngine.Purchasing {
         public ProductType type { get; internal set; }
     }
 
-    /// <summary>What the store tells of a product; this store knows no prices.</summary>
+    /// <summary>What the store tells of a product: what its catalog has for it, or nothing.</summary>
     public class ProductMetadata {
         public string localizedPriceString { get; internal set; } = string.Empty;
         public string localizedTitle { get; internal set; } = string.Empty;
@@ -119,7 +119,19 @@ namespace UnityEngine.Purchasing {
 
             public Store(IStoreListener _listener, List<ProductDefinition> _definitions) {
                 listener = _listener;
-                products = new ProductCollection { all = _definitions.Select(d => new Product { definition = d }).ToArray() };
+                products = new ProductCollection { all = _definitions.Select(d => new Product { definition = d, metadata = Metadata(d.id) }).ToArray() };
+            }
+
+            /// <summary>The catalog's entry for the product: { title, description, price, currency, priceString }.</summary>
+            static ProductMetadata Metadata(string id) {
+                using (var stream = typeof(Store).Assembly.GetManifestResourceStream("Purchasing.Catalog.json")) {
+                    var catalog = System.Text.Json.JsonDocument.Parse(stream).RootElement;
+                    if (!catalog.TryGetProperty(id, out var entry)) return new ProductMetadata();
+                    return new ProductMetadata {
+                        localizedTitle = entry.GetProperty("title").GetString(), localizedDescription = entry.GetProperty("description").GetString(),
+                        localizedPrice = entry.GetProperty("price").GetDecimal(), isoCurrencyCode = entry.GetProperty("currency").GetString(),
+                        localizedPriceString = entry.GetProperty("priceString").GetString() };
+                }
             }
 
             internal Product Find(string id) { return products.all.FirstOrDefault(p => p.definition.id == id); }
