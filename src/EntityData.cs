@@ -84,6 +84,11 @@ public class EntityData : DatabaseEntry
 
 	public Sprite IconGUI;
 	public TypeSerialized IndividualBehaviour;
+
+	/// <summary>
+	/// The behaviour's own serialized fields, as JSON, set on each entity made of this data.
+	/// </summary>
+	public string BehaviourSettings;
 	public int levelCount;
 	public GameObject prefab;
 

@@ -7,14 +7,6 @@ using Xunit;
 
 /// <summary>The port: its ship, the requests in its boxes and the cargo collected.</summary>
 public class PortTests : EngineTest {
-    /// <summary>Closes the level-up windows that the rewards opened, as a player does.</summary>
-    static void CloseLevelUps(GameHost _host) {
-        for (int i = 0; i < 5 && GUIManager.Instance.GetWindow<UILevelUpInterface>().IsOpened; i++) {
-            _host.Execute("tap UI/UILevelUpInterface/Close");
-            _host.Execute("wait 1");
-        }
-    }
-
     /// <summary>A port on the map, repaired through its dialog; its first ship is on its way.</summary>
     static EntityPort RepairedPort(GameHost _host) {
         var port = (EntityPort)EntityBase.Create(EntityDatabase.instance[41], new Vector3(-6, 0, 6));
@@ -114,7 +106,7 @@ public class PortTests : EngineTest {
         host.Execute("tap UI/UISpeedUpShip/Now");
         Assert.Equal(gems - price, Player.Current.Items.ItemCount(2));
         Assert.Equal(0, port.SecondsTillArrival);
-        host.Execute("wait 3");
+        host.Execute("wait 6");
         Assert.False(window.IsOpened);
         Assert.True(port.Ship.available);
         Assert.Empty(Engine.Exceptions);

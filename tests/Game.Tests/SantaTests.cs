@@ -13,10 +13,21 @@ public class SantaTests : EngineTest {
     }
 
     static EntitySanta SledsShown(GameHost _host) {
-        var sleds = EntityBase.Create(EntityDatabase.instance[130], new Vector3(-6.5f, 0, 0.5f));
+        var sleds = (EntitySleds)EntityBase.Create(EntityDatabase.instance[130], new Vector3(-6.5f, 0, 0.5f));
         sleds.ViewObjectCreate();
         _host.Execute("wait 1");
+        Give(sleds.Tasks[0]);
+        sleds.TryCompleteQuest(sleds.Tasks[0]);
+        CollectOnTheSleds(_host);
         return Player.Current.Entities.GetEntity<EntitySanta>();
+    }
+
+    /// <summary>The sleds pend an order's rewards (their data's DoPendRewards): a tap once the sleigh is back collects them, and Santa comes.</summary>
+    static void CollectOnTheSleds(GameHost _host) {
+        _host.Execute("wait 5");
+        _host.Execute("tap sleds");
+        _host.Execute("wait 3");
+        CloseLevelUps(_host);
     }
 
     void Deliver(GameHost _host, EntitySanta _santa) {
@@ -40,20 +51,32 @@ public class SantaTests : EngineTest {
         host.Execute("wait 12");
         host.Execute("tap sleds");
         host.Execute("wait 10");
+        Assert.Null(Player.Current.Entities.GetEntity<EntitySanta>());
+        // The sleds cost 40 of the 100 coins.
+        Assert.Equal(60, Player.Current.Items.ItemCount(1));
+        var sleds = Player.Current.Entities.GetEntity<EntitySleds>();
+        foreach (var order in sleds.Tasks)
+            Give(order);
+        host.Execute("tap sleds");
+        host.Execute("wait 1");
+        host.Execute("tap UI/UIOrdersInterface/Detail/Send");
+        Assert.True(sleds.GotRewards);
+        CollectOnTheSleds(host);
+        Assert.False(sleds.GotRewards);
 
         var santa = Player.Current.Entities.GetEntity<EntitySanta>();
         var first = santa.Quest;
+        host.Execute("wait 5");
         Assert.Equal(QuestComplexity.Premade, first.complex);
         host.Execute("tap santa");
         Output.GetStringBuilder().Clear();
         host.Execute("screen");
         Assert.Contains("UI/UIMobsInterface/Name \"santa\"", Output.ToString());
-        Assert.Contains("UI/UIMobsInterface/Needs/Items/Item0/Count \"10/2\"", Output.ToString());
-        // The sleds cost 40 of the 100 coins.
-        Assert.Equal(60, Player.Current.Items.ItemCount(1));
+        Assert.Contains("UI/UIMobsInterface/Needs/Items/Item0/Count \"" + Player.Current.Items.ItemCount(10) + "/2\"", Output.ToString());
+        int coins = Player.Current.Items.ItemCount(1), wheat = Player.Current.Items.ItemCount(10);
         host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
-        Assert.Equal(85, Player.Current.Items.ItemCount(1));
-        Assert.Equal(8, Player.Current.Items.ItemCount(10));
+        Assert.Equal(coins + 25, Player.Current.Items.ItemCount(1));
+        Assert.Equal(wheat - 2, Player.Current.Items.ItemCount(10));
         Assert.Equal(QuestState.Complete, first.state);
         // He asks for the next premade order at once.
         Assert.Equal(11, santa.Quest.tasks[0].itemID);
@@ -94,7 +117,7 @@ public class SantaTests : EngineTest {
     }
 
     [Fact]
-    public void AnOrderDeliveredOnTheSledsTakesSantaAwayUntilTheSleighIsBack() {
+    public void AnOrderDeliveredOnTheSledsTakesSantaAwayUntilItsRewardsAreCollected() {
         var host = StartPastTutorial();
         var santa = SledsShown(host);
         var sleds = Player.Current.Entities.GetEntity<EntitySleds>();
@@ -104,6 +127,8 @@ public class SantaTests : EngineTest {
         Assert.False(sleds.IsAvailable);
         host.Execute("wait 5");
         Assert.True(sleds.IsAvailable);
+        Assert.Null(santa.ViewObject);
+        CollectOnTheSleds(host);
         Assert.NotNull(santa.ViewObject);
         Assert.Same(santa, Player.Current.Entities.GetEntity<EntitySanta>());
         Assert.Single(Player.Current.Entities.GetEntities<EntitySanta>());

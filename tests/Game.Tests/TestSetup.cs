@@ -37,5 +37,13 @@ public abstract class EngineTest {
         return entity;
     }
 
+    /// <summary>Closes the level-up windows that the rewards opened, as a player does.</summary>
+    protected static void CloseLevelUps(GameHost _host) {
+        for (int i = 0; i < 5 && Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UILevelUpInterface>().IsOpened; i++) {
+            _host.Execute("tap UI/UILevelUpInterface/Close");
+            _host.Execute("wait 1");
+        }
+    }
+
     protected readonly StringWriter Output = new StringWriter();
 }

@@ -54,10 +54,11 @@ public class VehicleTests : EngineTest {
         var host = StartPastTutorial();
         var board = ShowBoard();
         var car = (Car3D)board.Vehicle;
-        board.PossibleTargets = new[] { new EntityBoard.DeliveryTarget { Position = new Vector3(-8, 0, -8), TaskId = 0 } };
-        board.Tasks[0].questGiver = 0;
+        // The board's data names one target, the farm, which takes one of its orders.
+        int slot = System.Array.FindIndex(board.Tasks, q => q.questGiver == 0);
+        Assert.Single(board.Tasks, q => q.questGiver == 0);
 
-        Deliver(board, 0);
+        Deliver(board, slot);
         float nearest = float.MaxValue;
         for (int i = 0; i < 100 && !board.IsAvailable; i++) {
             host.Execute("wait 0.2");
@@ -96,8 +97,10 @@ public class VehicleTests : EngineTest {
         Assert.True(heli.available);
         Assert.Equal(pad, heli.transform.position);
         Assert.Equal(3, station.CarQuests.Count);
+        // The 10 wheat a new player holds bring a special order of its data.
+        Assert.Contains(station.CarQuests, q => q.IsSpecialQuest && q.tasks[0].Item.id == 10);
 
-        var order = station.CarQuests[0];
+        var order = station.CarQuests.Find(q => !q.IsSpecialQuest);
         foreach (var task in order.tasks)
             Player.Current.Items.AddItem(task.Item.id, task.Item.Count, null, Mimenia.SDK.Plugins.StatisticTag.NONE, Mimenia.SDK.Items.ProcessMethod.NoCheck);
         host.Execute("tap UI/UILevelUpInterface/Close");

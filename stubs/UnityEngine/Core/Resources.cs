@@ -1,6 +1,7 @@
-// Stand-in for Unity's UnityEngine.Resources, ScriptableObject and TextAsset. Resources.Load reads the
-// game's views and data from JSON files under Resources/ beside the program (see DESIGN.md); art that
-// is missing loads as a blank placeholder named after its path.
+// Stand-in for Unity's UnityEngine.Resources, ScriptableObject, TextAsset and JsonUtility. Resources.Load
+// reads the game's views and data from JSON files under Resources/ beside the program (see DESIGN.md); art
+// that is missing loads as a blank placeholder named after its path. JsonUtility.FromJsonOverwrite fills an
+// object's fields by name the same way.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,6 +28,13 @@ namespace UnityEngine {
         public string text { get { return content; } }
         public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
         public override string ToString() { return content; }
+    }
+
+    public static class JsonUtility {
+        /// <summary>Sets the fields named in json on target; the others keep their values.</summary>
+        public static void FromJsonOverwrite(string json, object target) {
+            using (var doc = JsonDocument.Parse(json)) AssetReader.Populate(target, doc.RootElement, null);
+        }
     }
 
     public static class Resources {

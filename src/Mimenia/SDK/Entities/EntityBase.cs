@@ -206,12 +206,14 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
-		/// A new entity of the behaviour that _data names, with a data object for each component the
-		/// behaviour requires.
+		/// A new entity of the behaviour that _data names, its fields filled from the data's
+		/// BehaviourSettings, with a data object for each component the behaviour requires.
 		/// </summary>
 		public static EntityBase Create(EntityData _data)
 		{
 			var entity = (EntityBase) Activator.CreateInstance(_data.GetBehaviour());
+			if (!string.IsNullOrEmpty(_data.BehaviourSettings))
+				JsonUtility.FromJsonOverwrite(_data.BehaviourSettings, entity);
 			entity.entityData = _data;
 			List<Type> types = RequiredComponents(entity.GetType());
 			// The database components its category's entities carry, besides.
