@@ -28,7 +28,9 @@ public class TownTests : EngineTest {
         lighthouse.OnRepaired += () => repaired = true;
         host.Execute("tap lighthouse");
         host.Execute("wait 1");
-        Assert.Contains("UI/UIDialog/Buttons/Button0/Text \"Repair\"", Screen(host));
+        var dialog = Screen(host);
+        Assert.Contains("UI/UIDialog/Title \"Lighthouse\"", dialog);
+        Assert.Contains("UI/UIDialog/Buttons/Button0/Text \"Repair\"", dialog);
         int coins = (int)Items.Coins.Count, planks = Items.ItemCount(20);
         host.Execute("tap UI/UIDialog/Buttons/Button0");
         Assert.Equal(coins - 30, (int)Items.Coins.Count);
@@ -77,8 +79,10 @@ public class TownTests : EngineTest {
         host.Execute("tap mine");
         host.Execute("tap UI/UIMine/Ok");
         Assert.True(mine.IsWorking());
-        host.Execute("wait 31");
+        host.Execute("wait 33");
         Assert.True(mine.ViewObject.GetComponentInChildren<Animator>().GetBool("ready"));
+        // The tap lands on the drop bubble, which holds the nails.
+        Assert.Contains("mine/Bubbles ind/Drop(Clone)", Screen(host));
         host.Execute("tap mine");
         Assert.Equal(2, Items.ItemCount(21));
         Assert.False(mine.ViewObject.GetComponentInChildren<Animator>().GetBool("ready"));
