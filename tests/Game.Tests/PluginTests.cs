@@ -93,4 +93,23 @@ public class PluginTests : EngineTest {
         Assert.Contains("Failed to load profile", Screen(host));
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void TheStatisticsTellAFirstSessionAndBehindTheRefusedLicenceLogNothing() {
+        Firebase.Analytics.FirebaseAnalytics.Logged.Clear();
+        var host = StartGame();
+        Assert.True(Statistics.FirstSession);
+        host.Execute("wait 5");
+        Player.Current.Items.AddItem(ItemDatabase.instance.expId, 20, null, StatisticTag.EXPERIENCE);
+        Assert.True(Player.Current.level > 1);
+        int gems = Player.Current.Items.ItemCount(2);
+        Mimenia.SDK.Items.PlayerItems.Purchase(BankBundles.getByTag("gems_small").tag);
+        Assert.Equal(gems + 50, Player.Current.Items.ItemCount(2));
+        Assert.Empty(Firebase.Analytics.FirebaseAnalytics.Logged);
+        Player.Current.Save(true);
+
+        StartGame();
+        Assert.False(Statistics.FirstSession);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
