@@ -99,6 +99,10 @@ public class PortTests : EngineTest {
         host.Execute("tap port");
         var window = GUIManager.Instance.GetWindow<UISpeedUpShip>();
         Assert.True(window.IsOpened);
+        // Closed, it opens again on the next tap.
+        host.Execute("tap UI/UISpeedUpShip/Close");
+        host.Execute("tap port");
+        Assert.True(window.IsOpened);
 
         int price = GamePricing.SpeedUpPrice(port.SecondsTillArrival);
         Player.Current.Items.AddItem(2, price, null, Mimenia.SDK.Plugins.StatisticTag.NONE, Mimenia.SDK.Items.ProcessMethod.DirectCount);
