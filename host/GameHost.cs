@@ -30,13 +30,15 @@ public class GameHost {
 
     public GameHost(TextWriter output) { this.output = output; }
 
-    /// <summary>A fresh start: the first scene holds GameLoader; one frame lets the scenes it asks for load.</summary>
+    /// <summary>A fresh start: the game's servers come up on this machine, the first scene holds GameLoader; one frame lets the scenes it asks for load.</summary>
     public void Start() {
         Engine.Reset();
         DropStaleHandlers();
         foreach (var order in ScriptOrder) Engine.ScriptOrder[order.Key] = order.Value;
         PlayerPrefs.Reload();
         RuntimeInitialize();
+        ProfileServer.Listen();
+        BannerServer.Listen();
         SceneManager.sceneLoaded += OnSceneLoaded;
         new GameObject("GameLoader").AddComponent<GameLoader>();
         Engine.Step();

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.WWW and WWWForm: Unity's URL escaping, and requests that reach no network (a test may answer them through StandIn.WebRequests).
+// Stand-in for Unity's UnityEngine.WWW and WWWForm: Unity's URL escaping, and requests that reach no network: the stand-in servers on this machine (StandIn.WebRequests.Servers) answer those sent to their address, or a test's own StandIn.WebRequests.Responder answers them all.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -25,7 +25,7 @@ namespace UnityEngine {
         public IEnumerable<KeyValuePair<string, string>> Fields { get { foreach (var f in fields) yield return new KeyValuePair<string, string>(f.Key, Encoding.UTF8.GetString(f.Value)); } }
     }
 
-    /// <summary>Done at once: answered by StandIn.WebRequests.Responder if a test set one, otherwise failed as with no network.</summary>
+    /// <summary>Done at once: answered by StandIn.WebRequests.Responder if a test set one, else by the server at its address; otherwise failed as with no network.</summary>
     public class WWW : CustomYieldInstruction, IDisposable {
         readonly string urlValue;
         readonly byte[] response;
@@ -36,7 +36,7 @@ namespace UnityEngine {
             urlValue = url;
             PostData = postData;
             Form = form;
-            var text = StandIn.WebRequests.Responder?.Invoke(this);
+            var text = (StandIn.WebRequests.Responder ?? StandIn.WebRequests.Serve)(this);
             if (text != null) response = Encoding.UTF8.GetBytes(text);
             else { response = new byte[0]; errorValue = "Cannot resolve destination host"; }
         }
@@ -75,5 +75,14 @@ namespace UnityEngine.StandIn {
     /// <summary>Where a test may answer the scripts' WWW requests: return the reply's text, or null to fail as with no network.</summary>
     public static class WebRequests {
         public static Func<WWW, string> Responder;
+
+        /// <summary>The stand-in servers the host brings up, by the address each listens at: a request to a URL under it is its.</summary>
+        public static readonly Dictionary<string, Func<WWW, string>> Servers = new Dictionary<string, Func<WWW, string>>();
+
+        internal static string Serve(WWW www) {
+            foreach (var server in Servers)
+                if (www.url.StartsWith(server.Key)) return server.Value(www);
+            return null;
+        }
     }
 }
