@@ -1,6 +1,7 @@
-// Stands in for the Facebook SDK for Unity (Facebook.Unity): no network; sign-in answers not logged in unless a test set FB.TestUserId, graph queries answer from FB.TestGraph, and shares and requests are kept in FB.Sent.
+// Stands in for the Facebook SDK for Unity (Facebook.Unity): no network; sign-in logs in as the local user of FacebookUser.json beside this file (or a test's FB.TestUserId; null refuses), graph queries answer from FB.TestGraph, else the local user's friends ("me/friends") from that file, and shares and requests are kept in FB.Sent.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace Facebook.Unity
 {
@@ -49,8 +50,11 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        /// <summary>The user id a sign-in logs in as; null (the default) refuses every sign-in.</summary>
-        public static string TestUserId;
+        /// <summary>The local user: "id", "name" and "friends" (each an "id" and "name").</summary>
+        static readonly IDictionary<string, object> LocalUser = (IDictionary<string, object>) MiniJson.Deserialize(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Facebook", "FacebookUser.json")));
+
+        /// <summary>The user id a sign-in logs in as: the local user's unless a test sets another; null refuses every sign-in.</summary>
+        public static string TestUserId = (string) LocalUser["id"];
 
         /// <summary>Graph answers by query (the path before '?'), as raw JSON; set by a test.</summary>
         public static readonly Dictionary<string, string> TestGraph = new Dictionary<string, string>();
@@ -77,10 +81,20 @@ namespace Facebook.Unity
             AccessToken.CurrentAccessToken = null;
         }
 
+        /// <summary>Back to a fresh install: signed out, a sign-in as the local user, nothing sent or set by a test.</summary>
+        public static void Reset()
+        {
+            LogOut();
+            TestUserId = (string) LocalUser["id"];
+            Sent.Clear();
+            TestGraph.Clear();
+        }
+
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
-            string raw;
-            TestGraph.TryGetValue(query.Split('?')[0].Trim('/'), out raw);
+            string raw, path = query.Split('?')[0].Trim('/');
+            if (!TestGraph.TryGetValue(path, out raw) && path == "me/friends" && IsLoggedIn && AccessToken.CurrentAccessToken.UserId == (string) LocalUser["id"])
+                raw = MiniJson.Serialize(new Dictionary<string, object> { { "data", LocalUser["friends"] } });
             if (callback != null)
                 callback(Result.From(IsLoggedIn ? raw : null));
         }

@@ -1,6 +1,8 @@
-// Stands in for the Google Mobile Ads SDK (GoogleMobileAds.Api): no network, so a reward video never loads unless a test sets RewardBasedVideoAd.TestFill, and then it is watched to the end when shown.
+// Stands in for the Google Mobile Ads SDK (GoogleMobileAds.Api): no network; a reward video loads LoadTime simulated seconds after it is asked for (each load fails as with no fill while a test sets RewardBasedVideoAd.NoFill), and shown, it is watched to the end.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace GoogleMobileAds.Api
 {
@@ -37,8 +39,11 @@ namespace GoogleMobileAds.Api
 
     public class RewardBasedVideoAd
     {
-        /// <summary>Set by a test: a video is there to load, and a shown one is watched to the end.</summary>
-        public static bool TestFill;
+        /// <summary>Set by a test: no video is there to load.</summary>
+        public static bool NoFill;
+
+        /// <summary>The seconds a load takes.</summary>
+        public const float LoadTime = 2;
 
         public static readonly RewardBasedVideoAd Instance = new RewardBasedVideoAd();
 
@@ -54,11 +59,21 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
-            loaded = TestFill;
-            if (loaded)
-                Raise(OnAdLoaded, EventArgs.Empty);
-            else
-                Raise(OnAdFailedToLoad, new AdFailedToLoadEventArgs { Message = "No fill" });
+            loaded = false;
+            float due = Time.time + LoadTime;
+            Action answer = null;
+            answer = () =>
+            {
+                if (Time.time < due)
+                    return;
+                Engine.FrameEnded -= answer;
+                loaded = !NoFill;
+                if (loaded)
+                    Raise(OnAdLoaded, EventArgs.Empty);
+                else
+                    Raise(OnAdFailedToLoad, new AdFailedToLoadEventArgs { Message = "No fill" });
+            };
+            Engine.FrameEnded += answer;
         }
 
         public bool IsLoaded()

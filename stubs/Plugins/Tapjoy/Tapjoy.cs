@@ -1,6 +1,7 @@
-// Stands in for the Tapjoy SDK for Unity (TapjoyUnity): no network; it connects only when a test calls Tapjoy.Connect, keeps a currency balance that only a test's Tapjoy.AwardCurrency raises, records the purchases and events tracked, and its placements never have content.
+// Stands in for the Tapjoy SDK for Unity (TapjoyUnity): no network; it connects by itself when the game loads, as the plug-in does, keeps a currency balance that only a test's Tapjoy.AwardCurrency raises, records the purchases and events tracked, and its placements have content once asked for while connected; a placement's content shown is kept in TJPlacement.Shown.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace TapjoyUnity
 {
@@ -20,6 +21,8 @@ namespace TapjoyUnity
         /// <summary>The level last reported.</summary>
         public static int UserLevel { get; private set; }
 
+        /// <summary>The plug-in's own connection when the game loads.</summary>
+        [RuntimeInitializeOnLoadMethod]
         public static void Connect()
         {
             IsConnected = true;
@@ -89,28 +92,41 @@ namespace TapjoyUnity
             UserLevel = 0;
             UserFriendCount = 0;
             Tracked.Clear();
+            TJPlacement.Shown.Clear();
         }
     }
 
-    /// <summary>A named placement (banner, offer wall); it never gets content, so it shows nothing.</summary>
+    /// <summary>A named placement (banner, offer wall): asked for while connected, it has content, which shows once.</summary>
     public class TJPlacement
     {
+        /// <summary>The names of the placements whose content was shown, in turn.</summary>
+        public static readonly List<string> Shown = new List<string>();
+
+        string name;
+        bool ready;
+
         public static TJPlacement CreatePlacement(string _name)
         {
-            return new TJPlacement();
+            return new TJPlacement { name = _name };
         }
 
         public bool IsContentReady()
         {
-            return false;
+            return ready;
         }
 
         public void RequestContent()
         {
+            ready = Tapjoy.IsConnected;
         }
 
         public void ShowContent()
         {
+            if (!ready)
+                return;
+            ready = false;
+            Shown.Add(name);
+            Debug.Log("Tapjoy shows " + name);
         }
     }
 }
