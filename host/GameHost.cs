@@ -127,15 +127,19 @@ public class GameHost {
 
     static GameObject Find(string path) {
         if (path.Length == 0) return null;
-        // PATH#N: the N-th of the active objects that `screen` lists under the same path (list entries share a name).
-        int hash = path.LastIndexOf('#'), slash = path.LastIndexOf('/');
-        if (hash < 0 || slash < 0 || !int.TryParse(path.Substring(hash + 1), out var n)) return GameObject.Find(path);
-        var parent = GameObject.Find(path.Substring(0, slash));
-        if (parent == null) return null;
-        var name = path.Substring(slash + 1, hash - slash - 1);
-        foreach (Transform child in parent.transform)
-            if (child.name == name && child.gameObject.activeInHierarchy && --n == 0) return child.gameObject;
-        return null;
+        // NAME#N: the N-th of the active objects that `screen` lists under the same path (list entries share a name).
+        var parts = path.Split('/');
+        int first = Array.FindIndex(parts, p => p.Contains('#'));
+        if (first <= 0) return first < 0 ? GameObject.Find(path) : null;
+        var t = GameObject.Find(string.Join("/", parts, 0, first))?.transform;
+        for (int i = first; i < parts.Length && t != null; i++) {
+            int hash = parts[i].LastIndexOf('#');
+            if (hash < 0 || !int.TryParse(parts[i].Substring(hash + 1), out var n)) { t = t.Find(parts[i]); continue; }
+            var parent = t; t = null;
+            foreach (Transform child in parent)
+                if (child.name == parts[i].Substring(0, hash) && child.gameObject.activeInHierarchy && --n == 0) { t = child; break; }
+        }
+        return t?.gameObject;
     }
 
     public static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }

@@ -10,20 +10,11 @@ using UnityEngine.StandIn;
 using Xunit;
 
 public class PluginTests : EngineTest {
-    /// <summary>The game's profile server on this machine: keeps each uploaded save under its id.</summary>
-    readonly Dictionary<string, string> cloud = new Dictionary<string, string>();
-
     public PluginTests() {
         FB.LogOut(); FB.TestUserId = null;
         // The sign-in handlers of the ProfileLoaders that earlier tests' games left (as the host's start will drop them).
         typeof(SocialManager).GetField("OnLogin", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
-        WebRequests.Responder = www => {
-            if (!www.url.StartsWith("http://127.0.0.1/profiles/")) return null;
-            var form = www.Form.Fields.ToDictionary(f => f.Key, f => f.Value);
-            if (form.ContainsKey("data"))
-                cloud[form["id"]] = MiniJson.Serialize(new Dictionary<string, object> { { "lv", int.Parse(form["lv"]) }, { "t", long.Parse(form["t"]) }, { "data", form["data"] } });
-            return cloud.TryGetValue(form["id"], out var save) ? save : "{}";
-        };
+        WebRequests.Responder = null;
     }
 
     string Screen(GameHost host) {
@@ -57,7 +48,6 @@ public class PluginTests : EngineTest {
         FB.TestUserId = "u1";
         SocialManager.FacebookLogin(null);
         Player.Current.Items.AddItem(2, 10, null, StatisticTag.NONE);
-        Assert.Contains("u1", cloud.Keys);
 
         FB.LogOut();
         var host = StartPastTutorial();
@@ -78,14 +68,13 @@ public class PluginTests : EngineTest {
     }
 
     [Fact]
-    public void ACloudSaveThatFailsToLoadLeavesTheLocalProfileAndTellsSo() {
-        cloud["u1"] = "{\"lv\": 3, \"t\": 0, \"data\": \"{}\"}";
+    public void ACloudSaveWhoseServerStopsAnsweringLeavesTheLocalProfileAndTellsSo() {
+        WebRequests.Responder = www => "{\"lv\": 3, \"t\": 0, \"data\": \"{}\"}";
         var host = StartPastTutorial();
         FB.TestUserId = "u1";
         SocialManager.FacebookLogin(null);
         host.Execute("wait 1");
-        cloud.Clear();
-        WebRequests.Responder = null;
+        WebRequests.Responder = www => null; // the server no longer answers
         host.Execute("tap UI/UIDialog/Buttons/Button0");
         host.Execute("wait 4");
         Assert.True(Player.Current.Loaded);

@@ -10,10 +10,17 @@ public class SocialTests : EngineTest {
     /// <summary>The outside services as on a fresh install: nothing connected, signed in, sent or filled.</summary>
     public SocialTests() {
         Tapjoy.Reset();
-        FB.LogOut(); FB.TestUserId = null; FB.Sent.Clear(); FB.TestGraph.Clear();
+        FB.Reset();
         WebRequests.Responder = null;
-        GoogleMobileAds.Api.RewardBasedVideoAd.TestFill = false;
+        GoogleMobileAds.Api.RewardBasedVideoAd.NoFill = false;
         SocialManager.friends.Clear();
+    }
+
+    /// <summary>A town at level 5 with 100 coins and 5 gems, past the start tutorial.</summary>
+    GameHost StartAtLevel5() {
+        UnityEngine.PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}, \"plr\": {\"lv\": 5}, \"itm\": {\"c\": {\"1\": 100, \"2\": 5}}}");
+        UnityEngine.PlayerPrefs.Save();
+        return StartGame();
     }
 
     string Screen(GameHost host) {
@@ -23,15 +30,15 @@ public class SocialTests : EngineTest {
     }
 
     [Fact]
-    public void OfferWallEarningsComeAsGemsInTheGiftWindow() {
+    public void FreeGemsOpensTheOfferWallWhoseEarningsComeAsGemsInTheGiftWindow() {
         var host = StartPastTutorial();
-        Tapjoy.AwardCurrency(7);
-        Mimenia.SDK.Plugins.TapjoyMimenia.ShowOffers();
-        host.Execute("wait 0.5");
-        Assert.Contains("SoaringText/Text \"No internet connection\"", Screen(host));
+        Tapjoy.Connect(); // as the plug-in does when the game loads, which the constructor's reset undid
+        host.Execute("tap UIMainInterface/FreeGems");
+        host.Execute("wait 6");
+        Assert.Contains("Default", TJPlacement.Shown);
         Assert.Equal(5, (int) Player.Current.Items.Gems.Count);
 
-        Tapjoy.Connect();
+        Tapjoy.AwardCurrency(7);
         host.Execute("wait 1");
         Assert.Equal(12, (int) Player.Current.Items.Gems.Count);
         var screen = Screen(host);
@@ -47,12 +54,13 @@ public class SocialTests : EngineTest {
     }
 
     [Fact]
-    public void SuperFriendlyQuestsPayInTurn() {
-        var host = StartPastTutorial();
-        GUIManager.Instance.OpenWindow<UISuperFriendly>();
+    public void FromLevel5TheSocialQuestsOpenAndPayInTurn() {
+        var host = StartAtLevel5();
+        host.Execute("tap UIMainInterface/Facebook");
         host.Execute("wait 1");
         Assert.Contains("UISuperFriendly/Quests/Quest1/Button/Text \"Sign in with Facebook\"", Screen(host));
 
+        FB.TestUserId = null;
         host.Execute("tap UI/UISuperFriendly/Quests/Quest1/Button");
         Assert.Equal(0, UISuperFriendly.QuestStage);
         FB.TestUserId = "u1";
@@ -91,25 +99,6 @@ public class SocialTests : EngineTest {
     }
 
     [Fact]
-    public void AFriendsTownWithoutASaveShowsTheErrorAndTheGameComesHome() {
-        var host = StartPastTutorial();
-        var home = Player.Current;
-        FB.TestUserId = "u1";
-        SocialManager.FacebookLogin(null);
-        Players.LoadFriend("f1", "Ann");
-        host.Execute("wait 1");
-        var screen = Screen(host);
-        Assert.Contains("\"Your friend's town could not be found.\"", screen);
-        Assert.Same(home, Player.Active);
-        Assert.True(home.Loaded);
-        Assert.Single(UnityEngine.Object.FindObjectsOfType<Player>());
-
-        host.Execute("tap UI/UIDialog/Buttons/Button0");
-        Assert.StartsWith("feed:f1:", Assert.Single(FB.Sent));
-        Assert.Empty(Engine.Exceptions);
-    }
-
-    [Fact]
     public void LevelUpWindowShowsTheNewLevelItsRewardAndNews() {
         var host = StartPastTutorial();
         Player.Current.LevelUp();
@@ -129,19 +118,56 @@ public class SocialTests : EngineTest {
     }
 
     [Fact]
-    public void TheServersBannerShowsAndAnInstalledOnePaysGems() {
-        string config = "name\tchecksum\tlink\tart\tperc\nPort Two\tc1\thttp://127.0.0.1/store/two\tart/two.png\t10\n";
-        WebRequests.Responder = www => www.url.EndsWith("/art/two.png") ? "png" : config;
-        var host = StartPastTutorial();
+    public void SignedInFromTheFriendsWindowAVisitPaysTheFriendsGiftUpToTheDailyLimit() {
+        // 60 coins of today's 75 (level 1) already taken from friends' gifts.
+        UnityEngine.PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}, \"frew\": {\"l\": [{\"id\": \"x\"}], \"c\": 60}}");
+        UnityEngine.PlayerPrefs.Save();
+        var host = StartGame();
+        var home = Player.Current;
+        host.Execute("tap UIMainInterface/Friends");
+        host.Execute("tap UI/UIFriendsInterface/Facebook");
+        var screen = Screen(host);
+        Assert.Contains("UIFriendsInterface/Friends/Friend(Clone)/Name \"Ann\"", screen);
+        Assert.Contains("UIFriendsInterface/Friends/Friend(Clone)/Name \"Cid\"", screen);
+
+        host.Execute("tap UI/UIFriendsInterface/Friends/Friend(Clone)#1/Visit");
+        host.Execute("wait 3");
+        Assert.Equal(("10002", 5), (Player.Active.UserId, Player.Active.level));
+        host.Execute("tap FriendGift(Clone)");
+        host.Execute("wait 3");
+        Assert.Equal(115, (int) home.Items.Coins.Count);
+
+        host.Execute("tap UIMainInterface/Shop");
+        host.Execute("wait 2");
+        Assert.Same(home, Player.Active);
+        host.Execute("tap UIMainInterface/Friends");
+        Assert.Contains("Friend(Clone)/Level \"5\"", Screen(host));
+        host.Execute("tap UI/UIFriendsInterface/Friends/Friend(Clone)#3/Visit");
+        host.Execute("wait 3");
+        Assert.Contains("\"Your friend's town could not be found.\"", Screen(host));
+        Assert.Same(home, Player.Active);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<Player>());
+        host.Execute("tap UI/UIDialog/Buttons/Button0");
+        Assert.Equal(new[] { "feed:10002:I found a gift in my friend's port town!", "feed:10004:Your town misses you: come back!" }, FB.Sent);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheServersBannerShowsAndCachesAndAnUnlistedOnePaysGems() {
+        var host = StartAtLevel5();
         host.Execute("wait 11");
-        GUIManager.Instance.OpenWindow<UISuperFriendly>();
+        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, "twist", "h1")));
+        host.Execute("tap UIMainInterface/Facebook");
         host.Execute("wait 1");
         Assert.Contains("UISuperFriendly/Banner/Reward \"10\"", Screen(host));
         host.Execute("tap UI/UISuperFriendly/Banner");
-        Assert.Equal("http://127.0.0.1/store/two", UnityEngine.Application.lastOpenedURL);
+        Assert.Equal("http://127.0.0.1/store/harbour", UnityEngine.Application.lastOpenedURL);
         host.Execute("tap UI/UISuperFriendly/Close");
+        host.Execute("wait 300");
+        Assert.Contains("QuitWindow/Banner [button]", Screen(host));
+        host.Execute("tap UI/QuitWindow/Close");
 
-        config = "name\tchecksum\tlink\tart\n";
+        WebRequests.Responder = www => "name\tchecksum\tlink\tart\n"; // the server's list without it
         Mimenia.SDK.BannerRouter.BannerRouter.SetEvent(Mimenia.SDK.BannerRouter.RouterEvent.ASKBANNERS);
         host.Execute("wait 11");
         Assert.Contains("UIDialog/Text \"You installed 1 of our games: here are your gems!\"", Screen(host));
@@ -151,42 +177,17 @@ public class SocialTests : EngineTest {
     }
 
     [Fact]
-    public void AWatchedRewardVideoIsOfferedFromLevel5AndOnlyWhenOneLoaded() {
-        var host = StartPastTutorial();
-        Player.Current.level = 5;
-        host.Execute("wait 6");
-        Assert.False(AdsMimenia.RewardVideoReady());
-
-        GoogleMobileAds.Api.RewardBasedVideoAd.TestFill = true;
-        host.Execute("wait 6");
-        Assert.True(AdsMimenia.RewardVideoReady());
-        bool? watched = null;
-        AdsMimenia.ShowRewardVideo(_ok => watched = _ok);
-        Assert.True(watched);
-        Assert.Empty(Engine.Exceptions);
-    }
-
-    [Fact]
-    public void FriendsWindowListsTheFriendsAndAVisitToAMissingTownComesHome() {
-        var host = StartPastTutorial();
-        FB.TestUserId = "u1";
-        FB.TestGraph["me/friends"] = "{\"data\": [{\"id\": \"f1\", \"name\": \"Ann\"}]}";
-        WebRequests.Responder = www => www.url.EndsWith("/profiles/") ? "{\"lv\": 7}" : null;
-        UIFriendsInterface.Show();
-        host.Execute("wait 1");
-        Assert.Contains("UIFriendsInterface/Facebook [button]", Screen(host));
-        host.Execute("tap UI/UIFriendsInterface/Facebook");
-        var screen = Screen(host);
-        Assert.DoesNotContain("UIFriendsInterface/Facebook", screen);
-        Assert.Contains("UIFriendsInterface/Friends/Friend(Clone)/Name \"Ann\"", screen);
-        Assert.Contains("UIFriendsInterface/Friends/Friend(Clone)/Level \"?\"", screen);
-
-        host.Execute("tap UI/UIFriendsInterface/Friends/Friend(Clone)/Visit");
-        host.Execute("wait 1");
-        screen = Screen(host);
-        Assert.Equal(7, SocialManager.friends[0].level);
-        Assert.Contains("\"Your friend's town could not be found.\"", screen);
-        Assert.DoesNotContain("UIFriendsInterface", screen);
+    public void FromLevel5AWatchedVideoPaysAMissingGoodAndAFailedLoadOffersNone() {
+        var host = StartAtLevel5();
+        foreach (var noFill in new[] { true, false }) {
+            GoogleMobileAds.Api.RewardBasedVideoAd.NoFill = noFill;
+            host.Execute("wait 8");
+            host.Execute("tap mine");
+            host.Execute("tap UI/UIMine/Ok");
+            Assert.Equal(!noFill, Screen(host).Contains("UINeedResourcesInterface/Video [button]"));
+            host.Execute(noFill ? "tap UI/UINeedResourcesInterface/Close" : "tap UI/UINeedResourcesInterface/Video");
+        }
+        Assert.Equal(1, Player.Current.Items.ItemCount(20));
         Assert.Empty(Engine.Exceptions);
     }
 }

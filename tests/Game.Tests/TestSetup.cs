@@ -11,6 +11,7 @@ public abstract class EngineTest {
         Engine.Reset();
         UnityEngine.PlayerPrefs.DeleteAll();
         UnityEngine.PlayerPrefs.Save();
+        File.Delete(ProfileServer.KeepPath);
     }
 
     /// <summary>Starts the game as the host does, writing what it prints into Output.</summary>
