@@ -133,6 +133,8 @@ public class SocialTests : EngineTest {
         host.Execute("tap UI/UIFriendsInterface/Friends/Friend(Clone)#1/Visit");
         host.Execute("wait 3");
         Assert.Equal(("10002", 5), (Player.Active.UserId, Player.Active.level));
+        // Its random place may lie under the mine's collider, which a tap there hits first.
+        UnityEngine.GameObject.Find("FriendGift(Clone)").transform.position = new UnityEngine.Vector3(-6, 0, 4);
         host.Execute("tap FriendGift(Clone)");
         host.Execute("wait 3");
         Assert.Equal(115, (int) home.Items.Coins.Count);
