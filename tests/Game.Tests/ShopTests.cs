@@ -32,12 +32,53 @@ public class ShopTests : EngineTest {
         host.Execute("tap UIMainInterface/Shop");
         host.Execute("tap UI/ShopWindow/Tabs/Factories");
         Assert.Contains("Dragger/Name \"Bakery\"", Screen(host));
+        // The people of the town are not sold.
+        host.Execute("tap UI/ShopWindow/Tabs/Special");
+        Assert.DoesNotContain("Dragger/Name \"Customer\"", Screen(host));
+        host.Execute("tap UI/ShopWindow/Close");
+
+        // With the houses it needs, the bakery waits for the people it needs.
+        Place(host, 1);
+        Place(host, 1);
+        host.Execute("tap UIMainInterface/Shop");
+        host.Execute("tap UI/ShopWindow/Tabs/Factories");
+        Assert.Contains("Dragger/Description \"Not enough people", Screen(host));
         Assert.Empty(Engine.Exceptions);
     }
 
-    GameHost DragTheHouseOutOfTheShopOnto(string _area) {
+    [Fact]
+    public void TheLanguageChosenInTheSettingsIsKeptAndOneWithoutStringsShowsEnglish() {
+        var host = StartPastTutorial();
+        host.Execute("tap UIMainInterface/Settings");
+        host.Execute("tap UI/UISettingsInterface/Languages/Language1");
+        host.Execute("quit");
+        host = StartGame();
+        Assert.Equal(LanguageCode.RU, Language.CurrentLanguage);
+        Assert.Contains("UIMainInterface/CityName \"My town\"", Screen(host));
+        // It is kept with the game's preferences, not in the program.
+        PlayerPrefs.DeleteAll();
+        PlayerPrefs.Save();
+        StartGame();
+        Assert.Equal(LanguageCode.EN, Language.CurrentLanguage);
+    }
+
+    [Fact]
+    public void AtLevelSixTheRatingPromptComes() {
+        PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}, \"plr\": {\"lv\": 5}}");
+        PlayerPrefs.Save();
+        var host = StartGame();
+        Items.AddItem(4, 170, null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+        Assert.Equal(6, Player.Current.level);
+        host.Execute("tap UI/UILevelUpInterface/Close");
+        Items.AddItem(1, 1, null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+        host.Execute("wait 6");
+        Assert.True(Mimenia.SDK.GUI.GUIManager.IsWindowOpened<UIVoteInterface>());
+    }
+
+    GameHost DragTheHouseOutOfTheShopOnto(string _area, string _tab = "Houses") {
         var host = StartPastTutorial();
         host.Execute("tap UIMainInterface/Shop");
+        host.Execute("tap UI/ShopWindow/Tabs/" + _tab);
         host.Execute("drag UI/ShopWindow/Scroll/Items/Item0/Dragger Map/Areas/" + _area);
         host.Execute("wait 1");
         // The drop waits for the confirm prompt.
@@ -53,6 +94,8 @@ public class ShopTests : EngineTest {
         Assert.Equal(50, (int)Player.Current.Items.Coins.Count);
         var site = (EntityBuilder)Player.Current.Entities.GetEntity(_e => _e is EntityBuilder);
         Assert.False(site.IsComplete);
+        // Tapped while it builds, it is selected; once built, a tap still opens it.
+        host.Execute("tap house");
 
         host.Execute("wait 11");
         Assert.True(site.IsComplete);
@@ -71,6 +114,12 @@ public class ShopTests : EngineTest {
         host.Execute("tap UI/UIConfirmBuyEntity/Ok");
         Assert.Equal("(-2.5, 0.0, 4.5)", Player.Current.Entities.GetEntities(1)[0].ViewObjectPosition.ToString());
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ASheepfoldSiteWhoseModelIsTheTentsChildIsBuiltWhereItWasDropped() {
+        var host = DragTheHouseOutOfTheShopOnto("Area0", "Factories");
+        Assert.Contains("sheepfold [on the map at (-6.5, 0.0, -0.5)]", Screen(host));
     }
 
     [Fact]
