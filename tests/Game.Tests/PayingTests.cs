@@ -108,4 +108,25 @@ public class PayingTests : EngineTest {
         Assert.Contains("UI/UIBank/Title \"Buy gems\"", Screen(host));
         Assert.Empty(Engine.Exceptions);
     }
+    [Fact]
+    public void TheOfferBegunAtLevelTwoShowsItsButtonWhichOpensItsWindowUntilTheOfferEnds() {
+        var host = StartPastTutorial();
+        Player.Current.Items.AddItem(4, 10, null, StatisticTag.NONE);
+        host.Execute("wait 6");
+        // The offer begins: its window opens, and the main screen's button shows the time left.
+        Assert.True(GUIManager.IsWindowOpened<UISuperOfferInterface>());
+        Assert.Contains("UIMainInterface/SpecialOffer/Timer \"1:00:00\"", Screen(host));
+        host.Execute("tap UI/UISuperOfferInterface/Close");
+        Assert.False(GUIManager.IsWindowOpened<UISuperOfferInterface>());
+        host.Execute("tap UIMainInterface/SpecialOffer");
+        Assert.True(GUIManager.IsWindowOpened<UISuperOfferInterface>());
+
+        // It ends (its bundle paid) while its window is open: the window closes and the button goes.
+        PlayerItems.Purchase(SpecialOffers.Offer.myGood.tag);
+        Assert.Null(SpecialOffers.Offer);
+        host.Execute("wait 1");
+        Assert.False(GUIManager.IsWindowOpened<UISuperOfferInterface>());
+        Assert.DoesNotContain("UIMainInterface/SpecialOffer", Screen(host));
+        Assert.Empty(Engine.Exceptions);
+    }
 }
