@@ -22,9 +22,10 @@ public class EntityTests : EngineTest {
         Player.Current.level = 3;
         Assert.Equal(EntityData.CanBuyResult.Success, (EntityData.CanBuyResult)house.CanBuy());
 
-        // The bakery needs two houses and five people.
+        // The bakery needs two houses and five people: the three houses' two each.
         var bakery = EntityDatabase.instance[2];
-        Assert.Equal(EntityData.CanBuyResult.FailPoplulationLimit, (EntityData.CanBuyResult)bakery.CanBuy());
+        Assert.Equal(6, Player.Current.Population.Value);
+        Assert.Equal(EntityData.CanBuyResult.Success, (EntityData.CanBuyResult)bakery.CanBuy());
 
         Player.Current.Save();
         // The three houses are saved (beside the map's broken lighthouse, kept as a default entity).

@@ -105,6 +105,8 @@ public class ShopTests : EngineTest {
         Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, @"house \[on the map at \(-6\.5, 0\.0, 0\.5\)\]"));
         Assert.Null(Player.Current.Entities.GetEntity(_e => _e is EntityBuilder));
         Assert.Single(Player.Current.Entities.GetEntities(1));
+        // Its two people move in.
+        Assert.Equal(2, Player.Current.Population.Value);
 
         // Built, it is moved: dropped on a taken place it goes back; on free land, through the confirm.
         host.Execute("drag house field");

@@ -1,3 +1,4 @@
+using Mimenia.SDK.Entities;
 using UnityEngine;
 
 namespace Mimenia.SDK
@@ -12,9 +13,19 @@ namespace Mimenia.SDK
 		[SerializeField]
 		private int value;
 
+		/// <summary>
+		/// The people of the town's buildings that stand (a house's filter value "people"), beside those the save keeps.
+		/// </summary>
 		public int Value
 		{
-			get { return value; }
+			get
+			{
+				int people = value;
+				foreach (EntityBase entity in Player.Entities.GetEntities<EntityBase>())
+					if (!(entity is EntityBuilder))
+						people += entity.EntityData.GetValue("people", 0);
+				return people;
+			}
 		}
 
 		public override JsonObject Serialize()
