@@ -29,6 +29,9 @@ public class ShopTests : EngineTest {
         screen = Screen(host);
         Assert.Contains("UIMainInterface/Level/Number \"2\"", screen);
         Assert.Contains("UIMainInterface/Shop/New/Count \"2\"", screen);
+        // The level-up window takes every tap until it closes.
+        host.Execute("tap UI/UILevelUpInterface/Close");
+        host.Execute("wait 1");
         host.Execute("tap UIMainInterface/Shop");
         host.Execute("tap UI/ShopWindow/Tabs/Factories");
         Assert.Contains("Dragger/Name \"Bakery\"", Screen(host));

@@ -70,6 +70,10 @@ public class TutorialTests : EngineTest {
         host.Execute("wait 4");
         // The welcome dialog's step lets input go only to its Next button, until it is tapped.
         Assert.True(GameCamera.CheckUINoChild(GameObject.Find("HUD/Coins")));
+        // A tap on the main screen is refused meanwhile, and the dialog still waits.
+        host.Execute("tap UIMainInterface/Shop");
+        Assert.Contains("can't tap UIMainInterface/Shop", Output.ToString());
+        Assert.True(UITutorialInterface.IsOpen());
         host.Execute("tap UI/UITutorialInterface/Panel/Bubble/Next");
         host.Execute("wait 1");
         Assert.Equal(GameCamera.Restrictions.None, GameCamera.GetRestrictions());

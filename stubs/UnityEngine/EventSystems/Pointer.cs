@@ -226,19 +226,20 @@ namespace UnityEngine.StandIn {
         }
 
         // ---- what a finger can reach ----
-        /// <summary>Whether a finger can reach the object: active; no CanvasGroup above it blocks raycasts or forbids interaction; in a UI, no disabled Canvas above it, the nearest raycaster above it (if any) enabled, and not only graphics that are not raycast targets.</summary>
+        /// <summary>Whether a finger can reach the object: active; no CanvasGroup above it blocks raycasts or forbids interaction; in a UI, no disabled Canvas above it, the nearest raycaster above it (if any) enabled and hitting it, and not only graphics that are not raycast targets.</summary>
         public static bool CanReceive(GameObject target) {
             if (target == null || !target.activeInHierarchy) return false;
             if (!CanvasGroup.GroupsAllowRaycasts(target.transform) || !CanvasGroup.GroupsAllowInteraction(target.transform)) return false;
             if (!IsUI(target)) return true;
             for (var t = target.transform; t != null; t = t.parent)
                 foreach (var c in t.GetComponents<Canvas>()) if (!c.enabled) return false;
-            // The nearest raycaster above decides: when it is disabled (as a bubble turns its own off), nothing there is hit.
+            // The nearest raycaster above decides: when it is disabled (as a bubble turns its own off), or its raycast
+            // leaves the object out, nothing there is hit.
             for (var t = target.transform; t != null; t = t.parent) {
                 var raycasters = t.GetComponents<BaseRaycaster>();
                 if (raycasters.Length == 0) continue;
                 bool anyEnabled = false;
-                foreach (var r in raycasters) if (r.enabled) anyEnabled = true;
+                foreach (var r in raycasters) if (r.enabled && Hits(r, target)) anyEnabled = true;
                 if (!anyEnabled) return false;
                 break;
             }
@@ -246,6 +247,14 @@ namespace UnityEngine.StandIn {
             if (graphics.Length == 0) return true;
             foreach (var g in graphics) if (g.enabled && g.raycastTarget) return true;
             return false;
+        }
+
+        static bool Hits(BaseRaycaster raycaster, GameObject target) {
+            var data = NewEventData();
+            SetRaycast(data, target);
+            var hits = new List<RaycastResult>();
+            raycaster.Raycast(data, hits);
+            return hits.Exists(h => h.gameObject == target);
         }
 
         /// <summary>An object in a UI: a RectTransform under a Canvas.</summary>

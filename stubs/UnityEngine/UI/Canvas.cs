@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Canvas, RenderMode and CanvasGroup, and UnityEngine.UI.CanvasScaler and GraphicRaycaster: sorting, camera, scale factor and group alpha/interactable/blocksRaycasts as state; a screen-space root canvas's rect is the screen divided by its scale factor.
+// Stand-in for Unity's UnityEngine.Canvas, RenderMode and CanvasGroup, and UnityEngine.UI.CanvasScaler and GraphicRaycaster (which hits the object the finger is on): sorting, camera, scale factor and group alpha/interactable/blocksRaycasts as state; a screen-space root canvas's rect is the screen divided by its scale factor.
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -229,6 +229,10 @@ namespace UnityEngine.UI {
         public BlockingObjects blockingObjects { get { return m_BlockingObjects; } set { m_BlockingObjects = value; } }
         public override int sortOrderPriority { get { var c = GetComponent<Canvas>(); return c != null && c.renderMode == RenderMode.ScreenSpaceOverlay ? c.sortingOrder : base.sortOrderPriority; } }
         public override int renderOrderPriority { get { var c = GetComponent<Canvas>(); return c != null && c.renderMode == RenderMode.ScreenSpaceOverlay ? c.rootCanvas.renderOrder : base.renderOrderPriority; } }
+        /// <summary>The stand-in hits the object the finger is on, which the pointer's raycast names.</summary>
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) {
+            if (eventData.pointerCurrentRaycast.gameObject != null) resultAppendList.Add(eventData.pointerCurrentRaycast);
+        }
         public override Camera eventCamera {
             get {
                 var c = GetComponent<Canvas>();
