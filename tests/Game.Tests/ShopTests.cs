@@ -78,9 +78,10 @@ public class ShopTests : EngineTest {
         Assert.True(Mimenia.SDK.GUI.GUIManager.IsWindowOpened<UIVoteInterface>());
     }
 
-    GameHost DragTheHouseOutOfTheShopOnto(string _area) {
+    GameHost DragTheHouseOutOfTheShopOnto(string _area, string _tab = "Houses") {
         var host = StartPastTutorial();
         host.Execute("tap UIMainInterface/Shop");
+        host.Execute("tap UI/ShopWindow/Tabs/" + _tab);
         host.Execute("drag UI/ShopWindow/Scroll/Items/Item0/Dragger Map/Areas/" + _area);
         host.Execute("wait 1");
         // The drop waits for the confirm prompt.
@@ -96,6 +97,8 @@ public class ShopTests : EngineTest {
         Assert.Equal(50, (int)Player.Current.Items.Coins.Count);
         var site = (EntityBuilder)Player.Current.Entities.GetEntity(_e => _e is EntityBuilder);
         Assert.False(site.IsComplete);
+        // Tapped while it builds, it is selected; once built, a tap still opens it.
+        host.Execute("tap house");
 
         host.Execute("wait 11");
         Assert.True(site.IsComplete);
@@ -114,6 +117,12 @@ public class ShopTests : EngineTest {
         host.Execute("tap UI/UIConfirmBuyEntity/Ok");
         Assert.Equal("(-2.5, 0.0, 4.5)", Player.Current.Entities.GetEntities(1)[0].ViewObjectPosition.ToString());
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ASheepfoldSiteWhoseModelIsTheTentsChildIsBuiltWhereItWasDropped() {
+        var host = DragTheHouseOutOfTheShopOnto("Area0", "Factories");
+        Assert.Contains("sheepfold [on the map at (-6.5, 0.0, -0.5)]", Screen(host));
     }
 
     [Fact]
