@@ -12,6 +12,7 @@ using UnityEngine;
 /// <summary>
 /// Елка-копилка, награда выдается при накоплении определенного предмета
 /// </summary>
+[RequireComponent(typeof(ComponentJobQueue))]
 public class EntityChristmasTree : Mimenia.SDK.Entities.EntityBase
 {
     public event Action OnRewardReady;

@@ -284,4 +284,45 @@ public class TownTests : EngineTest {
         Assert.Equal(1, Mimenia.SDK.Tutorial.Tutorials.PlayeCount(tutorial));
         Assert.Empty(Engine.Exceptions);
     }
+    [Fact]
+    public void TheChristmasTreeFillsWithTheJoyOfTheSnowmansOrderAndATapPaysItsGeneratorsReward() {
+        var host = StartPastTutorial();
+        var tree = Player.Current.Entities.GetEntity<EntityChristmasTree>();
+        Assert.Equal(30, tree.JoyNeeded);
+        var presents = tree.ViewObject.GetComponentsInChildren<ChristmasTreePresent>(true);
+        Assert.False(presents[0].gameObject.activeSelf);
+        Assert.False(tree.TryTakeReward());
+
+        host.Execute("wait 1");
+        host.Execute("tap snowman");
+        host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
+        host.Execute("wait 3");
+        Assert.Contains("HUD/Joy/Count \"30\"", Screen(host));
+        Assert.True(tree.RewardReady);
+        Assert.True(presents[0].gameObject.activeSelf);
+
+        int planks = Items.ItemCount(20);
+        host.Execute("tap christmastree");
+        host.Execute("wait 3");
+        Assert.Equal(planks + 2, Items.ItemCount(20));
+        Assert.Equal(0, tree.JoyCurrent);
+        Assert.False(tree.RewardReady);
+        // A decoration of its job queue's recipes turns a bread into joy.
+        Items.AddItem(12, 1, null, StatisticTag.NONE, ProcessMethod.DirectCount);
+        Assert.True(tree.UseDecoration(12));
+        Assert.Equal(10, tree.JoyCurrent);
+        Assert.False(tree.UseDecoration(12));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ATapOnALockedTileShowsTheLevelNeeded() {
+        var host = StartPastTutorial();
+        Assert.Equal(2, Player.Current.Entities.GetEntities<EntityLocked>().Count);
+        host.Execute("tap locked");
+        Assert.Contains("SoaringText/Text \"Level " + (PlayerExperience.instance.levels.Length + 1) + " needed\"", Screen(host));
+        Player.Current.Save(true);
+        StartGame();
+        Assert.Equal(2, Player.Current.Entities.GetEntities<EntityLocked>().Count);
+    }
 }

@@ -111,11 +111,14 @@ namespace Mimenia.SDK
 
 		public DateTime LastSave { get; private set; }
 
+		/// <summary>
+		/// Kept once found, so that the entities going with the player's object still reach it.
+		/// </summary>
 		public PlayerItems Items
 		{
 			get
 			{
-				if (items == null)
+				if (ReferenceEquals(items, null))
 					items = GetComponent<PlayerItems>();
 				return items;
 			}
