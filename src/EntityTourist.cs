@@ -133,9 +133,10 @@ public class EntityTourist : EntityNPC
     private void TakeQuest(bool _sendTo = true)
     {
         if (Quest != null || animRoutine != null || QuestsComplete >= QuestsMax) return;
-        // GetRandom on an empty filtered list is passed straight to SendTo, which then
-        // dereferences it.
-        SendTo(freeTargets.FindAll(t=>t.CanGetTask()).GetRandom(), _sendTo);
+        // The target it walked to (claimed by TrySendToQuest), else a free one that has a task.
+        var target = currentTarget ?? freeTargets.FindAll(t=>t.CanGetTask()).GetRandom();
+        if (target != null)
+            SendTo(target, _sendTo);
     }
 
     private void OnTaskChanged()
@@ -321,8 +322,15 @@ public class EntityTourist : EntityNPC
         }
         else
         {
-            CurrentEntityState = EntityState.IDLE;
-            OnStop(unit);
+            // It hears its unit's stops again (the citizens' window stopped it) and, its target freed (a
+            // rejected order's too), walks to its next order.
+            FreeCurrentTarget();
+            ApplyOnStop();
+            if (!TrySendToQuest(false))
+            {
+                CurrentEntityState = EntityState.IDLE;
+                OnStop(unit);
+            }
         }
     }
 

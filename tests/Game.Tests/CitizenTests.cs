@@ -42,8 +42,6 @@ public class CitizenTests : EngineTest {
         var host = StartPastTutorial();
         var zone = EntityBase.Create(EntityDatabase.instance[63], new Vector3(-6, 0, -6));
         zone.ViewObjectCreate();
-        Player.Current.Save(true);
-        host = StartGame();
         host.Execute("wait 10");
         var tourist = Player.Current.Entities.GetEntity<EntityTourist>();
         var order = tourist.Quest;
@@ -58,7 +56,15 @@ public class CitizenTests : EngineTest {
         Assert.Equal(QuestState.Complete, order.state);
         Assert.Equal(1, tourist.QuestsComplete);
         Assert.True(Player.Current.Entities.GetEntity<EntityTradeZone>().CanGetTask());
+
+        // It takes the zone's next order, and after the last (MaxTaskAsked, 2) goes home.
+        host.Execute("wait 10");
+        Assert.NotNull(tourist.Quest);
+        host.Execute("tap tourist");
+        Give(tourist.Quest);
+        host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
         host.Execute("wait 5");
+        Assert.Equal(EntityState.MOVE, tourist.CurrentEntityState);
         Assert.Empty(UnityEngine.StandIn.Engine.Exceptions);
     }
 
