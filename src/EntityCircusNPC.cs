@@ -36,9 +36,10 @@ public class EntityCircusNPC : EntityCustomer
     protected override void OnViewEnable()
     {
         settings = this.GetViewComponent<EntityCircusNPCSettings>();
+        // The view's unit first, which the happy animation stops.
+        base.OnViewEnable();
         // Owner is passed even when null; the flag is then false.
         RefreshPath(Owner, Owner != null && Owner.IsAllComplete);
-        base.OnViewEnable();
     }
 
     protected override void OnViewDisable()

@@ -58,4 +58,43 @@ public class FestivalTests : EngineTest {
         Assert.False(festival.Sell(new List<Item>()));
         Assert.True(festival.IsAvailable);
     }
+    [Fact]
+    public void TheCircusOrdersInItsBoxesPayEachRewardStepOnceAndItsClownTakesTheShowPathWhenAllAreDone() {
+        var host = StartPastTutorial();
+        host.Execute("wait 1");
+        var circus = Player.Current.Entities.GetEntity<EntityCircus>();
+        // The clown shows from level 3.
+        var clown = Player.Current.Entities.GetEntity<EntityCircusNPC>();
+        Assert.Null(clown.ViewObject);
+        Player.Current.level = 3;
+        clown.ViewObjectCreate();
+        var view = circus.ViewObject.GetComponent<EntityCircusView>();
+        Assert.Equal(4, circus.Tasks.Length);
+        Assert.Same(circus.Tasks[3], view.GetBox(3).Quest);
+        var walk = typeof(EntityCustomer).GetField("walkPath", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        System.Func<UnitPath> show = () => clown.ViewObject.GetComponent<EntityCircusNPCSettings>().ShowPath.Path;
+        Assert.NotSame(show(), walk.GetValue(clown));
+
+        var steps = new List<int>();
+        for (int i = 0; i < 4; i++) {
+            foreach (var task in circus.Tasks[i].tasks)
+                Items.AddItem(task.itemID, task.itemCount, null, Mimenia.SDK.Plugins.StatisticTag.NONE, ProcessMethod.DirectCount);
+            var reward = circus.Rewards[i < 2 ? 0 : 1].tasks[0];
+            int held = Items.ItemCount(reward.itemID);
+            CloseLevelUps(host);
+            host.Execute("tap circus/Boxes/P" + i + "/Box(Clone)");
+            Assert.Equal(Mimenia.SDK.Quests.QuestState.Complete, circus.Tasks[i].state);
+            if (Items.ItemCount(reward.itemID) >= held + reward.itemCount)
+                steps.Add(i);
+        }
+        // The first step pays at the second order, the second at the fourth; a step paid pays no more.
+        Assert.Equal(new[] { 1, 3 }, steps);
+        Assert.True(circus.IsAllComplete);
+        Assert.Same(show(), walk.GetValue(clown));
+        CloseLevelUps(host);
+        host.Execute("tap circus");
+        host.Execute("screen");
+        Assert.Contains("SoaringText/Text \"The circus comes back tomorrow\"", Output.ToString());
+        Assert.Empty(UnityEngine.StandIn.Engine.Exceptions);
+    }
 }

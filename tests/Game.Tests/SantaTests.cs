@@ -22,10 +22,13 @@ public class SantaTests : EngineTest {
         return Player.Current.Entities.GetEntity<EntitySanta>();
     }
 
-    /// <summary>The sleds pend an order's rewards (their data's DoPendRewards): a tap once the sleigh is back collects them, and Santa comes.</summary>
-    static void CollectOnTheSleds(GameHost _host) {
+    /// <summary>The sleds pend an order's rewards (their data's DoPendRewards): collected once the sleigh is back (a tap, or the board's own call where people walking by could take the tap), they bring Santa.</summary>
+    static void CollectOnTheSleds(GameHost _host, bool _tap = false) {
         _host.Execute("wait 5");
-        _host.Execute("tap sleds");
+        if (_tap)
+            _host.Execute("tap sleds");
+        else
+            Player.Current.Entities.GetEntity<EntitySleds>().TakeRewards();
         _host.Execute("wait 3");
         CloseLevelUps(_host);
     }
@@ -61,7 +64,7 @@ public class SantaTests : EngineTest {
         host.Execute("wait 1");
         host.Execute("tap UI/UIOrdersInterface/Detail/Send");
         Assert.True(sleds.GotRewards);
-        CollectOnTheSleds(host);
+        CollectOnTheSleds(host, true);
         Assert.False(sleds.GotRewards);
 
         var santa = Player.Current.Entities.GetEntity<EntitySanta>();
