@@ -254,8 +254,20 @@ namespace UnityEngine.StandIn {
         }
 
         // ---- where things are on screen (a plain estimate) ----
-        /// <summary>The screen point a finger touches the object at: its rect's centre for a screen-space UI object, else its position through Camera.main.</summary>
-        public static Vector2 ScreenPoint(GameObject go) { return ScreenRect(go).center; }
+        /// <summary>The screen point a finger touches the object at: its rect's centre for a screen-space UI object, else its position through Camera.main
+        /// or, when another object hides that point, the middle or the top of its collider where the camera sees it.</summary>
+        public static Vector2 ScreenPoint(GameObject go) {
+            var point = ScreenRect(go).center;
+            var cam = Camera.main;
+            var collider = go != null && !(go.transform is RectTransform) ? go.GetComponentInChildren<Collider>() : null;
+            if (cam == null || collider == null) return point;
+            var b = collider.bounds;
+            foreach (var world in new[] { go.transform.position, b.center, b.center + Vector3.up * b.extents.y }) {
+                Vector2 p = cam.WorldToScreenPoint(world);
+                if (!Physics.Raycast(cam.ScreenPointToRay(p), out var hit) || hit.collider.transform.IsChildOf(go.transform)) return p;
+            }
+            return point;
+        }
 
         /// <summary>
         /// The object's rect on screen, in pixels from the bottom left. A UI object's rect is placed by its anchors and
