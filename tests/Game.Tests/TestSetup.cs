@@ -12,6 +12,8 @@ public abstract class EngineTest {
         UnityEngine.PlayerPrefs.DeleteAll();
         UnityEngine.PlayerPrefs.Save();
         File.Delete(ProfileServer.KeepPath);
+        // The banner router's countdown to its window is static: each test's start arms it anew, as a fresh program's does.
+        typeof(Mimenia.SDK.BannerRouter.BannerRouter).GetField("_timer", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, float.MaxValue);
     }
 
     /// <summary>Starts the game as the host does, writing what it prints into Output.</summary>
