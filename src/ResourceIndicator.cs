@@ -23,28 +23,29 @@ public class ResourceIndicator : MonoBehaviour
     private int steps;
 
     /// <summary>
-    /// The count shows the home player's as it is loaded, and at the start.
+    /// The count shows the home player's as it is loaded, at the start, and at once for a change
+    /// that flies to no indicator. An indicator outside the HUD (the main screen's) shows the
+    /// count as the items land on the HUD's.
     /// </summary>
     void Start()
     {
         Player.OnLoaded += OnLoaded;
-        PlayerItems.ItemsUpdatedEventGlobal += OnItemsUpdated;
+        PlayerItems.OnCountShown += OnCountShown;
+        if (GetComponentInParent<HUD>() == null)
+            HUD.OnAnimationEnd += OnCountShown;
         Refresh();
     }
 
     void OnDestroy()
     {
         Player.OnLoaded -= OnLoaded;
-        PlayerItems.ItemsUpdatedEventGlobal -= OnItemsUpdated;
+        PlayerItems.OnCountShown -= OnCountShown;
+        HUD.OnAnimationEnd -= OnCountShown;
     }
 
-    /// <summary>
-    /// Only the coins spent fly out of their indicator and count down there; the other spendings
-    /// show at once.
-    /// </summary>
-    void OnItemsUpdated(Player _player, int _id, int _count, Mimenia.SDK.Plugins.StatisticTag _tag)
+    void OnCountShown(int _id)
     {
-        if (_count < 0 && _id != ItemDatabase.instance.basicCurrencyId && _player.IsCurrent() && Shows(_id))
+        if (Shows(_id))
             Refresh();
     }
 

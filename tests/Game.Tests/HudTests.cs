@@ -24,7 +24,10 @@ public class HudTests : EngineTest {
         items.AddItem(1, 50, null, StatisticTag.NONE);
         Assert.Contains("HUD/Coins/Count \"100\"", Screen(host));
         host.Execute("wait 3");
-        Assert.Contains("HUD/Coins/Count \"150\"", Screen(host));
+        screen = Screen(host);
+        Assert.Contains("HUD/Coins/Count \"150\"", screen);
+        // The main screen's count is the same once the coins land.
+        Assert.Contains("UIMainInterface/Coins/Count \"150\"", screen);
 
         var shop = new GameObject("Shop");
         shop.transform.position = new Vector3(200, 100, 0);
@@ -37,5 +40,25 @@ public class HudTests : EngineTest {
         Assert.Contains("HUD/Gems/Count \"3\"", screen);
         Assert.Contains("HUD/Storages/StorageIndicator(Clone)/Count \"6/50\"", screen);
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AChangeThatFliesNoIconShowsAtOnceAndSoaringTextTellsTheGain() {
+        var host = StartPastTutorial();
+        var items = Player.Current.Items;
+        var shop = new GameObject("Shop");
+        items.AddItem(2, 1, shop, StatisticTag.NONE, ProcessMethod.NoCheck, DisplayType.Hidden);
+        Assert.Contains("HUD/Gems/Count \"6\"", Screen(host));
+        items.AddItem(2, 1, shop, StatisticTag.NONE, ProcessMethod.NoCheck, DisplayType.NoFloatingIcon);
+        Assert.Contains("HUD/Gems/Count \"7\"", Screen(host));
+        items.AddItem(2, 1, null, StatisticTag.NONE, ProcessMethod.DirectCount);
+        Assert.Contains("UIMainInterface/Gems/Count \"8\"", Screen(host));
+
+        items.AddItem(1, 10, shop, StatisticTag.NONE, ProcessMethod.SoaringText);
+        var screen = Screen(host);
+        Assert.Contains("SoaringText/Text \"+10 Coins\"", screen);
+        Assert.Contains("HUD/Coins/Count \"100\"", screen);
+        host.Execute("wait 3");
+        Assert.Contains("HUD/Coins/Count \"110\"", Screen(host));
     }
 }

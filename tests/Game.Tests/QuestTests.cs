@@ -55,11 +55,16 @@ public class QuestTests : EngineTest {
         Deliver(board, board.Tasks[0]);
         Player.Current.Save(true);
 
-        StartGame();
+        var host = StartGame();
         board = Player.Current.Entities.GetEntity<EntityBoard>();
         int gems = Player.Current.Items.ItemCount(2);
         Deliver(board, board.Tasks[1]);
         Assert.Equal(gems + 5, Player.Current.Items.ItemCount(2));
+        // The quest's reward shows on the HUD and the main screen.
+        host.Execute("wait 3");
+        host.Execute("screen");
+        Assert.Contains("HUD/Gems/Count \"" + (gems + 5) + "\"", Output.ToString());
+        Assert.Contains("UIMainInterface/Gems/Count \"" + (gems + 5) + "\"", Output.ToString());
         Player.Current.Save(true);
         StartGame();
         Assert.True(Player.Current.Quests.IsPlayingOrComplete(QuestDatabase.Instance[1]));

@@ -179,6 +179,12 @@ namespace Mimenia.SDK.Items
 		public static event Action<Player, int, int, StatisticTag> ItemsUpdatedEventGlobal;
 
 		/// <summary>
+		/// (id): a change of the home player's item that flies to no indicator (hidden, without a
+		/// floating icon, a direct count, goods spent), so its count shows at once.
+		/// </summary>
+		public static event Action<int> OnCountShown;
+
+		/// <summary>
 		/// A bank bundle bought, after its goods are given.
 		/// </summary>
 		public static event Action<VirtualGood> OnGlobalPurchased;
@@ -355,6 +361,9 @@ namespace Mimenia.SDK.Items
 				experience |= item.id == ItemDatabase.instance.expId;
 			}
 
+			if ((_method & ProcessMethod.SoaringText) != 0 && Player.IsCurrent() && SoaringText.instance != null)
+				SoaringText.instance.Init(string.Join(" ", list.ConvertAll(_i => "+" + _i.Count + " " + _i.Data.name.Localize())));
+
 			bool quiet = (_method & ProcessMethod.DirectCount) == ProcessMethod.DirectCount;
 			if (experience && !quiet && Player.IsCurrent())
 				PlayerExperience.check();
@@ -395,10 +404,13 @@ namespace Mimenia.SDK.Items
 			bool first = item.Count == 0;
 			item.Count = item.Count + _count;
 
-			if ((_method & ProcessMethod.DirectCount) == ProcessMethod.DirectCount)
-				return;
-
-			if (_display != DisplayType.Hidden)
+			bool direct = (_method & ProcessMethod.DirectCount) == ProcessMethod.DirectCount;
+			if (direct || _display == DisplayType.Hidden)
+			{
+				if (Player.IsCurrent())
+					OnCountShown.Execute(_id);
+			}
+			else
 			{
 				var effect = new OnItemUpdateStack(_id, _count, _source, _display, first && _count > 0);
 				if (delayedEffects.Count > 0)
@@ -407,6 +419,8 @@ namespace Mimenia.SDK.Items
 					ShowEffect(effect);
 			}
 
+			if (direct)
+				return;
 			if (ItemsUpdatedEvent != null)
 				ItemsUpdatedEvent(_id, _count, _tag);
 			if (OnGlobalItemsUpdate != null)
@@ -472,14 +486,19 @@ namespace Mimenia.SDK.Items
 
 		/// <summary>
 		/// The home player's changes fly on the HUD between the source and the item's indicator:
-		/// gains to it, spendings from it; without a source, from or to the HUD's middle.
+		/// gains to it, spendings from it; without a source, or as a Popup, from or to the HUD's
+		/// middle. A change without a floating icon shows its count at once.
 		/// </summary>
 		private void ShowEffect(OnItemUpdateStack _effect)
 		{
 			if (HUD.instance == null || !Player.IsCurrent() || _effect.Count == 0)
 				return;
+			if (_effect.Display == DisplayType.NoFloatingIcon || _effect.Count < 0 && _effect.ID != ItemDatabase.instance.basicCurrencyId)
+				OnCountShown.Execute(_effect.ID);
+			if (_effect.Display == DisplayType.NoFloatingIcon)
+				return;
 
-			GameObject source = _effect.Object;
+			GameObject source = _effect.Display == DisplayType.Popup ? null : _effect.Object;
 			if (_effect.Count > 0)
 			{
 				if (source != null)
