@@ -27,7 +27,9 @@ public class EntityCircusNPC : EntityCustomer
 
     private void RefreshPath(EntityCircus _entityCircus, bool _b)
     {
-        // Needs settings from the view; it is null while the view is disabled.
+        // The paths are the view's: without it, OnViewEnable sets them when it shows.
+        if (settings == null)
+            return;
         walkPath = (_b ? settings.ShowPath : settings.NormalPath).Path;
         if(_b)
             PlayHappy();
