@@ -139,6 +139,25 @@ public class ShopTests : EngineTest {
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Fact]
+    public void ASiteBuildingWhenTheGameQuitsIsANotificationAtItsFinishWhichAStartClears() {
+        var host = DragTheHouseOutOfTheShopOnto("Area0");
+        var site = Player.Current.Entities.GetEntity<EntityBuilder>();
+        long left = site.GetData<Mimenia.SDK.Entities.ComponentJobQueueData>().GetCurrentJob().endingTime - Mimenia.SDK.Tools.Clocks.time;
+        host.Execute("quit");
+        var reminder = Assert.Single(Mimenia.Native.LocalNotifications.Scheduled);
+        Assert.Equal("Your House is built! Come and see it.", reminder.Text);
+        Assert.InRange((reminder.FireTime - System.DateTime.Now).TotalSeconds, left - 2, left + 1);
+        StartGame();
+        Assert.Empty(Mimenia.Native.LocalNotifications.Scheduled);
+
+        // Once its time has passed, the site has nothing left to remind of.
+        host = DragTheHouseOutOfTheShopOnto("Area0");
+        host.Execute("wait " + (left + 1));
+        host.Execute("quit");
+        Assert.Empty(Mimenia.Native.LocalNotifications.Scheduled);
+    }
+
     /// <summary>A start past the start tutorial at that level, the daily bonus taken last at that place of its row that many days ago.</summary>
     GameHost StartDaily(int level, int place = 0, int daysAgo = -1) {
         string daily = daysAgo < 0 ? "" : ", \"ent\": {\"e\": [{\"eid\": 8, \"id\": 97, \"p\": " + place + ", \"t\": " + (Mimenia.SDK.Tools.Clocks.time - 86400 * daysAgo) + "}]}";
