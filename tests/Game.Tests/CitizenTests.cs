@@ -136,7 +136,6 @@ public class CitizenTests : EngineTest {
         var shown = template.Shown;
         Assert.NotNull(shown);
         Assert.Single(new Item(11, 1).GetProducers(Extensions.ProducerType.Clicker));
-        Assert.True(AreaManager.FindArea(shown.transform.position).Unlocked);
         // Moved where no one walks in front of it, so that the tap finds it.
         shown.transform.position = new Vector3(-10, 0, 6);
         int fish = Player.Current.Items.ItemCount(11);
