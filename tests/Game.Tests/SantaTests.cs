@@ -43,6 +43,8 @@ public class SantaTests : EngineTest {
         host.Execute("wait 1");
         host.Execute("tap UI/ShopWindow/Tabs/Special");
         host.Execute("wait 1");
+        host.Execute("drag UI/ShopWindow/Scroll/Items/Item5/Dragger UI/ShopWindow/Scroll/Items/Item0/Dragger");
+        host.Execute("wait 1");
         host.Execute("screen");
         var item = System.Text.RegularExpressions.Regex.Match(Output.ToString(), @"(UI/ShopWindow/Scroll/Items/Item\d+/Dragger)/Name ""Sleds""");
         Assert.True(item.Success);

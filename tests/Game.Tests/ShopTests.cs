@@ -38,6 +38,14 @@ public class ShopTests : EngineTest {
         // The people of the town are not sold.
         host.Execute("tap UI/ShopWindow/Tabs/Special");
         Assert.DoesNotContain("Dragger/Name \"Customer\"", Screen(host));
+        // Six rows show; scrolled, the last entries come into view, each keeping its row while the tab is open.
+        Assert.DoesNotContain("Item7/Dragger/Name", Screen(host));
+        host.Execute("drag UI/ShopWindow/Scroll/Items/Item5/Dragger UI/ShopWindow/Scroll/Items/Item0/Dragger");
+        host.Execute("wait 1");
+        screen = Screen(host);
+        Assert.Contains("UI/ShopWindow/Scroll/Items/Item7/Dragger/Name \"Festival\"", screen);
+        Assert.Contains("UI/ShopWindow/Scroll/Items/Item2/Dragger/Name \"Port\"", screen);
+        Assert.DoesNotContain("Item0/Dragger", screen);
         host.Execute("tap UI/ShopWindow/Close");
 
         // With the houses it needs, the bakery waits for the people it needs.

@@ -3,12 +3,15 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Mimenia.SDK.GUI
 {
 	/// <summary>
 	/// A scrolling list of many entries drawn with a few rows: only the entries in view have a row;
-	/// rows that leave the view are hidden and reused for the entries that come into it.
+	/// rows that leave the view are hidden and reused for the entries that come into it. The list is
+	/// the content of its ScrollRect, as long as all its entries, and follows its scrolling; a row is
+	/// named after its entry's place in the list.
 	/// </summary>
 	public class PooledScrollPanel : MonoBehaviour
 	{
@@ -23,16 +26,56 @@ namespace Mimenia.SDK.GUI
 		readonly Dictionary<int, IPooledScrollPanelItem> shown = new Dictionary<int, IPooledScrollPanelItem>();
 		readonly List<IPooledScrollPanelItem> free = new List<IPooledScrollPanelItem>();
 
+		ScrollRect scroll;
+
 		void Awake()
 		{
 			prefab.SetActive(false);
+			scroll = GetComponentInParent<ScrollRect>();
+			if (scroll != null)
+				scroll.onValueChanged.AddListener(_position => Follow());
+		}
+
+		/// <summary>
+		/// From one row to the next: down a vertical list, right along a horizontal one.
+		/// </summary>
+		Vector2 Step
+		{
+			get
+			{
+				Vector2 size = ((RectTransform) prefab.transform).rect.size;
+				return scroll != null && !scroll.vertical ? new Vector2(size.x, 0) : new Vector2(0, -size.y);
+			}
+		}
+
+		/// <summary>
+		/// Where the scroll stands along the list, from 0 at its start to 1 at its end.
+		/// </summary>
+		float Position
+		{
+			get { return scroll.vertical ? 1 - scroll.verticalNormalizedPosition : scroll.horizontalNormalizedPosition; }
+			set
+			{
+				if (scroll.vertical) scroll.verticalNormalizedPosition = 1 - value;
+				else scroll.horizontalNormalizedPosition = value;
+			}
 		}
 
 		public void Set(IList _data)
 		{
 			Clear();
 			data = _data;
+			var content = (RectTransform) transform;
+			Vector2 length = Step * data.Count;
+			content.sizeDelta = new Vector2(length.x != 0 ? Mathf.Abs(length.x) : content.sizeDelta.x, length.y != 0 ? Mathf.Abs(length.y) : content.sizeDelta.y);
 			ScrollTo(0);
+		}
+
+		void Follow()
+		{
+			int shownFirst = Mathf.RoundToInt(Position * Mathf.Max(0, data.Count - visibleCount));
+			if (shownFirst != first)
+				Place(shownFirst);
 		}
 
 		public void Clear()
@@ -46,7 +89,17 @@ namespace Mimenia.SDK.GUI
 		/// </summary>
 		public void ScrollTo(int _index)
 		{
-			first = Mathf.Clamp(_index, 0, Mathf.Max(0, data.Count - visibleCount));
+			Place(_index);
+			if (scroll != null && data.Count > visibleCount)
+				Position = (float) first / (data.Count - visibleCount);
+		}
+
+		/// <summary>
+		/// Gives the entries from that index on the rows in view, each at its place in the list.
+		/// </summary>
+		void Place(int _first)
+		{
+			first = Mathf.Clamp(_first, 0, Mathf.Max(0, data.Count - visibleCount));
 			foreach (var index in shown.Keys.ToArray())
 			{
 				if (index < first || index >= first + visibleCount) Hide(index);
@@ -55,6 +108,7 @@ namespace Mimenia.SDK.GUI
 			{
 				if (!shown.ContainsKey(i)) Show(i);
 				shown[i].transform.SetSiblingIndex(i - first + 1);
+				((RectTransform) shown[i].transform).anchoredPosition = Step * i;
 			}
 		}
 
@@ -82,8 +136,8 @@ namespace Mimenia.SDK.GUI
 			else
 			{
 				item = Instantiate(prefab, transform, false).GetComponent<IPooledScrollPanelItem>();
-				item.gameObject.name = prefab.name + (shown.Count + free.Count);
 			}
+			item.gameObject.name = prefab.name + _index;
 			item.Data = data[_index];
 			item.gameObject.SetActive(true);
 			item.OnShow();
