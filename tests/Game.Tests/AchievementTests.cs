@@ -13,7 +13,7 @@ using Xunit;
 
 /// <summary>
 /// The achievements (Player.Achievements, from level 3): 0 opens areas (1, 2, 3; 5 gems first),
-/// 1 builds houses, 2 collects bread (id 12), 3 orders of the board, 4 counts rubbish cleared, 5 the daily bonus's row, 6 friends; the hall of fame (entity 80) shows one ready. And the roulette.
+/// 1 builds houses, 2 collects bread (id 12), 3 orders of the board, 4 counts the garbage cleared, 5 the daily bonus's row, 6 friends; the hall of fame (entity 80) shows one ready. And the roulette.
 /// </summary>
 public class AchievementTests : EngineTest {
     static Achievement Achievement(int _index) { return Player.Current.Achievements.Achivements[_index]; }
@@ -80,11 +80,12 @@ public class AchievementTests : EngineTest {
         EntityBuilder.CreateStatic(EntityDatabase.instance[2], new Vector3(-6, 0, -4)).Build();
         Assert.Equal(1, Achievement(1).progress);
 
-        // Each stage of the rubbish (entity 22) cleared counts.
-        var rubbish = (EntityCollectable)Place(host, 22);
+        // Each stage of the map's garbage (entity 92, a Clicker) cleared counts.
+        var garbage = (EntityCollectable)Player.Current.Entities.GetEntityByID(92);
         items.AddItem(21, 2, null, StatisticTag.NONE);
-        rubbish.Collect(false);
-        rubbish.Collect(false);
+        garbage.Collect(false);
+        host.Execute("wait 1");
+        garbage.Collect(false);
         Assert.Equal(2, Achievement(4).progress);
 
         // An order of the board delivered (a Bundle order).
