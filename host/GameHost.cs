@@ -107,11 +107,18 @@ public class GameHost {
             case "screen":
                 PrintScreen();
                 break;
+            case "turn":
+                // The device turned between landscape and portrait.
+                int width = Screen.width;
+                Screen.width = Screen.height;
+                Screen.height = width;
+                Engine.Step();
+                break;
             case "quit":
                 Quit();
                 return false;
             default:
-                output.WriteLine("commands: tap PATH, drag PATH PATH, wait SECONDS, screen, quit");
+                output.WriteLine("commands: tap PATH, drag PATH PATH, wait SECONDS, screen, turn, quit");
                 break;
         }
         if (Application.hasQuit) Quit();
@@ -153,6 +160,7 @@ public class GameHost {
             foreach (var root in scene.GetRootGameObjects().Where(g => g.activeInHierarchy))
                 foreach (var line in Describe(root.transform)) output.WriteLine("  " + line);
         }
+        if (Camera.main != null) output.WriteLine("camera at " + Camera.main.transform.position);
     }
 
     static IEnumerable<string> Describe(Transform t) {

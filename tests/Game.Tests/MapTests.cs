@@ -168,4 +168,23 @@ public class MapTests : EngineTest {
         StartGame();
         Assert.True(Player.Current.Entities.GetEntity("house").GetData<ComponentMapObjectData>().IsFlipped);
     }
+    [Fact]
+    public void TurningTheDeviceSetsTheCamerasZoomLimitsForPortraitAndBackForLandscape() {
+        var host = StartPastTutorial();
+        var camera = GameCamera.instance.transform;
+        // The camera looks down at 45°: its height is its distance over the square root of 2.
+        float Distance() { return camera.position.y * Mathf.Sqrt(2); }
+        host.Execute("wait 1");
+        Assert.Equal(19, Distance(), 1);
+        host.Execute("turn");
+        host.Execute("wait 1");
+        Assert.Equal(26, Distance(), 1);
+        GameCamera.instance.Zoom(GameCamera.ZoomLevel.Close, false);
+        Assert.Equal(Mathf.Lerp(12, 40, 0.35f), Distance(), 1);
+        host.Execute("turn");
+        host.Execute("wait 1");
+        Assert.Equal(19, Distance(), 1);
+        GameCamera.instance.Zoom(GameCamera.ZoomLevel.Close, false);
+        Assert.Equal(Mathf.Lerp(8, 30, 0.25f), Distance(), 1);
+    }
 }
