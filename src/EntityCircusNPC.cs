@@ -27,7 +27,9 @@ public class EntityCircusNPC : EntityCustomer
 
     private void RefreshPath(EntityCircus _entityCircus, bool _b)
     {
-        // Needs settings from the view; it is null while the view is disabled.
+        // The paths are the view's: without it, OnViewEnable sets them when it shows.
+        if (settings == null)
+            return;
         walkPath = (_b ? settings.ShowPath : settings.NormalPath).Path;
         if(_b)
             PlayHappy();
@@ -36,9 +38,10 @@ public class EntityCircusNPC : EntityCustomer
     protected override void OnViewEnable()
     {
         settings = this.GetViewComponent<EntityCircusNPCSettings>();
+        // The view's unit first, which the happy animation stops.
+        base.OnViewEnable();
         // Owner is passed even when null; the flag is then false.
         RefreshPath(Owner, Owner != null && Owner.IsAllComplete);
-        base.OnViewEnable();
     }
 
     protected override void OnViewDisable()
