@@ -63,6 +63,11 @@ public class EntityDaily : EntityBase
 		get { return collectTime == 0 ? -1 : (int) (ToDay(Clocks.time) - ToDay(collectTime)).TotalDays; }
 	}
 
+	/// <summary>
+	/// Kept off the map whatever its level; an old profile's conversion shows it.
+	/// </summary>
+	public bool IsForcedHidden { get; set; }
+
 	public bool IsCollected
 	{
 		get { return DaysSinceCollect == 0; }

@@ -33,6 +33,8 @@ public class EntityDatabase : Database
 	public interface IUnlockable
 	{
 		int GetUnlockLevel();
+
+		bool IsRepaired { get; set; }
 	}
 
 	public class CapacityIncrease

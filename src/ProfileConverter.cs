@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.Items;
 using Mimenia.SDK.Networking;
 using Mimenia.SDK.Plugins;
 using UnityEngine;
@@ -331,7 +332,7 @@ public static class ProfileConverter
         var storeEnt = Player.Current.Entities.GetEntity("store");
         if (storeEnt != null)
         {
-            storage.SetField("ID", new JSONObject(storeEnt.IDLocal));
+            storage.SetField("ID", new JSONObject(storeEnt.ID));
         }
 
         entities.Add(storage);
@@ -340,7 +341,7 @@ public static class ProfileConverter
         var homeEnt = Player.Current.Entities.GetEntity("House");
         if (homeEnt != null)
         {
-            home.SetField("ID", new JSONObject(homeEnt.IDLocal));
+            home.SetField("ID", new JSONObject(homeEnt.ID));
         }
 
         entities.Add(home);
@@ -451,7 +452,7 @@ public static class ProfileConverter
 
                                 if (drops.Count > 0)
                                 {
-                                    dataJobs.SetDrop(drops);
+                                    dataJobs.SetDrop(drops.ToArray());
                                 }
                             }
                             else
@@ -480,7 +481,7 @@ public static class ProfileConverter
         // do not clash.
         Player.Current.Entities.RecalculateMaxID();
 
-        List<EntityBase> ents = Player.Current.Entities.GetEntities();
+        List<EntityBase> ents = Player.Current.Entities.GetEntities<EntityBase>();
 
         // Runs backwards because entities are destroyed while the list is walked.
         for (int a = ents.Count - 1; a >= 0; a--)

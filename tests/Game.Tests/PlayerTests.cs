@@ -189,4 +189,52 @@ public class PlayerTests : EngineTest {
         Assert.Equal("home", PlayerData.Get<string>("note"));
         Assert.Equal(120, (int)player.Items.Coins.Count);
     }
+
+    /// <summary>The save an earlier version of the game left: PlayerPrefs "data" (and "work_data").</summary>
+    static void OldSave(int _level, string _entities) {
+        var profile = "{\"lang\": \"en\", \"ver\": \"1.4.2\", \"profile\": {\"level\": " + _level + ", \"experience\": 400}, "
+            + "\"items\": [{\"type\": \"wheat\", \"count\": 20}], \"entities\": " + _entities + "}";
+        PlayerPrefs.SetString("data", profile);
+        PlayerPrefs.SetString("work_data", "1");
+        PlayerPrefs.Save();
+    }
+
+    [Fact]
+    public void AnOldProfileComesUpInTheNewOneWithItsLevelAndItemsAndItsKeysGo() {
+        OldSave(6, "[]");
+        var player = Start();
+        Assert.Equal(6, player.level);
+        // The old experience was the total: the needs of levels 1 to 5 (10 + 30 + 60 + 100 + 150) are taken off.
+        Assert.Equal(50, (int)player.Items.Experience.Count);
+        Assert.Equal(30, player.Items.ItemCount(Wheat));
+        Assert.False(PlayerPrefs.HasKey("data"));
+        Assert.False(PlayerPrefs.HasKey("work_data"));
+        Assert.True(player.Quests.IsPlayingOrComplete((QuestData)QuestDatabase.Instance.entries[0]));
+        Assert.Equal(6, Restart().level);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AnOldProfileBelowLevelFiveStartsFreshAndItsKeysGo() {
+        OldSave(4, "[]");
+        var player = Start();
+        Assert.Equal(1, player.level);
+        Assert.Equal(10, player.Items.ItemCount(Wheat));
+        Assert.False(PlayerPrefs.HasKey("data"));
+        Assert.False(PlayerPrefs.HasKey("work_data"));
+    }
+
+    [Fact]
+    public void AnOldProfilesEntitiesTakeTheirMappedIdsAndADefaultOneIsMoved() {
+        OldSave(6, "[{\"asset\": \"bakery\", \"ID\": 1001, \"X\": -2, \"Z\": -1, \"slotAvail\": 2}, {\"asset\": \"lighthouse\", \"ID\": 90, \"X\": -2.5, \"Z\": -2.5}]");
+        var player = Start();
+        var bakery = player.Entities.GetEntityByID(Mimenia.SDK.Entities.EntityID.GetValue(1));
+        Assert.Equal("bakery", bakery.EntityData.name);
+        Assert.NotNull(bakery.ViewObject);
+        Assert.Equal(new Vector3(-8, 0, -4), bakery.ViewObjectPosition);
+        Assert.Equal(3, bakery.GetData<Mimenia.SDK.Entities.ComponentJobQueueData>().GetQueueSlots());
+        Assert.Single(player.Entities.GetEntities<EntityRepairable>());
+        Assert.Equal(new Vector3(-9, 0, -9), player.Entities.GetEntityByID(90).ViewObjectPosition);
+        Assert.Empty(Engine.Exceptions);
+    }
 }

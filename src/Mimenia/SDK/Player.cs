@@ -109,6 +109,11 @@ namespace Mimenia.SDK
 		/// </summary>
 		public bool IsNewProfile { get; private set; }
 
+		/// <summary>
+		/// The version of the game that wrote the profile, as a converted old profile tells it.
+		/// </summary>
+		public GameVersion VersionSaving { get; set; }
+
 		public DateTime LastSave { get; private set; }
 
 		/// <summary>
@@ -383,6 +388,10 @@ namespace Mimenia.SDK
 			else
 				data = JsonObject.FromJson(PlayerPrefs.GetString(SaveKey, "null"));
 			Deserialize(data);
+			// A new profile takes the one the game's earlier version left, if any (its keys go), and
+			// shows the entities it brought.
+			if (IsNewProfile && !remote && IsCurrent() && ProfileConverter.OldProfile && ProfileConverter.Load())
+				Entities.Show();
 			Loaded = true;
 			if (OnLoaded != null)
 				OnLoaded(this, _isFirstLoad);

@@ -119,6 +119,15 @@ namespace Mimenia.SDK.Entities
 		}
 
 		/// <summary>
+		/// Sets the queue's slots to _count, those beyond the settings' counting as bought.
+		/// </summary>
+		public void SetSlotCount(byte _count)
+		{
+			slotsBought = Math.Max(0, _count - Settings.QueueSlots);
+			OnQueueUpdate.Execute();
+		}
+
+		/// <summary>
 		/// Buys the next slot with gems; false when none is for sale or the player lacks the gems.
 		/// </summary>
 		public bool SlotPurchase()

@@ -12,6 +12,11 @@ namespace Mimenia.SDK.Entities
 	{
 		public const string NameShort = "ent";
 
+		/// <summary>
+		/// A town's entities were loaded and started.
+		/// </summary>
+		public static event Action<EntitiesController> OnLoaded;
+
 		private readonly List<EntityBase> entities = new List<EntityBase>();
 
 		/// <summary>
@@ -70,11 +75,23 @@ namespace Mimenia.SDK.Entities
 		/// </summary>
 		public void RecalculateMaxID()
 		{
-			maxID = 0;
+			maxID = MaxDefaultID;
 			foreach (EntityBase entity in entities)
 				maxID = Math.Max(maxID, entity.ID);
-			foreach (EntityDefaults entry in defaults)
-				maxID = Math.Max(maxID, entry.ID);
+		}
+
+		/// <summary>
+		/// The highest id of the default entities.
+		/// </summary>
+		public static ushort MaxDefaultID
+		{
+			get
+			{
+				ushort max = 0;
+				foreach (EntityDefaults entry in defaults)
+					max = Math.Max(max, entry.ID);
+				return max;
+			}
 		}
 
 		/// <summary>
@@ -302,6 +319,9 @@ namespace Mimenia.SDK.Entities
 
 		public override void Deserialize(JsonObject _data)
 		{
+			// Loaded into a started town (an old profile's conversion), it starts the town afresh.
+			if (Started)
+				BeforeDeserialize();
 			JsonArray stored = JSONHelper.Get(_data, "s", (JsonArray) null);
 			if (stored != null)
 				foreach (object id in stored)
@@ -360,6 +380,7 @@ namespace Mimenia.SDK.Entities
 				entity.Start();
 			if (enabled)
 				Show();
+			OnLoaded.Execute(this);
 		}
 
 		/// <summary>
@@ -384,7 +405,7 @@ namespace Mimenia.SDK.Entities
 		/// Shows the town on the map: the view of each entity on it (the others show in their
 		/// parents' views).
 		/// </summary>
-		private void Show()
+		internal void Show()
 		{
 			foreach (EntityBase entity in entities.ToArray())
 				if (entity.Parent == null && entity.ViewObject == null)

@@ -146,6 +146,15 @@ namespace Mimenia.SDK.Entities
 			}
 		}
 
+		/// <summary>
+		/// Takes every life at once, with no tool and no animation: the entity is cleared and goes.
+		/// </summary>
+		public void ForceLivesRemove()
+		{
+			Lives = 0;
+			Destroy();
+		}
+
 		public override JsonObject Serialize()
 		{
 			JsonObject data = base.Serialize();

@@ -34,6 +34,40 @@ namespace Mimenia.SDK.Quests
 			return result;
 		}
 
+		/// <summary>
+		/// The story quests, which this manager keeps: those of QuestDatabase (Quests), each of
+		/// which may be marked complete without playing (MarkComplete).
+		/// </summary>
+		public QuestManager QuestsStory
+		{
+			get { return this; }
+		}
+
+		public IEnumerable<QuestData> Quests
+		{
+			get
+			{
+				if (QuestDatabase.Instance != null)
+					foreach (DatabaseEntry entry in QuestDatabase.Instance.entries)
+						yield return (QuestData) entry;
+			}
+		}
+
+		/// <summary>
+		/// Counts the quest complete, without its rewards; one that runs stops.
+		/// </summary>
+		public void MarkComplete(QuestData _quest)
+		{
+			QuestActions actions;
+			if (playing.TryGetValue(_quest.id, out actions))
+			{
+				playing.Remove(_quest.id);
+				Destroy(actions.gameObject);
+			}
+			if (!complete.Contains(_quest.id))
+				complete.Add(_quest.id);
+		}
+
 		public bool IsPlayingOrComplete(QuestData _quest)
 		{
 			return _quest != null && (complete.Contains(_quest.id) || playing.ContainsKey(_quest.id));
