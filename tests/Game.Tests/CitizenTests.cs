@@ -22,7 +22,7 @@ public class CitizenTests : EngineTest {
         Assert.Contains(order, Player.Current.Tasks.ActiveQuests);
         Assert.True(customer.IsWaitingForQuest);
 
-        host.Execute("tap customer");
+        TapOnMap(host, "customer");
         host.Execute("screen");
         Assert.Contains("UI/UIMobsInterface/Name \"customer\"", Output.ToString());
         var held = order.tasks.ConvertAll(t => Player.Current.Items.ItemCount(t.itemID));
@@ -50,7 +50,7 @@ public class CitizenTests : EngineTest {
         Assert.False(((EntityTradeZone)Player.Current.Entities.GetEntity<EntityTradeZone>()).CanGetTask());
         Assert.True((tourist.ViewObjectWorldPosition - new Vector3(-6, 0, -6)).magnitude < 2);
 
-        host.Execute("tap tourist");
+        TapOnMap(host, "tourist");
         Give(order);
         host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
         Assert.Equal(QuestState.Complete, order.state);
@@ -60,7 +60,7 @@ public class CitizenTests : EngineTest {
         // It takes the zone's next order, and after the last (MaxTaskAsked, 2) goes home.
         host.Execute("wait 10");
         Assert.NotNull(tourist.Quest);
-        host.Execute("tap tourist");
+        TapOnMap(host, "tourist");
         Give(tourist.Quest);
         host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
         host.Execute("wait 5");
@@ -74,7 +74,7 @@ public class CitizenTests : EngineTest {
         host.Execute("wait 5");
         var customer = Player.Current.Entities.GetEntity<EntityCustomer>();
         var order = customer.Quest;
-        host.Execute("tap customer");
+        TapOnMap(host, "customer");
         host.Execute("tap UI/UIMobsInterface/No");
         Assert.Null(customer.Quest);
         Assert.DoesNotContain(order, Player.Current.Tasks.ActiveQuests);
@@ -145,7 +145,7 @@ public class CitizenTests : EngineTest {
         // Moved where no one walks in front of it, so that the tap finds it.
         shown.transform.position = new Vector3(-10, 0, 6);
         int fish = Player.Current.Items.ItemCount(11);
-        host.Execute("tap Clicker(Clone)");
+        TapOnMap(host, "Clicker(Clone)");
         Assert.Equal(fish + 2, Player.Current.Items.ItemCount(11));
         Assert.Null(template.Shown);
         host.Execute("wait 50");

@@ -12,7 +12,7 @@ public class PortTests : EngineTest {
         var port = (EntityPort)EntityBase.Create(EntityDatabase.instance[41], new Vector3(-6, 0, 6));
         port.ViewObjectCreate();
         _host.Execute("wait 1");
-        _host.Execute("tap port");
+        TapOnMap(_host, "port");
         _host.Execute("tap UI/UIDialog/Buttons/Button0");
         return port;
     }
@@ -31,7 +31,7 @@ public class PortTests : EngineTest {
         CloseLevelUps(host);
 
         int coins = Player.Current.Items.ItemCount(1);
-        host.Execute("tap port");
+        TapOnMap(host, "port");
         Assert.True(port.IsCollected);
         Assert.False(port.IsSent);
         Assert.True(Player.Current.Items.ItemCount(1) > coins);
@@ -47,7 +47,7 @@ public class PortTests : EngineTest {
         var port = RepairedPort(host);
         host.Execute("wait 6");
         CloseLevelUps(host);
-        host.Execute("tap port");
+        TapOnMap(host, "port");
         host.Execute("wait 3");
         CloseLevelUps(host);
 
@@ -55,12 +55,12 @@ public class PortTests : EngineTest {
             Player.Current.Items.AddItem(request.Item.id, request.Item.Count, null, Mimenia.SDK.Plugins.StatisticTag.NONE, Mimenia.SDK.Items.ProcessMethod.NoCheck);
         var need = port.Requests[0].Item;
         int held = Player.Current.Items.ItemCount(need.id);
-        host.Execute("tap port/Boxes/Box0");
+        TapOnMap(host, "port/Boxes/Box0");
         Assert.True(port.Requests[0].IsComplete);
         Assert.Equal(held - need.Count, Player.Current.Items.ItemCount(need.id));
         Assert.False(port.IsSent);
-        host.Execute("tap port/Boxes/Box1");
-        host.Execute("tap port/Boxes/Box2");
+        TapOnMap(host, "port/Boxes/Box1");
+        TapOnMap(host, "port/Boxes/Box2");
         Assert.True(port.IsSent);
         Assert.Equal(1, port.SendCount);
         Assert.Equal(60, port.SecondsTillArrival);
@@ -72,7 +72,7 @@ public class PortTests : EngineTest {
         Assert.True(port.Ship.available);
         Assert.False(port.IsCollected);
         CloseLevelUps(host);
-        host.Execute("tap port");
+        TapOnMap(host, "port");
         Assert.True(port.IsCollected);
         Assert.Empty(Engine.Exceptions);
     }
@@ -83,25 +83,25 @@ public class PortTests : EngineTest {
         var port = RepairedPort(host);
         host.Execute("wait 6");
         CloseLevelUps(host);
-        host.Execute("tap port");
+        TapOnMap(host, "port");
         host.Execute("wait 3");
         CloseLevelUps(host);
 
         var need = port.Requests[0].Item;
         Player.Current.Items.AddItem(need.id, need.Count, null, Mimenia.SDK.Plugins.StatisticTag.NONE, Mimenia.SDK.Items.ProcessMethod.NoCheck);
-        host.Execute("tap port/Boxes/Box0");
+        TapOnMap(host, "port/Boxes/Box0");
         Assert.False(port.IsSent);
-        host.Execute("tap port/Boxes/Box0");
+        TapOnMap(host, "port/Boxes/Box0");
         host.Execute("tap UI/UIDialog/Buttons/Button0");
         Assert.True(port.IsSent);
         Assert.Equal(60 + 2 * 300, port.SecondsTillArrival);
         host.Execute("wait 10");
-        host.Execute("tap port");
+        TapOnMap(host, "port");
         var window = GUIManager.Instance.GetWindow<UISpeedUpShip>();
         Assert.True(window.IsOpened);
         // Closed, it opens again on the next tap.
         host.Execute("tap UI/UISpeedUpShip/Close");
-        host.Execute("tap port");
+        TapOnMap(host, "port");
         Assert.True(window.IsOpened);
 
         int price = GamePricing.SpeedUpPrice(port.SecondsTillArrival);
@@ -122,7 +122,7 @@ public class PortTests : EngineTest {
         var port = RepairedPort(host);
         host.Execute("wait 6");
         CloseLevelUps(host);
-        host.Execute("tap port");
+        TapOnMap(host, "port");
         host.Execute("wait 3");
         var item = port.Requests[1].Item;
         Player.Current.Save(true);
@@ -166,7 +166,7 @@ public class PortTests : EngineTest {
         Assert.True(port.Ship.available);
         Assert.Null(ended);
         CloseLevelUps(host);
-        host.Execute("tap port");
+        TapOnMap(host, "port");
         Assert.Equal("tut_port", ended);
         Assert.Empty(Engine.Exceptions);
     }
@@ -183,7 +183,7 @@ public class WharfTests : EngineTest {
         Assert.True(wharf.Ship.available);
         Assert.True(wharf.IsTask);
         Assert.InRange(wharf.SecondsTillArrival, 55, 60);
-        host.Execute("tap wharf");
+        TapOnMap(host, "wharf");
         var window = GUIManager.Instance.GetWindow<UIWharf>();
         Assert.True(window.IsOpened);
         Assert.Null(GameObject.Find("UI/UIWharf/Boost"));
@@ -195,7 +195,7 @@ public class WharfTests : EngineTest {
         Assert.Equal(1, wharf.SendCount);
         Assert.InRange(wharf.SecondsTillArrival, 115, 120);
         host.Execute("wait 1");
-        host.Execute("tap wharf");
+        TapOnMap(host, "wharf");
         Assert.True(window.IsOpened);
         host.Execute("tap UI/UIWharf/Boost");
         Assert.False(window.IsOpened);

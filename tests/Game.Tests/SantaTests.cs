@@ -26,7 +26,7 @@ public class SantaTests : EngineTest {
     static void CollectOnTheSleds(GameHost _host, bool _tap = false) {
         _host.Execute("wait 5");
         if (_tap)
-            _host.Execute("tap sleds");
+            TapOnMap(_host, "sleds");
         else
             Player.Current.Entities.GetEntity<EntitySleds>().TakeRewards();
         _host.Execute("wait 3");
@@ -35,7 +35,7 @@ public class SantaTests : EngineTest {
 
     void Deliver(GameHost _host, EntitySanta _santa) {
         Give(_santa.Quest);
-        _host.Execute("tap santa");
+        TapOnMap(_host, "santa");
         _host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
     }
 
@@ -54,7 +54,7 @@ public class SantaTests : EngineTest {
         host.Execute("drag " + item.Groups[1].Value + " Map/Areas/Area0");
         host.Execute("tap UI/UIConfirmBuyEntity/Ok");
         host.Execute("wait 12");
-        host.Execute("tap sleds");
+        TapOnMap(host, "sleds");
         host.Execute("wait 10");
         Assert.Null(Player.Current.Entities.GetEntity<EntitySanta>());
         // The sleds cost 40 of the 100 coins.
@@ -62,7 +62,7 @@ public class SantaTests : EngineTest {
         var sleds = Player.Current.Entities.GetEntity<EntitySleds>();
         foreach (var order in sleds.Tasks)
             Give(order);
-        host.Execute("tap sleds");
+        TapOnMap(host, "sleds");
         host.Execute("wait 1");
         host.Execute("tap UI/UIOrdersInterface/Detail/Send");
         Assert.True(sleds.GotRewards);
@@ -73,7 +73,7 @@ public class SantaTests : EngineTest {
         var first = santa.Quest;
         host.Execute("wait 5");
         Assert.Equal(QuestComplexity.Premade, first.complex);
-        host.Execute("tap santa");
+        TapOnMap(host, "santa");
         Output.GetStringBuilder().Clear();
         host.Execute("screen");
         Assert.Contains("UI/UIMobsInterface/Name \"Santa\"", Output.ToString());
@@ -114,7 +114,7 @@ public class SantaTests : EngineTest {
         Assert.Null(santa.Quest);
         Assert.False(Player.Current.Tasks.GotPremade(generator));
         host.Execute("wait 1");
-        host.Execute("tap santa");
+        TapOnMap(host, "santa");
         Output.GetStringBuilder().Clear();
         host.Execute("screen");
         Assert.DoesNotContain("UIMobsInterface", Output.ToString());
@@ -144,7 +144,7 @@ public class SantaTests : EngineTest {
     public void TheSnowmanOfTheTownAsksItsPremadeOrdersThroughTheCitizensWindowAndItsProgressSurvivesASave() {
         var host = StartPastTutorial();
         host.Execute("wait 1");
-        host.Execute("tap snowman");
+        TapOnMap(host, "snowman");
         host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
         Assert.Equal(130, Player.Current.Items.ItemCount(1));
         Assert.Equal(7, Player.Current.Items.ItemCount(10));

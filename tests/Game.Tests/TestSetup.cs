@@ -40,6 +40,17 @@ public abstract class EngineTest {
         return entity;
     }
 
+    /// <summary>A tap on an object of the map. The town's people stand anywhere (the snowman stops where it took its order) and
+    /// would take a tap meant for what is behind them: theirs are off while it is made, unless they are what is tapped.</summary>
+    protected static void TapOnMap(GameHost _host, string _path) {
+        var target = UnityEngine.GameObject.Find(_path);
+        var aside = Mimenia.SDK.Player.Current.Entities.GetEntities<EntityNPC>().FindAll(n => target != null && n.ViewObject != null && n.ViewObject.GetComponent<UnityEngine.Collider>() != null && !target.transform.IsChildOf(n.ViewObjectTransform))
+            .ConvertAll(n => n.ViewObject.GetComponent<UnityEngine.Collider>());
+        aside.ForEach(c => c.enabled = false);
+        _host.Execute("tap " + _path);
+        aside.ForEach(c => c.enabled = true);
+    }
+
     /// <summary>Closes the level-up windows that the rewards opened, as a player does.</summary>
     protected static void CloseLevelUps(GameHost _host) {
         for (int i = 0; i < 5 && Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UILevelUpInterface>().IsOpened; i++) {
