@@ -97,4 +97,71 @@ public class FestivalTests : EngineTest {
         Assert.Contains("SoaringText/Text \"The circus comes back tomorrow\"", Output.ToString());
         Assert.Empty(UnityEngine.StandIn.Engine.Exceptions);
     }
+    [Fact]
+    public void TheTraderRepairedSellsItsStockBuysGoodsRestocksTakesARequestAndIsHired() {
+        var host = StartPastTutorial();
+        var trader = Player.Current.Entities.GetEntity<EntityTrader>();
+        Assert.False(trader.IsRepaired);
+        host.Execute("tap trader");
+        host.Execute("wait 1");
+        host.Execute("tap UI/UIDialog/Buttons/Button0");
+        host.Execute("wait 1");
+        Assert.True(trader.IsRepaired);
+        Assert.Equal(80, (int)Items.Coins.Count);
+        host.Execute("tap trader");
+        host.Execute("wait 1");
+        var window = Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UINewFestivalInterface>();
+        Assert.True(window.IsOpened);
+
+        // A good of its stock, bought for its price; with too few coins the bank opens and nothing is bought.
+        var good = trader.Items[0];
+        int price = (int)trader.GetBuyPrice(good).Count, held = Items.ItemCount(good.id);
+        host.Execute("tap UI/UINewFestivalInterface/Items/Box(Clone)#1");
+        Assert.True(good.IsBought);
+        Assert.Equal(80 - price, (int)Items.Coins.Count);
+        Assert.Equal(held + (int)good.Count, Items.ItemCount(good.id));
+        Items.RemoveItem(1, (int)Items.Coins.Count, null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+        Assert.False(trader.Buy(trader.Items[1]));
+        Assert.False(trader.Items[1].IsBought);
+        Assert.Equal(EntityTrader.Result.NotEnoughMoney, trader.CanBuy(trader.Items[1]));
+        Assert.True(Mimenia.SDK.GUI.GUIManager.IsWindowOpened<UIBank>());
+
+        // Goods sold: taken at once, paid at once for a speed-up in gems; a slot past the last takes nothing.
+        Items.AddItem(2, 20, null, Mimenia.SDK.Plugins.StatisticTag.NONE, ProcessMethod.DirectCount);
+        host.Execute("tap trader");
+        host.Execute("wait 1");
+        host.Execute("tap UI/UINewFestivalInterface/Tabs/Tab1");
+        int wheat = Items.ItemCount(10);
+        window.AddItem(new Item(10, 5), 0);
+        window.AddItem(new Item(11, 1), trader.MaxSellItems);
+        Assert.Single(trader.GetItemsSelling());
+        host.Execute("tap UI/UINewFestivalInterface/Action");
+        Assert.Equal(wheat - 5, Items.ItemCount(10));
+        Assert.False(trader.IsAvailable);
+        int gems = Items.ItemCount(2);
+        trader.SellSpeedup();
+        Assert.Equal(gems - 2, Items.ItemCount(2));
+        Assert.True(trader.IsPendingReward);
+        host.Execute("tap trader");
+        Assert.Equal((int)trader.GetSellPrice(new Item(10, 5)).Count, (int)Items.Coins.Count);
+
+        // The restock for gems, then a request: the next stock brings the good asked for.
+        var before = trader.Items[0];
+        trader.BuySpeedup();
+        Assert.NotSame(before, trader.Items[0]);
+        Assert.Equal(gems - 2 - 5, Items.ItemCount(2));
+        trader.Request(ItemDatabase.instance[11]);
+        Assert.Equal(ItemDatabase.instance[11], trader.ItemRequested);
+        Assert.Equal(gems - 2 - 5 - 1, Items.ItemCount(2));
+        trader.GenerateItems();
+        Assert.Equal(11, trader.Items[0].id);
+        Assert.Null(trader.ItemRequested);
+
+        // Hired, it finds goods once a timeout.
+        trader.Hire(trader.HirePrices[0]);
+        Assert.True(trader.IsHired);
+        Assert.Equal(2, trader.Search(ItemDatabase.instance[11]).Length);
+        Assert.Null(trader.Search(ItemDatabase.instance[11]));
+        Assert.Empty(UnityEngine.StandIn.Engine.Exceptions);
+    }
 }

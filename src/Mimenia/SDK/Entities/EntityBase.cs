@@ -501,9 +501,9 @@ namespace Mimenia.SDK.Entities
 		{
 			if (_removeViewObject)
 				ViewObjectDestroy();
+			// The data objects stay listed: the view, destroyed at the end of the frame, still unhooks from them.
 			foreach (iComponentData data in components)
 				data.Destroy();
-			components.Clear();
 			if (!_isClearing && Controller != null)
 				Controller.Remove(this);
 			OnEntityDestroy.Execute(this, _isClearing);

@@ -11,7 +11,10 @@ namespace Mimenia.SDK.GUI
 	{
 		[SerializeField] GameObject prefab;
 
-		readonly List<GameObject> elements = new List<GameObject>();
+		/// <summary>
+		/// The copies made, kept with the view as Unity keeps them with a prefab.
+		/// </summary>
+		[SerializeField] List<GameObject> elements = new List<GameObject>();
 
 		void Awake()
 		{
