@@ -38,6 +38,14 @@ public class ShopTests : EngineTest {
         // The people of the town are not sold.
         host.Execute("tap UI/ShopWindow/Tabs/Special");
         Assert.DoesNotContain("Dragger/Name \"Customer\"", Screen(host));
+        // Six rows show; scrolled, the last entries come into view, each keeping its row while the tab is open.
+        Assert.DoesNotContain("Item7/Dragger/Name", Screen(host));
+        host.Execute("drag UI/ShopWindow/Scroll/Items/Item5/Dragger UI/ShopWindow/Scroll/Items/Item0/Dragger");
+        host.Execute("wait 1");
+        screen = Screen(host);
+        Assert.Contains("UI/ShopWindow/Scroll/Items/Item7/Dragger/Name \"Festival\"", screen);
+        Assert.Contains("UI/ShopWindow/Scroll/Items/Item2/Dragger/Name \"Port\"", screen);
+        Assert.DoesNotContain("Item0/Dragger", screen);
         host.Execute("tap UI/ShopWindow/Close");
 
         // With the houses it needs, the bakery waits for the people it needs.
@@ -105,7 +113,7 @@ public class ShopTests : EngineTest {
         host.Execute("tap house");
         host.Execute("wait 8");
         var screen = Screen(host);
-        Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, @"house \[on the map at \(-6\.5, 0\.0, 0\.5\)\]"));
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, @"house \[on the map at \(-6\.5, 0\.0, -0\.5\)\]"));
         Assert.Null(Player.Current.Entities.GetEntity(_e => _e is EntityBuilder));
         Assert.Single(Player.Current.Entities.GetEntities(1));
         // Its two people move in.
@@ -113,7 +121,7 @@ public class ShopTests : EngineTest {
 
         // Built, it is moved: dropped on a taken place it goes back; on free land, through the confirm.
         host.Execute("drag house field");
-        Assert.Contains("house [on the map at (-6.5, 0.0, 0.5)]", Screen(host));
+        Assert.Contains("house [on the map at (-6.5, 0.0, -0.5)]", Screen(host));
         new GameObject("Spot").transform.position = new Vector3(-2.2f, 0, 4.9f);
         host.Execute("drag house Spot");
         host.Execute("tap UI/UIConfirmBuyEntity/Ok");
