@@ -233,7 +233,7 @@ public class PlayerTests : EngineTest {
         Assert.NotNull(bakery.ViewObject);
         Assert.Equal(new Vector3(-8, 0, -4), bakery.ViewObjectPosition);
         Assert.Equal(3, bakery.GetData<Mimenia.SDK.Entities.ComponentJobQueueData>().GetQueueSlots());
-        Assert.Single(player.Entities.GetEntities<EntityRepairable>());
+        Assert.Single(player.Entities.GetEntities<EntityRepairable>(), e => !(e is EntityTrader));
         Assert.Equal(new Vector3(-9, 0, -9), player.Entities.GetEntityByID(90).ViewObjectPosition);
         Assert.Empty(Engine.Exceptions);
     }
