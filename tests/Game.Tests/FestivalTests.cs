@@ -131,30 +131,44 @@ public class FestivalTests : EngineTest {
         host.Execute("tap trader");
         host.Execute("wait 1");
         host.Execute("tap UI/UINewFestivalInterface/Tabs/Tab1");
-        int wheat = Items.ItemCount(10);
-        window.AddItem(new Item(10, 5), 0);
+        host.Execute("wait 1");
+        host.Execute("tap UI/UINewFestivalInterface/Items/Box(Clone)#1");
+        host.Execute("wait 1");
+        host.Execute("tap UI/UINewStorage/Items/Item(Clone)#1");
+        host.Execute("tap UI/UINewStorage/LoadGoods/Up");
+        host.Execute("tap UI/UINewStorage/LoadGoods/Send");
+        host.Execute("wait 1");
+        var sold = new Item(trader.SellingGetItem(0));
+        int held2 = Items.ItemCount(sold.id);
         window.AddItem(new Item(11, 1), trader.MaxSellItems);
         Assert.Single(trader.GetItemsSelling());
         host.Execute("tap UI/UINewFestivalInterface/Action");
-        Assert.Equal(wheat - 5, Items.ItemCount(10));
+        Assert.Equal(held2 - (int)sold.Count, Items.ItemCount(sold.id));
         Assert.False(trader.IsAvailable);
         int gems = Items.ItemCount(2);
         trader.SellSpeedup();
         Assert.Equal(gems - 2, Items.ItemCount(2));
         Assert.True(trader.IsPendingReward);
         host.Execute("tap trader");
-        Assert.Equal((int)trader.GetSellPrice(new Item(10, 5)).Count, (int)Items.Coins.Count);
+        Assert.Equal((int)trader.GetSellPrice(sold).Count, (int)Items.Coins.Count);
 
         // The restock for gems, then a request: the next stock brings the good asked for.
         var before = trader.Items[0];
         trader.BuySpeedup();
         Assert.NotSame(before, trader.Items[0]);
         Assert.Equal(gems - 2 - 5, Items.ItemCount(2));
-        trader.Request(ItemDatabase.instance[11]);
-        Assert.Equal(ItemDatabase.instance[11], trader.ItemRequested);
+        host.Execute("tap trader");
+        host.Execute("wait 1");
+        host.Execute("tap UI/UINewFestivalInterface/Request");
+        host.Execute("wait 1");
+        host.Execute("tap UI/UINewStorage/Items/Item(Clone)#1");
+        host.Execute("tap UI/UINewStorage/LoadGoods/Send");
+        host.Execute("wait 1");
+        Assert.NotNull(trader.ItemRequested);
         Assert.Equal(gems - 2 - 5 - 1, Items.ItemCount(2));
+        int asked = trader.ItemRequested.id;
         trader.GenerateItems();
-        Assert.Equal(11, trader.Items[0].id);
+        Assert.Equal(asked, trader.Items[0].id);
         Assert.Null(trader.ItemRequested);
 
         // Hired, it finds goods once a timeout.

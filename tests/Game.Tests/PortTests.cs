@@ -37,6 +37,7 @@ public class PortTests : EngineTest {
         Assert.True(Player.Current.Items.ItemCount(1) > coins);
         host.Execute("wait 3");
         Assert.Equal(3, port.Requests.Length);
+        Assert.All(port.Requests, r => Assert.Single(r.BaseQuest.tasks));
         Assert.Equal(0, port.CompleteRequests);
         Assert.Empty(Engine.Exceptions);
     }
@@ -183,6 +184,9 @@ public class WharfTests : EngineTest {
         Assert.True(wharf.Ship.available);
         Assert.True(wharf.IsTask);
         Assert.InRange(wharf.SecondsTillArrival, 55, 60);
+        // Its ship asks its data's three requests, one good each, of the ships' generator.
+        Assert.Equal(3, wharf.Requests.Length);
+        Assert.All(wharf.Requests, r => Assert.Equal(41, r.BaseQuest.OwnerID));
         host.Execute("tap wharf");
         var window = GUIManager.Instance.GetWindow<UIWharf>();
         Assert.True(window.IsOpened);

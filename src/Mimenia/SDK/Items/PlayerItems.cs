@@ -232,7 +232,8 @@ namespace Mimenia.SDK.Items
 		public Storage GetStorage(int _id)
 		{
 			ItemData data = ItemDatabase.instance[_id];
-			return Array.Find(Storages, _s => _s.Holds(data));
+			// An empty item (a slot to be filled from the storage window) opens the first storage.
+			return data == null && Storages.Length > 0 ? Storages[0] : Array.Find(Storages, _s => _s.Holds(data));
 		}
 
 		/// <summary>
