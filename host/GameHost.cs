@@ -26,6 +26,17 @@ public class GameHost {
         { "AchievementManager", -50 },
     };
 
+    /// <summary>What the editor's tools made in a scene's views before the scene was saved, by view: run in edit mode on the
+    /// view, handed over inactive, which the tool opens.</summary>
+    public static readonly Dictionary<string, Action<GameObject>> EditorTools = new Dictionary<string, Action<GameObject>> {
+        { "Scenes/Map", map => {
+            // Open in the editor, the areas know their transforms before the manager's OnEnable looks at them.
+            foreach (var area in map.GetComponentsInChildren<Area>(true)) area.Transform = area.transform;
+            map.SetActive(true);
+            map.GetComponentInChildren<AreaManager>().GenerateBorders();
+        } },
+    };
+
     readonly TextWriter output;
 
     public GameHost(TextWriter output) { this.output = output; }
@@ -81,7 +92,16 @@ public class GameHost {
         foreach (var view in views) {
             var prefab = Resources.Load<GameObject>(view);
             if (prefab == null) { Debug.LogError("No view " + view); continue; }
-            UnityEngine.Object.Instantiate(prefab).name = prefab.name;
+            if (!EditorTools.TryGetValue(view, out var tool)) { UnityEngine.Object.Instantiate(prefab).name = prefab.name; continue; }
+            // As the editor: the view opened in edit mode, the tool run on it, the result saved and played.
+            Engine.EditMode = true;
+            prefab.SetActive(false);
+            var edited = UnityEngine.Object.Instantiate(prefab);
+            prefab.SetActive(true);
+            tool(edited);
+            Engine.EditMode = false;
+            UnityEngine.Object.Instantiate(edited).name = prefab.name;
+            UnityEngine.Object.DestroyImmediate(edited);
         }
     }
 

@@ -72,8 +72,14 @@ public class MapTests : EngineTest {
     public void ALockedAreaBesideTheOpenOneIsBoughtByATapClearedByAMowerAndStaysOpen() {
         var host = StartPastTutorial();
         host.Execute("wait 1");
+        // Each locked area has its fence, floor and price tag, as the editor made them.
+        var borders = GameObject.Find("Map/Areas/borders").transform;
+        Assert.NotNull(borders.Find("Area1|Area0"));
+        Assert.NotNull(borders.Find("Area1floor"));
         host.Execute("tap Map/Areas/Area1");
         host.Execute("screen");
+        Assert.Contains("Map/Areas/borders/Area1tag/Price \"72\"", Output.ToString());
+        Assert.Contains("Map/Areas/borders/Area2tag/Price \"72\"", Output.ToString());
         Assert.Contains("UIExtendBigAreaInterface/Items/Item(Clone)/Count \"100/72\"", Output.ToString());
 
         // Paid, the area is cleared for a quarter of a second a cell by a mower walking in it.
@@ -96,11 +102,18 @@ public class MapTests : EngineTest {
         Assert.True(area.Unlocked);
         host.Execute("wait 1");
         Assert.Null(GameObject.Find("mower"));
+        // Open, its border goes but for the fence it shares with the locked one.
+        foreach (var name in new[] { "Area1tag", "Area1floor", "Area1|Area0", "Area1" })
+            Assert.False(borders.Find(name)?.gameObject.activeSelf ?? false);
+        Assert.True(borders.Find("Area1|Area2").gameObject.activeSelf);
         host.Execute("quit");
 
         StartGame().Execute("wait 1");
         Assert.True(AreaManager.instance[1].Unlocked);
         Assert.False(AreaManager.instance[2].Unlocked);
+        borders = GameObject.Find("Map/Areas/borders").transform;
+        Assert.False(borders.Find("Area1tag").gameObject.activeSelf);
+        Assert.True(borders.Find("Area2tag").gameObject.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 
