@@ -14,6 +14,9 @@ public abstract class EngineTest {
         File.Delete(ProfileServer.KeepPath);
         // The banner router's countdown to its window is static: each test's start arms it anew, as a fresh program's does.
         typeof(Mimenia.SDK.BannerRouter.BannerRouter).GetField("_timer", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, float.MaxValue);
+        // So is the special offer running, which the main screen's button shows as it wakes: a fresh program has none.
+        Mimenia.SDK.IAP.SpecialOffers.Offer = null;
+        Mimenia.SDK.IAP.SpecialOffers.Timeout = -1;
     }
 
     /// <summary>Starts the game as the host does, writing what it prints into Output.</summary>
