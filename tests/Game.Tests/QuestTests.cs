@@ -24,6 +24,11 @@ public class QuestTests : EngineTest {
     [Fact]
     public void ABoardsOrderDeliveredPaysItsRewardAndANewOrderTakesItsSlot() {
         StartPastTutorial();
+        // The orders of a level (1) differ in price, as each order's random R gives.
+        var coins = new System.Collections.Generic.HashSet<string>();
+        for (int i = 0; i < 10; i++)
+            coins.Add(TaskDatabase.instance[0].Generate().rewards.Find(r => r.itemID == 1).itemCount.ToString());
+        Assert.True(coins.Count > 1);
         var board = PlaceBoard();
         Assert.Equal(3, board.Tasks.Length);
         var order = board.Tasks[0];
@@ -57,6 +62,8 @@ public class QuestTests : EngineTest {
 
         var host = StartGame();
         board = Player.Current.Entities.GetEntity<EntityBoard>();
+        // At the last level, whose level-up gems would not mix with the quest's.
+        Player.Current.level = 7;
         int gems = Player.Current.Items.ItemCount(2);
         Deliver(board, board.Tasks[1]);
         Assert.Equal(gems + 5, Player.Current.Items.ItemCount(2));

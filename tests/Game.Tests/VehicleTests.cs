@@ -121,7 +121,8 @@ public class VehicleTests : EngineTest {
         int coins = Player.Current.Items.ItemCount(1);
         host.Execute("tap delivery");
         host.Execute("wait 3");
-        Assert.Equal(coins + order.GetCoinReward(), Player.Current.Items.ItemCount(1));
+        // Its coins, and a level's when its experience raises one.
+        Assert.Contains(Player.Current.Items.ItemCount(1) - coins, new[] { order.GetCoinReward(), order.GetCoinReward() + 250 });
         Assert.Equal(Mimenia.SDK.Quests.QuestState.Complete, order.quest.state);
         Assert.False(station.CanTakeReward);
         Assert.False(station.ViewObject.transform.Find("Present").gameObject.activeSelf);
