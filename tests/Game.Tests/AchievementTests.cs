@@ -38,13 +38,13 @@ public class AchievementTests : EngineTest {
         var host = StartWithHall();
         Player.Current.Items.AddItem(1, 200, null, StatisticTag.NONE);
         Assert.DoesNotContain("hall/Bubbles", Screen(host));
-        host.Execute("tap Map/Areas/Area1");
+        TapOnMap(host, "Map/Areas/Area1");
         host.Execute("tap UI/UIExtendBigAreaInterface/Ok");
         Assert.Equal(1, Achievement(0).progress);
 
         // Done, it shows over the hall; a tap on that opens the window, the done one first.
         Assert.Contains("hall/Bubbles 1/Icon(Clone)", Screen(host));
-        host.Execute("tap hall/Bubbles 1/Icon(Clone)");
+        TapOnMap(host, "hall/Bubbles 1/Icon(Clone)");
         host.Execute("wait 1");
         var screen = Screen(host);
         Assert.Contains("UIAchievementInterface/DoneCount \"0/21\"", screen);

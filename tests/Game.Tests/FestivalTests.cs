@@ -26,11 +26,11 @@ public class FestivalTests : EngineTest {
         Assert.Equal(7, festival.RewardCount);
         Assert.False(festival.IsAvailable);
 
-        host.Execute("tap festival");
+        TapOnMap(host, "festival");
         Assert.Equal(coins, Player.Current.Items.ItemCount(1));
         host.Execute("wait " + (wait + 2));
         Assert.True(festival.IsAvailable);
-        host.Execute("tap festival");
+        TapOnMap(host, "festival");
         Assert.Equal(coins + 7, Player.Current.Items.ItemCount(1));
         Assert.False(festival.GotReward());
         // The reward plays the fireworks over the screen, five of them, then they go out.
@@ -82,7 +82,7 @@ public class FestivalTests : EngineTest {
             var reward = circus.Rewards[i < 2 ? 0 : 1].tasks[0];
             int held = Items.ItemCount(reward.itemID);
             CloseLevelUps(host);
-            host.Execute("tap circus/Boxes/P" + i + "/Box(Clone)");
+            TapOnMap(host, "circus/Boxes/P" + i + "/Box(Clone)");
             Assert.Equal(Mimenia.SDK.Quests.QuestState.Complete, circus.Tasks[i].state);
             if (Items.ItemCount(reward.itemID) >= held + reward.itemCount)
                 steps.Add(i);
@@ -92,7 +92,7 @@ public class FestivalTests : EngineTest {
         Assert.True(circus.IsAllComplete);
         Assert.Same(show(), walk.GetValue(clown));
         CloseLevelUps(host);
-        host.Execute("tap circus");
+        TapOnMap(host, "circus");
         host.Execute("screen");
         Assert.Contains("SoaringText/Text \"The circus comes back tomorrow\"", Output.ToString());
         Assert.Empty(UnityEngine.StandIn.Engine.Exceptions);
@@ -102,13 +102,13 @@ public class FestivalTests : EngineTest {
         var host = StartPastTutorial();
         var trader = Player.Current.Entities.GetEntity<EntityTrader>();
         Assert.False(trader.IsRepaired);
-        host.Execute("tap trader");
+        TapOnMap(host, "trader");
         host.Execute("wait 1");
         host.Execute("tap UI/UIDialog/Buttons/Button0");
         host.Execute("wait 1");
         Assert.True(trader.IsRepaired);
         Assert.Equal(80, (int)Items.Coins.Count);
-        host.Execute("tap trader");
+        TapOnMap(host, "trader");
         host.Execute("wait 1");
         var window = Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UINewFestivalInterface>();
         Assert.True(window.IsOpened);
@@ -128,7 +128,7 @@ public class FestivalTests : EngineTest {
 
         // Goods sold: taken at once, paid at once for a speed-up in gems; a slot past the last takes nothing.
         Items.AddItem(2, 20, null, Mimenia.SDK.Plugins.StatisticTag.NONE, ProcessMethod.DirectCount);
-        host.Execute("tap trader");
+        TapOnMap(host, "trader");
         host.Execute("wait 1");
         host.Execute("tap UI/UINewFestivalInterface/Tabs/Tab1");
         host.Execute("wait 1");
@@ -149,7 +149,7 @@ public class FestivalTests : EngineTest {
         trader.SellSpeedup();
         Assert.Equal(gems - 2, Items.ItemCount(2));
         Assert.True(trader.IsPendingReward);
-        host.Execute("tap trader");
+        TapOnMap(host, "trader");
         Assert.Equal((int)trader.GetSellPrice(sold).Count, (int)Items.Coins.Count);
 
         // The restock for gems, then a request: the next stock brings the good asked for.
@@ -157,7 +157,7 @@ public class FestivalTests : EngineTest {
         trader.BuySpeedup();
         Assert.NotSame(before, trader.Items[0]);
         Assert.Equal(gems - 2 - 5, Items.ItemCount(2));
-        host.Execute("tap trader");
+        TapOnMap(host, "trader");
         host.Execute("wait 1");
         host.Execute("tap UI/UINewFestivalInterface/Request");
         host.Execute("wait 1");

@@ -26,13 +26,13 @@ public class MapTests : EngineTest {
         Assert.Same(house, NodeAt(house.transform.position).mapObject);
         Assert.False(NodeAt(house.transform.position).Walkable);
 
-        host.Execute("tap House");
+        TapOnMap(host, "House");
         host.Execute("wait 0.1");
         Assert.Same(house, Map.instance.Selected);
         var frame = GameObject.Find("Map/Selection/Frame");
         Assert.True(frame.activeSelf);
 
-        host.Execute("tap Map/Areas/Area0");
+        TapOnMap(host, "Map/Areas/Area0");
         host.Execute("wait 0.5");
         Assert.Null(Map.instance.Selected);
         Assert.False(frame.activeSelf);
@@ -76,7 +76,7 @@ public class MapTests : EngineTest {
         var borders = GameObject.Find("Map/Areas/borders").transform;
         Assert.NotNull(borders.Find("Area1|Area0"));
         Assert.NotNull(borders.Find("Area1floor"));
-        host.Execute("tap Map/Areas/Area1");
+        TapOnMap(host, "Map/Areas/Area1");
         host.Execute("screen");
         Assert.Contains("Map/Areas/borders/Area1tag/Price \"72\"", Output.ToString());
         Assert.Contains("Map/Areas/borders/Area2tag/Price \"72\"", Output.ToString());
@@ -98,7 +98,7 @@ public class MapTests : EngineTest {
         Assert.True(walked > 5);
 
         host.Execute("wait 27");
-        host.Execute("tap Map/Areas/Area1");
+        TapOnMap(host, "Map/Areas/Area1");
         Assert.True(area.Unlocked);
         host.Execute("wait 1");
         Assert.Null(GameObject.Find("mower"));
@@ -121,7 +121,7 @@ public class MapTests : EngineTest {
     public void AnAreaAboveThePlayersLevelShowsTheLevelAndNoPrice() {
         var host = StartGame();
         host.Execute("wait 1");
-        host.Execute("tap Map/Areas/Area2");
+        TapOnMap(host, "Map/Areas/Area2");
         host.Execute("screen");
         Assert.Contains("\"Level 3 needed\"", Output.ToString());
         Assert.False(GUIManager.IsWindowOpened<UIExtendBigAreaInterface>());
@@ -162,18 +162,18 @@ public class MapTests : EngineTest {
         host.Execute("wait 0.1");
 
         map.IsClickableSet(this, false, 1);
-        host.Execute("tap house");
+        TapOnMap(host, "house");
         Assert.Null(Map.instance.Selected);
         map.IsClickableSet(map, true, 5);
         bool asked = false;
         map.OnSelectFirst += _first => { asked = _first; return false; };
-        host.Execute("tap house");
+        TapOnMap(host, "house");
         Assert.True(asked);
         Assert.Same(map.mapObject, Map.instance.Selected);
 
         map.OnSelectFirst += _first => true;
         Map.instance.Selected.Deselect();
-        host.Execute("tap house");
+        TapOnMap(host, "house");
         Assert.Null(Map.instance.Selected);
 
         map.mapObject.IsFlipped = true;

@@ -18,7 +18,7 @@ public class OrdersWindowTests : EngineTest {
     public void ATapOnTheBoardListsItsOrdersAndSendDeliversTheSelectedOne() {
         var host = StartPastTutorial();
         var board = ShowBoard(host);
-        host.Execute("tap board");
+        TapOnMap(host, "board");
         host.Execute("wait 1");
         var window = GUIManager.Instance.GetWindow<UIOrdersInterface>();
         Assert.True(window.IsOpened);
@@ -36,7 +36,7 @@ public class OrdersWindowTests : EngineTest {
         if (GUIManager.Instance.GetWindow<UILevelUpInterface>().IsOpened)
             host.Execute("tap UI/UILevelUpInterface/Close");
         host.Execute("wait 1");
-        host.Execute("tap board");
+        TapOnMap(host, "board");
         host.Execute("wait 1");
         Assert.True(window.IsOpened);
         Assert.False(window.detailPanel.sendButton.gameObject.activeSelf);
@@ -47,7 +47,7 @@ public class OrdersWindowTests : EngineTest {
     public void AnOrderDeletedInTheWindowShowsItsWaitWithItsGemPrice() {
         var host = StartPastTutorial();
         var board = ShowBoard(host);
-        host.Execute("tap board");
+        TapOnMap(host, "board");
         host.Execute("wait 1");
         var order = board.Tasks[0];
         GUIManager.Instance.GetWindow<UIOrdersInterface>().SelectOrder(order);

@@ -20,14 +20,14 @@ public class ProductionTests : EngineTest {
         var workshop = (EntityProducer)Place(host, 20);
         Assert.True(workshop.StartJob(ItemDatabase.instance[12]));
         Assert.Equal(8, Items.ItemCount(10));
-        host.Execute("tap workshop");
+        TapOnMap(host, "workshop");
         Assert.True(GUIManager.Instance.GetWindow<UIProgressInterface>().IsOpened);
 
         host.Execute("wait 29");
         Assert.False(workshop.IsReady());
         host.Execute("wait 4");
         Assert.Single(Bubbles.GetBubbles<IconBubble>(workshop.BubbleNode, true));
-        host.Execute("tap workshop");
+        TapOnMap(host, "workshop");
         Assert.Equal(1, Items.ItemCount(12));
         Assert.True(workshop.IsIdle());
         Assert.Empty(Engine.Exceptions);
@@ -38,7 +38,7 @@ public class ProductionTests : EngineTest {
         var host = StartPastTutorial();
         var workshop = (EntityProducer)Place(host, 20);
         workshop.StartJob(ItemDatabase.instance[12]);
-        host.Execute("tap workshop");
+        TapOnMap(host, "workshop");
         int gems = Items.Gems.Count, price = GamePricing.SpeedUpPrice(workshop.jobs);
         Assert.True(price > 0);
         host.Execute("tap UI/UIProgressInterface/SpeedUp");
@@ -53,7 +53,7 @@ public class ProductionTests : EngineTest {
         var forge = (EntityCrafter)Place(host, 21);
         forge.jobs.AddJob(forge.jobs.Settings.RecipeList[0]);
         host.Execute("wait 21");
-        host.Execute("tap forge");
+        TapOnMap(host, "forge");
         Assert.Equal(3, Items.ItemCount(21));
         Assert.False(forge.jobs.GotDrop());
     }
@@ -80,7 +80,7 @@ public class ProductionTests : EngineTest {
         Items.AddItem(10, 42, null, StatisticTag.NONE);
         host.Execute("wait 31");
         Assert.True(workshop.DropIsFull());
-        host.Execute("tap workshop");
+        TapOnMap(host, "workshop");
         Assert.Equal(0, Items.ItemCount(12));
         Assert.True(workshop.IsReady());
         Assert.True(GUIManager.Instance.GetWindow<UIExtendStorageInterface>().IsOpened);

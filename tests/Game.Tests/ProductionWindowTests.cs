@@ -26,7 +26,7 @@ public class ProductionWindowTests : EngineTest {
     public void ARecipeDraggedOntoAnIdleWorkshopTakesItsGoodsAndStartsTheJob() {
         var host = StartPastTutorial();
         var workshop = (EntityProducer)Place(host, 20);
-        host.Execute("tap workshop");
+        TapOnMap(host, "workshop");
         host.Execute("wait 1");
         Assert.True(GUIManager.IsWindowOpened<UIProduceInterface>());
         host.Execute("drag UI/UIProduceInterface/Recipes/Recipe(Clone) workshop");
@@ -42,7 +42,7 @@ public class ProductionWindowTests : EngineTest {
         var host = StartPastTutorial();
         var workshop = (EntityProducer)Place(host, 20);
         Items.RemoveItem(10, 9, null, StatisticTag.NONE);
-        host.Execute("tap workshop");
+        TapOnMap(host, "workshop");
         host.Execute("wait 1");
         host.Execute("drag UI/UIProduceInterface/Recipes/Recipe(Clone) workshop");
         Assert.True(GUIManager.IsWindowOpened<UINeedResourcesInterface>());
@@ -55,7 +55,7 @@ public class ProductionWindowTests : EngineTest {
         var host = StartPastTutorial();
         var yard = PlaceYard(host);
         var sheep = yard.Units[0].GetData<ComponentJobQueueData>();
-        host.Execute("tap sheepfold");
+        TapOnMap(host, "sheepfold");
         host.Execute("wait 1");
         // The basket first (greyed while nothing waits), then the food.
         host.Execute("drag UI/UIFeedAnimalInterface/Recipes/Recipe(Clone)#2 sheepfold/Children/sheep");
@@ -75,7 +75,7 @@ public class ProductionWindowTests : EngineTest {
     public void ASheepTakesNoMoreFoodThanItsQueueHolds() {
         var host = StartPastTutorial();
         var yard = PlaceYard(host);
-        host.Execute("tap sheepfold");
+        TapOnMap(host, "sheepfold");
         host.Execute("wait 1");
         // Two slots and the job that runs: the fourth feed is refused.
         for (int i = 0; i < 4; i++) {
@@ -91,7 +91,7 @@ public class ProductionWindowTests : EngineTest {
     public void TheBakerysFactoryWindowStartsAJobAndShowsItsQueueUntilClosed() {
         var host = StartPastTutorial();
         var bakery = (EntityProducer)Place(host, 2);
-        host.Execute("tap bakery");
+        TapOnMap(host, "bakery");
         host.Execute("wait 1");
         Assert.True(GameObject.Find("UI/UIFactory/Tasks/Empty").activeInHierarchy);
         host.Execute("drag UI/UIFactory/Recipes/Recipe(Clone) bakery");
@@ -160,7 +160,7 @@ public class ProductionWindowTests : EngineTest {
         host.Execute("wait 0.5");
 
         Place(host, 20);
-        host.Execute("tap workshop");
+        TapOnMap(host, "workshop");
         host.Execute("wait 2");
         Assert.False(GameCamera.CheckUINoChild(GameObject.Find("UI/UIProduceInterface/Recipes/Recipe(Clone)")));
         Assert.True(GameCamera.CheckUINoChild(GameObject.Find("HUD")));

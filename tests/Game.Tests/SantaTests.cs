@@ -78,9 +78,10 @@ public class SantaTests : EngineTest {
         host.Execute("screen");
         Assert.Contains("UI/UIMobsInterface/Name \"Santa\"", Output.ToString());
         Assert.Contains("UI/UIMobsInterface/Needs/Items/Item0/Count \"" + Player.Current.Items.ItemCount(10) + "/2\"", Output.ToString());
-        int coins = Player.Current.Items.ItemCount(1), wheat = Player.Current.Items.ItemCount(10);
+        int coins = Player.Current.Items.ItemCount(1), wheat = Player.Current.Items.ItemCount(10), level = Player.Current.level;
         host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
-        Assert.Equal(coins + 25, Player.Current.Items.ItemCount(1));
+        // Its 25 coins, and a level's when its experience raises one (that of the sleds' orders before it is random).
+        Assert.Equal(coins + 25 + (Player.Current.level > level ? (int)PlayerExperience.instance.levels[level].reward.Find(r => r.id == 1).Count : 0), Player.Current.Items.ItemCount(1));
         Assert.Equal(wheat - 2, Player.Current.Items.ItemCount(10));
         Assert.Equal(QuestState.Complete, first.state);
         // He asks for the next premade order at once.

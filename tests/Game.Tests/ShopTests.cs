@@ -106,11 +106,11 @@ public class ShopTests : EngineTest {
         var site = (EntityBuilder)Player.Current.Entities.GetEntity(_e => _e is EntityBuilder);
         Assert.False(site.IsComplete);
         // Tapped while it builds, it is selected; once built, a tap still opens it.
-        host.Execute("tap house");
+        TapOnMap(host, "house");
 
         host.Execute("wait 11");
         Assert.True(site.IsComplete);
-        host.Execute("tap house");
+        TapOnMap(host, "house");
         host.Execute("wait 8");
         var screen = Screen(host);
         Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, @"house \[on the map at \(-6\.5, 0\.0, -0\.5\)\]"));

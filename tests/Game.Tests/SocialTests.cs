@@ -135,7 +135,7 @@ public class SocialTests : EngineTest {
         Assert.Equal(("10002", 5), (Player.Active.UserId, Player.Active.level));
         // Its random place may lie under the mine's collider, which a tap there hits first.
         UnityEngine.GameObject.Find("FriendGift(Clone)").transform.position = new UnityEngine.Vector3(-6, 0, 4);
-        host.Execute("tap FriendGift(Clone)");
+        TapOnMap(host, "FriendGift(Clone)");
         host.Execute("wait 3");
         Assert.Equal(115, (int) home.Items.Coins.Count);
 
@@ -184,7 +184,7 @@ public class SocialTests : EngineTest {
         foreach (var noFill in new[] { true, false }) {
             GoogleMobileAds.Api.RewardBasedVideoAd.NoFill = noFill;
             host.Execute("wait 8");
-            host.Execute("tap mine");
+            TapOnMap(host, "mine");
             host.Execute("tap UI/UIMine/Ok");
             Assert.Equal(!noFill, Screen(host).Contains("UINeedResourcesInterface/Video [button]"));
             host.Execute(noFill ? "tap UI/UINeedResourcesInterface/Close" : "tap UI/UINeedResourcesInterface/Video");

@@ -26,7 +26,7 @@ public class TownTests : EngineTest {
         var lighthouse = (EntityRepairable)Player.Current.Entities.GetEntityByID(90);
         bool repaired = false;
         lighthouse.OnRepaired += () => repaired = true;
-        host.Execute("tap lighthouse");
+        TapOnMap(host, "lighthouse");
         host.Execute("wait 1");
         var dialog = Screen(host);
         Assert.Contains("UI/UIDialog/Title \"Lighthouse\"", dialog);
@@ -39,11 +39,11 @@ public class TownTests : EngineTest {
         // It is repaired under a tent.
         Assert.NotNull(lighthouse.ViewObject.GetComponent<TentGenerator>());
 
-        host.Execute("tap lighthouse");
+        TapOnMap(host, "lighthouse");
         Assert.True(GUIManager.Instance.GetWindow<UIProgressInterface>().IsOpened);
         host.Execute("wait 21");
         Assert.True(repaired);
-        host.Execute("tap lighthouse");
+        TapOnMap(host, "lighthouse");
         // Its 10 experience points make level 2.
         Assert.Equal(2, Player.Current.level);
         Assert.True(lighthouse.IsRepaired && !lighthouse.IsRepairing);
@@ -63,7 +63,7 @@ public class TownTests : EngineTest {
     public void TheBrokenMineIsRepairedFromItsWindowThenDigsNailsThatATapCollects() {
         var host = StartPastTutorial();
         var mine = (EntityMine)Player.Current.Entities.GetEntityByID(91);
-        host.Execute("tap mine");
+        TapOnMap(host, "mine");
         var screen = Screen(host);
         Assert.Contains("UI/UIMine/Coins/Count \"20\"", screen);
         Assert.Contains("UI/UIMine/Items/Item(Clone)/Count \"1\"", screen);
@@ -76,14 +76,14 @@ public class TownTests : EngineTest {
         Assert.False(mine.jobs.GotDrop());
 
         // Repaired, the same window starts a dig; its end leaves two nails to collect.
-        host.Execute("tap mine");
+        TapOnMap(host, "mine");
         host.Execute("tap UI/UIMine/Ok");
         Assert.True(mine.IsWorking());
         host.Execute("wait 33");
         Assert.True(mine.ViewObject.GetComponentInChildren<Animator>().GetBool("ready"));
         // The tap lands on the drop bubble, which holds the nails.
         Assert.Contains("mine/Bubbles ind/Drop(Clone)", Screen(host));
-        host.Execute("tap mine");
+        TapOnMap(host, "mine");
         Assert.Equal(2, Items.ItemCount(21));
         Assert.False(mine.ViewObject.GetComponentInChildren<Animator>().GetBool("ready"));
         Assert.Empty(Engine.Exceptions);
@@ -115,7 +115,7 @@ public class TownTests : EngineTest {
         var map = garbage.GetData<ComponentMapObjectData>();
         Items.AddItem(21, 3, null, StatisticTag.NONE);
         Assert.Null(garbage.Serialize());
-        host.Execute("tap garbage");
+        TapOnMap(host, "garbage");
         host.Execute("wait 1");
         host.Execute("drag UI/UIGarbageInterface/Recipes/Item(Clone) garbage");
         Assert.Equal(2, garbage.Lives);
@@ -180,7 +180,7 @@ public class TownTests : EngineTest {
         var host = StartPastTutorial();
         var garbage = (EntityGarbage)Player.Current.Entities.GetEntityByID(92);
         Items.AddItem(21, 1, null, StatisticTag.NONE);
-        host.Execute("tap garbage");
+        TapOnMap(host, "garbage");
         host.Execute("wait 1");
         Assert.True(GUIManager.IsWindowOpened<UIGarbageInterface>());
         Assert.Contains("UI/UIGarbageInterface/Recipes/Item(Clone)/Count \"1\"", Screen(host));
@@ -195,7 +195,7 @@ public class TownTests : EngineTest {
         var host = StartPastTutorial();
         var field = (EntityPlant)Player.Current.Entities.GetEntityByID(94);
         Assert.True(field.IsDead);
-        host.Execute("tap field");
+        TapOnMap(host, "field");
         host.Execute("wait 1");
         Assert.True(GUIManager.IsWindowOpened<UIPlantsInterface>());
         host.Execute("drag UI/UIPlantsInterface/Recipes/Item(Clone) field");
@@ -203,12 +203,12 @@ public class TownTests : EngineTest {
         Assert.True(field.jobs.GotJob() && !field.IsCollectable);
 
         // Growing, a tap shows its progress.
-        host.Execute("tap field");
+        TapOnMap(host, "field");
         host.Execute("wait 1");
         Assert.True(GUIManager.Instance.GetWindow<UIProgressInterface>().IsOpened);
         host.Execute("wait 40");
         Assert.True(field.GotDrop());
-        host.Execute("tap field");
+        TapOnMap(host, "field");
         host.Execute("wait 1");
         host.Execute("drag UI/UIPlantsInterface/Recipes/Item(Clone) field");
         Assert.Equal(12, Items.ItemCount(10));
@@ -279,7 +279,7 @@ public class TownTests : EngineTest {
         host.Execute("wait 21");
         Assert.True(lighthouse.IsRepaired);
         Assert.Equal(0, Mimenia.SDK.Tutorial.Tutorials.PlayeCount(tutorial));
-        host.Execute("tap lighthouse");
+        TapOnMap(host, "lighthouse");
         host.Execute("wait 8");
         Assert.Equal(1, Mimenia.SDK.Tutorial.Tutorials.PlayeCount(tutorial));
         Assert.Empty(Engine.Exceptions);
@@ -294,7 +294,7 @@ public class TownTests : EngineTest {
         Assert.False(tree.TryTakeReward());
 
         host.Execute("wait 1");
-        host.Execute("tap snowman");
+        TapOnMap(host, "snowman");
         host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
         host.Execute("wait 3");
         Assert.Contains("HUD/Joy/Count \"30\"", Screen(host));
@@ -302,7 +302,7 @@ public class TownTests : EngineTest {
         Assert.True(presents[0].gameObject.activeSelf);
 
         int planks = Items.ItemCount(20);
-        host.Execute("tap christmastree");
+        TapOnMap(host, "christmastree");
         host.Execute("wait 3");
         Assert.Equal(planks + 2, Items.ItemCount(20));
         Assert.Equal(0, tree.JoyCurrent);
@@ -319,7 +319,7 @@ public class TownTests : EngineTest {
     public void ATapOnALockedTileShowsTheLevelNeeded() {
         var host = StartPastTutorial();
         Assert.Equal(2, Player.Current.Entities.GetEntities<EntityLocked>().Count);
-        host.Execute("tap locked");
+        TapOnMap(host, "locked");
         Assert.Contains("SoaringText/Text \"Level " + (PlayerExperience.instance.levels.Length + 1) + " needed\"", Screen(host));
         Player.Current.Save(true);
         StartGame();

@@ -119,7 +119,7 @@ public class VehicleTests : EngineTest {
         Assert.True(station.ViewObject.transform.Find("Present").gameObject.activeSelf);
 
         int coins = Player.Current.Items.ItemCount(1);
-        host.Execute("tap delivery");
+        TapOnMap(host, "delivery");
         host.Execute("wait 3");
         // Its coins, and a level's when its experience raises one.
         Assert.Contains(Player.Current.Items.ItemCount(1) - coins, new[] { order.GetCoinReward(), order.GetCoinReward() + 250 });
