@@ -43,11 +43,11 @@ public abstract class EngineTest {
         return entity;
     }
 
-    /// <summary>A tap on an object of the map. The town's people stand anywhere (the snowman stops where it took its order) and
-    /// would take a tap meant for what is behind them: theirs are off while it is made, unless they are what is tapped.</summary>
+    /// <summary>A tap on an object of the map. The town's people stand anywhere (the snowman, Santa stop where they took their
+    /// order), before or behind others, and what stands before takes the tap: the others' colliders are off while it is made.</summary>
     protected static void TapOnMap(GameHost _host, string _path) {
         var target = UnityEngine.GameObject.Find(_path);
-        var aside = Mimenia.SDK.Player.Current.Entities.GetEntities<EntityNPC>().FindAll(n => target != null && n.ViewObject != null && n.ViewObject.GetComponent<UnityEngine.Collider>() != null && !target.transform.IsChildOf(n.ViewObjectTransform))
+        var aside = Mimenia.SDK.Player.Current.Entities.GetEntities<Mimenia.SDK.Entities.EntityBase>().FindAll(n => target != null && n.ViewObject != null && n.ViewObject.GetComponent<UnityEngine.Collider>() != null && !target.transform.IsChildOf(n.ViewObjectTransform))
             .ConvertAll(n => n.ViewObject.GetComponent<UnityEngine.Collider>());
         aside.ForEach(c => c.enabled = false);
         _host.Execute("tap " + _path);
