@@ -119,19 +119,18 @@ namespace UnityEngine.Purchasing {
 
             public Store(IStoreListener _listener, List<ProductDefinition> _definitions) {
                 listener = _listener;
-                products = new ProductCollection { all = _definitions.Select(d => new Product { definition = d, metadata = Metadata(d.id) }).ToArray() };
+                using (var stream = typeof(Store).Assembly.GetManifestResourceStream("Purchasing.Catalog.json"))
+                using (var catalog = System.Text.Json.JsonDocument.Parse(stream))
+                    products = new ProductCollection { all = _definitions.Select(d => new Product { definition = d, metadata = Metadata(catalog.RootElement, d.id) }).ToArray() };
             }
 
             /// <summary>The catalog's entry for the product: { title, description, price, currency, priceString }.</summary>
-            static ProductMetadata Metadata(string id) {
-                using (var stream = typeof(Store).Assembly.GetManifestResourceStream("Purchasing.Catalog.json")) {
-                    var catalog = System.Text.Json.JsonDocument.Parse(stream).RootElement;
-                    if (!catalog.TryGetProperty(id, out var entry)) return new ProductMetadata();
-                    return new ProductMetadata {
-                        localizedTitle = entry.GetProperty("title").GetString(), localizedDescription = entry.GetProperty("description").GetString(),
-                        localizedPrice = entry.GetProperty("price").GetDecimal(), isoCurrencyCode = entry.GetProperty("currency").GetString(),
-                        localizedPriceString = entry.GetProperty("priceString").GetString() };
-                }
+            static ProductMetadata Metadata(System.Text.Json.JsonElement catalog, string id) {
+                if (!catalog.TryGetProperty(id, out var entry)) return new ProductMetadata();
+                return new ProductMetadata {
+                    localizedTitle = entry.GetProperty("title").GetString(), localizedDescription = entry.GetProperty("description").GetString(),
+                    localizedPrice = entry.GetProperty("price").GetDecimal(), isoCurrencyCode = entry.GetProperty("currency").GetString(),
+                    localizedPriceString = entry.GetProperty("priceString").GetString() };
             }
 
             internal Product Find(string id) { return products.all.FirstOrDefault(p => p.definition.id == id); }
