@@ -145,16 +145,27 @@ public class FestivalTests : EngineTest {
         host.Execute("tap UI/UINewFestivalInterface/Action");
         Assert.Equal(held2 - (int)sold.Count, Items.ItemCount(sold.id));
         Assert.False(trader.IsAvailable);
+        // While it sells, a tap shows its wait with a speed-up for gems.
         int gems = Items.ItemCount(2);
-        trader.SellSpeedup();
+        TapOnMap(host, "trader");
+        host.Execute("wait 1");
+        host.Execute("tap UI/UIProgressInterface/SpeedUp");
+        host.Execute("wait 1");
         Assert.Equal(gems - 2, Items.ItemCount(2));
         Assert.True(trader.IsPendingReward);
+        host.Execute("tap UI/UINewFestivalInterface/Close");
+        host.Execute("wait 1");
         TapOnMap(host, "trader");
         Assert.Equal((int)trader.GetSellPrice(sold).Count, (int)Items.Coins.Count);
 
         // The restock for gems, then a request: the next stock brings the good asked for.
         var before = trader.Items[0];
-        trader.BuySpeedup();
+        TapOnMap(host, "trader");
+        host.Execute("wait 1");
+        host.Execute("tap UI/UINewFestivalInterface/Tabs/Tab0");
+        host.Execute("wait 1");
+        host.Execute("tap UI/UINewFestivalInterface/Action");
+        host.Execute("tap UI/UINewFestivalInterface/Close");
         Assert.NotSame(before, trader.Items[0]);
         Assert.Equal(gems - 2 - 5, Items.ItemCount(2));
         TapOnMap(host, "trader");
