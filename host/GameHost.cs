@@ -157,13 +157,16 @@ public class GameHost {
         // NAME#N: the N-th of the active objects that `screen` lists under the same path (list entries share a name).
         var parts = path.Split('/');
         int first = Array.FindIndex(parts, p => p.Contains('#'));
-        if (first <= 0) return first < 0 ? GameObject.Find(path) : null;
-        var t = GameObject.Find(string.Join("/", parts, 0, first))?.transform;
-        for (int i = first; i < parts.Length && t != null; i++) {
+        if (first < 0) return GameObject.Find(path);
+        // At the path's start, the scenes' root objects are the ones that share the name.
+        var t = first > 0 ? GameObject.Find(string.Join("/", parts, 0, first))?.transform : null;
+        for (int i = first; i < parts.Length && (t != null || i == 0); i++) {
             int hash = parts[i].LastIndexOf('#');
-            if (hash < 0 || !int.TryParse(parts[i].Substring(hash + 1), out var n)) { t = t.Find(parts[i]); continue; }
-            var parent = t; t = null;
-            foreach (Transform child in parent)
+            if (hash < 0 || !int.TryParse(parts[i].Substring(hash + 1), out var n)) { t = t == null ? GameObject.Find(parts[i])?.transform : t.Find(parts[i]); continue; }
+            var siblings = t != null ? Enumerable.Cast<Transform>(t) : Enumerable.Range(0, SceneManager.sceneCount)
+                .SelectMany(s => SceneManager.GetSceneAt(s).GetRootGameObjects()).Select(g => g.transform);
+            t = null;
+            foreach (var child in siblings)
                 if (child.name == parts[i].Substring(0, hash) && child.gameObject.activeInHierarchy && --n == 0) { t = child; break; }
         }
         return t?.gameObject;

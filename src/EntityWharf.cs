@@ -397,6 +397,7 @@ using Request = EntityPort.Request;
 			// A zero time means no pending arrival and is left out; Deserialize reads a missing
 			// value back as 0.
 			if (this.NextArriveTime > 0) dataJO["a"] = this.NextArriveTime;
+			if (this.IsTask) dataJO["d"] = true;
 			
 			return dataJO;
 		}
@@ -405,6 +406,7 @@ using Request = EntityPort.Request;
 		{
 			base.Deserialize (_data);
 			this.NextArriveTime = JSONHelper.Get(_data, "a", 0L);
+			this.IsTask = JSONHelper.Get(_data, "d", false);
 			
 			this.SendCount = JSONHelper.Get(_data, "s", 0);
 			var rJA = JSONHelper.Get<JsonArray>(_data, "r", null);

@@ -91,6 +91,9 @@ public class FestivalTests : EngineTest {
         Assert.Equal(new[] { 1, 3 }, steps);
         Assert.True(circus.IsAllComplete);
         Assert.Same(show(), walk.GetValue(clown));
+        // The show path stays before the circus as the clown walks it.
+        host.Execute("wait 60");
+        Assert.NotNull(show().GetOverlapping(clown.ViewObject.transform.position));
         CloseLevelUps(host);
         TapOnMap(host, "circus");
         host.Execute("screen");

@@ -192,6 +192,12 @@ public class WharfTests : EngineTest {
         Assert.True(window.IsOpened);
         Assert.Null(GameObject.Find("UI/UIWharf/Boost"));
         host.Execute("tap UI/UIWharf/Close");
+        // Docked in the save, it still leaves after its wait.
+        Player.Current.Save(true);
+        host = StartGame();
+        wharf = Player.Current.Entities.GetEntity<EntityWharf>();
+        window = GUIManager.Instance.GetWindow<UIWharf>();
+        Assert.True(wharf.IsTask);
 
         host.Execute("wait 62");
         Assert.False(wharf.Ship.available);
