@@ -36,7 +36,7 @@ public class ResourceIndicator : MonoBehaviour
         Refresh();
     }
 
-    void OnDestroy()
+    protected virtual void OnDestroy()
     {
         Player.OnLoaded -= OnLoaded;
         PlayerItems.OnCountShown -= OnCountShown;

@@ -20,7 +20,21 @@ public class StorageIndicator : ResourceIndicator
         storage = Player.Current.Items.GetStorage(_storageName);
         icon.sprite = storage.StorageIcon;
         button.onClick.AddListener(() => UINewStorage.Show(storage));
-        PlayerItems.Storage.OnStorageUpdate += (_storage, _from) => { if (_storage == storage) Refresh(); };
+        // Heard once, however often the HUD's list hands this indicator out again.
+        PlayerItems.Storage.OnStorageUpdate -= OnStorageUpdate;
+        PlayerItems.Storage.OnStorageUpdate += OnStorageUpdate;
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        PlayerItems.Storage.OnStorageUpdate -= OnStorageUpdate;
+    }
+
+    private void OnStorageUpdate(PlayerItems.Storage _storage, GameObject _from)
+    {
+        if (_storage == storage)
+            Refresh();
     }
 
     protected override bool Shows(int _id)
