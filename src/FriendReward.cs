@@ -168,9 +168,9 @@ public class FriendReward : PlayerStored
 				coinCollected += (int) item.Count;
 			}
 
-			Player.Current.Items.AddItems(items, existing.gameObject, StatisticTag.FRIEND_REWARD, ProcessMethod.NoCheck, DisplayType.Drop);
-			// Recorded before the post so a second click on this map cannot pay again.
+			// Recorded before the pay, whose save keeps today's coins, and the post, so a second click on this map cannot pay again.
 			collectInfo.Add(new RewardInfo {PlayerID = Player.Active.UserId});
+			Player.Current.Items.AddItems(items, existing.gameObject, StatisticTag.FRIEND_REWARD, ProcessMethod.NoCheck, DisplayType.Drop);
 
 			StartCoroutine(PostMessage());
 		};

@@ -119,11 +119,10 @@ public class SocialTests : EngineTest {
 
     [Fact]
     public void SignedInFromTheFriendsWindowAVisitPaysTheFriendsGiftUpToTheDailyLimit() {
-        // 60 coins of today's 75 (level 1) already taken from friends' gifts.
-        UnityEngine.PlayerPrefs.SetString(Player.SaveKey, "{\"tut\": {\"p\": {\"tut_start\": 1}}, \"frew\": {\"l\": [{\"id\": \"x\"}], \"c\": 60}}");
-        UnityEngine.PlayerPrefs.Save();
-        var host = StartGame();
+        var host = StartPastTutorial();
         var home = Player.Current;
+        // Each gift of the 40 coins' pack, of today's 75 (level 1).
+        home.GetComponent<FriendReward>().Packs.RemoveAt(0);
         host.Execute("tap UIMainInterface/Friends");
         host.Execute("tap UI/UIFriendsInterface/Facebook");
         var screen = Screen(host);
@@ -137,20 +136,30 @@ public class SocialTests : EngineTest {
         UnityEngine.GameObject.Find("FriendGift(Clone)").transform.position = new UnityEngine.Vector3(-6, 0, 4);
         TapOnMap(host, "FriendGift(Clone)");
         host.Execute("wait 3");
-        Assert.Equal(115, (int) home.Items.Coins.Count);
+        Assert.Equal(140, (int) home.Items.Coins.Count);
 
         host.Execute("tap UIMainInterface/Shop");
         host.Execute("wait 2");
         Assert.Same(home, Player.Active);
         host.Execute("tap UIMainInterface/Friends");
         Assert.Contains("Friend(Clone)/Level \"5\"", Screen(host));
+        // Bob's pays what is left of the day's coins, which the home town's save kept.
+        host.Execute("tap UI/UIFriendsInterface/Friends/Friend(Clone)#2/Visit");
+        host.Execute("wait 3");
+        UnityEngine.GameObject.Find("FriendGift(Clone)").transform.position = new UnityEngine.Vector3(-6, 0, 4);
+        TapOnMap(host, "FriendGift(Clone)");
+        host.Execute("wait 3");
+        Assert.Equal(175, (int) home.Items.Coins.Count);
+        host.Execute("tap UIMainInterface/Shop");
+        host.Execute("wait 2");
+        host.Execute("tap UIMainInterface/Friends");
         host.Execute("tap UI/UIFriendsInterface/Friends/Friend(Clone)#3/Visit");
         host.Execute("wait 3");
         Assert.Contains("\"Your friend's town could not be found.\"", Screen(host));
         Assert.Same(home, Player.Active);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<Player>());
         host.Execute("tap UI/UIDialog/Buttons/Button0");
-        Assert.Equal(new[] { "feed:10002:I found a gift in my friend's port town!", "feed:10004:Your town misses you: come back!" }, FB.Sent);
+        Assert.Equal(new[] { "feed:10002:I found a gift in my friend's port town!", "feed:10003:I found a gift in my friend's port town!", "feed:10004:Your town misses you: come back!" }, FB.Sent);
         Assert.Empty(Engine.Exceptions);
     }
 
