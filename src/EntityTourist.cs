@@ -159,7 +159,9 @@ public class EntityTourist : EntityNPC
         // Caps how many targets are claimed at once: with 5 targets and 3 free, 2 are busy; if
         // MaxAskingMob is 2, no more are sent.
         if (allTargets.Count - freeTargets.Count >= CitizenSpawner.Instance.MaxAskingMob) return false;
-        currentTarget = freeTargets.GetRandom();
+        // The target it holds (SendTo's, or the one it walked from when a window closed on it), else
+        // a free one.
+        currentTarget = currentTarget ?? freeTargets.GetRandom();
         // Removed before the null check; Remove of null is harmless on a List.
         freeTargets.Remove(currentTarget);
         if (currentTarget == null) return false;

@@ -50,6 +50,11 @@ public class CitizenTests : EngineTest {
         Assert.False(((EntityTradeZone)Player.Current.Entities.GetEntity<EntityTradeZone>()).CanGetTask());
         Assert.True((tourist.ViewObjectWorldPosition - new Vector3(-6, 0, -6)).magnitude < 2);
 
+        // Later leaves it its order and its zone, which its delivery then frees.
+        TapOnMap(host, "tourist");
+        host.Execute("tap UI/UIMobsInterface/Wait");
+        host.Execute("wait 10");
+        Assert.Same(order, tourist.Quest);
         TapOnMap(host, "tourist");
         Give(order);
         host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
