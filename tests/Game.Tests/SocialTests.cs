@@ -99,18 +99,20 @@ public class SocialTests : EngineTest {
     }
 
     [Fact]
-    public void LevelUpWindowShowsTheNewLevelItsRewardAndNews() {
+    public void EachLevelUpWindowShowsTheNewLevelItsRewardAndNews() {
         var host = StartPastTutorial();
-        Player.Current.LevelUp();
+        // Two levels at once.
+        Player.Current.Items.AddItem(Player.Current.Items.Experience.id, Player.Current.ExpNeedToLevel(3), null, Mimenia.SDK.Plugins.StatisticTag.NONE);
         host.Execute("wait 1");
-        Assert.Equal(2, Player.Current.level);
-        GUIManager.Instance.OpenWindowQueued<UILevelUpInterface>(false, false, true, true);
-        host.Execute("wait 1");
+        Assert.Equal(3, Player.Current.level);
         var screen = Screen(host);
         Assert.Contains("UILevelUpInterface/Level \"Level 2!\"", screen);
         Assert.Contains("UILevelUpInterface/Rewards/Item(Clone)/Count \"50\"", screen);
         Assert.Contains("UILevelUpInterface/News/Item1/Label \"New\"", screen);
 
+        host.Execute("tap UI/UILevelUpInterface/Close");
+        host.Execute("wait 1");
+        Assert.Contains("UILevelUpInterface/Level \"Level 3!\"", Screen(host));
         host.Execute("tap UI/UILevelUpInterface/Close");
         host.Execute("wait 1");
         Assert.DoesNotContain("UILevelUpInterface", Screen(host));
