@@ -16,7 +16,7 @@ using Request = EntityPort.Request;
 
 
 [RequireComponent(typeof(ComponentMapObject))] 
-	public class EntityWharf : EntityBase 
+	public class EntityWharf : EntityBase, Mimenia.SDK.Plugins.PushNotifications.ISender
 	{
 		/// <summary>
 		/// Уровень, необходимый для открытия пристани

@@ -212,6 +212,12 @@ public class WharfTests : EngineTest {
         host.Execute("wait 3");
         Assert.True(wharf.Ship.available);
         Assert.True(wharf.IsTask);
+        // Its time is a reminder when the game quits.
+        int left = wharf.SecondsTillArrival;
+        host.Execute("quit");
+        var reminder = Assert.Single(Mimenia.Native.LocalNotifications.Scheduled);
+        Assert.Equal("The ship is back in port with its cargo.", reminder.Text);
+        Assert.InRange((reminder.FireTime - System.DateTime.Now).TotalSeconds, left - 2, left + 1);
         Assert.Empty(Engine.Exceptions);
     }
 }
