@@ -202,8 +202,11 @@ public class PlayerTests : EngineTest {
     [Fact]
     public void AnOldProfileComesUpInTheNewOneWithItsLevelAndItemsAndItsKeysGo() {
         OldSave(6, "[]");
-        var player = Start();
+        StartGame().Execute("wait 1");
+        var player = Player.Current;
+        // It stands at its level with no level-up of its own.
         Assert.Equal(6, player.level);
+        Assert.False(Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UILevelUpInterface>().IsOpened);
         // The old experience was the total: the needs of levels 1 to 5 (10 + 30 + 60 + 100 + 150) are taken off.
         Assert.Equal(50, (int)player.Items.Experience.Count);
         Assert.Equal(30, player.Items.ItemCount(Wheat));

@@ -189,14 +189,15 @@ namespace Mimenia.SDK
 		}
 
 		/// <summary>
-		/// Each step up raises OnLevelUp, and for the home player PlayerExperience.LevelUpEvent.
+		/// Each step up raises OnLevelUp, and for the home player PlayerExperience.LevelUpEvent, once
+		/// the player is loaded: a level set while it loads (an old profile's) is no level-up.
 		/// </summary>
 		public int level
 		{
 			get { return currentLevel; }
 			set
 			{
-				while (currentLevel < value)
+				while (Loaded && currentLevel < value)
 				{
 					currentLevel++;
 					AddNews(currentLevel);
