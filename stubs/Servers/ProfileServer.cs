@@ -18,7 +18,7 @@ public static class ProfileServer {
     public static void Listen() {
         var path = File.Exists(KeepPath) ? KeepPath : Path.Combine(AppContext.BaseDirectory, "Servers", "profiles.json");
         saves = JsonObject.FromJson(File.ReadAllText(path));
-        WebRequests.Servers[Address] = Answer;
+        WebRequests.Servers[Address] = www => WebRequests.Bytes(Answer(www));
     }
 
     static string Answer(WWW www) {

@@ -169,7 +169,9 @@ public class SocialTests : EngineTest {
     public void TheServersBannerShowsAndCachesAndAnUnlistedOnePaysGems() {
         var host = StartAtLevel5();
         host.Execute("wait 11");
-        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, "twist", "h1")));
+        // Its picture cached as the server's file.
+        Assert.Equal(System.IO.File.ReadAllBytes(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Servers", "banners", "harbour.png")),
+            System.IO.File.ReadAllBytes(System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, "twist", "h1")));
         host.Execute("tap UIMainInterface/Facebook");
         host.Execute("wait 1");
         Assert.Contains("UISuperFriendly/Banner/Reward \"10\"", Screen(host));

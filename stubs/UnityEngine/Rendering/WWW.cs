@@ -36,8 +36,8 @@ namespace UnityEngine {
             urlValue = url;
             PostData = postData;
             Form = form;
-            var text = (StandIn.WebRequests.Responder ?? StandIn.WebRequests.Serve)(this);
-            if (text != null) response = Encoding.UTF8.GetBytes(text);
+            var answer = StandIn.WebRequests.Responder != null ? StandIn.WebRequests.Bytes(StandIn.WebRequests.Responder(this)) : StandIn.WebRequests.Serve(this);
+            if (answer != null) response = answer;
             else { response = new byte[0]; errorValue = "Cannot resolve destination host"; }
         }
 
@@ -48,6 +48,7 @@ namespace UnityEngine {
         public bool isDone { get { return true; } }
         public string error { get { return errorValue; } }
         public string text { get { return Encoding.UTF8.GetString(response); } }
+        public byte[] bytes { get { return response; } }
         public override bool keepWaiting { get { return !isDone; } }
         public void Dispose() { }
 
@@ -76,10 +77,13 @@ namespace UnityEngine.StandIn {
     public static class WebRequests {
         public static Func<WWW, string> Responder;
 
-        /// <summary>The stand-in servers the host brings up, by the address each listens at: a request to a URL under it is its.</summary>
-        public static readonly Dictionary<string, Func<WWW, string>> Servers = new Dictionary<string, Func<WWW, string>>();
+        /// <summary>The stand-in servers the host brings up, by the address each listens at: a request to a URL under it is its, answered with bytes.</summary>
+        public static readonly Dictionary<string, Func<WWW, byte[]>> Servers = new Dictionary<string, Func<WWW, byte[]>>();
 
-        internal static string Serve(WWW www) {
+        /// <summary>A text answer's bytes; null stays null, a failure.</summary>
+        public static byte[] Bytes(string _text) { return _text != null ? Encoding.UTF8.GetBytes(_text) : null; }
+
+        internal static byte[] Serve(WWW www) {
             foreach (var server in Servers)
                 if (www.url.StartsWith(server.Key)) return server.Value(www);
             return null;

@@ -78,7 +78,7 @@ namespace Mimenia.SDK.Networking
 				if (!string.IsNullOrEmpty(www.error))
 					continue;
 
-				file.Store(System.Text.Encoding.UTF8.GetBytes(www.text));
+				file.Store(www.bytes);
 				_onChange(false);
 			}
 			_onChange(true);
