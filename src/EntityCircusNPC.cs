@@ -38,7 +38,8 @@ public class EntityCircusNPC : EntityCustomer
     protected override void OnViewEnable()
     {
         settings = this.GetViewComponent<EntityCircusNPCSettings>();
-        // The view's unit first, which the happy animation stops.
+        // The walk the base starts is on the normal path; the view's unit first, which the happy animation stops.
+        walkPath = settings.NormalPath.Path;
         base.OnViewEnable();
         // Owner is passed even when null; the flag is then false.
         RefreshPath(Owner, Owner != null && Owner.IsAllComplete);

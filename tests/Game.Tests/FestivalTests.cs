@@ -66,8 +66,12 @@ public class FestivalTests : EngineTest {
         // The clown shows from level 3.
         var clown = Player.Current.Entities.GetEntity<EntityCircusNPC>();
         Assert.Null(clown.ViewObject);
+        // The level-up shows it; until the round is done it walks its normal path (x -4), off the customers' route (x -2..0).
         Player.Current.level = 3;
-        clown.ViewObjectCreate();
+        for (int i = 0; i < 5; i++) {
+            host.Execute("wait 2");
+            Assert.InRange(clown.ViewObject.transform.position.x, -4.5f, -3.5f);
+        }
         var view = circus.ViewObject.GetComponent<EntityCircusView>();
         Assert.Equal(4, circus.Tasks.Length);
         Assert.Same(circus.Tasks[3], view.GetBox(3).Quest);
