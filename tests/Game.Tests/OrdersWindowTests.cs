@@ -33,9 +33,11 @@ public class OrdersWindowTests : EngineTest {
         host.Execute("wait 1");
         Assert.False(window.IsOpened);
         Assert.False(board.IsAvailable);
-        if (GUIManager.Instance.GetWindow<UILevelUpInterface>().IsOpened)
+        // The levels that its experience may raise, closed while the car is away.
+        for (int i = 0; i < 2; i++) {
             host.Execute("tap UI/UILevelUpInterface/Close");
-        host.Execute("wait 1");
+            host.Execute("wait 0.5");
+        }
         TapOnMap(host, "board");
         host.Execute("wait 1");
         Assert.True(window.IsOpened);

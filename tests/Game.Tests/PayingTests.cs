@@ -91,6 +91,7 @@ public class PayingTests : EngineTest {
         var items = Player.Current.Items;
         items.AddItem(4, 10, null, StatisticTag.NONE);
         Assert.Equal(2, Player.Current.level);
+        CloseLevelUps(host);
         host.Execute("wait 6");
         Pay(new Item(2, 50));
         var screen = Screen(host);
@@ -112,6 +113,7 @@ public class PayingTests : EngineTest {
     public void TheOfferBegunAtLevelTwoShowsItsButtonWhichOpensItsWindowUntilTheOfferEnds() {
         var host = StartPastTutorial();
         Player.Current.Items.AddItem(4, 10, null, StatisticTag.NONE);
+        CloseLevelUps(host);
         host.Execute("wait 6");
         // The offer begins: its window opens, and the main screen's button shows the time left.
         Assert.True(GUIManager.IsWindowOpened<UISuperOfferInterface>());

@@ -103,7 +103,7 @@ public class VehicleTests : EngineTest {
         var order = station.CarQuests.Find(q => !q.IsSpecialQuest);
         foreach (var task in order.tasks)
             Player.Current.Items.AddItem(task.Item.id, task.Item.Count, null, Mimenia.SDK.Plugins.StatisticTag.NONE, Mimenia.SDK.Items.ProcessMethod.NoCheck);
-        host.Execute("tap UI/UILevelUpInterface/Close");
+        CloseLevelUps(host);
         Assert.True(order.IsReady());
         Assert.Equal(station.CarQuests.FindAll(q => q.IsReady()).Count.ToString(), station.ViewObject.GetComponentInChildren<TextMesh>().text);
 
