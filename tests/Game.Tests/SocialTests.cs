@@ -131,30 +131,26 @@ public class SocialTests : EngineTest {
         Assert.Contains("UIFriendsInterface/Friends/Friend(Clone)/Name \"Ann\"", screen);
         Assert.Contains("UIFriendsInterface/Friends/Friend(Clone)/Name \"Cid\"", screen);
 
-        host.Execute("tap UI/UIFriendsInterface/Friends/Friend(Clone)#1/Visit");
-        host.Execute("wait 3");
-        Assert.Equal(("10002", 5), (Player.Active.UserId, Player.Active.level));
-        // Its random place may lie under the mine's collider, which a tap there hits first.
-        UnityEngine.GameObject.Find("FriendGift(Clone)").transform.position = new UnityEngine.Vector3(-6, 0, 4);
-        TapOnMap(host, "FriendGift(Clone)");
-        host.Execute("wait 3");
+        // A visit to the friend at that place of the list, whose gift a tap collects, and home again with the shop button.
+        void VisitAndCollect(int _friend, System.Action _inTheirTown) {
+            host.Execute("tap UI/UIFriendsInterface/Friends/Friend(Clone)#" + _friend + "/Visit");
+            host.Execute("wait 3");
+            _inTheirTown();
+            // Its random place may lie under the mine's collider, which a tap there hits first.
+            UnityEngine.GameObject.Find("FriendGift(Clone)").transform.position = new UnityEngine.Vector3(-6, 0, 4);
+            TapOnMap(host, "FriendGift(Clone)");
+            host.Execute("wait 3");
+            host.Execute("tap UIMainInterface/Shop");
+            host.Execute("wait 2");
+            Assert.Same(home, Player.Active);
+            host.Execute("tap UIMainInterface/Friends");
+        }
+        VisitAndCollect(1, () => Assert.Equal(("10002", 5), (Player.Active.UserId, Player.Active.level)));
         Assert.Equal(140, (int) home.Items.Coins.Count);
-
-        host.Execute("tap UIMainInterface/Shop");
-        host.Execute("wait 2");
-        Assert.Same(home, Player.Active);
-        host.Execute("tap UIMainInterface/Friends");
         Assert.Contains("Friend(Clone)/Level \"5\"", Screen(host));
         // Bob's pays what is left of the day's coins, which the home town's save kept.
-        host.Execute("tap UI/UIFriendsInterface/Friends/Friend(Clone)#2/Visit");
-        host.Execute("wait 3");
-        UnityEngine.GameObject.Find("FriendGift(Clone)").transform.position = new UnityEngine.Vector3(-6, 0, 4);
-        TapOnMap(host, "FriendGift(Clone)");
-        host.Execute("wait 3");
+        VisitAndCollect(2, () => { });
         Assert.Equal(175, (int) home.Items.Coins.Count);
-        host.Execute("tap UIMainInterface/Shop");
-        host.Execute("wait 2");
-        host.Execute("tap UIMainInterface/Friends");
         host.Execute("tap UI/UIFriendsInterface/Friends/Friend(Clone)#3/Visit");
         host.Execute("wait 3");
         Assert.Contains("\"Your friend's town could not be found.\"", Screen(host));
