@@ -34,15 +34,27 @@ public class ClickerManager : MonoBehaviour
 
     public List<ClickerTemplate> temps = new List<ClickerTemplate>();
 
+    /// <summary>
+    /// The map's objects have started and taken their cells, so MapSimple knows the free ones.
+    /// </summary>
+    private bool mapReady;
+
     private void Awake()
     {
         Instance = this;
+        MapObject.OnAllCollidersActivated += OnMapReady;
     }
 
     private void OnDestroy()
     {
+        MapObject.OnAllCollidersActivated -= OnMapReady;
         if (Instance == this)
             Instance = null;
+    }
+
+    private void OnMapReady()
+    {
+        mapReady = true;
     }
 
     /// <summary>
@@ -83,7 +95,7 @@ public class ClickerManager : MonoBehaviour
 
     private void Update()
     {
-        if (Player.Current == null || !Player.Current.Loaded || AreaManager.instance == null)
+        if (!mapReady || Player.Current == null || !Player.Current.Loaded || AreaManager.instance == null)
             return;
 
         foreach (ClickerTemplate template in temps)
@@ -95,7 +107,7 @@ public class ClickerManager : MonoBehaviour
             if (area == null)
                 continue;
 
-            Appear(template, area.ZoneBorder.GetRandomPoint(true));
+            Appear(template, MapSimple.Instance.GetVisiblePoint(area));
         }
     }
 

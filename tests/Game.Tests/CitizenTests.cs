@@ -137,20 +137,37 @@ public class CitizenTests : EngineTest {
         var template = ClickerManager.Instance.temps[0];
         Assert.Equal(new[] { 0 }, ClickerManager.Instance.GetProducer(11));
         Assert.Empty(ClickerManager.Instance.GetProducer(10));
+        // None in the frame of the load: the town's buildings take their cells on the map as they start, the frame after.
+        Assert.Null(template.Shown);
 
         host.Execute("wait 1");
-        var shown = template.Shown;
-        Assert.NotNull(shown);
         Assert.Single(new Item(11, 1).GetProducers(Extensions.ProducerType.Clicker));
-        // Moved where no one walks in front of it, so that the tap finds it.
-        shown.transform.position = new Vector3(-10, 0, 6);
-        int fish = Player.Current.Items.ItemCount(11);
-        TapOnMap(host, "Clicker(Clone)");
-        Assert.Equal(fish + 2, Player.Current.Items.ItemCount(11));
-        Assert.Null(template.Shown);
-        host.Execute("wait 50");
-        Assert.Null(template.Shown);
-        host.Execute("wait 11");
+        for (int i = 1; i <= 4; i++) {
+            var shown = template.Shown;
+            Assert.NotNull(shown);
+            // On a free cell of the open area that the map counts in the camera's sight, not on or behind a building.
+            Assert.Contains(shown.transform.position, VisiblePoints(AreaManager.instance[0]));
+            // Moved where nothing stands in front of it, so that the tap finds it: the people walk anywhere, and the map's count
+            // misses a few cells that the stand-in's near camera loses (see the README).
+            shown.transform.position = new Vector3(-10, 0, 6);
+            int fish = Player.Current.Items.ItemCount(11);
+            TapOnMap(host, "Clicker(Clone)");
+            Assert.Equal(fish + 2, Player.Current.Items.ItemCount(11));
+            Assert.Null(template.Shown);
+            host.Execute("wait 50");
+            Assert.Null(template.Shown);
+            host.Execute("wait 11");
+        }
         Assert.NotNull(template.Shown);
+    }
+
+    /// <summary>The points GetVisiblePoint picks from in the area: its free cells that the map counts in the camera's sight.</summary>
+    static System.Collections.Generic.List<Vector3> VisiblePoints(Area _area) {
+        var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        var cells = ((System.Collections.IList[])typeof(MapSimple).GetField("visibleNodes", flags).GetValue(MapSimple.Instance))[_area.Index];
+        var points = new System.Collections.Generic.List<Vector3>();
+        foreach (var cell in cells)
+            points.Add((Vector3)typeof(MapSimple).GetMethod("Map2World", flags).Invoke(MapSimple.Instance, new[] { cell.GetType().GetField("Position").GetValue(cell) }));
+        return points;
     }
 }
