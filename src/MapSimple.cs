@@ -189,9 +189,9 @@ public class MapSimple : MonoBehaviour
             return;
 
         var pathGrid = AstarPath.active.astarData.gridGraph;
-        // The center is shifted by half a cell so World2Map's rounding places each cell center on
-        // an integer coordinate.
-        sceneBounds = new Bounds() { extents = new Vector3(pathGrid.Width * .5f, 1, pathGrid.Depth * .5f), center = pathGrid.center - HalfGrid };
+        // The center is shifted by half a cell so that min is the first cell's center, and
+        // World2Map's rounding places each cell center on its integer coordinate.
+        sceneBounds = new Bounds() { extents = new Vector3(pathGrid.Width * .5f, 1, pathGrid.Depth * .5f), center = pathGrid.center + HalfGrid };
         mapWidth = pathGrid.Width;
         mapHeight = pathGrid.Depth;
         mapGrid = new Node[mapWidth, mapHeight];
@@ -421,8 +421,10 @@ public class MapSimple : MonoBehaviour
 
     public void AreaSet(Bounds _bounds, int _index)
     {
-        var pMin = World2Map(_bounds.min);
-        var pMax = World2Map(_bounds.max);
+        // The centers of the corner cells inside the bounds: the corners themselves lie on cell
+        // borders, and rounding them would take in a row of the next cells.
+        var pMin = World2Map(_bounds.min + HalfGrid);
+        var pMax = World2Map(_bounds.max - HalfGrid);
         for (int x = pMax.X; x >= pMin.X; x--)
             for (int y = pMax.Y; y >= pMin.Y; y--)
             {

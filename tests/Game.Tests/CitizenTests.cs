@@ -142,32 +142,29 @@ public class CitizenTests : EngineTest {
 
         host.Execute("wait 1");
         Assert.Single(new Item(11, 1).GetProducers(Extensions.ProducerType.Clicker));
-        for (int i = 1; i <= 4; i++) {
-            var shown = template.Shown;
-            Assert.NotNull(shown);
-            // On a free cell of the open area that the map counts in the camera's sight, not on or behind a building.
-            Assert.Contains(shown.transform.position, VisiblePoints(AreaManager.instance[0]));
-            // Moved where nothing stands in front of it, so that the tap finds it: the people walk anywhere, and the map's count
-            // misses a few cells that the stand-in's near camera loses (see the README).
-            shown.transform.position = new Vector3(-10, 0, 6);
-            int fish = Player.Current.Items.ItemCount(11);
+        // On a free cell of the open area: none on a building or past the town's edge. Moved where nothing stands in front of
+        // it for the tap: the stand-in's camera hides a few cells west of the buildings on the town's west side (see the README).
+        void Collect() {
+            var position = template.Shown.transform.position;
+            Assert.True(position.IsInside(AreaManager.instance[0].ZoneBorder) && MapSimple.Instance.GetObject(position) == null);
+            template.Shown.transform.position = new Vector3(-10, 0, 6);
             TapOnMap(host, "Clicker(Clone)");
-            Assert.Equal(fish + 2, Player.Current.Items.ItemCount(11));
-            Assert.Null(template.Shown);
-            host.Execute("wait 50");
-            Assert.Null(template.Shown);
-            host.Execute("wait 11");
         }
+        int fish = Items.ItemCount(11);
+        Collect();
+        Assert.Equal(fish + 2, Items.ItemCount(11));
+        Assert.Null(template.Shown);
+        host.Execute("wait 50");
+        Assert.Null(template.Shown);
+        host.Execute("wait 11");
         Assert.NotNull(template.Shown);
-    }
-
-    /// <summary>The points GetVisiblePoint picks from in the area: its free cells that the map counts in the camera's sight.</summary>
-    static System.Collections.Generic.List<Vector3> VisiblePoints(Area _area) {
-        var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-        var cells = ((System.Collections.IList[])typeof(MapSimple).GetField("visibleNodes", flags).GetValue(MapSimple.Instance))[_area.Index];
-        var points = new System.Collections.Generic.List<Vector3>();
-        foreach (var cell in cells)
-            points.Add((Vector3)typeof(MapSimple).GetMethod("Map2World", flags).Invoke(MapSimple.Instance, new[] { cell.GetType().GetField("Position").GetValue(cell) }));
-        return points;
+        // Many more, each at once after the last is collected.
+        template.Period = 0;
+        for (int i = 0; i < 100; i++) {
+            Collect();
+            host.Execute("wait 0.1");
+        }
+        // The map's cells are the town's: its east column is on the map, and area 2's edge does not take area 1's first row.
+        Assert.Equal(1, AreaManager.FindArea(new Vector3(11.5f, 0, 0.5f))?.Index);
     }
 }
