@@ -142,20 +142,34 @@ public class CitizenTests : EngineTest {
         var template = ClickerManager.Instance.temps[0];
         Assert.Equal(new[] { 0 }, ClickerManager.Instance.GetProducer(11));
         Assert.Empty(ClickerManager.Instance.GetProducer(10));
+        // None in the frame of the load: the town's buildings take their cells on the map as they start, the frame after.
+        Assert.Null(template.Shown);
 
         host.Execute("wait 1");
-        var shown = template.Shown;
-        Assert.NotNull(shown);
         Assert.Single(new Item(11, 1).GetProducers(Extensions.ProducerType.Clicker));
-        // Moved where no one walks in front of it, so that the tap finds it.
-        shown.transform.position = new Vector3(-10, 0, 6);
-        int fish = Player.Current.Items.ItemCount(11);
-        TapOnMap(host, "Clicker(Clone)");
-        Assert.Equal(fish + 2, Player.Current.Items.ItemCount(11));
+        // On a free cell of the open area: none on a building or past the town's edge. Moved where nothing stands in front of
+        // it for the tap: the stand-in's camera hides a few cells west of the buildings on the town's west side (see the README).
+        void Collect() {
+            var position = template.Shown.transform.position;
+            Assert.True(position.IsInside(AreaManager.instance[0].ZoneBorder) && MapSimple.Instance.GetObject(position) == null);
+            template.Shown.transform.position = new Vector3(-10, 0, 6);
+            TapOnMap(host, "Clicker(Clone)");
+        }
+        int fish = Items.ItemCount(11);
+        Collect();
+        Assert.Equal(fish + 2, Items.ItemCount(11));
         Assert.Null(template.Shown);
         host.Execute("wait 50");
         Assert.Null(template.Shown);
         host.Execute("wait 11");
         Assert.NotNull(template.Shown);
+        // Many more, each at once after the last is collected.
+        template.Period = 0;
+        for (int i = 0; i < 100; i++) {
+            Collect();
+            host.Execute("wait 0.1");
+        }
+        // The map's cells are the town's: its east column is on the map, and area 2's edge does not take area 1's first row.
+        Assert.Equal(1, AreaManager.FindArea(new Vector3(11.5f, 0, 0.5f))?.Index);
     }
 }
