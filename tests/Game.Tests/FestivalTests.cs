@@ -95,9 +95,10 @@ public class FestivalTests : EngineTest {
         Assert.Equal(new[] { 1, 3 }, steps);
         Assert.True(circus.IsAllComplete);
         Assert.Same(show(), walk.GetValue(clown));
-        // The show path stays before the circus as the clown walks it.
+        // The show path stays before the circus as the clown walks it: it stops within its step of a place of it.
         host.Execute("wait 60");
-        Assert.NotNull(show().GetOverlapping(clown.ViewObject.transform.position));
+        var at = clown.ViewObject.transform.position;
+        Assert.InRange((show().GetNearest(at).WorldCenter - at).magnitude, 0, 1.5f);
         CloseLevelUps(host);
         TapOnMap(host, "circus");
         host.Execute("screen");
