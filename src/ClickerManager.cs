@@ -95,7 +95,8 @@ public class ClickerManager : MonoBehaviour
 
     private void Update()
     {
-        if (!mapReady || Player.Current == null || !Player.Current.Loaded || AreaManager.instance == null)
+        // Only in the home town: a friend's has its own cells, and the clicker would not answer a tap there.
+        if (!mapReady || Player.Current == null || !Player.Current.Loaded || !Player.Active.IsCurrent() || AreaManager.instance == null)
             return;
 
         foreach (ClickerTemplate template in temps)

@@ -47,9 +47,9 @@ public class GameCamera : MonoBehaviour
     };
 
     /// <summary>
-    /// The camera's distance from the point it looks at, zoomed nearest and farthest (SetZoom).
+    /// The camera's half height of view (its orthographic size), zoomed nearest and farthest (SetZoom).
     /// </summary>
-    private float NearDistance = 8f, FarDistance = 30f;
+    private float NearSize = 8f, FarSize = 30f;
 
     private const float ZoomTime = 0.3f;
 
@@ -186,7 +186,7 @@ public class GameCamera : MonoBehaviour
         instance = this;
         Transform = transform;
         view = GetComponent<Camera>();
-        zoom = Mathf.InverseLerp(NearDistance, FarDistance, Vector3.Distance(transform.position, GetPivot()));
+        zoom = Mathf.InverseLerp(NearSize, FarSize, view.orthographicSize);
     }
 
     private void Update()
@@ -297,7 +297,7 @@ public class GameCamera : MonoBehaviour
     }
 
     /// <summary>
-    /// Moves the camera along its view to _zoom (0 nearest, 1 farthest), looking at the same point.
+    /// Zooms the camera to _zoom (0 nearest, 1 farthest), looking at the same point.
     /// </summary>
     public void Zoom(float _zoom, bool _animated = true)
     {
@@ -309,12 +309,12 @@ public class GameCamera : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets the camera's distance from the point it looks at, zoomed nearest and farthest.
+    /// Sets the camera's half height of view, zoomed nearest and farthest.
     /// </summary>
     public void SetZoom(float _near, float _far)
     {
-        NearDistance = _near;
-        FarDistance = _far;
+        NearSize = _near;
+        FarSize = _far;
     }
 
     /// <summary>
@@ -361,9 +361,8 @@ public class GameCamera : MonoBehaviour
 
     private void SetZoom(float _zoom)
     {
-        Vector3 pivot = GetPivot();
         zoom = _zoom;
-        transform.position = pivot - transform.forward * Mathf.Lerp(NearDistance, FarDistance, _zoom);
+        view.orthographicSize = Mathf.Lerp(NearSize, FarSize, _zoom);
     }
 
     /// <summary>The object under the pointer; null over none.</summary>

@@ -147,13 +147,17 @@ public class CitizenTests : EngineTest {
 
         host.Execute("wait 1");
         Assert.Single(new Item(11, 1).GetProducers(Extensions.ProducerType.Clicker));
-        // On a free cell of the open area: none on a building or past the town's edge. Moved where nothing stands in front of
-        // it for the tap: the stand-in's camera hides a few cells west of the buildings on the town's west side (see the README).
+        // On a free cell of the open area that the camera sees: none on, behind or under a building, or past the town's edge.
+        // The town's people stand anywhere, before it or not: their colliders are off for the tap, the buildings' stay on.
         void Collect() {
             var position = template.Shown.transform.position;
             Assert.True(position.IsInside(AreaManager.instance[0].ZoneBorder) && MapSimple.Instance.GetObject(position) == null);
-            template.Shown.transform.position = new Vector3(-10, 0, 6);
-            TapOnMap(host, "Clicker(Clone)");
+            var shown = template.Shown;
+            var people = System.Array.ConvertAll(Object.FindObjectsOfType<Unit>(), _unit => _unit.GetComponent<Collider>());
+            System.Array.ForEach(people, _collider => _collider.enabled = false);
+            host.Execute("tap Clicker(Clone)");
+            System.Array.ForEach(people, _collider => _collider.enabled = true);
+            Assert.False(ReferenceEquals(template.Shown, shown));
         }
         int fish = Items.ItemCount(11);
         Collect();

@@ -184,9 +184,8 @@ public class MapTests : EngineTest {
     [Fact]
     public void TurningTheDeviceSetsTheCamerasZoomLimitsForPortraitAndBackForLandscape() {
         var host = StartPastTutorial();
-        var camera = GameCamera.instance.transform;
-        // The camera looks down at 45°: its height is its distance over the square root of 2.
-        float Distance() { return camera.position.y * Mathf.Sqrt(2); }
+        // The camera is orthographic: its zoom is its half height of view.
+        float Distance() { return GameCamera.instance.camera.orthographicSize; }
         host.Execute("wait 1");
         Assert.Equal(19, Distance(), 1);
         host.Execute("turn");

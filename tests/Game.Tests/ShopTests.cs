@@ -113,7 +113,7 @@ public class ShopTests : EngineTest {
         TapOnMap(host, "house");
         host.Execute("wait 8");
         var screen = Screen(host);
-        Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, @"house \[on the map at \(-6\.5, 0\.0, -0\.5\)\]"));
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, @"house \[on the map at \(-5\.5, 0\.0, 0\.5\)\]"));
         Assert.Null(Player.Current.Entities.GetEntity(_e => _e is EntityBuilder));
         Assert.Single(Player.Current.Entities.GetEntities(1));
         // Its two people move in.
@@ -121,7 +121,7 @@ public class ShopTests : EngineTest {
 
         // Built, it is moved: dropped on a taken place it goes back; on free land, through the confirm.
         host.Execute("drag house field");
-        Assert.Contains("house [on the map at (-6.5, 0.0, -0.5)]", Screen(host));
+        Assert.Contains("house [on the map at (-5.5, 0.0, 0.5)]", Screen(host));
         new GameObject("Spot").transform.position = new Vector3(-2.2f, 0, 4.9f);
         host.Execute("drag house Spot");
         host.Execute("tap UI/UIConfirmBuyEntity/Ok");
@@ -132,7 +132,7 @@ public class ShopTests : EngineTest {
     [Fact]
     public void ASheepfoldSiteWhoseModelIsTheTentsChildIsBuiltWhereItWasDropped() {
         var host = DragTheHouseOutOfTheShopOnto("Area0", "Factories");
-        Assert.Contains("sheepfold [on the map at (-6.5, 0.0, -0.5)]", Screen(host));
+        Assert.Contains("sheepfold [on the map at (-5.5, 0.0, 0.5)]", Screen(host));
     }
 
     [Fact]

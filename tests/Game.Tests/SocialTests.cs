@@ -145,7 +145,17 @@ public class SocialTests : EngineTest {
             Assert.Same(home, Player.Active);
             host.Execute("tap UIMainInterface/Friends");
         }
-        VisitAndCollect(1, () => Assert.Equal(("10002", 5), (Player.Active.UserId, Player.Active.level)));
+        // The home town's clicker, collected, is due at once: it comes only home, once the town's buildings have taken their cells.
+        var clicker = ClickerManager.Instance.temps[0];
+        clicker.Period = 0;
+        host.Execute("wait 1");
+        clicker.Shown.OnTap();
+        VisitAndCollect(1, () => {
+            Assert.Equal(("10002", 5), (Player.Active.UserId, Player.Active.level));
+            Assert.Null(clicker.Shown);
+        });
+        host.Execute("wait 1");
+        Assert.Null(MapSimple.Instance.GetObject(clicker.Shown.transform.position));
         Assert.Equal(140, (int) home.Items.Coins.Count);
         Assert.Contains("Friend(Clone)/Level \"5\"", Screen(host));
         // Bob's pays what is left of the day's coins, which the home town's save kept.
