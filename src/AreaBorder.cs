@@ -70,7 +70,7 @@ public class AreaBorder : MonoBehaviour
                 show = false;
                 for (int i = Dependencies.Length - 1; i >= 0; i--)
                 {
-                    if (!Dependencies[i].Unlocked)
+                    if (Dependencies[i] != null && !Dependencies[i].Unlocked)
                     {
                         show = true;
                         break;
@@ -82,7 +82,7 @@ public class AreaBorder : MonoBehaviour
                 show = false;
                 for (int i = Dependencies.Length - 1; i >= 0; i--)
                 {
-                    if (Dependencies[i].EnabledForOpen)
+                    if (Dependencies[i] != null && Dependencies[i].EnabledForOpen)
                     {
                         show = true;
                         break;

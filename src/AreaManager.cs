@@ -602,7 +602,7 @@ public class AreaManager : AreaInfoController
 			{
 				var remove = true;
 				foreach (var dependency in borders[i].Dependencies)
-					remove = remove && (dependency.Unlocked || dependency == _area);
+					remove = remove && (dependency == null || dependency.Unlocked || dependency == _area);
 
 				if (remove)
 					DestroyImmediate(borders[i].gameObject);
