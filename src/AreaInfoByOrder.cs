@@ -111,6 +111,6 @@ public class AreaInfoByOrder : AreaInfoController
 	{
 		if (this.CurrentInfo == null) return 0;
 
-		return this.CurrentInfo.UnlockTime;
+		return _customTime >= 0 ? _customTime : this.CurrentInfo.UnlockTime;
 	}
 }

@@ -251,11 +251,11 @@ public class AreaManager : AreaInfoController
 	}
 
 	/// <summary>
-	/// Ignores _customTime and always uses the area's own UnlockTime.
+	/// The area's own time, as the price and reward are its own.
 	/// </summary>
 	public override int GetAreaUnlockTime(Area _area, int _customTime)
 	{
-		return _area.UnlockTime;
+		return _customTime;
 	}
 	#endregion
 
