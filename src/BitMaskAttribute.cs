@@ -22,7 +22,7 @@ public class EnumBitMaskPropertyDrawer : UnityEditor.PropertyDrawer
       {
         for (int i = 0; i < property.enumNames.Length; i++)
         {
-          if (property.enumNames[i] == s)
+          if (property.enumNames[i] == s && (newValue & (1 << i)) != 0)
           {
             Debug.Log(property.enumNames[i]);
             newValue = newValue | (1 << i);
