@@ -166,6 +166,7 @@ public class Car3D : Vehicle, IEntityView, IClickable
         {
             return;
         }
+        AddReturnOnce(_onReturn);
         StopAllCoroutines();
         StartCoroutine(DoReverseDrive(_target));
     }

@@ -456,7 +456,7 @@ public class Vehicle : MonoBehaviour
 	/// <summary>
 	/// _onReturn becomes the trip's own handler; none keeps the one the trip has.
 	/// </summary>
-	private void AddReturnOnce(EventHandler _onReturn)
+	protected void AddReturnOnce(EventHandler _onReturn)
 	{
 		if (_onReturn == null)
 			return;
