@@ -54,6 +54,7 @@ public class EntityChristmasTree : Mimenia.SDK.Entities.EntityBase
     private int joyGenerator;
 
     private ComponentJobQueueData jobs;
+    private QuestInfo pendingRewardQuest;
 
     /*		Часть 1. Внутренности - проверка счастья и получение награды		*/
     protected override void Init()
@@ -131,12 +132,14 @@ public class EntityChristmasTree : Mimenia.SDK.Entities.EntityBase
 
     public bool TryTakeReward()
     {
-        // The quest is added before the space check below, so a full inventory returns false after
-        // AddQuest has already run.
+        // The quest is added before the space check below; on a full inventory it is kept and
+        // reused by the next attempt instead of adding another one.
         if(JoyCurrent < JoyNeeded)
             return false;
 
-        QuestInfo q = Player.Tasks.AddQuest(JoyGenerator);
+        if(pendingRewardQuest == null)
+            pendingRewardQuest = Player.Tasks.AddQuest(JoyGenerator);
+        QuestInfo q = pendingRewardQuest;
         Item[] wishItems = _QuestHelper.ToItems(q.rewards);
         if(!Player.Items.CanAddItems(wishItems, canInterrut: true))
             return false;
@@ -147,6 +150,7 @@ public class EntityChristmasTree : Mimenia.SDK.Entities.EntityBase
         // All joy is removed, surplus included, so the next fill starts from zero.
         Player.Items.RemoveItem(joyItem, JoyCurrent, ViewGameObject, StatisticTag.CHRISTMAS_TREE_SEND);
         Player.Tasks.QuestComplete(q);
+        pendingRewardQuest = null;
         Player.Items.AddItems(wishItems, ViewGameObject, tag: StatisticTag.RECIPE);
 
         if(OnRewardCollected != null)
