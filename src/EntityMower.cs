@@ -121,7 +121,13 @@ public class EntityMower : EntityBase
         bool result = unit.Move(this.Area.ZoneBorder.GetRandomPoint(true));
         unit.appearance.TriggerState("work_3");
         if (!result)
-            MoveStart();
+            ViewObject.StartCoroutine(RetryMoveStart());
+    }
+
+    private IEnumerator RetryMoveStart()
+    {
+        yield return null;
+        MoveStart();
     }
 
     protected void DisapplyOnStop()
