@@ -518,9 +518,9 @@ public class EntityPort : EntityRepairable, ISender
         IsCollected = true;
         OnRewardTaken.Execute();
 
-        // Started on the ship controller's object, so it stops if the view is disabled before the
+        // Started on the player, so it keeps running if the view is disabled before the
         // 2 seconds are up.
-        shipController.StartCoroutine(WaitAndGenerate());
+        Player.StartCoroutine(WaitAndGenerate());
         return true;
     }
 
@@ -653,7 +653,8 @@ public class EntityPort : EntityRepairable, ISender
             Ship.SpeedUp(ShipReturn);
         StopWaitTimer();
 
-        Ship.StopCoroutine(PlaySound());
+        if(Ship != null)
+            Ship.StopCoroutine(PlaySound());
         AudioController.Stop("car_engine");
 
         return true;
@@ -755,6 +756,7 @@ public class EntityPort : EntityRepairable, ISender
         {
             IsCollected = true;
             IsSent = false;
+            NextArriveTime = 0;
         }
 
 #pragma warning disable 612, 618

@@ -142,6 +142,23 @@ public class PortTests : EngineTest {
     }
 
     [Fact]
+    public void APortWhoseViewGoesRightAfterItsCargoIsCollectedStillGetsNewRequests() {
+        var host = StartPastTutorial();
+        var port = RepairedPort(host);
+        host.Execute("wait 6");
+        CloseLevelUps(host);
+        TapOnMap(host, "port");
+        // The town hidden (a visit) before the next requests come, 2 seconds after the cargo.
+        port.ViewObjectDestroy();
+        host.Execute("wait 3");
+        port.ViewObjectCreate();
+        host.Execute("wait 3");
+        Assert.Equal(0, port.CompleteRequests);
+        Assert.True(port.IsCollected);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void ATutorialStartsThePortsShipAndWaitsUntilItsCargoIsCollected() {
         var host = StartPastTutorial();
         var tutorial = new GameObject("PortTutorial");
