@@ -438,9 +438,8 @@ public partial class EntityTrader : EntityRepairable
 			{
 				if (_itemTraded != null)
 				{
-					// Mathf.Max with one argument returns it unchanged, so the loop leaves the
-					// wait time of the last non-null slot, not the longest one.
-					NextAvailableDuration = Mathf.Max(GetWaitTime(_itemTraded));
+					// The loop keeps the longest wait time among the non-null slots.
+					NextAvailableDuration = Mathf.Max(NextAvailableDuration, GetWaitTime(_itemTraded));
 				}
 			}
 		}
