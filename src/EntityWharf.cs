@@ -351,12 +351,15 @@ using Request = EntityPort.Request;
 						Ship.SpeedUp(ShipReturn);
 					else 
 					StartWaitTimer();
-					// Subscribed on every view enable and never removed, so repeated enables stack
-					// handlers.
-					this.OnShipReturn += ( ) => { this.Generate(); this.NextArriveTime = Clocks.time + CooldownIn; this.StartWaitTimer();};
+					// Removed before subscribing, so repeated enables keep a single handler.
+					this.OnShipReturn -= HandleShipReturn;
+					this.OnShipReturn += HandleShipReturn;
 				}
 				this.OnRequestComplete += TryTakeReward;
 		}
+				private void HandleShipReturn() {
+					this.Generate(); this.NextArriveTime = Clocks.time + CooldownIn; this.StartWaitTimer();
+				}
 				/// <summary>
 				/// The gift window opens only after the last request in the batch is met.
 				/// </summary>

@@ -237,4 +237,15 @@ public class WharfTests : EngineTest {
         Assert.InRange((reminder.FireTime - System.DateTime.Now).TotalSeconds, left - 2, left + 1);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void AWharfShownAgainGivesItsShipOneBatchOfRequests() {
+        var host = StartPastTutorial();
+        var wharf = (EntityWharf)EntityBase.Create(EntityDatabase.instance[42], new Vector3(-6, 0, -4));
+        wharf.ViewObjectCreate();
+        wharf.ViewObjectCreate();
+        host.Execute("wait 3");
+        Assert.Equal(3, Player.Current.Tasks.ActiveQuests.FindAll(q => q.OwnerID == 41).Count);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
