@@ -165,7 +165,7 @@ public class EntityYard : EntityBase
     {
         UnitPath Path = GetPath();
 		if(Path == null)
-            return Extensions.RandomXZ(YardSize, -0.4f, 0.4f);
+            return this.ViewObjectWorldPosition + Extensions.RandomXZ(YardSize, -0.4f, 0.4f);
 		int i = 0;
         Vector3 target = Vector3.zero;
 		while(i++ < 5)
