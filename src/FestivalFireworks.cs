@@ -12,6 +12,7 @@ public class FestivalFireworks : MonoBehaviour
 
     private List<GameObject> fireworks = new List<GameObject>();
     private Vector2 fireworkTransform = new Vector2();
+    private bool showRunning;
 
     void Awake()
     {
@@ -43,8 +44,9 @@ public class FestivalFireworks : MonoBehaviour
 
     public void Open()
     {
-        if (!TryOpen()) return;
+        if (!TryOpen() || showRunning) return;
         gameObject.SetActive(true);
+        showRunning = true;
 
         StartCoroutine(FireworkShow());
     }
@@ -52,6 +54,12 @@ public class FestivalFireworks : MonoBehaviour
     private void Close()
     {
         gameObject.SetActive(false);
+    }
+
+    void OnDisable()
+    {
+        // Coroutines stop when the object is disabled, so no show is running afterwards.
+        showRunning = false;
     }
 
     Vector2 NewFireworkTransform()
