@@ -110,18 +110,18 @@ public class FloatingElement : SpawnableUI
         RectTransform _uiTarget, 
         UISpace     _space = UISpace.WorldSpace
     ) {
-        // World targets are projected with HUD.Camera and the offset is added in canvas units
+        // World targets are projected with the main camera and the offset is added in canvas units
         // after projecting.
         if (_space == UISpace.WorldSpace) {
-            var result = RectTransformUtility.WorldToScreenPoint(HUD.Camera, _position);
+            var result = RectTransformUtility.WorldToScreenPoint(UnityEngine.Camera.main, _position);
 
             RectTransformUtility.ScreenPointToLocalPointInRectangle(_uiTarget, result, HUD.Camera, out result);
             
             return result + (Vector2)_offset;
         }
 
-        // GUI targets add the offset in world units before projecting through the main camera.
-        var output = RectTransformUtility.WorldToScreenPoint(UnityEngine.Camera.main, _position + _offset);
+        // GUI targets add the offset in world units before projecting through HUD.Camera.
+        var output = RectTransformUtility.WorldToScreenPoint(HUD.Camera, _position + _offset);
         
         RectTransformUtility.ScreenPointToLocalPointInRectangle(_uiTarget, output, HUD.Camera, out output);
         
