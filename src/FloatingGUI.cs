@@ -307,9 +307,10 @@ public class FloatingGUI : MonoBehaviour
         var spawns = Spawns.ToArray();
         for(int i = spawns.Length - 1; i >= 0; i--)
         {
-            if(spawns[i].Key == null)
+            var ownerObject = spawns[i].Key as UnityEngine.Object;
+            if(!ReferenceEquals(ownerObject, null) && ownerObject == null)
             {
-                Spawns.Remove(spawns[i]);
+                Hide(spawns[i].Key, spawns[i].Value.Target, spawns[i].Value);
             }
         }
 
