@@ -80,7 +80,11 @@ public class GUIVignette : MonoBehaviour
 
 	void Reset()
 	{
-		Image = this.GetComponent<UnityEngine.UI.Image>() ?? this.gameObject.AddComponent< UnityEngine.UI.Image >();
-		Alpha = this.GetComponent< FloatLinearTweener >() ?? this.gameObject.AddComponent< FloatLinearTweener >();
+		Image = this.GetComponent<UnityEngine.UI.Image>();
+		if( Image == null )
+			Image = this.gameObject.AddComponent< UnityEngine.UI.Image >();
+		Alpha = this.GetComponent< FloatLinearTweener >();
+		if( Alpha == null )
+			Alpha = this.gameObject.AddComponent< FloatLinearTweener >();
 	}
 }
