@@ -357,11 +357,8 @@ public class MapSimple : MonoBehaviour
         if (_object == null)
             return;
 
-        // The cells are cleared but the link list is not. ObjectAdd appends to the same list, so
-        // it keeps earlier cells as well.
-        var nodeList = nodeLinks.GetOrNew(_object);
-        foreach (var node in nodeList)
-            node.Remove(_object);
+        // The earlier placement is undone in full, so ObjectAdd starts a fresh link list.
+        ObjectRemove(_object);
 
         ObjectAdd(_object, _baseDepth);
     }
@@ -370,9 +367,7 @@ public class MapSimple : MonoBehaviour
     {
         if (_object == null)
             return;
-        var nodeList = nodeLinks.GetOrNew(_object);
-        foreach (var node in nodeList)
-            node.Remove(_object);
+        ObjectRemove(_object);
 
         ObjectAdd(_object, _position, _depth);
     }

@@ -69,6 +69,23 @@ public class MapTests : EngineTest {
     }
 
     [Fact]
+    public void AMovedObjectsOldCellsAreFreeAgainForTheClickers() {
+        var host = StartGame();
+        host.Execute("wait 1");
+        var cells = typeof(MapSimple).GetField("visibleNodes", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        var free = (System.Collections.IList)((System.Array)cells.GetValue(MapSimple.Instance)).GetValue(0);
+        int count = free.Count;
+        var barn = Place("Barn", new Vector3(-8.5f, 0, 0.5f));
+        host.Execute("wait 0.1");
+        int taken = count - free.Count;
+        Assert.True(taken > 0);
+        barn.StartDrag(null, null);
+        Map.instance.DragTo(new Vector3(-2.2f, 0, 0.9f));
+        Assert.True(Map.instance.DragAccept());
+        Assert.Equal(count - taken, free.Count);
+    }
+
+    [Fact]
     public void ALockedAreaBesideTheOpenOneIsBoughtByATapClearedByAMowerAndStaysOpen() {
         var host = StartPastTutorial();
         host.Execute("wait 1");
