@@ -30,7 +30,7 @@ public class MenuBase : GUIElement< MenuBase >, UnityEngine.EventSystems.IDesele
 	public virtual void Close()
 	{
 		gameObject.SetActive( false );
-		Mimenia.SDK.GUI.WindowBackground.Show( this , true );
+		Mimenia.SDK.GUI.WindowBackground.Close();
 
 		MarkClosed();
 	}
