@@ -37,15 +37,18 @@ public class MeshCombiner : MonoBehaviour {
             prevMeshes = Meshes.ToArray ();
             var meshes = new Mesh ();
 
-            var combines = new CombineInstance[Meshes.Length];
+            var combines = new System.Collections.Generic.List<CombineInstance> ();
 
             for(int i = 0; i < Meshes.Length; i++) {
-                combines [i].mesh = Meshes[i].sharedMesh;
-                // The combined vertices are in world space, not relative to this object.
-                combines [i].transform = Meshes [i].transform.localToWorldMatrix;
+                if(Meshes [i] == null)
+                    continue;
+                var combine = new CombineInstance ();
+                combine.mesh = Meshes[i].sharedMesh;
+                combine.transform = transform.worldToLocalMatrix * Meshes [i].transform.localToWorldMatrix;
+                combines.Add (combine);
             }
             GetComponent<MeshFilter> ().mesh = meshes;
-            GetComponent<MeshFilter> ().mesh.CombineMeshes (combines);
+            GetComponent<MeshFilter> ().mesh.CombineMeshes (combines.ToArray ());
         }
 	}
 
