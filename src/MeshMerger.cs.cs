@@ -11,14 +11,17 @@ public class MeshMerger : MonoBehaviour {
         var meshFilter = GetComponent<MeshFilter> ();
         var filters = GetComponentsInChildren<MeshFilter> ();
         var combine = new CombineInstance[filters.Length];
+        int n = 0;
         for (int i = 0; i < filters.Length; i++) {
             if(filters[i] == meshFilter) {
                 continue;
             }
-            combine [i].mesh = filters [i].sharedMesh;
-            combine [i].transform = filters [i].transform.localToWorldMatrix;
+            combine [n].mesh = filters [i].sharedMesh;
+            combine [n].transform = transform.worldToLocalMatrix * filters [i].transform.localToWorldMatrix;
+            n++;
             filters [i].gameObject.active = false;
         }
+        System.Array.Resize (ref combine, n);
 
         Mesh mesh = new Mesh ();
         mesh.name = name + " (merged)";
