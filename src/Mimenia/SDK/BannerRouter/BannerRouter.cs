@@ -143,8 +143,8 @@ namespace Mimenia.SDK.BannerRouter
         }
         void OnApplicationPause(bool p)
         {
-            // Player.Current is used with no null check here, unlike in Update.
-            if (Player.Current.level < 5 || Player.Current.IsDateChanged || Player.Current.IsDateChangedNow) ResetTimer();
+            // Player.Current is checked for null here, as in Update.
+            if (Player.Current != null && (Player.Current.level < 5 || Player.Current.IsDateChanged || Player.Current.IsDateChangedNow)) ResetTimer();
             if (!p)
             {
                 // Resuming from pause asks the server for banners after the usual 10 second batch
