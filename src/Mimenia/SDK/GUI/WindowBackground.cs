@@ -66,8 +66,9 @@ namespace Mimenia.SDK.GUI
 			if( _windowTransform != null )
 			{
 				transform.SetParent( _windowTransform.parent );
-				// One index below the window keeps the backdrop drawn just beneath it.
-				transform.SetSiblingIndex( _windowTransform.GetSiblingIndex() - 1 );
+				// Sitting directly before the window keeps the backdrop drawn just beneath it.
+				int _windowIndex = _windowTransform.GetSiblingIndex();
+				transform.SetSiblingIndex( transform.GetSiblingIndex() < _windowIndex ? _windowIndex - 1 : _windowIndex );
 			}
 			else
 			{
