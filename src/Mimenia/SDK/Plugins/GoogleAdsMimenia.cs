@@ -42,6 +42,7 @@ namespace Mimenia.SDK.Plugins
 				return;
 			}
 			AdsMimenia.instance = this;
+			Deserialize();
 		}
 
 		void Start()
@@ -164,7 +165,6 @@ namespace Mimenia.SDK.Plugins
 		}
 		void HandleRewardBasedVideoLeftApplication(object sender, EventArgs args)
 		{
-			HandleShowResult(false);
 		}
 
 		void Serialize()
