@@ -39,8 +39,15 @@ public class Mob : TownUnit {
 	}
 
 	private void OrderFeedingSetup() {
-		// This subscription is never removed, so the handler outlives this mob.
-		UIEventManager.onMobMenuDragStart += (byte id) => {
+		// This subscription is removed by the handler once this mob has been destroyed.
+		UIEventManager.onMobMenuDragStart += OnMobMenuDragStart;
+	}
+
+	private void OnMobMenuDragStart(byte id) {
+			if (this == null) {
+				UIEventManager.onMobMenuDragStart -= OnMobMenuDragStart;
+				return;
+			}
 			if (id != index)
 				return;
 
@@ -51,6 +58,5 @@ public class Mob : TownUnit {
 					UIEventManager.onUnitOrderComplete(index);
 				UIEventManager.onMobMenuDragEnd();
 			});
-		};
 	}
 }
