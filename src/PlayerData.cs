@@ -98,7 +98,7 @@ public class PlayerData : PlayerStored
             }
 
             Serializator serializator = CustomSerializers.ContainsKey(_key) ? CustomSerializers[_key] : null;
-            return serializator == null ? playerData.currentData.Get<T>(_key) : serializator.Serialize(_player).Cast<T>();
+            return serializator == null || serializator.Serialize == null ? playerData.currentData.Get<T>(_key) : serializator.Serialize(_player).Cast<T>();
         }
 
         // When the player has no PlayerData component, this returns default(T), which is null for
