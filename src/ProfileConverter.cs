@@ -362,7 +362,7 @@ public static class ProfileConverter
                 if (e.HasField("state"))
                 {
                     // ToString keeps the JSON quotes, which is why quotes are stripped from the
-                    // item names below; the state compared with "broken" keeps them too.
+                    // item names below and from the state before it is compared with "broken".
                     state = e.GetField("state").ToString();
                     table += (";" + state);
                 }
@@ -414,7 +414,7 @@ public static class ProfileConverter
                         EntityDatabase.IUnlockable unlockable = ent as EntityDatabase.IUnlockable;
                         if (unlockable != null && Player.Current.level >= unlockable.GetUnlockLevel())
                         {
-                            unlockable.IsRepaired = state != "broken";
+                            unlockable.IsRepaired = state.Replace("\"", string.Empty) != "broken";
                         }
 
                         ComponentJobQueueData dataJobs = ent.GetData<ComponentJobQueueData>();

@@ -240,4 +240,11 @@ public class PlayerTests : EngineTest {
         Assert.Equal(new Vector3(-9, 0, -9), player.Entities.GetEntityByID(90).ViewObjectPosition);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void AnOldProfilesBrokenLighthouseStaysBroken() {
+        OldSave(6, "[{\"asset\": \"lighthouse\", \"ID\": 90, \"X\": -2.5, \"Z\": -2.5, \"state\": \"broken\"}]");
+        var player = Start();
+        Assert.False(((EntityRepairable)player.Entities.GetEntityByID(90)).IsRepaired);
+    }
 }
