@@ -31,6 +31,11 @@ public class ProfileLoader : MonoBehaviour
     SocialManager.OnLogin += ReturnProfileInfo;
   }
 
+  private void OnDestroy()
+  {
+    SocialManager.OnLogin -= ReturnProfileInfo;
+  }
+
   private void ReturnProfileInfo(bool _b)
   {
     if (!_b)
@@ -123,7 +128,7 @@ public class ProfileLoader : MonoBehaviour
   {
     if (!_player.IsCurrent())
     {
-      Unsubscribe();
+      Player.OnLoaded -= OnLoaded;
       return;
     }
 

@@ -84,6 +84,27 @@ public class PluginTests : EngineTest {
     }
 
     [Fact]
+    public void AFriendVisitedWhileACloudSaveIsPreviewedLeavesTheLocalSave() {
+        WebRequests.Responder = www => "{\"lv\": 3, \"t\": 0, \"data\": \"{\\\"itm\\\": {\\\"c\\\": {\\\"2\\\": 10}}}\"}";
+        var host = StartPastTutorial();
+        FB.TestUserId = "u1";
+        SocialManager.FacebookLogin(null);
+        host.Execute("wait 1");
+        host.Execute("tap UI/UIDialog/Buttons/Button0");
+        host.Execute("wait 1");
+        Assert.Equal(15, Player.Current.Items.ItemCount(2));
+        Players.LoadFriend("f1");
+        host.Execute("wait 1");
+        Players.ReturnHome();
+        host.Execute("wait 1");
+        Assert.Equal((1, 5), (Player.Current.level, Player.Current.Items.ItemCount(2)));
+        host.Execute("tap UI/UILevelUpInterface/Close");
+        host.Execute("wait 5");
+        host.Execute("tap UI/UIDialog/Buttons/Button2"); // Cancel ends the preview and its save block
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void TheStatisticsTellAFirstSessionAndBehindTheRefusedLicenceLogNothing() {
         Firebase.Analytics.FirebaseAnalytics.Logged.Clear();
         var host = StartGame();
