@@ -458,7 +458,7 @@ public class ShopItem : GUIItem, IDragHandler, IEndDragHandler, IPointerClickHan
         {
             foreach (var _t in entity.shopPacks)
             {
-                if (Player.Current.Entities.GetEntities(level).Count < _t.maxSelfCount)
+                if (Player.Current.Entities.GetEntities(entity).Count < _t.maxSelfCount)
                 {
                     level = _t.level;
                     break;
