@@ -47,7 +47,7 @@ public static class SpriteTools {
             aspect = _spriteIndex.textureRect.width / _spriteIndex.textureRect.height;
         }
         else {
-            aspect = uvs.width / uvs.height;    
+            aspect = (uvs.width * texture.width) / (uvs.height * texture.height);
         }
         Rect rect = new Rect(_rect);
         // Fits the sprite inside _rect at its own aspect. It first tries full height, then falls
