@@ -139,10 +139,10 @@ public class TaskPanel : MonoBehaviour
 
     private void InitSlotUp()
     {
-        // The buy-slot button goes at index GetQueueSlots() + 1, after the waiting-job entries.
+        // The buy-slot button goes at index GetQueueSlots() - 1, right after the waiting-job entries.
         int slot = _jobData.GetQueueSlots() + 1;
         var cost = _jobData.SlotPrice(slot);
-        var element = (TaskItem)SlotItemsList.getElement(slot, true);
+        var element = (TaskItem)SlotItemsList.getElement(slot - 2, true);
         element.Init(BuySlot, cost);
     }
 
