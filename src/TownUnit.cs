@@ -61,7 +61,8 @@ public class TownUnit : Unit {
             var dist = MoveVector.magnitude;
             // Turns MoveVector into a unit direction. When _pos equals the current position, dist
             // is zero.
-            MoveVector /= dist;
+            if (dist > 0)
+                MoveVector /= dist;
             if (RVO == null) {
                 Trans.position = Vector3.MoveTowards(Trans.position, _pos, Time.deltaTime * Speed);
             }
