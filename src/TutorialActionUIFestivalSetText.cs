@@ -14,7 +14,8 @@ public class TutorialActionUIFestivalSetText : TutorialAction {
 	/// </summary>
 	protected override void Begin() {
 		var uiFestival = GUIManager.Instance.GetWindow<UINewFestivalInterface>();
-		uiFestival.SetText(Text, Image);
+		if (uiFestival != null)
+			uiFestival.SetText(Text, Image);
 		Complete();
 	}
 }
