@@ -323,6 +323,7 @@ public abstract class UIFeedBase : WindowBase, ITargetedWindow
         List<EntityBase> availableEntities = new List<EntityBase>(targets.Length);
         foreach (ComponentJobQueueData entity in targetJobs)
         {
+            if (entity == null) continue;
             if (have && entity.GotDrop())
             {
                 availableEntities.Add(entity.Entity);
@@ -705,7 +706,7 @@ public abstract class UIFeedBase : WindowBase, ITargetedWindow
         recipeItems.Clear();
         FeedUIResult info = new FeedUIResult();
         SetUIInfo(ref info);
-        if (info.HarvestSprite != null)
+        if (info.HarvestSprite != null && currentPageNumber == 0)
         {
             InitBasket(info.HarvestSprite, info);
         }
@@ -760,8 +761,9 @@ public abstract class UIFeedBase : WindowBase, ITargetedWindow
         EntityCategory cat = target.EntityData.Category;
 
         int pageSize = ItemOnPagesCount;
-        int start = currentPageNumber * pageSize;
-        int end = Mathf.Min(_recipes.Count, start + pageSize);
+        int basketOffset = _fullInfo.HarvestSprite != null ? 1 : 0;
+        int start = Mathf.Max(0, currentPageNumber * pageSize - basketOffset);
+        int end = Mathf.Min(_recipes.Count, currentPageNumber * pageSize + pageSize - basketOffset);
 
         bool hideNext = false;
         // A vertical grid axis is used when the page holds more than two items.
