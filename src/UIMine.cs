@@ -49,6 +49,9 @@ public class UIMine : UINeedItem {
 			coinLabel.text = find.Count.ToString();
 			itemsTemp.Remove(find);
 		}
+		else{
+			coinLabel.text = string.Empty;
+		}
 
 		base.SetItems(itemsTemp, pTag, pObj);
 	}
