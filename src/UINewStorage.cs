@@ -55,6 +55,7 @@ public class UINewStorage : WindowBase
     private Dictionary<Storage, int> lastFill = new Dictionary<Storage, int>();
 
     private Coroutine loadItemRoutine;
+    private int itemIndexOffset;
     private Func<Item, bool> isItemVisible;
     private Coroutine animRoutine;
 
@@ -248,6 +249,11 @@ public class UINewStorage : WindowBase
             _e => currentCategory.Filters.IndexOf(
                       _flt => (_flt.EntityFilter & (1 << (byte) _e.Category)) > 0) >= 0));
 
+        // Items are placed after the distinct units, which take the first slots.
+        itemIndexOffset = new HashSet<EntityData>(entitiesList).Count;
+        // getElement past the list's end adds one entry at the end, so the units' slots are made first.
+        for (int k = items.count; k < itemIndexOffset; k++)
+            items.getElement(k, false);
         if (entitiesList.Count > 0)
             StartCoroutine(LoadEntitiesCoroutine(entitiesList));
 
@@ -287,7 +293,7 @@ public class UINewStorage : WindowBase
 
     private IEnumerator LoadItemCoroutine(IList<Item> itemsArray)
     {
-        // Items and units both start at list index 0, so they write over the same slots.
+        // Units take the first slots, so items start at itemIndexOffset.
         for (int i = 0; i < itemsArray.Count; i++)
         {
             Item entry = itemsArray[i];
@@ -299,7 +305,7 @@ public class UINewStorage : WindowBase
                 {
                     // Items with zero count or hidden by the limiter leave their slot unset, so
                     // indexes still follow the source list.
-                    var prefab = (ItemPrefab) items.getElement(i, true);
+                    var prefab = (ItemPrefab) items.getElement(itemIndexOffset + i, true);
                     prefab.Init(entry, _showWithOwnedCount: false, _isActive: true);
 
                     // Removed first so a reused prefab never has the handler twice; in Browsing
@@ -495,7 +501,14 @@ public class UINewStorage : WindowBase
     public void ShowFillAnimation(int _from, int _to)
     {
         if (_from == _to)
+        {
+            if (animRoutine != null)
+            {
+                StopCoroutine(animRoutine);
+                animRoutine = null;
+            }
             return;
+        }
 
         // Duration is 0.2 s per unit of change, capped at 2 s; a change of 4 units takes 0.8 s.
         this.StartCoroutine(FillAnimationRoutine(_from, _to,

@@ -42,6 +42,18 @@ public class StorageTests : EngineTest {
     }
 
     [Fact]
+    public void SwitchingStorageWhileTheBarFillsShowsTheNewStoragesFill() {
+        var host = StartPastTutorial();
+        host.Execute("tap HUD/Storages/StorageIndicator(Clone)");
+        GUIManager.Instance.GetWindow<UINewStorage>().Close();
+        Items.AddItem(10, 10, null, StatisticTag.NONE);
+        // Reopened, the barn's bar fills from 10 to 20; the warehouse, seen first, has nothing to fill.
+        host.Execute("tap HUD/Storages/StorageIndicator(Clone)");
+        host.Execute("tap UI/UINewStorage/Right");
+        Assert.Contains("UI/UINewStorage/Fill/Count \"3/30\"", Screen(host));
+    }
+
+    [Fact]
     public void SellingAStackTurnsItIntoCoins() {
         var host = StartPastTutorial();
         host.Execute("tap HUD/Storages/StorageIndicator(Clone)");
