@@ -234,6 +234,7 @@ public class UISuperFriendly : BannerRouterWindow
     public override void OnClose ()
     {
         CloseButton.onClick.RemoveAllListeners ();
+        hintButton.onClick.RemoveAllListeners ();
         hint.SetActive(false);
         base.OnClose();
     }

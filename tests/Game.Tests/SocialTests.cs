@@ -54,6 +54,16 @@ public class SocialTests : EngineTest {
     }
 
     [Fact]
+    public void TheSocialQuestsHintShowsAtATapAlsoWhenTheWindowOpensAgain() {
+        var host = StartAtLevel5();
+        host.Execute("tap UIMainInterface/Facebook");
+        host.Execute("tap UI/UISuperFriendly/Close");
+        host.Execute("tap UIMainInterface/Facebook");
+        host.Execute("tap UI/UISuperFriendly/HintButton");
+        Assert.Contains("UISuperFriendly/Hint \"Install the game we show and get the gems\"", Screen(host));
+    }
+
+    [Fact]
     public void FromLevel5TheSocialQuestsOpenAndPayInTurn() {
         var host = StartAtLevel5();
         host.Execute("tap UIMainInterface/Facebook");
