@@ -95,13 +95,14 @@ public class UITutorialInterface : WindowBase {
     }
 
     /// <summary>
-    /// Next button handler: close, run the step callback once, then drop it so a later close does
-    /// not run it again.
+    /// Next button handler: close, then drop the step callback and run it once, so a later close
+    /// does not run it again and the callback that it sets for the next step stays.
     /// </summary>
     private void NextStep() {
         Close();
-        OnNext.Execute();
+        Action next = OnNext;
         OnNext = null;
+        next.Execute();
     }
 
     private Vector3 dialogPosition;
@@ -185,7 +186,9 @@ public class UITutorialInterface : WindowBase {
         dialog.text.text = _text;
         // A callback still held from the previous message runs before it is replaced, so a chain
         // of Show calls never drops a step.
-        dialog.OnNext.Execute();
+        Action pending = dialog.OnNext;
+        dialog.OnNext = null;
+        pending.Execute();
         dialog.OnNext = _onNext;
         dialog.nextButton.gameObject.SetActive(_onNext != null);
         // Removed first so that the handler is never subscribed twice when Show is called

@@ -93,4 +93,19 @@ public class TutorialTests : EngineTest {
         house.OnThisVisibilityConfirm += _entity => false;
         Assert.Null(house.ViewObjectCreate());
     }
+
+    [Fact]
+    public void ADialogsNextThatShowsTheNextDialogLeavesThatDialogsNextToAdvance() {
+        var host = StartPastTutorial();
+        bool first = false, second = false;
+        // The first step's callback runs once, as a tutorial step completes once, and shows the next dialog.
+        UITutorialInterface.Show("One", () => { if (!first) { first = true; UITutorialInterface.Show("Two", () => second = true); } });
+        host.Execute("wait 1");
+        host.Execute("tap UI/UITutorialInterface/Panel/Bubble/Next");
+        host.Execute("wait 1");
+        Assert.True(first);
+        Assert.True(UITutorialInterface.IsOpen());
+        host.Execute("tap UI/UITutorialInterface/Panel/Bubble/Next");
+        Assert.True(second);
+    }
 }
