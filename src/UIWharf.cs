@@ -43,11 +43,11 @@ public class UIWharf : WindowBase
         
             if (entityWharf.IsTask)
             {
-                slider.value = entityWharf.CooldownIn - entityWharf.NextArriveTime - Clocks.time;
+                slider.value = (entityWharf.CooldownIn - (entityWharf.NextArriveTime - Clocks.time)) / (float) entityWharf.CooldownIn;
             }
             else
             {
-                slider.value = entityWharf.CooldownOut - entityWharf.NextArriveTime - Clocks.time;
+                slider.value = (entityWharf.CooldownOut - (entityWharf.NextArriveTime - Clocks.time)) / (float) entityWharf.CooldownOut;
             }
             
             // The price is taken from the time left until NextArriveTime, so it falls as the

@@ -193,6 +193,17 @@ public class PortTests : EngineTest {
 /// <summary>The wharf: its flying ship calls, waits, leaves and comes back on its times.</summary>
 public class WharfTests : EngineTest {
     [Fact]
+    public void TheWharfsWindowBarShowsTheShareOfTheWaitPassed() {
+        var host = StartPastTutorial();
+        var wharf = (EntityWharf)EntityBase.Create(EntityDatabase.instance[42], new Vector3(-6, 0, -4));
+        wharf.ViewObjectCreate();
+        host.Execute("wait 30");
+        TapOnMap(host, "wharf");
+        Assert.InRange(GameObject.Find("UI/UIWharf/Bar").GetComponent<ExpSlider>().value, 0.4f, 0.6f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void TheWharfsShipCallsLeavesAfterItsWaitAndTheWindowBringsItBackEarly() {
         var host = StartPastTutorial();
         var wharf = (EntityWharf)EntityBase.Create(EntityDatabase.instance[42], new Vector3(-6, 0, -4));
