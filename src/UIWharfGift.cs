@@ -41,10 +41,16 @@ public class UIWharfGift : WindowBase
             reward.Init(request.Item.id);
         }
         
-        // These listeners are added on each open and nothing in this class removes them, so they
-        // pile up across repeated opens.
-        closeButton.onClick.AddListener(() => Close());
+        // These listeners are added on each open, so the previous ones are removed first.
+        closeButton.onClick.RemoveListener(CloseWindow);
+        takeButton.onClick.RemoveListener(TakeReward);
+        closeButton.onClick.AddListener(CloseWindow);
         takeButton.onClick.AddListener(TakeReward);
+    }
+    
+    private void CloseWindow()
+    {
+        Close();
     }
     
     private void TakeReward()
