@@ -212,11 +212,7 @@ public class TownUnit : Unit {
     protected override void MoveStart(Vector3 _destination) {
         if (MoveAroundWithNavigator)
             navAgent.MoveToPoint(_destination);
-        // The destination is local to the parent, so the event gets the world position.
-        if (Trans.parent != null)
-            onMove.Execute(this, Trans.parent.position + _destination);
-        else
-            onMove.Execute(this, _destination);
+        onMove.Execute(this, _destination);
     }
 
     protected override void MoveStop() {

@@ -73,6 +73,7 @@ public class Unit : MonoBehaviour
     /// Короутина остановки объекта
     /// </summary>
     private Coroutine pauseRoutine;
+    private bool stopCallbackRunning;
 
     /// <summary>
     /// Направление движения объекта
@@ -383,7 +384,7 @@ public class Unit : MonoBehaviour
 
         float speed = GetSpeed();
         float length = 0f;
-        for (int i = 1; i < _path.count - 1; i++)
+        for (int i = 1; i < _path.count; i++)
         {
             length += Vector3.Distance(_path[i], _path[i - 1]);
         }
@@ -442,7 +443,7 @@ public class Unit : MonoBehaviour
             if (pnt == 0)
                 MoveStart(destination);
 
-            while ((Trans.localPosition - destination).sqrMagnitude >= 0.3f && IsMoving)
+            while ((Trans.position - destination).sqrMagnitude >= 0.3f && IsMoving)
             {
                 if (!IsPaused)
                 {
@@ -484,7 +485,7 @@ public class Unit : MonoBehaviour
 
             MoveStart(destination);
 
-            while ((Trans.localPosition - destination).sqrMagnitude >= 0.3f && IsMoving)
+            while ((Trans.position - destination).sqrMagnitude >= 0.3f && IsMoving)
             {
                 if (!IsPaused)
                 {
@@ -523,7 +524,6 @@ public class Unit : MonoBehaviour
     /// <returns></returns>
     private IEnumerator WalkingRoutineGlobal(Vector3 _center, Vector2 _area)
     {
-        Transform parent = Trans.parent;
         float speed = GetSpeed();
         float halfYardWidth = _area.x * 0.5f;
         float halfYardHeight = _area.y * 0.5f;
@@ -534,8 +534,6 @@ public class Unit : MonoBehaviour
             Vector3 destination = _center +
                                   new Vector3(Random.Range(-halfYardWidth, halfYardWidth), 0f,
                                       Random.Range(-halfYardHeight, halfYardHeight));
-            if (parent != null)
-                destination = parent.InverseTransformPoint(destination);
 
             MoveStart(destination);
 
@@ -566,15 +564,12 @@ public class Unit : MonoBehaviour
     /// <returns></returns>
     private IEnumerator WalkingRoutineGlobal(Area _area)
     {
-        Transform parent = Trans.parent;
         float speed = GetSpeed();
         while (true)
         {
             IsMoving = true;
 
             Vector3 destination = MapSimple.Instance.GetVisiblePoint(_area);
-            if (parent != null)
-                destination = parent.InverseTransformPoint(destination);
 
             MoveStart(destination);
 
@@ -622,8 +617,8 @@ public class Unit : MonoBehaviour
     /// false, если точка пуста</returns>
     protected bool CheckFree(Vector3 _destination, List<Unit> _others, float _size)
     {
-        if (_others.Count == 0)
-            return true;
+        if (_others == null || _others.Count == 0)
+            return false;
 
         foreach (Unit unit in _others)
         {
@@ -768,7 +763,7 @@ public class Unit : MonoBehaviour
                 destination = _currentPoint.GetRandomPoint(false, Trans.parent);
 
                 bool c = !CheckFree(destination, units, size);
-                if (!c || fails >= 5)
+                if (c || fails >= 5)
                     break;
                 else
                     ++fails;
@@ -798,7 +793,8 @@ public class Unit : MonoBehaviour
 
         MoveVector = _destination - _trans.position;
         float mag = MoveVector.magnitude;
-        MoveVector = MoveVector / mag;
+        if (mag > 0)
+            MoveVector = MoveVector / mag;
 
         if (RVO == null)
         {
@@ -824,10 +820,18 @@ public class Unit : MonoBehaviour
 
         appearance.OnStop();
 
-        Action<Unit> _callback = onStop;
-        onStop = null;
-        _callback.Execute(this);
-        onStop = _callback;
+        if (!stopCallbackRunning)
+        {
+            stopCallbackRunning = true;
+            try
+            {
+                onStop.Execute(this);
+            }
+            finally
+            {
+                stopCallbackRunning = false;
+            }
+        }
     }
 
     protected virtual void OnDisable()

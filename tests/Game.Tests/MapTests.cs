@@ -170,6 +170,28 @@ public class MapTests : EngineTest {
     }
 
     [Fact]
+    public void AYardAnimalWandersInsideItsYardWhereverTheYardStands() {
+        var host = StartGame();
+        host.Execute("wait 1");
+        var yard = new GameObject("Yard");
+        yard.transform.position = new Vector3(6, 0, 6);
+        yard.AddComponent<BoxCollider>().size = new Vector3(2, 1, 2);
+        var animal = new GameObject("Animal");
+        animal.transform.SetParent(yard.transform, false);
+        var unit = animal.AddComponent<YardUnit>();
+        unit.appearance = animal.AddComponent<UnitAppearance2D>();
+        unit.AutomaticWalkTarget = yard;
+        bool moved = false;
+        for (int i = 0; i < 30; i++) {
+            host.Execute("wait 1");
+            moved |= animal.transform.localPosition != Vector3.zero;
+            Assert.InRange(animal.transform.position.x, 4.5f, 7.5f);
+            Assert.InRange(animal.transform.position.z, 4.5f, 7.5f);
+        }
+        Assert.True(moved);
+    }
+
+    [Fact]
     public void AnEntitysTapFollowsItsStrongestClickableVoteAndItsFirstHandlerAndItsMirroringIsSaved() {
         var host = StartGame();
         host.Execute("wait 1");
