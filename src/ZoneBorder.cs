@@ -16,12 +16,14 @@ public class ZoneBorder : MonoBehaviour
 
 	private void OnEnable()
 	{
-		trans.gameObject.SetActive(true);
+		if (trans != null)
+			trans.gameObject.SetActive(true);
 	}
 
 	private void OnDisable()
 	{
-		trans.gameObject.SetActive(false);
+		if (trans != null)
+			trans.gameObject.SetActive(false);
 	}
 
 	class TempItem
