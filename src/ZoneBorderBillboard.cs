@@ -57,12 +57,22 @@ public class ZoneBorderBillboard : ZoneBorderElement
         }
 
 
+        if (variantChances.Length < Variants.Length)
+        {
+            int oldCount = variantChances.Length;
+            System.Array.Resize(ref variantChances, Variants.Length);
+            for (int i = oldCount; i < variantChances.Length; i++) variantChances[i] = 1;
+            variantChancesSum += Variants.Length - oldCount;
+        }
+
         int chosenVariant = 0;
             // Weighted pick: walks from the last variant down, choosing the first whose cumulative
             // start is at or below the roll.
-            double cur = UnityEngine.Random.value * variantChancesSum;
-            double val = variantChancesSum;
-            for (int i = variantChances.Length - 1; i >= 0; i--)
+            double ownSum = 0;
+            for (int i = 0; i < Variants.Length; i++) ownSum += variantChances[i];
+            double cur = UnityEngine.Random.value * ownSum;
+            double val = ownSum;
+            for (int i = Variants.Length - 1; i >= 0; i--)
             {
                 val -= variantChances[i];
                 if (cur >= val)
