@@ -9,8 +9,8 @@ public class ZoneBorderFence : ZoneBorderElement
     public override float Init(Side _side)
     {
         if (Renderer == null) Reset();
-        // Sides 0–2 use the back sprite and only FrontLeft the front one.
-        Renderer.sprite = (int) _side < 3 ? FenceBack : FenceFront;
+        // FrontLeft and FrontRight use the front sprite, the other sides the back one.
+        Renderer.sprite = _side == Side.FrontLeft || _side == Side.FrontRight ? FenceFront : FenceBack;
 
         // Even sides run along x, odd sides along z.
         Trans.localRotation = (int) _side % 2 == 0
