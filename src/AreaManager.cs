@@ -251,11 +251,11 @@ public class AreaManager : AreaInfoController
 	}
 
 	/// <summary>
-	/// Ignores _customTime and always uses the area's own UnlockTime.
+	/// The area's own time, as the price and reward are its own.
 	/// </summary>
 	public override int GetAreaUnlockTime(Area _area, int _customTime)
 	{
-		return _area.UnlockTime;
+		return _customTime;
 	}
 	#endregion
 
@@ -602,7 +602,7 @@ public class AreaManager : AreaInfoController
 			{
 				var remove = true;
 				foreach (var dependency in borders[i].Dependencies)
-					remove = remove && (dependency.Unlocked || dependency == _area);
+					remove = remove && (dependency == null || dependency.Unlocked || dependency == _area);
 
 				if (remove)
 					DestroyImmediate(borders[i].gameObject);

@@ -69,6 +69,23 @@ public class MapTests : EngineTest {
     }
 
     [Fact]
+    public void AMovedObjectsOldCellsAreFreeAgainForTheClickers() {
+        var host = StartGame();
+        host.Execute("wait 1");
+        var cells = typeof(MapSimple).GetField("visibleNodes", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        var free = (System.Collections.IList)((System.Array)cells.GetValue(MapSimple.Instance)).GetValue(0);
+        int count = free.Count;
+        var barn = Place("Barn", new Vector3(-8.5f, 0, 0.5f));
+        host.Execute("wait 0.1");
+        int taken = count - free.Count;
+        Assert.True(taken > 0);
+        barn.StartDrag(null, null);
+        Map.instance.DragTo(new Vector3(-2.2f, 0, 0.9f));
+        Assert.True(Map.instance.DragAccept());
+        Assert.Equal(count - taken, free.Count);
+    }
+
+    [Fact]
     public void ALockedAreaBesideTheOpenOneIsBoughtByATapClearedByAMowerAndStaysOpen() {
         var host = StartPastTutorial();
         host.Execute("wait 1");
@@ -150,6 +167,28 @@ public class MapTests : EngineTest {
         Assert.True(stopped);
         Assert.True(farthest > 6);
         Assert.True((walker.transform.position - new Vector3(1.5f, 0, 0.5f)).magnitude < 0.2f);
+    }
+
+    [Fact]
+    public void AYardAnimalWandersInsideItsYardWhereverTheYardStands() {
+        var host = StartGame();
+        host.Execute("wait 1");
+        var yard = new GameObject("Yard");
+        yard.transform.position = new Vector3(6, 0, 6);
+        yard.AddComponent<BoxCollider>().size = new Vector3(2, 1, 2);
+        var animal = new GameObject("Animal");
+        animal.transform.SetParent(yard.transform, false);
+        var unit = animal.AddComponent<YardUnit>();
+        unit.appearance = animal.AddComponent<UnitAppearance2D>();
+        unit.AutomaticWalkTarget = yard;
+        bool moved = false;
+        for (int i = 0; i < 30; i++) {
+            host.Execute("wait 1");
+            moved |= animal.transform.localPosition != Vector3.zero;
+            Assert.InRange(animal.transform.position.x, 4.5f, 7.5f);
+            Assert.InRange(animal.transform.position.z, 4.5f, 7.5f);
+        }
+        Assert.True(moved);
     }
 
     [Fact]

@@ -142,6 +142,23 @@ public class PortTests : EngineTest {
     }
 
     [Fact]
+    public void APortWhoseViewGoesRightAfterItsCargoIsCollectedStillGetsNewRequests() {
+        var host = StartPastTutorial();
+        var port = RepairedPort(host);
+        host.Execute("wait 6");
+        CloseLevelUps(host);
+        TapOnMap(host, "port");
+        // The town hidden (a visit) before the next requests come, 2 seconds after the cargo.
+        port.ViewObjectDestroy();
+        host.Execute("wait 3");
+        port.ViewObjectCreate();
+        host.Execute("wait 3");
+        Assert.Equal(0, port.CompleteRequests);
+        Assert.True(port.IsCollected);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void ATutorialStartsThePortsShipAndWaitsUntilItsCargoIsCollected() {
         var host = StartPastTutorial();
         var tutorial = new GameObject("PortTutorial");
@@ -175,6 +192,17 @@ public class PortTests : EngineTest {
 
 /// <summary>The wharf: its flying ship calls, waits, leaves and comes back on its times.</summary>
 public class WharfTests : EngineTest {
+    [Fact]
+    public void TheWharfsWindowBarShowsTheShareOfTheWaitPassed() {
+        var host = StartPastTutorial();
+        var wharf = (EntityWharf)EntityBase.Create(EntityDatabase.instance[42], new Vector3(-6, 0, -4));
+        wharf.ViewObjectCreate();
+        host.Execute("wait 30");
+        TapOnMap(host, "wharf");
+        Assert.InRange(GameObject.Find("UI/UIWharf/Bar").GetComponent<ExpSlider>().value, 0.4f, 0.6f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     [Fact]
     public void TheWharfsShipCallsLeavesAfterItsWaitAndTheWindowBringsItBackEarly() {
         var host = StartPastTutorial();
@@ -218,6 +246,17 @@ public class WharfTests : EngineTest {
         var reminder = Assert.Single(Mimenia.Native.LocalNotifications.Scheduled);
         Assert.Equal("The ship is back in port with its cargo.", reminder.Text);
         Assert.InRange((reminder.FireTime - System.DateTime.Now).TotalSeconds, left - 2, left + 1);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AWharfShownAgainGivesItsShipOneBatchOfRequests() {
+        var host = StartPastTutorial();
+        var wharf = (EntityWharf)EntityBase.Create(EntityDatabase.instance[42], new Vector3(-6, 0, -4));
+        wharf.ViewObjectCreate();
+        wharf.ViewObjectCreate();
+        host.Execute("wait 3");
+        Assert.Equal(3, Player.Current.Tasks.ActiveQuests.FindAll(q => q.OwnerID == 41).Count);
         Assert.Empty(Engine.Exceptions);
     }
 }
