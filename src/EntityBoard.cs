@@ -234,11 +234,11 @@ public class EntityBoard : EntityBase
 		{
 			// questGiver is -1 for the generic generator, so Get yields null and the vehicle is
 			// sent without a target position.
-			var a = PossibleTargets.Get((int) _quest.questGiver);
-			if (a == null)
+			var target = PossibleTargets.Get(_quest.questGiver);
+			if (target == null)
 				Vehicle.Send();
 			else
-				Vehicle.Send(a.Position);
+				Vehicle.Send(target.Position);
 		}
 
 		// The slot is emptied before regeneration so GenerateTasks refills exactly this slot.

@@ -9,30 +9,30 @@ public class ColorChanger : MonoBehaviour
 {
 	public Color[] Colors;
 	public int timer;
-	private float tm;
+	private float colorTimeLeft;
 
 	public Image image;
 	public Animation animation;
-	int cno;
+	int colorIndex;
 
-	float tm2;
+	float animationTimeLeft;
 	
 	void Update () 
 	{
-		tm -= Time.deltaTime;
-		if (tm < 0)
+		colorTimeLeft -= Time.deltaTime;
+		if (colorTimeLeft < 0)
 		{
-			tm = timer;
-			if (++cno >= Colors.Length) cno = 0;
-			image.color = Colors[cno];
+			colorTimeLeft = timer;
+			if (++colorIndex >= Colors.Length) colorIndex = 0;
+			image.color = Colors[colorIndex];
 		}
 
-		tm2 -= Time.deltaTime;
-		if(tm2<0)
+		animationTimeLeft -= Time.deltaTime;
+		if(animationTimeLeft<0)
 		{
 			// The integer Range overload excludes its upper bound, so this gives whole seconds
 			// from 5 to 29.
-			tm2 = Random.Range(5, 30);
+			animationTimeLeft = Random.Range(5, 30);
 			animation.Play();
 		}
 	}
