@@ -76,7 +76,6 @@ public class AchievementLine : GUIItem, IPooledScrollPanelItem
 			achievementDescription.text = Language.Get(nameKey + "_DESCRIPTION");
 		}
 
-		int level = achieve.level;
 		float progress = achieve.progress;
 		float maxProgress = achieve.maxProgress;
 

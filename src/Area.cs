@@ -199,7 +199,6 @@ public class Area : MonoBehaviour
         {
             if (this.borderType != value)
             {
-                var oldValue = this.borderType;
                 this.borderType = value;
             }
             else
@@ -225,7 +224,6 @@ public class Area : MonoBehaviour
         {
             if (this.floorType != value)
             {
-                var oldValue = this.floorType;
                 this.floorType = value;
             }
             else
@@ -253,7 +251,6 @@ public class Area : MonoBehaviour
             // tagType anyway.
             if (this.floorType != value)
             {
-                var oldValue = this.tagType;
                 this.tagType = value;
             }
             else
