@@ -172,7 +172,7 @@ using Request = EntityPort.Request;
 		        return false;
 		    }
 
-		    WindowBase.Open<UIWharf>((EntityBase) this);
+		    WindowBase.Open<UIWharf>(this);
 		    return true;
 			
 
@@ -207,7 +207,7 @@ using Request = EntityPort.Request;
 			// Experience starts at 0 and is summed over every non-null request, whether or not it
 			// was completed.
 			var ei = new Item(Player.Items.Experience.id,0);
-			foreach (var quest in this.Requests) if (quest != null) ei += (int)quest.ExpReward;
+			foreach (var quest in this.Requests) if (quest != null) ei += quest.ExpReward;
 			items.Add(ei);
 			// NoCheck is used because capacity was already checked above; rewards drop from the
 			// ship's object.

@@ -67,7 +67,7 @@ public class UIOrderDetailPanel : MonoBehaviour
     {
         _currentQuest = currentQuest;
 
-        var target = questManager.PossibleTargets.Get((int)currentQuest.questGiver);
+        var target = questManager.PossibleTargets.Get(currentQuest.questGiver);
 
         if (target != null)
         {

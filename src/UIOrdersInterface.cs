@@ -141,7 +141,7 @@ public class UIOrdersInterface : WindowBase
         {
             var item = (UIOrderItem)orderList.getElement(i, true);
             QuestInfo quest = questList.Get(i);
-            EntityBoard.DeliveryTarget target = questManager.PossibleTargets.Get((int)quest.questGiver);
+            EntityBoard.DeliveryTarget target = questManager.PossibleTargets.Get(quest.questGiver);
             if (target != null)
             {
                 item.Set(quest, target.Name, i);

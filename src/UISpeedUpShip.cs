@@ -30,7 +30,7 @@ public class UISpeedUpShip : WindowBase
 			
 			timeText.text = Clocks.SecToTime(delta);
 			// Progress from 0 at send to 1 at arrival, with max being the full cooldown.
-			slider.value = (max - delta)/(float) max;
+			slider.value = (max - delta)/max;
 			
 			// Price is recomputed each second, so it falls as the remaining time falls.
 			int price = GamePricing.SpeedUpPrice(port.NextArriveTime - Clocks.time);

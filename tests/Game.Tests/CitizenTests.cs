@@ -47,7 +47,7 @@ public class CitizenTests : EngineTest {
         var order = tourist.Quest;
         Assert.NotNull(order);
         Assert.Equal(61, order.OwnerID);
-        Assert.False(((EntityTradeZone)Player.Current.Entities.GetEntity<EntityTradeZone>()).CanGetTask());
+        Assert.False(Player.Current.Entities.GetEntity<EntityTradeZone>().CanGetTask());
         Assert.True((tourist.ViewObjectWorldPosition - new Vector3(-6, 0, -6)).magnitude < 2);
 
         // Later leaves it its order and its zone, which its delivery then frees.
