@@ -1,5 +1,5 @@
 // The SDK's namespaces that the scripts name in their usings (UIFeedBase, UIProduceInterface,
-// NeedPeopleMessages) without using anything of them yet.
+// NeedPeopleMessages) without using anything of them.
 namespace Mimenia.SDK.Extensions { }
 namespace Mimenia.SDK.Logger { }
 namespace Mimenia.SDK.Naming { }

@@ -1,4 +1,4 @@
 // The SDK's location namespace, which the plug-in wrappers name in their usings; no caller uses a
-// type from it yet.
+// type from it.
 namespace Mimenia.SDK.Location {
 }
