@@ -75,8 +75,8 @@ public class UIVoteInterface : WindowBase
 	{
 		// Subject and body are URL-escaped because they go into a mailto query string.
 		string emailSubject = StringUtils.EscapeURL("help to " + Player.Current.UserId);
-		string text2 = PlayerPrefs.GetString("data_0");
-		string emailBody = StringUtils.EscapeURL(string.Format("{0}\r\n\r\n\r\n{1}\r\n\r\n{2}\r\n\r\n{3}", Language.Get("report_write"), Language.Get("report_not_erase"), CurrentBundle.fullInfo, text2));
+		string saveText = PlayerPrefs.GetString("data_0");
+		string emailBody = StringUtils.EscapeURL(string.Format("{0}\r\n\r\n\r\n{1}\r\n\r\n{2}\r\n\r\n{3}", Language.Get("report_write"), Language.Get("report_not_erase"), CurrentBundle.fullInfo, saveText));
 		string url = "mailto:" + helpEMail + "?subject=" + emailSubject + "&body=" + emailBody;
 		NativeTools.OpenURL(url);
 	}
