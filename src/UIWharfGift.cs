@@ -42,15 +42,10 @@ public class UIWharfGift : WindowBase
         }
         
         // These listeners are added on each open, so the previous ones are removed first.
-        closeButton.onClick.RemoveListener(CloseWindow);
+        closeButton.onClick.RemoveListener(Close);
         takeButton.onClick.RemoveListener(TakeReward);
-        closeButton.onClick.AddListener(CloseWindow);
+        closeButton.onClick.AddListener(Close);
         takeButton.onClick.AddListener(TakeReward);
-    }
-    
-    private void CloseWindow()
-    {
-        Close();
     }
     
     private void TakeReward()
