@@ -150,7 +150,7 @@ public class FriendReward : PlayerStored
 
 		existing.OnCollectThis += () =>
 		{
-			var items = Extensions.GetRandom(Packs, null).Rewards.ToArray();
+			var items = Extensions.GetRandom(Packs, null).Rewards.Select(r => new Item(r)).ToArray();
 			var limit = CoinLimit.EvaluateToInt(new[] {new Expression.Arg("L", Player.level)});
 
 			// Coin items are trimmed so today's total never passes the limit, e.g. limit 150, 140

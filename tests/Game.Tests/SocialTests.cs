@@ -171,6 +171,8 @@ public class SocialTests : EngineTest {
         // Bob's pays what is left of the day's coins, which the home town's save kept.
         VisitAndCollect(2, () => { });
         Assert.Equal(175, (int) home.Items.Coins.Count);
+        // Trimmed in the gift alone: the pack keeps its 40 for the days to come.
+        Assert.Equal(40, (int) home.GetComponent<FriendReward>().Packs[0].Rewards[0].Count);
         host.Execute("tap UI/UIFriendsInterface/Friends/Friend(Clone)#3/Visit");
         host.Execute("wait 3");
         Assert.Contains("\"Your friend's town could not be found.\"", Screen(host));
