@@ -178,15 +178,15 @@ public class UILoadGoods : MonoBehaviour {
 
 		int playerHasItem = Player.Current.Items.ItemCount(itemSelected.id);
 		int loaded = loadedCount(itemSelected, itemTarget);
+		// Stock less what is already loaded elsewhere; for example, 10 held with 3 loaded
+		// allows 7, further capped by the limiter.
+		currentMax = Math.Min(itemLimiter(itemSelected), playerHasItem - loaded);
 		if (selectedChanged) {
 			itemNameText.text = itemSelected.name.CapitalLocalize();
 
 			itemImage.enabled = true;
 			itemImage.sprite = itemSelected.icon;
 
-			// Stock less what is already loaded elsewhere; for example, 10 held with 3 loaded
-			// allows 7, further capped by the limiter.
-			currentMax = Math.Min(itemLimiter(itemSelected), playerHasItem - loaded);
 			// Starts at 1 when anything can be loaded, so a fresh pick is never zero; a count
 			// above the max is clamped on accept.
 			currentCount = currentMax > 0 ? Mathf.Max(1, currentCount) : 0;
