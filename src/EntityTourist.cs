@@ -86,7 +86,9 @@ public class EntityTourist : EntityNPC
         {
             currentTarget.OnTaskChanged -= OnTaskChanged;
             TargetConnections.Remove(currentTarget);
-            freeTargets.Add(currentTarget);
+            // A target destroyed meanwhile has left the lists and stays out of them.
+            if (allTargets.Contains(currentTarget))
+                freeTargets.Add(currentTarget);
             currentTarget = null;
         }
     }
@@ -239,6 +241,10 @@ public class EntityTourist : EntityNPC
         // Marked temporary and given ATTACK state while walking home; without a view it is
         // destroyed at once.
         IsTemporary = true;
+        // The walk-around that the rejection started would stop it next frame.
+        if (animRoutine != null)
+            ViewObject.StopCoroutine(animRoutine);
+        animRoutine = null;
         CurrentEntityState = EntityState.ATTACK;
         FreeCurrentTarget();
         unit.Move(homePoint);
@@ -381,8 +387,9 @@ public class EntityTourist : EntityNPC
 
     private void EntityTourist_OnGlobalCompleted(EntityNPC entityNPC, QuestInfo questInfo)
     {
+        // One walking home (MOVE while its unit moves) goes on home.
         if (entityNPC != this)
-            if (Quest == null && currentTarget == null)
+            if (Quest == null && currentTarget == null && (CurrentEntityState != EntityState.MOVE || !unit.IsMoving))
                 TrySendToQuest(false);
     }
 
@@ -463,6 +470,7 @@ public class EntityTourist : EntityNPC
             Player.Tasks.AddQuest(Quest);
             freeTargets.Remove(currentTarget);
             TargetConnections.Replace(currentTarget, this);
+            currentTarget.OnTaskChanged += OnTaskChanged;
             if (previousTourist != null) previousTourist.TakeQuest();
         }
     }

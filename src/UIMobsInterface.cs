@@ -356,6 +356,8 @@ public class UIMobsInterface: WindowBase
 
 	IEnumerator InitTask(IList<QuestTask> tasks, bool _isActive = true)
 	{
+		taskItems.Clear();
+
 		int i = 0;
 		_needs = new List<Item>();
 		foreach (QuestTask task in tasks)

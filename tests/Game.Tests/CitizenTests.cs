@@ -12,6 +12,12 @@ public class CitizenTests : EngineTest {
             Player.Current.Items.AddItem(task.itemID, task.itemCount, null, Mimenia.SDK.Plugins.StatisticTag.NONE, Mimenia.SDK.Items.ProcessMethod.DirectCount);
     }
 
+    string Screen(GameHost host) {
+        Output.GetStringBuilder().Clear();
+        host.Execute("screen");
+        return Output.ToString();
+    }
+
     [Fact]
     public void ACustomerTakesAnOrderAndATapThenADragOfItsGoodsDeliversIt() {
         var host = StartPastTutorial();
@@ -70,12 +76,49 @@ public class CitizenTests : EngineTest {
         host.Execute("drag UI/UIMobsInterface/Needs/Items/Item0/Icon UI/UIMobsInterface/Mob");
         host.Execute("wait 5");
         Assert.Equal(EntityState.MOVE, tourist.CurrentEntityState);
+        // A customer's order rejected on its way does not turn it back.
+        Player.Current.Entities.GetEntity<EntityCustomer>().TryRejectQuest();
+        host.Execute("wait 1");
+        Assert.Equal(EntityState.MOVE, tourist.CurrentEntityState);
+        Assert.Empty(UnityEngine.StandIn.Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ATouristSentHomeWithAnOrderWalksHome() {
+        var host = StartPastTutorial();
+        EntityBase.Create(EntityDatabase.instance[63], new Vector3(-6, 0, -6)).ViewObjectCreate();
+        host.Execute("wait 10");
+        var tourist = Player.Current.Entities.GetEntity<EntityTourist>();
+        Assert.NotNull(tourist.Quest);
+        tourist.Leave();
+        host.Execute("wait 20");
+        Assert.Null(tourist.Quest);
+        Assert.True((tourist.ViewObjectWorldPosition - CitizenSpawner.Instance.mobs[0].HomePoint).magnitude < 2);
+        Assert.Empty(UnityEngine.StandIn.Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ATouristWhoseZoneIsRemovedTakesNoMoreOrdersFromIt() {
+        var host = StartPastTutorial();
+        var zone = EntityBase.Create(EntityDatabase.instance[63], new Vector3(-6, 0, -6));
+        zone.ViewObjectCreate();
+        host.Execute("wait 10");
+        var tourist = Player.Current.Entities.GetEntity<EntityTourist>();
+        Assert.NotNull(tourist.Quest);
+        zone.Destroy();
+        TapOnMap(host, "tourist");
+        host.Execute("tap UI/UIMobsInterface/No");
+        host.Execute("wait 20");
+        Assert.Null(tourist.Quest);
         Assert.Empty(UnityEngine.StandIn.Engine.Exceptions);
     }
 
     [Fact]
     public void ARejectedOrderFreesTheCustomersPlaceAndItWaitsItsCooldownForTheNext() {
         var host = StartPastTutorial();
+        // Its next order asks two goods, and the one after that one good again.
+        var citizenOrders = TaskDatabase.instance.Settings.Find(c => c.Category == QuestType.Citizen);
+        citizenOrders.TaskPositionsMax = new Expression("2");
         host.Execute("wait 5");
         var customer = Player.Current.Entities.GetEntity<EntityCustomer>();
         var order = customer.Quest;
@@ -89,6 +132,14 @@ public class CitizenTests : EngineTest {
         host.Execute("wait 10");
         Assert.NotNull(customer.Quest);
         Assert.NotSame(order, customer.Quest);
+        TapOnMap(host, "customer");
+        Assert.Contains("UIMobsInterface/Needs/Items/Item1/Count", Screen(host));
+        citizenOrders.TaskPositionsMax = new Expression("1");
+        host.Execute("tap UI/UIMobsInterface/No");
+        host.Execute("wait 30");
+        // Its window keeps no slot of the order before.
+        TapOnMap(host, "customer");
+        Assert.DoesNotContain("Needs/Items/Item1", Screen(host));
     }
 
     [Fact]
